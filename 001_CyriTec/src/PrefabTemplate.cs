@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Runs in edit mode as well as play mode and declares no members.
+/// </summary>
+[ExecuteInEditMode]
+public class PrefabTemplate : GARRETRAMonoBehaviour{
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+using CyriTec;
+
+public class StatisticsMenuStateMachine : BasicMenuStateMachine
+{
+}

@@ -295,9 +295,9 @@ namespace MantisConnect {
         }
         
         private void Onmc_project_version_addOperationCompleted(object arg) {
-            if ((this.mc_project_version_addCompleted != null)) {
+            if ((this.au != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.mc_project_version_addCompleted(this, new mc_project_version_addCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.au(this, new mc_project_version_addCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -335,9 +335,9 @@ namespace MantisConnect {
         }
         
         private void Onmc_project_version_updateOperationCompleted(object arg) {
-            if ((this.mc_project_version_updateCompleted != null)) {
+            if ((this.av != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.mc_project_version_updateCompleted(this, new mc_project_version_updateCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.av(this, new mc_project_version_updateCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -370,9 +370,9 @@ namespace MantisConnect {
         }
         
         private void Onmc_project_version_deleteOperationCompleted(object arg) {
-            if ((this.mc_project_version_deleteCompleted != null)) {
+            if ((this.aw != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.mc_project_version_deleteCompleted(this, new mc_project_version_deleteCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.aw(this, new mc_project_version_deleteCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -407,9 +407,9 @@ namespace MantisConnect {
         }
         
         private void Onmc_project_get_released_versionsOperationCompleted(object arg) {
-            if ((this.mc_project_get_released_versionsCompleted != null)) {
+            if ((this.ax != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.mc_project_get_released_versionsCompleted(this, new mc_project_get_released_versionsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.ax(this, new mc_project_get_released_versionsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -443,9 +443,9 @@ namespace MantisConnect {
         }
         
         private void Onmc_project_get_unreleased_versionsOperationCompleted(object arg) {
-            if ((this.mc_project_get_unreleased_versionsCompleted != null)) {
+            if ((this.ay != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.mc_project_get_unreleased_versionsCompleted(this, new mc_project_get_unreleased_versionsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.ay(this, new mc_project_get_unreleased_versionsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -479,9 +479,9 @@ namespace MantisConnect {
         }
         
         private void Onmc_project_get_attachmentsOperationCompleted(object arg) {
-            if ((this.mc_project_get_attachmentsCompleted != null)) {
+            if ((this.az != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.mc_project_get_attachmentsCompleted(this, new mc_project_get_attachmentsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.az(this, new mc_project_get_attachmentsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -514,9 +514,9 @@ namespace MantisConnect {
         }
         
         private void Onmc_project_get_custom_fieldsOperationCompleted(object arg) {
-            if ((this.mc_project_get_custom_fieldsCompleted != null)) {
+            if ((this.ba != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.mc_project_get_custom_fieldsCompleted(this, new mc_project_get_custom_fieldsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.ba(this, new mc_project_get_custom_fieldsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -552,9 +552,9 @@ namespace MantisConnect {
         }
         
         private void Onmc_project_attachment_getOperationCompleted(object arg) {
-            if ((this.mc_project_attachment_getCompleted != null)) {
+            if ((this.bb != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.mc_project_attachment_getCompleted(this, new mc_project_attachment_getCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.bb(this, new mc_project_attachment_getCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -604,9 +604,9 @@ namespace MantisConnect {
         }
         
         private void Onmc_project_attachment_addOperationCompleted(object arg) {
-            if ((this.mc_project_attachment_addCompleted != null)) {
+            if ((this.bc != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.mc_project_attachment_addCompleted(this, new mc_project_attachment_addCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.bc(this, new mc_project_attachment_addCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -642,9 +642,9 @@ namespace MantisConnect {
         }
         
         private void Onmc_project_attachment_deleteOperationCompleted(object arg) {
-            if ((this.mc_project_attachment_deleteCompleted != null)) {
+            if ((this.bd != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.mc_project_attachment_deleteCompleted(this, new mc_project_attachment_deleteCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.bd(this, new mc_project_attachment_deleteCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
     }

@@ -6,17 +6,6 @@ namespace MantisConnect {
     using System.ComponentModel;
     
     
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("wsdl", "0.0.0.0")]
-    [System.Diagnostics.DebuggerStepThroughAttribute()]
-    [System.ComponentModel.DesignerCategoryAttribute("code")]
-    [System.Web.Services.WebServiceBindingAttribute(Name="MantisConnectBinding", Namespace="http://futureware.biz/mantisconnect")]
-    [System.Xml.Serialization.SoapIncludeAttribute(typeof(ProfileData))]
-    [System.Xml.Serialization.SoapIncludeAttribute(typeof(ProjectAttachmentData))]
-    [System.Xml.Serialization.SoapIncludeAttribute(typeof(FilterData))]
-    [System.Xml.Serialization.SoapIncludeAttribute(typeof(CustomFieldDefinitionData))]
-    [System.Xml.Serialization.SoapIncludeAttribute(typeof(CustomFieldValueForIssueData))]
-    [System.Xml.Serialization.SoapIncludeAttribute(typeof(AttachmentData))]
-    [System.Xml.Serialization.SoapIncludeAttribute(typeof(IssueHeaderData))]
     public partial class MantisConnect : System.Web.Services.Protocols.SoapHttpClientProtocol {
 
         [System.Web.Services.Protocols.SoapRpcMethodAttribute("http://www.mantisbt.org/bugs/api/soap/mantisconnect.php/mc_enum_severiti" +

@@ -1407,7 +1407,14 @@ public class Bus : Vehicle, GARRETRAFriendSingleton<HintSequenceSystem>.Friend, 
 		None,
 		Cockpit,
 		Passenger,
-		Cashier
+		Cashier,
+		Any,
+		Headlights
+	}
+
+	public static class LightState
+	{
+		public const int TakingControlLights = 2;
 	}
 
 	//local suspension config

@@ -181,7 +181,7 @@ public class BusPassengerAI
 				if ( data.pathAfterUnboard != null )
 				{
 					c.setPath( data.pathAfterUnboard );
-					c.followPath();
+					c.followPath(true);
 				}
 				else
 				{
@@ -300,7 +300,7 @@ public class BusPassengerAI
 							if ( data.path.Count > 0 )
 							{
 								_bus.setCurrNextNode( c, data.path[0] );
-								_bus.setPathNodeBusy( c, data.path[0] );
+								_bus.setPathNodeBusy( c, data.path[0], true );
 							}
 						}
 						else
@@ -355,7 +355,7 @@ public class BusPassengerAI
 				{
 					// The wheel chair can not leave the bus at the moment. She has to wait until
 					// the ramp has been extended.
-					wc.requestRamp( _bus, extend: true );
+					wc.requestRamp( _bus, getOff: true );
 					c.setForwardInput( 0.0f );
 					// Returns true, so the behavior stays on the passenger and retries every tick
 					// until the ramp is out.

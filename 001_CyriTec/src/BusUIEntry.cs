@@ -59,7 +59,7 @@ public class BusUIEntry : GARRETRAMonoBehaviour, GARRETRAFriendSingleton<Company
 
         // Only the ForSale and Owned states set the buttons and the name; any other state leaves
         // them as a previous fill set them.
-        if (state == BusEntriesController.EntriesState.ForSale) {
+        if (state == BusEntriesController.EntriesState.Shop) {
             buyButton.gameObject.SetActive(true);
             // Buy is clickable only while the company can afford entry.buyValue.
             buyButton.setInteractable(instance<Company>(this).canMakeExpense(entry.buyValue));

@@ -70,7 +70,7 @@ public class CheatingGUI : GARRETRAMonoBehaviour, GARRETRAFriendSingleton<Compan
                         .getFreePoint(out position, out forwardDir);
                     var wChair = _aiDirector.getPassengerDirector()
                         .spawnPassenger(cheatWheelChairPrefab, position, forwardDir);
-                    Registry.Session.activeRoute.getNextStop().busstop.addWaitingPassenger(wChair);
+                    Registry.Session.activeRoute.getNextStop().busstop.addWaitingPassenger(wChair, false);
                 }
                 GUILayout.EndVertical();
             }

@@ -74,6 +74,7 @@ public class ConnectionIssueDialogue : BasicDialogue {
 
   public enum DialogueResult {
     Retry,
-    CloseCompany
+    CloseCompany,
+    ResultCancel = Retry
   }
 }

@@ -12,7 +12,7 @@ public class ControlSettingsAxisSensitivity : GARRETRAMonoBehaviour
     [SerializeField] private CyriTec.UISlider sensitivitySlider;
     [SerializeField] private Text axisNameText;
 
-    private InputBehavior _iBehavior;
+    private Rewired.InputBehavior _iBehavior;
     private Controller _controller;
     private ControlSettingsEntry.EntryOptions _entryOptions;
     private Action<string, float> _axisSensChangeRequestCallback;
@@ -25,7 +25,7 @@ public class ControlSettingsAxisSensitivity : GARRETRAMonoBehaviour
         sensitivitySlider.registerOnInput(onAxSensValueChanged);
     }
 
-    public void setup(string axisName, InputBehavior iBehavior, ControlSettingsEntry.EntryOptions entryOptions, Controller controller)
+    public void setup(string axisName, Rewired.InputBehavior iBehavior, ControlSettingsEntry.EntryOptions entryOptions, Controller controller)
     {
         _axisName = axisName;
         _entryOptions = entryOptions;

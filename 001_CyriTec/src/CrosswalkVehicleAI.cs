@@ -91,8 +91,10 @@ public class CrosswalkVehicleAI : Behavior
 		base.removedFromPuppet(pup);
 	}
 
+#if DEVELOPMENT_BUILD || UNITY_EDITOR
 	public override void drawMonitorInfo(Puppet p)
 	{
 		base.drawMonitorInfo(p);
 	}
+#endif
 }

@@ -204,7 +204,7 @@ public class DemoMenuController : GameMainState, GARRETRAFriendSingleton<Weather
 			0
 		};
 		Registry.Session.routeCompleted = false;
-		Registry.Session.activeRoute = new BusRouteRuntime(-1, stops, generateRouteVariation: true);
+		Registry.Session.activeRoute = new BusRouteRuntime(-1, stops, quickStart: true);
 		// The end station is read back from the built route, not from the list above, because the
 		// route is built with variation.
 		int id = Registry.Session.activeRoute.getStop(Registry.Session.activeRoute.getStopCount() - 1).busstopID;

@@ -10,7 +10,9 @@ public class FootstepPrefabDatabase : GARRETRASingleton<FootstepPrefabDatabase>
         DriverOnRoad,
         DriverInBus,
         OnRoad,
-        InBus
+        InBus,
+        FemalePassengers = InBus,
+        MalePassengers = OnRoad
     }
 
     [SerializeField]

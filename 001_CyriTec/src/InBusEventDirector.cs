@@ -326,7 +326,7 @@ public class InBusEventDirector : BaseDirector, GARRETRAFriendSingleton<VoiceOve
 		// distances are compared to avoid a square root.
 		if (!(bus == null) && !(stop == null) && !((bus.getBus().getPosition() - stop.getPosition()).sqrMagnitude > HelperFunctions.squared(0.5f * Config.data.busStopDistForAbortingHandling)))
 		{
-			Character passenger = _passengerDirector.spawnPassenger(stop.getLateRunningSpawnArea(), locateOnGround: true);
+			Character passenger = _passengerDirector.spawnPassenger(stop.getLateRunningSpawnArea(), ignorePassengerLimits: true);
 			if (!(passenger == null))
 			{
 				passenger.addBehavior(new PassengerLateRunningAI(stop));

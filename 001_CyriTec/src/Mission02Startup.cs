@@ -183,7 +183,7 @@ public class Mission02Startup : Mission
 		if (customizationState == null)
 			return;
 
-		if (customizationState.getCurrTab() != TabletMenuBusCustomizationState.CustomizationTab.PaintJob)
+		if (customizationState.getCurrTab() != TabletMenuBusCustomizationState.CustomizationTab.Paint)
 		{
 			drawHint(customizationState.getPaintJobButton());
 			return;

@@ -262,8 +262,10 @@ public class PassengerIdleAI : Behavior
         return passengerArea.getFreePoint(out target, out dir);
     }
 
+#if DEVELOPMENT_BUILD || UNITY_EDITOR
     public override void drawMonitorInfo(Puppet p)
     {
         base.drawMonitorInfo(p);
     }
+#endif
 }

@@ -18,13 +18,13 @@ public class PassengerLateRunningAI : Behavior
 	{
 		if (pup is CharacterNPC characterNPC)
 		{
-			characterNPC.setRunning(running: true);
+			characterNPC.setRunning(run: true);
 			PassengerMecanimController component = characterNPC.GetComponent<PassengerMecanimController>();
 			if (component != null)
 			{
 				component.startWaitForMeAnimation();
 			}
-			characterNPC.setDoingNothing(doingNothing: false);
+			characterNPC.setDoingNothing(doNothing: false);
 			_busStop.getWaitingArea().getFreePoint(out var pos, out var _);
 			characterNPC.createPathTo(pos);
 		}
@@ -58,7 +58,7 @@ public class PassengerLateRunningAI : Behavior
 	{
 		if (pup is CharacterNPC characterNPC)
 		{
-			characterNPC.setRunning(running: false);
+			characterNPC.setRunning(run: false);
 			PassengerMecanimController component = characterNPC.GetComponent<PassengerMecanimController>();
 			if (component != null)
 			{

@@ -118,7 +118,7 @@ public class SettingsMenuControlsState : BasicMenuState, InputSetup.Friend
                     // axisName must name an action defined in Rewired. Sensitivity is read from
                     // that action's input behavior for player 0.
                     InputAction action = ReInput.mapping.GetAction(item.axisName);
-                    InputBehavior behavior = ReInput.mapping.GetInputBehavior(ReInput.players.GetPlayer(0).id, action.behaviorId);
+                    Rewired.InputBehavior behavior = ReInput.mapping.GetInputBehavior(ReInput.players.GetPlayer(0).id, action.behaviorId);
                     control.setup(item.axisName, behavior, item.controlOptions, curController);
                     control.registerAxisSensChangeRequest(onAxisSensChangeRequest);
                     sensEntries.Add(control);
@@ -137,9 +137,9 @@ public class SettingsMenuControlsState : BasicMenuState, InputSetup.Friend
         // Rows appear in the container in creation order, so this header ends up between the axis
         // rows and the force-feedback rows.
         GameObject spawnedSeparator = instantiateEntry(separatorPrefab.gameObject);
-        ControlSettingsSeparator separator = spawnedSeparator.GetComponent<ControlSettingsSeparator>();
-        separator.setup(BUSLocaKeys.ui_settings_controlSeparator_forceFeedback, curController, options);
-        separatorEntries.Add(separator);
+        ControlSettingsSeparator ffbSeparator = spawnedSeparator.GetComponent<ControlSettingsSeparator>();
+        ffbSeparator.setup(BUSLocaKeys.ui_settings_controlSeparator_forceFeedback, curController, options);
+        separatorEntries.Add(ffbSeparator);
 
         // Wheel range is a whole-number slider from 180 to 1080. The other force-feedback values
         // are decimals from 0 to 2, except collision threshold, which starts at 0.1.
@@ -299,7 +299,7 @@ public class SettingsMenuControlsState : BasicMenuState, InputSetup.Friend
     private void onAxisSensChangeRequest(string actionName, float sens)
     {
         InputAction action = Rewired.ReInput.mapping.GetAction(actionName);
-        InputBehavior behavior = Rewired.ReInput.mapping.GetInputBehavior(ReInput.players.GetPlayer(0).id, action.behaviorId);
+        Rewired.InputBehavior behavior = Rewired.ReInput.mapping.GetInputBehavior(ReInput.players.GetPlayer(0).id, action.behaviorId);
         // The dropdown index, not the controller, decides which sensitivity is written. Index 0
         // (keyboard) writes mouse sensitivity as a tenth: slider 5 gives 0.5.
         if (controllerDropdown.getSelectionIndex() > 0)

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Bus;
 using GARRETRAPathNavigation;
 
 public class SleepingObject : GARRETRAMonoBehaviour {

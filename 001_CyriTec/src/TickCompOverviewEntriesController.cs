@@ -144,7 +144,7 @@ public class TickCompOverviewEntriesController : GARRETRAMonoBehaviour,
         {
             // Every row is filled at once. In this mode the income and expense fill methods never
             // yield, and the next-level unlocks are listed instead of the ones just gained.
-            case TabletMenuMoneyState.DisplayState.Immediately:
+            case TabletMenuMoneyState.DisplayState.NotAnimated:
                 balanceText.text = _totalMoney.toCurrency();
                 levelText.text = Language.Get(BUSLocaKeys.ui_level.key) + " " + Mathf.FloorToInt(get<Company>().getCompanyData().reputationLevel);
                 reputationSlider.value = get<Company>().getCompanyData().reputationLevel - Mathf.FloorToInt(get<Company>().getCompanyData().reputationLevel);
@@ -289,7 +289,7 @@ public class TickCompOverviewEntriesController : GARRETRAMonoBehaviour,
             }
         }
 
-        if (dispState == TabletMenuMoneyState.DisplayState.Immediately)
+        if (dispState == TabletMenuMoneyState.DisplayState.NotAnimated)
         {
             fillListImmediately(incomeEntries, incomeContainer, _goIncomeEntries, incomeLinePrefab);
         }
@@ -326,7 +326,7 @@ public class TickCompOverviewEntriesController : GARRETRAMonoBehaviour,
             }
         }
 
-        if (dispState == TabletMenuMoneyState.DisplayState.Immediately)
+        if (dispState == TabletMenuMoneyState.DisplayState.NotAnimated)
         {
             fillListImmediately(expenseEntries, expensesContainer, _goExpensesEntries, expenseLinePrefab);
         }
@@ -361,7 +361,7 @@ public class TickCompOverviewEntriesController : GARRETRAMonoBehaviour,
         List<Texture> adUnlocks = null;
         int driverUnlocks = 0;
 
-        if (dispState == TabletMenuMoneyState.DisplayState.Immediately)
+        if (dispState == TabletMenuMoneyState.DisplayState.NotAnimated)
         {
             // unlocksPerLevel is indexed by the current level, so this entry holds what the next
             // level adds. Its items start right after the current level's running totals. At or

@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using GARRETRA;
-using Tutorial;
 
 public class TrafficDirector : BaseDirector
 {

@@ -290,7 +290,7 @@ public class VehicleInputBehavior : DefaultInputBehavior {
 
 		// Mirror looks need MIX_ON_PERSON mode and both mirrors. The right mirror wins if both
 		// buttons are held.
-		bool allowMirrorSurvey = _thisFrameCamMode == CamMode.MIX_ON_PERSON;
+		bool allowMirrorSurvey = _thisFrameCamMode == CustomSettings.Settings.CameraMode.FirstPerson;
 		allowMirrorSurvey &= _leftMirror != null && _rightMirror != null;
 		if(allowMirrorSurvey) {
 			if(InputSetup.GetButton("Look At Left Mirror")) {

@@ -589,8 +589,10 @@ public class VehicleIntersectionAI : Behavior
 		}
 	}
 
+#if DEVELOPMENT_BUILD || UNITY_EDITOR
 	public override void drawMonitorInfo(Puppet p)
 	{
 		base.drawMonitorInfo(p);
 	}
+#endif
 }

@@ -51,7 +51,9 @@ public class VehicleJamAI : Behavior
 		return false;
 	}
 
+#if DEVELOPMENT_BUILD || UNITY_EDITOR
 	public override void drawMonitorInfo(Puppet p)
 	{
 	}
+#endif
 }

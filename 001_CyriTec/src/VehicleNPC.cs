@@ -41,10 +41,10 @@ public class VehicleNPC : Vehicle, GARRETRAFriendSingleton<PlayerObserver>.Frien
     private Smoother.Value<float> _smoothSteer;
 
     private PIDController _steerController = new PIDController(
-        proportionalGain: 1.75f,
-        integralGain: 0.15f,
-        derivativeGain: 0.45f,
-        antiWindupGain: 0.5f);
+        pp: 1.75f,
+        ii: 0.15f,
+        dd: 0.45f,
+        maxIntegral: 0.5f);
 
     private bool _performingFullStop;
     private Vehicle _limitingVehicle;
@@ -1001,7 +1001,7 @@ public class VehicleNPC : Vehicle, GARRETRAFriendSingleton<PlayerObserver>.Frien
     }
 
     public enum YieldState {
-        RedLight, Yield, Drive
+        RedLight, Yield, Drive, YieldCritical, YieldPrematurely
     }
 
     protected class VehicleNearbyData {

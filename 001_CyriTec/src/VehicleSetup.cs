@@ -465,7 +465,7 @@ public class VehicleSetup : GARRETRAFriendSingleton<VehicleSetup> {
 	}
 
 	void locator_steeringWheel (Vehicle veh, Transform loc){
-		VehicleMechanicalCarIK v = veh.getCarVisuals();
+		VehicleExtraVisuals v = veh.getCarVisuals();
 		v.setSteeringWheel(loc); 
 		// The horn toggle is inserted above the steering wheel locator that was just handed to the
 		// IK.

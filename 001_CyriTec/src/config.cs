@@ -3,7 +3,7 @@ using UnityEngine;
 using System;
 using System.Linq;
 using HeavyDutyInspector;
-using CustomSettings;
+using static CustomSettings;
 using Rewired;
 using System.Collections;
 

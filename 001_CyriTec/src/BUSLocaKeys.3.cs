@@ -334,6 +334,8 @@ public partial class BUSLocaKeys
         dlg_setCompanyOnline_title = new GARRETRALocaKey ("dlg_setCompanyOnline_title");
         dlg_shareholderJoined_content_ = new GARRETRALocaKey ("dlg_shareholderJoined_content_");
         dlg_shareholderJoined_title = new GARRETRALocaKey ("dlg_shareholderJoined_title");
+        dlg_syncIssue_content = new GARRETRALocaKey ("dlg_syncIssue_content");
+        dlg_syncIssue_title = new GARRETRALocaKey ("dlg_syncIssue_title");
         dlg_tickComplete_earned = new GARRETRALocaKey ("dlg_tickComplete_earned");
         dlg_tickComplete_friendsTopEarners = new GARRETRALocaKey ("dlg_tickComplete_friendsTopEarners");
         dlg_tickComplete_globalTopEarners = new GARRETRALocaKey ("dlg_tickComplete_globalTopEarners");
@@ -1619,6 +1621,8 @@ public partial class BUSLocaKeys
         allKeys.Add("dlg_setCompanyOnline_title");
         allKeys.Add("dlg_shareholderJoined_content_");
         allKeys.Add("dlg_shareholderJoined_title");
+        allKeys.Add("dlg_syncIssue_content");
+        allKeys.Add("dlg_syncIssue_title");
         allKeys.Add("dlg_tickComplete_earned");
         allKeys.Add("dlg_tickComplete_friendsTopEarners");
         allKeys.Add("dlg_tickComplete_globalTopEarners");

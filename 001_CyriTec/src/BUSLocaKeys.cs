@@ -404,6 +404,8 @@ public partial class BUSLocaKeys
 	public static readonly GARRETRALocaKey dlg_setCompanyOnline_title;
 	public static readonly GARRETRALocaKey dlg_shareholderJoined_content_;
 	public static readonly GARRETRALocaKey dlg_shareholderJoined_title;
+	public static readonly GARRETRALocaKey dlg_syncIssue_content;
+	public static readonly GARRETRALocaKey dlg_syncIssue_title;
 	/// <summary>
 	/// The tickComplete entries are five standalone labels. None of them is a _title or _content.
 	/// </summary>

@@ -1,5 +1,4 @@
 using UnityEngine;
-using GARRETRAPathNavigation;
 using UnityEngine.UI;
 
 public class BusStopSign : GARRETRAMonoBehaviour {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Clock;
 
 /// <summary>
 /// Shared by every passenger of one bus stop. Each puppet's state lives in _targetData, filled in

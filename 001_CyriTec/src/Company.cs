@@ -6,7 +6,6 @@ using System.Diagnostics;
 using UnityEngine;
 using System.Xml.Serialization;
 using Rewired;
-using SimpleSaveUtils;
 using Debug = UnityEngine.Debug;
 using Random = UnityEngine.Random;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Photon;
 
 [AddComponentMenu("selrolix-studios/Character/Creature Rigidbody Motor")]
 [RequireComponent(typeof(Rigidbody), typeof(CapsuleCollider))]

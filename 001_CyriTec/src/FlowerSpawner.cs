@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using com.ootii.Messages;
 
 public class FlowerSpawner : GARRETRAMonoBehaviour {
 	[SerializeField] private Transform forcedPlant;

@@ -5,7 +5,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Rewired;
-using Rewired.Data;
 
 using Random = UnityEngine.Random;
 public class InputSetup : GARRETRAFriendSingleton<InputSetup> {

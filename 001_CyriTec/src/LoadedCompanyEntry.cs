@@ -4,7 +4,6 @@ using Steamworks;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using ExtensionMethods;
 
 /// <summary>
 /// Card for one saved company. It shows the header stats, shows the load and delete buttons only

@@ -1,4 +1,3 @@
-using ExtensionMethods;
 using Steamworks;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using CyriTec;
-using ExtensionMethods;
 
 /// <summary>
 /// One toggle per mod ini file. Each click writes General/Active straight to that file.

@@ -1,7 +1,6 @@
 using UnityEngine;
 using CyriTec;
 using UnityEngine.UI;
-using ExtensionMethods;
 
 public class ModMenuState : BasicMenuState
 {

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using ExtensionMethods;
 using System.IO;
 using CyriTec;
 using System.Collections.Generic;

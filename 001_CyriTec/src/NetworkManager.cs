@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using ExitGames.Client.Photon;
 using ExitGames.Client.Photon.LoadBalancing;
-using ExitGames.LoadBalancing.PhotonUnity;
 using UnityEngine;
 using Hashtable = ExitGames.Client.Photon.Hashtable;
 
@@ -957,6 +956,11 @@ public class NetworkManager : GARRETRAFriendSingleton<NetworkManager>, GARRETRAF
         RouteStateUpdated = 8,
         BusStateUpdated = 9,
         DriverStateUpdated = 10
+    }
+
+    public enum DataKey : byte
+    {
+        SteamID = 0
     }
 
     [Serializable]

@@ -31,6 +31,7 @@ public class ParametricObjectDestructor : GARRETRAMonoBehaviour{
 	/// </summary>
 	public static int maxDestructionsWithinPeriod = 2;
 	static int _destroyedInCurrPeriodCount = 0;
+	const int MAX_BIPARTITION = 2;
 	/// <summary>
 	/// Scratch buffers shared by all instances; index 0 holds the part on the negative side of the
 	/// plane, index 1 the positive side.

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Rapid;
 using System.Linq;
-using ES2Internal;
 
 /// <summary>
 /// Penalties throughout pass 0 as the first reputation argument and the loss as the second. Speeds

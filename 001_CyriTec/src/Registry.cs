@@ -102,4 +102,9 @@ public static class Registry
         public static bool hideMap = false;
         public static bool busDoorsLocked = false;
     }
+
+    public static class Events
+    {
+        public const string OnDriveSessionStart = "OnDriveSessionStart";
+    }
 }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using GARRETRAPathNavigation;
 
 public class SleepingObject : GARRETRAMonoBehaviour {
 	private Rigidbody _rb = null;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using CyriTec;
-using CyriTec.RuleSets;
 
 public class TabletMenuSettingsState : BasicBusMenuState, GARRETRAFriendSingleton<Company>.Friend
 {

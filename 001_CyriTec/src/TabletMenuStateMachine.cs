@@ -1,6 +1,4 @@
 using System;
-using LitJson;
-using PathologicalGames;
 
 using UnityEngine;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using CyriTec;
-using CyriTec.RuleSets;
 
 /// <summary>
 /// This page needs no setup or cleanup on enter or leave.

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using MarchingBytes;
 
 /**
 * @brief Rigidbody with an optional effect attached. Torn off for certains gamestates.

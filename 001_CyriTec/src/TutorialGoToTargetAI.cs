@@ -1,5 +1,4 @@
 using UnityEngine;
-using GARRETRAPathNavigation;
 
 /**
 * @brief Special AI which so simple goes to the set target.

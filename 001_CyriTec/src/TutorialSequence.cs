@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Novel.MJ;
 
 public class TutorialSequence : GARRETRAFriendSingleton<TutorialSequence>, GARRETRAFriendSingleton<Company>.Friend, GARRETRAFriendSingleton<GARRETRALodSystemBase>.Friend, GARRETRAFriendSingleton<PlayerObserver>.Friend
 {

@@ -1,6 +1,5 @@
 using System;
 using Rewired;
-using Rewired.Integration.UnityUI;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

@@ -1,4 +1,3 @@
-using ConfigDefines;
 using UnityEngine;
 using UnityEngine.UI;
 using CyriTec;

@@ -1,0 +1,5 @@
+/// Base of the per-event settings of a CollisionTriggerSystemBase.
+[System.Serializable]
+public class CollisionEventInfo
+{
+}

@@ -1,0 +1,8 @@
+public enum District
+{
+	Suburban,
+	Residential,
+	Modern,
+	Industry,
+	InnerCity
+}

@@ -1,0 +1,5 @@
+public enum FadeState
+{
+	FADE_IN,
+	FADE_OUT
+}

@@ -1,0 +1,11 @@
+namespace GARRETRA
+{
+	/// A state of a TypeStateMachine.
+	public interface ITypeStateBase
+	{
+		void onRegister(TypeStateMachine owner);
+		void enter(ITypeStateBase from);
+		void exit(ITypeStateBase to);
+		void onUpdate(float dt);
+	}
+}

@@ -1,0 +1,4 @@
+/// Marker for the items of a UC sequence.
+public interface IUCItemInfo
+{
+}

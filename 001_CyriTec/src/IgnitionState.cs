@@ -1,0 +1,4 @@
+public static class IgnitionState
+{
+	public const int Started = 2;
+}

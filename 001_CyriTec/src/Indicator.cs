@@ -1,0 +1,4 @@
+public enum Indicator
+{
+	NoIndicator = 0
+}

@@ -1,0 +1,4 @@
+public enum LightStates
+{
+	LIGHTS_STREET_LMB = 2
+}

@@ -1,0 +1,9 @@
+public enum MirrorType
+{
+	Left,
+	Center,
+	Right,
+	LEFT = Left,
+	MIDDLE = Center,
+	RIGHT = Right
+}

@@ -1,0 +1,6 @@
+public enum NotificationType
+{
+	Sidebar,
+	Message,
+	Hint
+}

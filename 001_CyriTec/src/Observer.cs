@@ -1,0 +1,5 @@
+/// Receives the events of an Observable.
+public interface Observer
+{
+	void onEvent(int eventID);
+}

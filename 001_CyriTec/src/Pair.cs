@@ -1,0 +1,17 @@
+/// Mutable pair of values.
+[System.Serializable]
+public class Pair<A, B>
+{
+	public A first;
+	public B second;
+
+	public Pair()
+	{
+	}
+
+	public Pair(A first, B second)
+	{
+		this.first = first;
+		this.second = second;
+	}
+}

@@ -1,0 +1,5 @@
+/// A component that SSICaller runs; it sets done when it has finished.
+public interface SSICallable
+{
+	void call(Bool done);
+}

@@ -1,0 +1,6 @@
+public enum TicketPriceClass
+{
+	Regular,
+	Student,
+	Senior
+}

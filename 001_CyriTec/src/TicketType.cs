@@ -1,0 +1,6 @@
+public enum TicketType
+{
+	OneTrip,
+	Day,
+	Week
+}

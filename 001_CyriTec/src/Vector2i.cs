@@ -1,0 +1,7 @@
+/// Two ints, e.g. an inclusive min/max range.
+[System.Serializable]
+public struct Vector2i
+{
+	public int x;
+	public int y;
+}

@@ -1,0 +1,4 @@
+public static class VehicleLightState
+{
+	public const int Low = 2;
+}

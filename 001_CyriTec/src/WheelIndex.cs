@@ -1,0 +1,7 @@
+public enum WheelIndex
+{
+	FL,
+	FR,
+	RL,
+	RR
+}

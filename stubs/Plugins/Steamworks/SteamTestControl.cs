@@ -1,0 +1,21 @@
+// Stand-in for Steamworks.NET, test-only control (not Steam API): only tests call it, to own an
+// app or DLC for the local user and to clear the in-memory Steam state between tests.
+namespace Steamworks {
+	public static class SteamTestControl {
+		public static void setOwned(uint appId, bool owned) {
+			if (owned) {
+				SteamApps.owned.Add(appId);
+			}
+			else {
+				SteamApps.owned.Remove(appId);
+			}
+		}
+
+		public static void reset() {
+			SteamAPI.reset();
+			SteamUserStats.reset();
+			SteamMatchmaking.reset();
+			SteamApps.owned.Clear();
+		}
+	}
+}

@@ -1,0 +1,174 @@
+// Stand-in for UnityEngine.GameObject (engine stand-in): components, activation with the message methods, lookups, tags and layers.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+	public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
+
+	public sealed class GameObject : Object
+	{
+		internal readonly List<Component> _components = new List<Component>();
+		internal bool _activeSelf = true, _dying;
+		Transform _transform;
+
+		public GameObject() : this("New Game Object") { }
+		public GameObject(string name)
+		{
+			this.name = name;
+			_transform = new Transform();
+			_transform._gameObject = this;
+			_components.Add(_transform);
+		}
+		public GameObject(string name, params Type[] components) : this(name)
+		{
+			foreach (Type t in components) AddComponent(t);
+		}
+
+		public Transform transform { get { return _transform; } }
+		public GameObject gameObject { get { return this; } }
+		public int layer { get; set; }
+		public string tag { get; set; } = "Untagged";
+		public bool isStatic { get; set; }
+		public bool CompareTag(string tag) { return this.tag == tag; }
+
+		// --- activation ---
+		public bool activeSelf { get { return _activeSelf; } }
+		public bool activeInHierarchy { get { return _activeSelf && !_destroyed && (_transform._parent == null || _transform._parent.gameObject.activeInHierarchy); } }
+		public void SetActive(bool value)
+		{
+			if (_activeSelf == value) return;
+			bool was = activeInHierarchy;
+			_activeSelf = value;
+			bool now = activeInHierarchy;
+			if (was && !now) deactivateTree();
+			else if (!was && now) activateTree();
+		}
+		internal void activateTree()
+		{
+			if (!activeInHierarchy) return;
+			foreach (MonoBehaviour mb in _components.OfType<MonoBehaviour>().ToArray())
+				if (activeInHierarchy) mb.activate();
+			foreach (Transform child in _transform._children.ToArray()) child.gameObject.activateTree();
+		}
+		internal void deactivateTree()
+		{
+			foreach (MonoBehaviour mb in _components.OfType<MonoBehaviour>().ToArray()) mb.deactivate();
+			foreach (Transform child in _transform._children.ToArray())
+				if (child.gameObject._activeSelf) child.gameObject.deactivateTree();
+		}
+
+		internal override void destroyNow()
+		{
+			if (_destroyed || _dying) return;
+			_dying = true;
+			if (activeInHierarchy) deactivateTree();
+			foreach (Transform child in _transform._children.ToArray()) child.gameObject.destroyNow();
+			foreach (Component c in _components.ToArray()) c.destroyNow();
+			if (_transform._parent != null) _transform._parent._children.Remove(_transform);
+			_transform._parent = null;
+			base.destroyNow();
+		}
+
+		// --- components ---
+		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
+		public Component AddComponent(Type componentType) { return attach(componentType, true); }
+		internal Component attach(Type type, bool live)
+		{
+			if (typeof(Transform).IsAssignableFrom(type))
+			{
+				if (_transform.GetType() == type) return _transform;
+				Transform nt = (Transform)Activator.CreateInstance(type, true);
+				nt._gameObject = this;
+				_transform.replaceBy(nt);
+				_components[_components.IndexOf(_transform)] = nt;
+				_transform._destroyed = true;
+				Object.s_all.Remove(_transform.GetInstanceID());
+				_transform = nt;
+				return nt;
+			}
+			if (live)
+				foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
+					foreach (Type req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
+						if (req != null && GetComponent(req) == null) attach(req, true);
+			Component c = (Component)Activator.CreateInstance(type, true);
+			c._gameObject = this;
+			_components.Add(c);
+			if (live && activeInHierarchy && c is MonoBehaviour mb) mb.activate();
+			return c;
+		}
+
+		public Component GetComponent(Type type) { return _components.FirstOrDefault(c => type.IsInstanceOfType(c)); }
+		public T GetComponent<T>() { foreach (Component c in _components) if (c is T r) return r; return default(T); }
+		public Component GetComponent(string type) { return _components.FirstOrDefault(c => c.GetType().Name == type); }
+		public Component[] GetComponents(Type type) { return _components.Where(c => type.IsInstanceOfType(c)).ToArray(); }
+		public T[] GetComponents<T>() { return _components.OfType<T>().ToArray(); }
+		public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(_components.OfType<T>()); }
+
+		IEnumerable<Component> inChildren(bool includeInactive)
+		{
+			if (!includeInactive && !activeInHierarchy) yield break;
+			foreach (Component c in _components) yield return c;
+			foreach (Transform child in _transform._children.ToArray())
+				foreach (Component c in child.gameObject.inChildren(includeInactive)) yield return c;
+		}
+		IEnumerable<Component> inParent(bool includeInactive)
+		{
+			for (Transform t = _transform; t != null; t = t._parent)
+				if (includeInactive || t.gameObject.activeInHierarchy)
+					foreach (Component c in t.gameObject._components) yield return c;
+		}
+		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
+		public T GetComponentInChildren<T>(bool includeInactive) { return inChildren(includeInactive).OfType<T>().FirstOrDefault(); }
+		public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
+		public Component GetComponentInChildren(Type type, bool includeInactive) { return inChildren(includeInactive).FirstOrDefault(c => type.IsInstanceOfType(c)); }
+		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
+		public T[] GetComponentsInChildren<T>(bool includeInactive) { return inChildren(includeInactive).OfType<T>().ToArray(); }
+		public void GetComponentsInChildren<T>(List<T> results) { GetComponentsInChildren(false, results); }
+		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(inChildren(includeInactive).OfType<T>()); }
+		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return inChildren(includeInactive).Where(c => type.IsInstanceOfType(c)).ToArray(); }
+		public T GetComponentInParent<T>() { return inParent(false).OfType<T>().FirstOrDefault(); }
+		public Component GetComponentInParent(Type type) { return inParent(false).FirstOrDefault(c => type.IsInstanceOfType(c)); }
+		public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
+		public T[] GetComponentsInParent<T>(bool includeInactive) { return inParent(includeInactive).OfType<T>().ToArray(); }
+		public Component[] GetComponentsInParent(Type type, bool includeInactive = false) { return inParent(includeInactive).Where(c => type.IsInstanceOfType(c)).ToArray(); }
+
+		// --- messages ---
+		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
+		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
+		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
+		public void SendMessage(string methodName, object value, SendMessageOptions options) { send(_components.ToArray(), methodName, value, options); }
+		public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
+		public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
+		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
+		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) { send(inChildren(false).ToArray(), methodName, parameter, options); }
+		void send(Component[] targets, string methodName, object value, SendMessageOptions options)
+		{
+			bool found = false;
+			foreach (Component c in targets)
+				if (c is MonoBehaviour && c) found |= Host.sendMessage(c, methodName, value);
+			if (!found && options == SendMessageOptions.RequireReceiver)
+				Debug.LogError("SendMessage " + methodName + " has no receiver!", this);
+		}
+
+		// --- finding ---
+		public static GameObject Find(string name)
+		{
+			return findAll<GameObject>().FirstOrDefault(g => g.activeInHierarchy && pathMatches(g.transform, name));
+		}
+		internal static bool pathMatches(Transform t, string path)
+		{
+			bool rooted = path.StartsWith("/");
+			string[] parts = path.Trim('/').Split('/');
+			for (int i = parts.Length - 1; i >= 0; i--, t = t._parent)
+				if (t == null || t.gameObject.name != parts[i]) return false;
+			return !rooted || t == null;
+		}
+		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
+		public static GameObject FindGameObjectWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
+		public static GameObject[] FindGameObjectsWithTag(string tag) { return findAll<GameObject>().Where(g => g.activeInHierarchy && g.tag == tag).ToArray(); }
+
+		public static GameObject CreatePrimitive(PrimitiveType type) { return new GameObject(type.ToString()); }
+	}
+}

@@ -1,0 +1,279 @@
+// NOT UNITY API. Host of the engine stand-in: lets the example and the tests build a scene and step frames
+// (message methods, coroutines, Invokes, Destroys, level loads), and set paths and input.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+	public static class Host
+	{
+		public static Action<string, bool> onLoadLevel;
+		public static bool quitRequested;
+		public static int frame;
+		public static float frameTime = 1f / 60f;
+		public static readonly List<string> levelNames = new List<string>();
+
+		public static string dataPath { get { return Application.s_dataPath; } set { Application.s_dataPath = value; } }
+		public static string persistentDataPath { get { return Application.s_persistentDataPath; } set { Application.s_persistentDataPath = value; PlayerPrefs.reload(); } }
+		static string s_resourcesPath;
+		public static string resourcesPath
+		{
+			get
+			{
+				if (s_resourcesPath != null) return s_resourcesPath;
+				for (DirectoryInfo d = new DirectoryInfo(Directory.GetCurrentDirectory()); d != null; d = d.Parent)
+				{
+					string p = Path.Combine(d.FullName, "001_CyriTec", "Resources");
+					if (Directory.Exists(p)) return s_resourcesPath = p;
+				}
+				return s_resourcesPath = Path.Combine(Directory.GetCurrentDirectory(), "Resources");
+			}
+			set { s_resourcesPath = value; }
+		}
+
+		public static Vector3 mousePosition { get { return Input.s_mousePosition; } set { Input.s_mousePosition = value; } }
+		public static void setKey(KeyCode key, bool down) { Input.set(Input.s_keys, key, down); }
+		public static void setMouseButton(int button, bool down) { setKey(KeyCode.Mouse0 + button, down); }
+		public static void setAxis(string axis, float value) { Input.s_axes[axis] = value; }
+		public static void setInputString(string s) { Input.s_inputString = s ?? ""; }
+
+		// --- frames ---
+		public static void step(int frames = 1)
+		{
+			for (int i = 0; i < frames; i++)
+			{
+				frame++;
+				Time.beginFrame(frameTime);
+				foreach (MonoBehaviour mb in live(false)) if (!mb._started && mb._onEnabled && mb) { mb._started = true; sendMessage(mb, "Start"); }
+				while (Time.s_fixedTime + Time.fixedDeltaTime <= Time.s_time)
+				{
+					Time.s_fixedTime += Time.fixedDeltaTime;
+					Time.s_inFixed = true;
+					callAll("FixedUpdate");
+					runCoroutines(1);
+					Time.s_inFixed = false;
+				}
+				callAll("Update");
+				runCoroutines(0);
+				runInvokes();
+				callAll("LateUpdate");
+				runCoroutines(2);
+				Object.performPendingDestroys(false);
+				performLoads();
+				Input.endFrame();
+			}
+		}
+
+		static MonoBehaviour[] live(bool started)
+		{
+			return Object.s_all.Values.OfType<MonoBehaviour>().Where(mb => mb._onEnabled && (!started || mb._started)).ToArray();
+		}
+		static void callAll(string message)
+		{
+			foreach (MonoBehaviour mb in live(true))
+				if (mb._onEnabled && mb && findMethod(mb.GetType(), message, false) != null) sendMessage(mb, message);
+		}
+
+		public static void reset()
+		{
+			Object.resetAll();
+			s_coroutines.Clear();
+			s_invokes.Clear();
+			s_loads.Clear();
+			frame = 0;
+			quitRequested = false;
+			Time.reset();
+			Input.reset();
+			Application.s_loadedLevelName = "";
+			PlayerPrefs.reload();
+		}
+
+		// Destroys every root object not marked DontDestroyOnLoad, as a single (non-additive) level load does.
+		public static void unloadScene()
+		{
+			foreach (GameObject go in Object.findAll<GameObject>())
+				if (go && go.transform.parent == null && !go._dontDestroyOnLoad) go.destroyNow();
+		}
+
+		// --- level loads (performed at the end of the frame) ---
+		static readonly List<KeyValuePair<string, bool>> s_loads = new List<KeyValuePair<string, bool>>();
+		static readonly List<AsyncOperation> s_loadOps = new List<AsyncOperation>();
+		internal static AsyncOperation requestLoad(string name, bool additive)
+		{
+			var op = new AsyncOperation();
+			s_loads.Add(new KeyValuePair<string, bool>(name, additive));
+			s_loadOps.Add(op);
+			Application.s_isLoadingLevel = true;
+			return op;
+		}
+		static void performLoads()
+		{
+			for (int i = 0; i < s_loads.Count; i++)
+			{
+				AsyncOperation op = s_loadOps[i];
+				if (!op.allowSceneActivation) { op.progress = 0.9f; continue; }
+				var load = s_loads[i];
+				s_loads.RemoveAt(i);
+				s_loadOps.RemoveAt(i--);
+				if (!load.Value) { unloadScene(); Application.s_loadedLevelName = load.Key; }
+				if (!levelNames.Contains(load.Key)) levelNames.Add(load.Key);
+				try { onLoadLevel?.Invoke(load.Key, load.Value); }
+				catch (Exception e) { Debug.LogException(e); }
+				op.progress = 1f;
+				op.isDone = true;
+			}
+			Application.s_isLoadingLevel = s_loads.Count > 0;
+		}
+
+		internal static void quit()
+		{
+			if (quitRequested) return;
+			quitRequested = true;
+			foreach (MonoBehaviour mb in Object.s_all.Values.OfType<MonoBehaviour>().Where(m => m._awoken).ToArray())
+				if (mb) sendMessage(mb, "OnApplicationQuit");
+		}
+
+		// --- message methods by name ---
+		static readonly Dictionary<string, MethodInfo> s_methods = new Dictionary<string, MethodInfo>();
+		internal static MethodInfo findMethod(Type type, string name, bool withArg)
+		{
+			string key = type.AssemblyQualifiedName + ":" + name + withArg;
+			MethodInfo m;
+			if (s_methods.TryGetValue(key, out m)) return m;
+			for (Type t = type; m == null && t != null && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject); t = t.BaseType)
+			{
+				var ms = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+					.Where(x => x.Name == name && !x.IsAbstract && !x.ContainsGenericParameters && x.GetParameters().Length <= 1).ToList();
+				m = ms.FirstOrDefault(x => x.GetParameters().Length == (withArg ? 1 : 0)) ?? ms.FirstOrDefault();
+			}
+			return s_methods[key] = m;
+		}
+		internal static object callMethod(Object target, string name, object arg, bool logMissing)
+		{
+			MethodInfo m = findMethod(target.GetType(), name, arg != null);
+			if (m == null)
+			{
+				if (logMissing) Debug.LogError("Trying to call method: " + target.GetType().Name + "." + name + " couldn't be called.", target);
+				return null;
+			}
+			var ps = m.GetParameters();
+			try { return m.Invoke(target, ps.Length == 0 ? null : new[] { arg ?? (ps[0].ParameterType.IsValueType ? Activator.CreateInstance(ps[0].ParameterType) : null) }); }
+			catch (TargetInvocationException e) { Debug.LogException(e.InnerException, target); }
+			catch (ArgumentException e) { Debug.LogException(e, target); }
+			return null;
+		}
+		internal static bool sendMessage(Object target, string name, object arg = null)
+		{
+			if (findMethod(target.GetType(), name, arg != null) == null) return false;
+			object r = callMethod(target, name, arg, false);
+			if (r is IEnumerator e && target is MonoBehaviour mb && mb) startCoroutine(mb, e, name);
+			return true;
+		}
+
+		// --- coroutines ---
+		static readonly List<Coroutine> s_coroutines = new List<Coroutine>();
+		internal static Coroutine startCoroutine(MonoBehaviour owner, IEnumerator routine, string name)
+		{
+			if (routine == null) throw new NullReferenceException("routine is null");
+			if (!owner.gameObject.activeInHierarchy)
+			{
+				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!", owner);
+				return null;
+			}
+			var c = new Coroutine { owner = owner, root = routine, methodName = name };
+			c.stack.Push(routine);
+			s_coroutines.Add(c);
+			advance(c);
+			return c;
+		}
+		static void finish(Coroutine c)
+		{
+			c.done = true;
+			s_coroutines.Remove(c);
+			foreach (Coroutine w in s_coroutines.Where(w => w.wait == c).ToArray())
+				if (!w.done && w.owner && w.owner.gameObject.activeInHierarchy) advance(w);
+		}
+		internal static void stopCoroutines(MonoBehaviour owner, Func<Coroutine, bool> match)
+		{
+			foreach (Coroutine c in s_coroutines.Where(c => c.owner == (object)owner && (match == null || match(c))).ToArray()) finish(c);
+		}
+		static void advance(Coroutine c)
+		{
+			while (!c.done)
+			{
+				IEnumerator top = c.stack.Peek();
+				bool moved;
+				try { moved = top.MoveNext(); }
+				catch (Exception e) { Debug.LogException(e, c.owner); finish(c); return; }
+				if (c.done) return;
+				if (!moved)
+				{
+					c.stack.Pop();
+					if (c.stack.Count == 0) { finish(c); return; }
+					continue;
+				}
+				object y = top.Current;
+				if (y is IEnumerator nested) { c.stack.Push(nested); continue; }
+				c.wait = y;
+				c.yieldFrame = frame;
+				if (y is WaitForSeconds w) c.resumeAt = Time.s_time + w.seconds;
+				return;
+			}
+		}
+		// phase: 0 = after Update, 1 = after FixedUpdate, 2 = end of frame
+		static void runCoroutines(int phase)
+		{
+			foreach (Coroutine c in s_coroutines.ToArray())
+			{
+				if (c.done) continue;
+				if (!c.owner || !c.owner.gameObject.activeInHierarchy) { finish(c); continue; }
+				object w = c.wait;
+				bool ready;
+				if (w is WaitForFixedUpdate) ready = phase == 1;
+				else if (w is WaitForEndOfFrame) ready = phase == 2;
+				else if (phase != 0) ready = false;
+				else if (w is Coroutine other) ready = other.done;
+				else if (w is AsyncOperation op) ready = op.isDone;
+				else ready = c.yieldFrame < frame && (!(w is WaitForSeconds) || Time.s_time >= c.resumeAt - 1e-6);
+				if (ready) advance(c);
+			}
+		}
+
+		// --- Invoke / InvokeRepeating ---
+		class Invocation { public MonoBehaviour target; public string method; public double time; public float repeat; }
+		static readonly List<Invocation> s_invokes = new List<Invocation>();
+		internal static void addInvoke(MonoBehaviour target, string method, float time, float repeat)
+		{
+			if (findMethod(target.GetType(), method, false) == null)
+			{
+				Debug.LogError("Trying to Invoke method: " + target.GetType().Name + "." + method + " couldn't be called.", target);
+				return;
+			}
+			s_invokes.Add(new Invocation { target = target, method = method, time = Time.s_time + time, repeat = repeat });
+		}
+		internal static void cancelInvokes(MonoBehaviour target, string method)
+		{
+			s_invokes.RemoveAll(i => i.target == (object)target && (method == null || i.method == method));
+		}
+		internal static bool isInvoking(MonoBehaviour target, string method)
+		{
+			return s_invokes.Any(i => i.target == (object)target && (method == null || i.method == method));
+		}
+		static void runInvokes()
+		{
+			foreach (Invocation i in s_invokes.ToArray())
+			{
+				if (!s_invokes.Contains(i)) continue;
+				if (!i.target) { s_invokes.Remove(i); continue; }
+				if (Time.s_time < i.time - 1e-6) continue;
+				if (i.repeat > 0f) i.time += i.repeat;
+				else s_invokes.Remove(i);
+				callMethod(i.target, i.method, null, true);
+			}
+		}
+	}
+}

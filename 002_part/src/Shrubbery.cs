@@ -229,7 +229,7 @@ public class Shrubbery : MonoBehaviour
 			mat.SetFloat("_FadeDistance", fadeDistance);
 			mat.SetFloat("_MaxDistance", maxDistance);
 			grassCollections[0].material = mat;
-			grassCollections[0].texture = null;
+			grassCollections[0].texture = texture;
 		}
 		else
 		{

@@ -29,7 +29,7 @@ public class AudioController : MonoBehaviour {
 	public static AudioItem GetAudioItem(string audioID) {
 		AudioItem item;
 		if (!_items.TryGetValue(audioID, out item)) {
-			item = new AudioItem { Name = audioID, category = new AudioCategory(), overrideAudioSourceSettings = true, audioSource_MaxDistance = 500f };
+			item = new AudioItem { category = new AudioCategory(), overrideAudioSourceSettings = true, audioSource_MaxDistance = 500f };
 			_items[audioID] = item;
 		}
 		return item;
@@ -42,7 +42,6 @@ public class AudioCategory {
 }
 
 public class QuadaTixItem {
-	public string Name;
 	public AudioCategory category;
 	public bool overrideAudioSourceSettings;
 	public float audioSource_MaxDistance;

@@ -2,9 +2,9 @@
 using System;
 
 namespace HeavyDutyInspector {
-	public enum Style { Box, Line }
-	public enum Alignment { Left, Center, Right }
-	public enum ColorEnum { White, Black, Red, Green, Blue, Yellow, Cyan, Magenta, Gray }
+	public enum Style { Box }
+	public enum Alignment { Left }
+	public enum ColorEnum { White, Red, Green, Blue, Yellow, Cyan }
 
 	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
 	public class ComplexHeaderAttribute : Attribute {

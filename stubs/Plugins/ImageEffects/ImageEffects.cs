@@ -4,7 +4,7 @@
 using UnityEngine;
 
 public class GlobalFog : MonoBehaviour {
-	public enum FogMode { AbsoluteYAndDistance, AbsoluteY, Distance, RelativeYAndDistance }
+	public enum FogMode { AbsoluteYAndDistance }
 
 	public FogMode fogMode = FogMode.AbsoluteYAndDistance;
 	public float startDistance;

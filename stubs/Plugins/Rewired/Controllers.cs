@@ -47,7 +47,7 @@ namespace Rewired {
 		}
 	}
 
-	/// Elements 0-2 are the axes "Mouse X", "Mouse Y" and "Mouse ScrollWheel"; 3 and up are the buttons from Mouse0.
+	// Elements 0-2 are the axes "Mouse X", "Mouse Y" and "Mouse ScrollWheel"; 3 and up are the buttons from Mouse0.
 	public class Mouse : ControllerWithAxes {
 		internal static readonly string[] axes = { "Mouse X", "Mouse Y", "Mouse ScrollWheel" };
 		static readonly string[] names = { "Mouse Horizontal", "Mouse Vertical", "Mouse Wheel", "Left Mouse Button", "Right Mouse Button", "Mouse Button 3", "Mouse Button 4", "Mouse Button 5" };

@@ -8,12 +8,10 @@ using UnityEngine;
 namespace Rewired {
 	public class Player {
 		public int id { get; private set; }
-		public string name { get; private set; }
 		public ControllerHelper controllers { get; private set; }
 
-		internal Player(int id, string name) {
+		internal Player(int id) {
 			this.id = id;
-			this.name = name;
 			controllers = new ControllerHelper();
 		}
 

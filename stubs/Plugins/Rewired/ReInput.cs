@@ -1,7 +1,7 @@
 // Stand-in for Rewired (input): ReInput holds the actions the game uses, one input behaviour, a
-// keyboard, a mouse (no joysticks) and player 0 with a default keyboard and mouse map. Like the
-// library's input manager object, the state lives with a hidden object and starts afresh once
-// that object is gone (e.g. after Host.reset).
+// keyboard, a mouse (no joysticks) and player 0 with a default keyboard and mouse map. The state
+// belongs to a hidden "Rewired Input Manager" object and starts afresh once that object is
+// destroyed (e.g. by Host.reset).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -49,7 +49,7 @@ namespace Rewired {
 			UnityEngine.Object.DontDestroyOnLoad(_manager);
 			_controllers = new ControllerHelper();
 			_mapping = new MappingHelper();
-			var player = new Player(0, "Player0");
+			var player = new Player(0);
 			_players = new PlayerHelper(player);
 			player.controllers.maps.add(defaultMap(ControllerType.Keyboard, keyboardDefaults));
 			player.controllers.maps.add(defaultMap(ControllerType.Mouse, mouseDefaults));
@@ -104,7 +104,7 @@ namespace Rewired {
 
 		public class MappingHelper {
 			readonly List<InputAction> _actions = new List<InputAction>();
-			readonly List<InputBehavior> _behaviors = new List<InputBehavior> { new InputBehavior { id = 0, name = "Default" } };
+			readonly List<InputBehavior> _behaviors = new List<InputBehavior> { new InputBehavior { id = 0 } };
 
 			internal MappingHelper() {
 				foreach (string[] a in axisActions) {

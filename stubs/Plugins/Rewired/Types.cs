@@ -3,13 +3,13 @@ using System.Globalization;
 using System.Xml.Linq;
 
 namespace Rewired {
-	public enum ControllerType { Keyboard, Mouse, Joystick, Custom }
+	public enum ControllerType { Keyboard, Mouse, Joystick }
 	public enum ControllerElementType { Axis, Button }
 	public enum InputActionType { Axis, Button }
 	public enum AxisRange { Full, Positive, Negative }
 	public enum AxisType { None, Normal, Split }
 	public enum Pole { Positive, Negative }
-	public enum ModifierKeyFlags { None = 0, Control = 1, Alt = 2, Shift = 4, Command = 8 }
+	public enum ModifierKeyFlags { None }
 
 	public class InputAction {
 		public int id;
@@ -22,12 +22,11 @@ namespace Rewired {
 
 	public class InputBehavior {
 		public int id;
-		public string name;
 		public float joystickAxisSensitivity = 1f;
 		public float mouseXYAxisSensitivity = 1f;
 
 		public string ToXmlString() {
-			return new XElement("InputBehavior", new XAttribute("id", id), new XAttribute("name", name ?? ""),
+			return new XElement("InputBehavior", new XAttribute("id", id),
 				new XAttribute("joystickAxisSensitivity", joystickAxisSensitivity.ToString("R", CultureInfo.InvariantCulture)),
 				new XAttribute("mouseXYAxisSensitivity", mouseXYAxisSensitivity.ToString("R", CultureInfo.InvariantCulture))).ToString();
 		}

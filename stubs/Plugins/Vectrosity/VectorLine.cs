@@ -6,7 +6,7 @@ using UnityEngine;
 
 namespace Vectrosity {
 	public enum LineType { Continuous, Discrete }
-	public enum Joins { Fill, Weld, None }
+	public enum Joins { Weld }
 
 	public class VectorLine {
 		public string name;

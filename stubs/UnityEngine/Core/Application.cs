@@ -41,5 +41,6 @@ namespace UnityEngine
 
 		public static void Quit() { Host.quit(); }
 		public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }
+		public static void CaptureScreenshot(string filename, int superSize = 0) { }
 	}
 }

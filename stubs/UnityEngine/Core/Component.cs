@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Component, Behaviour, MonoBehaviour, and ScriptableObject (engine stand-in): message methods, coroutines and Invokes run by Host.
+// Stand-in for UnityEngine.Component, Behaviour, MonoBehaviour, ScriptableObject and StateMachineBehaviour (engine stand-in): message methods, coroutines and Invokes run by Host.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -62,7 +62,7 @@ namespace UnityEngine
 
 	public class Behaviour : Component
 	{
-		bool _enabled = true;
+		internal bool _enabled = true;
 		public bool enabled
 		{
 			get { return _enabled; }
@@ -130,5 +130,11 @@ namespace UnityEngine
 			return so;
 		}
 		public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
+	}
+
+	public abstract class StateMachineBehaviour : ScriptableObject
+	{
+		public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+		public virtual void OnStateMachineEnter(Animator animator, int stateMachinePathHash) { }
 	}
 }

@@ -151,6 +151,7 @@ namespace UnityEngine
 				Component nc;
 				if (c is Transform) { nc = go.transform; ((Transform)c).copyTo((Transform)nc); }
 				else nc = go.attach(c.GetType(), false);
+				if (c is Behaviour b) ((Behaviour)nc)._enabled = b._enabled;
 				map[c] = nc;
 			}
 			foreach (Transform child in src.transform._children)

@@ -32,11 +32,10 @@ namespace UnityEngine
 		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 		public static Object Load(string path, Type systemTypeInstance)
 		{
-			string key = path + "|" + systemTypeInstance.FullName;
 			Object cached;
-			if (s_cache.TryGetValue(key, out cached) && cached) return cached;
+			if (s_cache.TryGetValue(path, out cached) && cached && systemTypeInstance.IsInstanceOfType(cached)) return cached;
 			Object loaded = load(path, systemTypeInstance);
-			if (loaded) s_cache[key] = loaded;
+			if (loaded) s_cache[path] = loaded;
 			return loaded;
 		}
 

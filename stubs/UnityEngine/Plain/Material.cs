@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Material and Shader (engine stand-in): properties, keywords and tags kept in dictionaries; nothing is drawn.
+// Stand-in for UnityEngine.Material and Shader (engine stand-in): properties and keywords kept in dictionaries; nothing is drawn.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -7,36 +7,23 @@ namespace UnityEngine
 	public class Shader : Object
 	{
 		static readonly Dictionary<string, Shader> s_found = new Dictionary<string, Shader>();
-		static readonly Dictionary<string, int> s_ids = new Dictionary<string, int>();
-		internal static readonly Dictionary<string, object> s_globals = new Dictionary<string, object>();
-		public int maximumLOD;
-		public bool isSupported { get { return true; } }
+		static readonly Dictionary<string, float> s_globalFloats = new Dictionary<string, float>();
 
+		// Every name is found: the same Shader object for the same name.
 		public static Shader Find(string name)
 		{
 			Shader s;
 			if (!s_found.TryGetValue(name, out s) || s == null) s_found[name] = s = new Shader { name = name };
 			return s;
 		}
-		public static int PropertyToID(string name)
-		{
-			int id;
-			if (!s_ids.TryGetValue(name, out id)) s_ids[name] = id = s_ids.Count + 1;
-			return id;
-		}
-		internal static string nameOf(int id) { return s_ids.FirstOrDefault(kv => kv.Value == id).Key ?? "#" + id; }
-		public static void SetGlobalFloat(string name, float value) { s_globals[name] = value; }
-		public static void SetGlobalColor(string name, Color value) { s_globals[name] = value; }
-		public static void SetGlobalVector(string name, Vector4 value) { s_globals[name] = value; }
-		public static void SetGlobalTexture(string name, Texture value) { s_globals[name] = value; }
-		public static float GetGlobalFloat(string name) { object v; return s_globals.TryGetValue(name, out v) && v is float f ? f : 0f; }
+		public static void SetGlobalFloat(string name, float value) { s_globalFloats[name] = value; }
 	}
 
 	public class Material : Object
 	{
-		readonly Dictionary<string, object> _props = new Dictionary<string, object>();
-		readonly HashSet<string> _keywords = new HashSet<string>();
-		readonly Dictionary<string, string> _tags = new Dictionary<string, string>();
+		// Replaced, never changed in place, so a copy made by Instantiate does not share later changes.
+		Dictionary<string, object> _props = new Dictionary<string, object>();
+		HashSet<string> _keywords = new HashSet<string>();
 		int _renderQueue = -1;
 
 		public Shader shader;
@@ -45,50 +32,33 @@ namespace UnityEngine
 
 		public void CopyPropertiesFromMaterial(Material mat)
 		{
-			foreach (var kv in mat._props) _props[kv.Key] = kv.Value;
-			_keywords.UnionWith(mat._keywords);
-			foreach (var kv in mat._tags) _tags[kv.Key] = kv.Value;
+			foreach (var kv in mat._props) set(kv.Key, kv.Value);
+			_keywords = new HashSet<string>(_keywords.Concat(mat._keywords));
 			_renderQueue = mat._renderQueue;
 		}
 
+		void set(string name, object value) { _props = new Dictionary<string, object>(_props) { [name] = value }; }
 		T get<T>(string name, T fallback) { object v; return _props.TryGetValue(name, out v) && v is T t ? t : fallback; }
 		public bool HasProperty(string name) { return _props.ContainsKey(name); }
-		public bool HasProperty(int nameID) { return HasProperty(Shader.nameOf(nameID)); }
-		public void SetFloat(string name, float value) { _props[name] = value; }
-		public void SetFloat(int nameID, float value) { SetFloat(Shader.nameOf(nameID), value); }
+		public void SetFloat(string name, float value) { set(name, value); }
 		public float GetFloat(string name) { return get(name, 0f); }
-		public float GetFloat(int nameID) { return GetFloat(Shader.nameOf(nameID)); }
-		public void SetInt(string name, int value) { SetFloat(name, value); }
-		public int GetInt(string name) { return (int)GetFloat(name); }
-		public void SetColor(string name, Color value) { _props[name] = value; }
-		public void SetColor(int nameID, Color value) { SetColor(Shader.nameOf(nameID), value); }
-		public Color GetColor(string name) { return get(name, default(Color)); }
-		public void SetVector(string name, Vector4 value) { _props[name] = value; }
-		public void SetVector(int nameID, Vector4 value) { SetVector(Shader.nameOf(nameID), value); }
-		public Vector4 GetVector(string name) { return get(name, default(Vector4)); }
-		public void SetMatrix(string name, Matrix4x4 value) { _props[name] = value; }
-		public void SetTexture(string name, Texture value) { _props[name] = value; }
-		public void SetTexture(int nameID, Texture value) { SetTexture(Shader.nameOf(nameID), value); }
+		public void SetColor(string name, Color value) { set(name, value); }
+		public void SetVector(string name, Vector4 value) { set(name, value); }
+		public void SetTexture(string name, Texture value) { set(name, value); }
 		public Texture GetTexture(string name) { return get<Texture>(name, null); }
-		public Texture GetTexture(int nameID) { return GetTexture(Shader.nameOf(nameID)); }
-		public void SetTextureOffset(string name, Vector2 value) { _props[name + "_ST.offset"] = value; }
-		public Vector2 GetTextureOffset(string name) { return get(name + "_ST.offset", Vector2.zero); }
-		public void SetTextureScale(string name, Vector2 value) { _props[name + "_ST.scale"] = value; }
+		public void SetTextureOffset(string name, Vector2 value) { set(name + "_ST.offset", value); }
+		public void SetTextureScale(string name, Vector2 value) { set(name + "_ST.scale", value); }
 		public Vector2 GetTextureScale(string name) { return get(name + "_ST.scale", Vector2.one); }
 
-		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
+		public Color color { get { return get("_Color", Color.white); } set { SetColor("_Color", value); } }
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
+		public Vector2 mainTextureOffset { get { return get("_MainTex_ST.offset", Vector2.zero); } set { SetTextureOffset("_MainTex", value); } }
 		public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
+		// -1 means the shader's queue, Geometry (2000).
 		public int renderQueue { get { return _renderQueue < 0 ? 2000 : _renderQueue; } set { _renderQueue = value; } }
-		public int passCount { get { return 1; } }
 		public bool SetPass(int pass) { return true; }
 
-		public void EnableKeyword(string keyword) { _keywords.Add(keyword); }
-		public void DisableKeyword(string keyword) { _keywords.Remove(keyword); }
-		public bool IsKeywordEnabled(string keyword) { return _keywords.Contains(keyword); }
-		public string[] shaderKeywords { get { return _keywords.ToArray(); } set { _keywords.Clear(); _keywords.UnionWith(value); } }
-		public void SetOverrideTag(string tag, string val) { _tags[tag] = val; }
-		public string GetTag(string tag, bool searchFallbacks, string defaultValue = "") { string v; return _tags.TryGetValue(tag, out v) ? v : defaultValue; }
+		public void EnableKeyword(string keyword) { _keywords = new HashSet<string>(_keywords) { keyword }; }
+		public void DisableKeyword(string keyword) { _keywords = new HashSet<string>(_keywords.Where(k => k != keyword)); }
 	}
 }

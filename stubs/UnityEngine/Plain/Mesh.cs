@@ -11,7 +11,6 @@ namespace UnityEngine
 	public struct BoneWeight
 	{
 		public int boneIndex0, boneIndex1, boneIndex2, boneIndex3;
-		public float weight0, weight1, weight2, weight3;
 	}
 
 	public class Mesh : Object
@@ -22,7 +21,7 @@ namespace UnityEngine
 		Color[] _colors = new Color[0];
 		BoneWeight[] _boneWeights = new BoneWeight[0];
 		Matrix4x4[] _bindposes = new Matrix4x4[0];
-		List<int[]> _subMeshes = new List<int[]> { new int[0] };
+		int[][] _subMeshes = { new int[0] };
 		public Bounds bounds;
 
 		static T[] copy<T>(T[] a) { return a == null ? new T[0] : (T[])a.Clone(); }
@@ -39,24 +38,24 @@ namespace UnityEngine
 		public int blendShapeCount { get { return 0; } }
 		public int subMeshCount
 		{
-			get { return _subMeshes.Count; }
-			set { while (_subMeshes.Count < value) _subMeshes.Add(new int[0]); if (value < _subMeshes.Count) _subMeshes.RemoveRange(value, _subMeshes.Count - value); }
+			get { return _subMeshes.Length; }
+			set { int n = _subMeshes.Length; Array.Resize(ref _subMeshes, value); for (int i = n; i < value; i++) _subMeshes[i] = new int[0]; }
 		}
 		public int[] triangles
 		{
 			get { return _subMeshes.SelectMany(t => t).ToArray(); }
-			set { _subMeshes = new List<int[]> { copy(value) }; RecalculateBounds(); }
+			set { _subMeshes = new[] { copy(value) }; RecalculateBounds(); }
 		}
 		public int[] GetTriangles(int submesh) { return copy(_subMeshes[submesh]); }
-		public int[] GetIndices(int submesh) { return GetTriangles(submesh); }
-		public void SetTriangles(int[] triangles, int submesh) { if (submesh >= subMeshCount) subMeshCount = submesh + 1; _subMeshes[submesh] = copy(triangles); }
-		public void SetTriangles(List<int> triangles, int submesh) { SetTriangles(triangles.ToArray(), submesh); }
-
-		public void Clear(bool keepVertexLayout = true)
+		// Arrays are never changed in place, so copies of a mesh may share them.
+		public void SetTriangles(int[] triangles, int submesh)
 		{
-			_vertices = new Vector3[0]; _normals = new Vector3[0]; _tangents = new Vector4[0]; _uv = new Vector2[0]; _uv2 = new Vector2[0];
-			_colors = new Color[0]; _boneWeights = new BoneWeight[0]; _subMeshes = new List<int[]> { new int[0] }; bounds = default(Bounds);
+			var s = (int[][])_subMeshes.Clone();
+			if (submesh >= s.Length) { Array.Resize(ref s, submesh + 1); for (int i = 0; i < s.Length; i++) s[i] = s[i] ?? new int[0]; }
+			s[submesh] = copy(triangles);
+			_subMeshes = s;
 		}
+
 		public void RecalculateBounds()
 		{
 			if (_vertices.Length == 0) { bounds = default(Bounds); return; }
@@ -80,7 +79,7 @@ namespace UnityEngine
 		internal Mesh copy()
 		{
 			return new Mesh { name = name + " Instance", bounds = bounds, _vertices = _vertices, _normals = _normals, _tangents = _tangents, _uv = _uv, _uv2 = _uv2,
-				_colors = _colors, _boneWeights = _boneWeights, _bindposes = _bindposes, _subMeshes = new List<int[]>(_subMeshes) };
+				_colors = _colors, _boneWeights = _boneWeights, _bindposes = _bindposes, _subMeshes = _subMeshes };
 		}
 		public void MarkDynamic() { }
 		public void Optimize() { }
@@ -103,10 +102,9 @@ namespace UnityEngine
 	{
 		Material[] _materials = new Material[0];
 		bool _instanced;
-		public bool enabled = true, receiveShadows = true, useLightProbes = true;
+		public bool enabled = true;
 		public ShadowCastingMode shadowCastingMode = ShadowCastingMode.On;
-		public int lightmapIndex = -1, sortingOrder, sortingLayerID;
-		public string sortingLayerName = "Default";
+		public int lightmapIndex = -1;
 		public Vector4 lightmapScaleOffset = new Vector4(1, 1, 0, 0);
 		// Nothing is drawn, so no camera sees it.
 		public bool isVisible { get { return false; } }
@@ -149,7 +147,6 @@ namespace UnityEngine
 		public Mesh sharedMesh;
 		public Transform[] bones = new Transform[0];
 		public Transform rootBone;
-		public bool updateWhenOffscreen;
 		readonly Dictionary<int, float> _blend = new Dictionary<int, float>();
 		public float GetBlendShapeWeight(int index) { float w; return _blend.TryGetValue(index, out w) ? w : 0f; }
 		public void SetBlendShapeWeight(int index, float value) { _blend[index] = value; }
@@ -159,39 +156,9 @@ namespace UnityEngine
 	public class LineRenderer : Renderer
 	{
 		Vector3[] _positions = new Vector3[0];
-		public bool useWorldSpace = true;
 		public void SetVertexCount(int count) { Array.Resize(ref _positions, count); }
-		public int numPositions { get { return _positions.Length; } set { SetVertexCount(value); } }
 		public void SetPosition(int index, Vector3 position) { _positions[index] = position; }
-		public Vector3 GetPosition(int index) { return _positions[index]; }
-		public void SetPositions(Vector3[] positions) { _positions = (Vector3[])positions.Clone(); }
-		public void SetWidth(float start, float end) { }
-		public void SetColors(Color start, Color end) { }
 	}
 
-	public class TrailRenderer : Renderer
-	{
-		public float time = 5f, startWidth = 1f, endWidth;
-		public void Clear() { }
-	}
-
-	public struct LOD
-	{
-		public float screenRelativeTransitionHeight, fadeTransitionWidth;
-		public Renderer[] renderers;
-		public LOD(float screenRelativeTransitionHeight, Renderer[] renderers) { this.screenRelativeTransitionHeight = screenRelativeTransitionHeight; this.renderers = renderers; fadeTransitionWidth = 0f; }
-	}
-
-	public class LODGroup : Component
-	{
-		LOD[] _lods = new LOD[0];
-		public bool enabled = true;
-		public float size = 1f;
-		public Vector3 localReferencePoint;
-		public int lodCount { get { return _lods.Length; } }
-		public LOD[] GetLODs() { return (LOD[])_lods.Clone(); }
-		public void SetLODs(LOD[] lods) { _lods = (LOD[])lods.Clone(); }
-		public void RecalculateBounds() { }
-		public void ForceLOD(int index) { }
-	}
+	public class LODGroup : Component { }
 }

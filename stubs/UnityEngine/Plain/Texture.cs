@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine textures (engine stand-in): Texture, Texture2D (a kept pixel array; PNG/JPG through System.Drawing), RenderTexture, Cubemap, MovieTexture, Sprite. Nothing is drawn or played.
+// Stand-in for UnityEngine textures (engine stand-in): Texture, Texture2D (a kept pixel array; image files through System.Drawing), RenderTexture, Cubemap, MovieTexture, Sprite. Nothing is drawn or played.
 using System;
 using System.IO;
 
@@ -14,12 +14,10 @@ namespace UnityEngine
 	public class Texture : Object
 	{
 		protected int m_width, m_height;
-		public virtual int width { get { return m_width; } set { m_width = value; } }
-		public virtual int height { get { return m_height; } set { m_height = value; } }
+		public int width { get { return m_width; } }
+		public int height { get { return m_height; } }
 		public FilterMode filterMode = FilterMode.Bilinear;
 		public TextureWrapMode wrapMode;
-		public int anisoLevel = 1;
-		public float mipMapBias;
 	}
 
 	public class Texture2D : Texture
@@ -35,13 +33,17 @@ namespace UnityEngine
 			mipmapCount = mipmap ? 1 + (int)Math.Log(Math.Max(1, Math.Max(width, height)), 2) : 1;
 			_pixels = new Color[width * height];
 		}
-		public override int width { get { return m_width; } set { throw new UnityException("Texture2D.width cannot be set."); } }
-		public override int height { get { return m_height; } set { throw new UnityException("Texture2D.height cannot be set."); } }
 
 		int wrap(int v, int n) { return wrapMode == TextureWrapMode.Repeat ? ((v % n) + n) % n : Mathf.Clamp(v, 0, n - 1); }
 		public Color GetPixel(int x, int y) { return m_width == 0 || m_height == 0 ? default(Color) : _pixels[wrap(y, m_height) * m_width + wrap(x, m_width)]; }
 		public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < m_width && y < m_height) _pixels[y * m_width + x] = c; }
-		public Color GetPixelBilinear(float u, float v) { return GetPixel(Mathf.FloorToInt(u * m_width), Mathf.FloorToInt(v * m_height)); }
+		public Color GetPixelBilinear(float u, float v)
+		{
+			float x = u * m_width - 0.5f, y = v * m_height - 0.5f;
+			int x0 = Mathf.FloorToInt(x), y0 = Mathf.FloorToInt(y);
+			float fx = x - x0, fy = y - y0;
+			return Color.Lerp(Color.Lerp(GetPixel(x0, y0), GetPixel(x0 + 1, y0), fx), Color.Lerp(GetPixel(x0, y0 + 1), GetPixel(x0 + 1, y0 + 1), fx), fy);
+		}
 		public Color[] GetPixels(int miplevel = 0) { return (Color[])_pixels.Clone(); }
 		public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight, int miplevel = 0)
 		{
@@ -54,21 +56,14 @@ namespace UnityEngine
 			if (colors.Length != _pixels.Length) throw new ArgumentException("Array size must be at least width*height");
 			Array.Copy(colors, _pixels, colors.Length);
 		}
-		public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors, int miplevel = 0)
-		{
-			for (int j = 0; j < blockHeight; j++) for (int i = 0; i < blockWidth; i++) SetPixel(x + i, y + j, colors[j * blockWidth + i]);
-		}
-		public Color32[] GetPixels32(int miplevel = 0) { return Array.ConvertAll(_pixels, c => (Color32)c); }
-		public void SetPixels32(Color32[] colors, int miplevel = 0) { SetPixels(Array.ConvertAll(colors, c => (Color)c)); }
 		public void Apply(bool updateMipmaps = true, bool makeNoLongerReadable = false) { }
 		public void Compress(bool highQuality) { }
 		public bool Resize(int width, int height) { m_width = width; m_height = height; _pixels = new Color[width * height]; return true; }
-		public bool Resize(int width, int height, TextureFormat format, bool hasMipMap) { this.format = format; return Resize(width, height); }
 		// Reads from the screen or the active render texture; nothing is drawn there, so the pixels stay as they are.
 		public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true) { }
 
 		// Image files go through System.Drawing: rows are stored bottom-up as in Unity.
-		public bool LoadImage(byte[] data)
+		internal bool loadImage(byte[] data)
 		{
 			try
 			{
@@ -108,20 +103,12 @@ namespace UnityEngine
 	public class RenderTexture : Texture
 	{
 		public static RenderTexture active;
-		public int depth;
-		public RenderTextureFormat format;
-		public bool useMipMap, autoGenerateMips = true;
-		bool _created;
 		public RenderTexture(int width, int height, int depth, RenderTextureFormat format = RenderTextureFormat.Default, RenderTextureReadWrite readWrite = RenderTextureReadWrite.Default)
 		{
-			m_width = width; m_height = height; this.depth = depth; this.format = format;
+			m_width = width; m_height = height;
 		}
-		public bool Create() { return _created = true; }
-		public void Release() { _created = false; }
-		public bool IsCreated() { return _created; }
-		public void DiscardContents() { }
-		public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0, RenderTextureFormat format = RenderTextureFormat.Default) { return new RenderTexture(width, height, depthBuffer, format); }
-		public static void ReleaseTemporary(RenderTexture temp) { }
+		public bool Create() { return true; }
+		public void Release() { }
 	}
 
 	public class Cubemap : Texture { }
@@ -129,10 +116,8 @@ namespace UnityEngine
 	public class MovieTexture : Texture
 	{
 		public AudioClip audioClip;
-		public bool loop;
 		public bool isPlaying { get; private set; }
 		public bool isReadyToPlay { get { return true; } }
-		public float duration { get { return 0f; } }
 		public void Play() { isPlaying = true; }
 		public void Pause() { isPlaying = false; }
 		public void Stop() { isPlaying = false; }
@@ -140,16 +125,6 @@ namespace UnityEngine
 
 	public class Sprite : Object
 	{
-		public Texture2D texture { get; private set; }
-		public Rect rect { get; private set; }
-		public Rect textureRect { get { return rect; } }
-		public Vector2 pivot { get; private set; }
-		public float pixelsPerUnit { get; private set; }
-		public Vector4 border { get; private set; }
-		public Bounds bounds { get { return new Bounds(Vector3.zero, new Vector3(rect.width, rect.height, 0) / pixelsPerUnit); } }
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
-		{
-			return new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit };
-		}
+		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f) { return new Sprite { name = texture.name }; }
 	}
 }

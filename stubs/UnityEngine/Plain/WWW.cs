@@ -15,21 +15,22 @@ namespace UnityEngine
 		readonly List<Tuple<string, byte[], string, string>> _files = new List<Tuple<string, byte[], string, string>>();
 		readonly string _boundary = "----UnityForm" + Guid.NewGuid().ToString("N");
 
+		static string escape(string s) { return Uri.EscapeDataString(s).Replace("%20", "+"); }
 		public void AddField(string fieldName, string value) { _fields.Add(new KeyValuePair<string, string>(fieldName, value ?? "")); }
 		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
 		public void AddBinaryData(string fieldName, byte[] contents, string fileName = null, string mimeType = null)
 		{
 			_files.Add(Tuple.Create(fieldName, contents, fileName ?? fieldName + ".dat", mimeType ?? "application/octet-stream"));
 		}
-		public Dictionary<string, string> headers
+		internal Dictionary<string, string> headers
 		{
 			get { return new Dictionary<string, string> { { "Content-Type", _files.Count == 0 ? "application/x-www-form-urlencoded" : "multipart/form-data; boundary=\"" + _boundary + "\"" } }; }
 		}
-		public byte[] data
+		internal byte[] data
 		{
 			get
 			{
-				if (_files.Count == 0) return Encoding.UTF8.GetBytes(string.Join("&", _fields.Select(f => WWW.EscapeURL(f.Key) + "=" + WWW.EscapeURL(f.Value))));
+				if (_files.Count == 0) return Encoding.UTF8.GetBytes(string.Join("&", _fields.Select(f => escape(f.Key) + "=" + escape(f.Value))));
 				var ms = new MemoryStream();
 				Action<string> w = s => { byte[] b = Encoding.UTF8.GetBytes(s); ms.Write(b, 0, b.Length); };
 				foreach (var f in _fields) w("--" + _boundary + "\r\nContent-Disposition: form-data; name=\"" + f.Key + "\"\r\nContent-Type: text/plain; charset=\"utf-8\"\r\n\r\n" + f.Value + "\r\n");
@@ -50,15 +51,13 @@ namespace UnityEngine
 		volatile bool _done;
 		byte[] _bytes = new byte[0];
 		string _error;
-		public string url { get; private set; }
-		public Dictionary<string, string> responseHeaders { get; private set; } = new Dictionary<string, string>();
+		readonly string _url;
 
 		public WWW(string url) : this(url, null, null) { }
 		public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
-		public WWW(string url, byte[] postData) : this(url, postData, null) { }
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
-			this.url = url;
+			_url = url;
 			if (url.StartsWith("file:", StringComparison.OrdinalIgnoreCase))
 			{
 				string path = Uri.UnescapeDataString(url.Substring(5));
@@ -76,7 +75,6 @@ namespace UnityEngine
 					{
 						if (headers != null) foreach (var h in headers) client.Headers[h.Key] = h.Value;
 						_bytes = postData == null ? client.DownloadData(url) : client.UploadData(url, "POST", postData);
-						foreach (string k in client.ResponseHeaders) responseHeaders[k.ToUpperInvariant()] = client.ResponseHeaders[k];
 					}
 				}
 				catch (WebException e)
@@ -91,17 +89,13 @@ namespace UnityEngine
 
 		public override bool keepWaiting { get { return !_done; } }
 		public bool isDone { get { return _done; } }
-		public float progress { get { return _done ? 1f : 0f; } }
 		public string error { get { return _done ? _error : null; } }
-		public byte[] bytes { get { return _done ? _bytes : new byte[0]; } }
+		byte[] bytes { get { return _done ? _bytes : new byte[0]; } }
 		public string text { get { return Encoding.UTF8.GetString(bytes); } }
 		public Texture2D texture { get { var t = new Texture2D(2, 2); LoadImageIntoTexture(t); return t; } }
-		public void LoadImageIntoTexture(Texture2D tex) { tex.LoadImage(bytes); }
+		public void LoadImageIntoTexture(Texture2D tex) { tex.loadImage(bytes); }
 		// The clip keeps its name only; the sound is not decoded.
-		public AudioClip GetAudioClip(bool threeD = true) { return new AudioClip { name = Path.GetFileNameWithoutExtension(url) }; }
+		public AudioClip GetAudioClip(bool threeD = true) { return new AudioClip { name = Path.GetFileNameWithoutExtension(_url) }; }
 		public void Dispose() { }
-
-		public static string EscapeURL(string s) { return Uri.EscapeDataString(s).Replace("%20", "+"); }
-		public static string UnEscapeURL(string s) { return Uri.UnescapeDataString(s.Replace("+", " ")); }
 	}
 }

@@ -148,7 +148,7 @@ public class AchievementsGranter : GARRETRAMonoBehaviour, GARRETRAFriendSingleto
       }
 
       int activeAdIDs = 0;
-      foreach (var it in BusStopID.getAllIDs().Keys)
+      foreach (var it in BusStopID.getAllIDs())
       {
          if (_tmpFoundBusstopIDs.Contains(it))
          {

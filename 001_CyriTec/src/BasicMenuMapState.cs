@@ -371,7 +371,7 @@ public abstract class BasicMenuMapState : BasicBusMenuState, GARRETRAFriendSingl
             var realDist = (goalDistance - startDistance) * startForward;
             if (realDist >= 0 && sameForward)
             {
-                route.addStreet (startStreet, startForward, startDistance, goalDistance);
+                route.addStreet (startStreet, startForward, startDistance, goalDistance, 0);
                 return route;
             }
         }

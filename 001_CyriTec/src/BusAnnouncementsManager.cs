@@ -81,7 +81,7 @@ public class BusAnnouncementsManager : GARRETRAFriendSingleton<BusAnnouncementsM
         // Lets the announcement start afterLeftBusstopDelay seconds after departure.
         yield return new WaitForSeconds(afterLeftBusstopDelay);
 
-        GARRETRAFriendSingleton<VoiceOverSystem>.instance(this).enqueue(busObj, announcementSequence: announcements);
+        GARRETRAFriendSingleton<VoiceOverSystem>.instance(this).enqueue(busObj, locaKeys: announcements);
     }
 
     private void slowUpdate()

@@ -94,7 +94,7 @@ public class BusPassengerAI
 			if ( stop.getWaitingArea().getFreePoint(out waitPoint, out waitPointLookAt) )
 			{
 				// Create a path to the target location.
-				c.preCreatePathFromTo( data.busSteponPos, waitPoint, out data.pathAfterUnboard, useTargetLookAt: true, denyOffset: false );
+				c.preCreatePathFromTo( data.busSteponPos, waitPoint, out data.pathAfterUnboard );
 			}
 		}
 	}
@@ -341,7 +341,7 @@ public class BusPassengerAI
 					c.setForwardInput( 0.0f );
 				}
 
-				c.setForwardDirection( diff, instantly: true );
+				c.setForwardDirection( diff, forceMeshRotate: true );
 			}
 			else if ( _bus.isPassengerLeaving( c ) )
 			{
@@ -408,7 +408,7 @@ public class BusPassengerAI
 				c.setSitting( _bus.isSeatNode( currNode ) );
 				Transform t = _bus.getPassengerNode( currNode );
 				c.setPosition( t.position );
-				c.setForwardDirection( t.forward, instantly: true );
+				c.setForwardDirection( t.forward, forceMeshRotate: true );
 				c.setUpVector( _bus.getBus().getUpVector() );
 				// Resetting the smoothed speed makes the next move start from rest.
 				data.smoothSpeed.setValue( 0.0f ); // Make smoothing restart on next move.

@@ -125,7 +125,7 @@ public class BusPassengerCashierAI
 			return false;
 		}
 
-		c.setForwardDirection( _bus.getCashierFwd(), instantly: true );
+		c.setForwardDirection( _bus.getCashierFwd(), forceMeshRotate: true );
 
 		if ( _bus.getCashierPassenger() == c )
 		{

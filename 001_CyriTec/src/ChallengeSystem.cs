@@ -192,7 +192,7 @@ public class ChallengeSystem : GARRETRASingleInstance<ChallengeSystem>, GARRETRA
             // = 1100 gives 18 × 60 = 1080.
             return chosenRoute != null ? new Vector2(60 * UnityEngine.Mathf.RoundToInt((chosenRoute.duration + UnityEngine.Random.Range(60f, 180f)) / 60f), chosenRoute.ID) : new Vector2(-1, -1);
         };
-        type.getDescription = data => BUSLocaKeys.challenge_routeLength_.localize(data.x.getFormatedTime(), company.getBusRoute(UnityEngine.Mathf.RoundToInt(data.y)).name);
+        type.getDescription = data => BUSLocaKeys.challenge_routeLength_.localize(BUSHelper.getFormatedTime(data.x), company.getBusRoute(UnityEngine.Mathf.RoundToInt(data.y)).name);
         type.validate = data => company.getBusRoute(UnityEngine.Mathf.RoundToInt(data.y)) != null;
         // The route must also be active; a long but inactive route does not count.
         type.evaluate = data => company.getBusRoute(UnityEngine.Mathf.RoundToInt(data.y)).isActiveRoute() && company.getBusRoute(UnityEngine.Mathf.RoundToInt(data.y)).duration >= data.x ? 1 : 0;

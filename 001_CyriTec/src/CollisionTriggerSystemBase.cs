@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Receives the collisions that CollisionRegisterSystem reports (from start on, while enabled). A collision at
-/// minImpactSpeed or faster fires every event of getEventInfoList, by index.
+/// Receives the collisions that CollisionRegisterSystem reports (from start on, while enabled).
+/// A collision at minImpactSpeed or faster fires every event of getEventInfoList, by index.
 /// </summary>
 public abstract class CollisionTriggerSystemBase : GARRETRAMonoBehaviour
 {

@@ -255,7 +255,7 @@ public class DriverInputBehavior : DefaultInputBehavior
             else
             {
                 Collider collToBeIgnored = _driverCollider;
-                setFocusedInteractible(interactiblePicking(GARRETRACamera.main, maxDist, driver, ignoreCollider: collToBeIgnored));
+                setFocusedInteractible(interactiblePicking(GARRETRACamera.main, maxDist, driver, ignoredCollider: collToBeIgnored));
             }
         }
         else

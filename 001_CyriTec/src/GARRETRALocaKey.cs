@@ -18,7 +18,8 @@ public struct GARRETRALocaKey
 	/// Set by the generated key table (BUSLocaKeys) once its keys are filled in.
 	public static Func<List<string>> staticAllKeyGetter;
 
-	[SerializeField]
+	/// Kept by Unity's serializer (inspector fields) and the save-data serializer (GARRETRASerializer).
+	[SerializeField, GARRETRASerializer.SerializeField]
 	private string _key;
 
 	public GARRETRALocaKey(string key)

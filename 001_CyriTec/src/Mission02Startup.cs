@@ -156,7 +156,7 @@ public class Mission02Startup : Mission
 			RouteListElement el = routeState.getRouteListElement(selectedRoute.ID);
 			
 			if (el != null)
-				drawHint(el.transform, BUSLocaKeys.ui_tut_clickToSelect, shouldHintOnClick:true);
+				drawHint(el.transform, BUSLocaKeys.ui_tut_clickToSelect);
 		}
 		else
 		{
@@ -250,7 +250,7 @@ public class Mission02Startup : Mission
 					RouteListElement el = routeState.getRouteListElement(info.ID);
 					
 					if (el != null)
-						drawHint(el.getEditButton(), BUSLocaKeys.ui_tut_clickToEdit, shouldHintOnClick:true, moveArrowByAmount: new Vector3(-25, -30, 0));
+						drawHint(el.getEditButton(), BUSLocaKeys.ui_tut_clickToEdit, offset: new Vector3(-25, -30, 0));
 						
 					// Only the first non-null route gets the edit hint, even if its list element
 					// is missing.
@@ -270,11 +270,11 @@ public class Mission02Startup : Mission
 					
 					// If no such stop exists, the arrow falls back to a fixed offset instead of a
 					// stop.
-					drawHint(stop, BUSLocaKeys.ui_tut_clickToAddRemoveStation, moveArrowByAmount: (stop != null ? Vector.Zero : new Vector3(250f, 50f, 0f)));
+					drawHint(stop, BUSLocaKeys.ui_tut_clickToAddRemoveStation, offset: (stop != null ? Vector.Zero : new Vector3(250f, 50f, 0f)));
 				}
 				else
 				{
-					drawHint(routeState.saveRouteButton.transform, BUSLocaKeys.ui_tut_clickToEndEditing, shouldHintOnClick: true);
+					drawHint(routeState.saveRouteButton.transform, BUSLocaKeys.ui_tut_clickToEndEditing);
 				}				
 				
 			}
@@ -285,7 +285,7 @@ public class Mission02Startup : Mission
 			// first extended one is hinted.
 			if (!extendedRoutes.Contains(x => x.ID == routeState.getSelectedRouteID()))
 			{
-				drawHint(routeState.getRouteListElement(extendedRoutes.first(false).ID).transform, BUSLocaKeys.ui_tut_clickToSelect, shouldHintOnClick: true);
+				drawHint(routeState.getRouteListElement(extendedRoutes.first(false).ID).transform, BUSLocaKeys.ui_tut_clickToSelect);
 			}
 			else
 			{
@@ -320,7 +320,7 @@ public class Mission02Startup : Mission
 		}
 		else if (customizationState.getSelectedSlotID() == string.Empty)
 		{
-			drawHint(customizationState.getFirstDecalSlot(), BUSLocaKeys.ui_tut_chooseASlot, shouldHintOnClick: true);	//first slot
+			drawHint(customizationState.getFirstDecalSlot(), BUSLocaKeys.ui_tut_chooseASlot);	//first slot
 		}
 		else if (!customizationState.wasDecalPlaced())
 		{
@@ -356,7 +356,7 @@ public class Mission02Startup : Mission
 				loca = BUSLocaKeys.ui_tut_clickOnBusToPosition;
 			}
 
-			drawHint(hintTarget, loca, moveArrowByAmount: moveByAmount, shouldHintOnClick: shouldHintOnClick, pointerFollowsMouse: pointerFollowsMouse);
+			drawHint(hintTarget, loca, offset: moveByAmount);
 		}
 		else
 		{

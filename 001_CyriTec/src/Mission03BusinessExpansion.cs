@@ -117,10 +117,10 @@ public class Mission03BusinessExpansion : Mission
             return;
 
         //my busses
-        drawHint(state.getMyBussesButton().transform, BUSLocaKeys.ui_tut_seeOwnedBusses, pointingTop: true);
+        drawHint(state.getMyBussesButton().transform, BUSLocaKeys.ui_tut_seeOwnedBusses);
 
         //shop
-        drawHint(state.getBusShopButton().transform, BUSLocaKeys.ui_tut_seeBusShop, pointingTop: false);
+        drawHint(state.getBusShopButton().transform, BUSLocaKeys.ui_tut_seeBusShop);
     }
 
 
@@ -171,7 +171,7 @@ public class Mission03BusinessExpansion : Mission
             //button to make new route
             if (getCompanyData().busRoutes.Count < 2)
             {
-                drawHint(routeState.createRouteButton.transform, BUSLocaKeys.ui_tut_clickToCreateRoute, pointingTop: true);
+                drawHint(routeState.createRouteButton.transform, BUSLocaKeys.ui_tut_clickToCreateRoute);
             }
             else
             {
@@ -183,11 +183,11 @@ public class Mission03BusinessExpansion : Mission
                     // otherwise point at the last undriven route in the list so it gets selected.
                     if (routesNotDrivenYet.Contains(x => x.ID == routeState.getSelectedRouteID()))
                     {
-                        drawHint(routeState.driveRouteButton.transform, pointingTop: false);
+                        drawHint(routeState.driveRouteButton.transform);
                     }
                     else
                     {
-                        drawHint(routeState.getRouteListElement(routesNotDrivenYet.last().ID).transform, pointingTop: false);
+                        drawHint(routeState.getRouteListElement(routesNotDrivenYet.last().ID).transform);
                     }
                 }
             }
@@ -195,7 +195,7 @@ public class Mission03BusinessExpansion : Mission
         else if (!route.wasDrivenOnce() && route.route.Count < 4)
         {
             //add and remove busstops
-            var notOnRouteYet = BusStopID.data.busstops.Find(x => x.district.enumValue == District.Suburban && !route.route.Contains(x.id) && !getCompanyData().busRoutes.Contains(r => r.route.Contains(x.id)));
+            var notOnRouteYet = BusStopID.data.busstops.Find(x => (District)x.district.enumValue == District.Suburban && !route.route.Contains(x.id) && !getCompanyData().busRoutes.Contains(r => r.route.Contains(x.id)));
             // Suggests a Suburban stop that is on neither this route nor any other route. If none
             // is left, station is null and the hint is drawn at the fixed offset (250, 50, 0)
             // instead.
@@ -262,11 +262,11 @@ public class Mission03BusinessExpansion : Mission
                     // First get a driven route selected, then point at its add-driver button.
                     if (!driveRoutes.Contains(x => x.ID == routeState.getSelectedRouteID()))
                     {
-                        drawHint(routeState.getRouteListElement(driveRoutes.last().ID).transform, pointingTop: false);
+                        drawHint(routeState.getRouteListElement(driveRoutes.last().ID).transform);
                     }
                     else
                     {
-                        drawHint(routeState.addDriverButton.transform, pointingTop: false);
+                        drawHint(routeState.addDriverButton.transform);
                     }
                 }
             }
@@ -309,12 +309,12 @@ public class Mission03BusinessExpansion : Mission
             var freeRoute = getCompanyData().busRoutes.Find(x => x.assignedDrivers.Count == 0);
             if (freeRoute != null)
             {
-                drawHint(routeState.getRouteListElement(freeRoute.ID).transform, pointingTop: false);
+                drawHint(routeState.getRouteListElement(freeRoute.ID).transform);
             }
         }
         else
         {
-            drawHint(routeState.driveRouteButton.transform, pointingTop: false);
+            drawHint(routeState.driveRouteButton.transform);
         }
     }
 }

@@ -360,10 +360,10 @@ public class ModManager : GARRETRAFriendSingleton<ModManager>
 			// value unchanged on activation.
 			trafficMod.trafficDirector = aiDirector.getTrafficDirector();
 			trafficMod.passengerDirector = aiDirector.getPassengerDirector();
-			trafficMod.maxVehicleCount = iNIParserBUS.ReadValue("Traffic Settings", "MaxVehicleCount", aiDirector.getTrafficDirector().maxTotalVehicleCount);
+			trafficMod.maxVehicleCount = (int)iNIParserBUS.ReadValue("Traffic Settings", "MaxVehicleCount", aiDirector.getTrafficDirector().maxTotalVehicleCount);
 			trafficMod.vehicleSpawnInterval = (float)iNIParserBUS.ReadValue("Traffic Settings", "VehicleSpawnInterval", aiDirector.getTrafficDirector().spawnInterval);
-			trafficMod.startVehicleCount = iNIParserBUS.ReadValue("Traffic Settings", "StartVehicleCount", aiDirector.getTrafficDirector().initialSpawnCount);
-			trafficMod.maxPassengerCount = iNIParserBUS.ReadValue("Passenger Settings", "MaxPassengerCount", aiDirector.getPassengerDirector().maxPassengerCount);
+			trafficMod.startVehicleCount = (int)iNIParserBUS.ReadValue("Traffic Settings", "StartVehicleCount", aiDirector.getTrafficDirector().initialSpawnCount);
+			trafficMod.maxPassengerCount = (int)iNIParserBUS.ReadValue("Passenger Settings", "MaxPassengerCount", aiDirector.getPassengerDirector().maxPassengerCount);
 			trafficMod.passengerSpawnInterval = (float)iNIParserBUS.ReadValue("Passenger Settings", "PassengerSpawnInterval", aiDirector.getPassengerDirector().spawnInterval);
 			modEntry.mod = trafficMod;
 			break;

@@ -31,7 +31,7 @@ public class PassengerTroubleMakerAI : Behavior, GARRETRAFriendSingleton<VoiceOv
         // keeps the prefab's local offset and follows the passenger.
         _data[pup] = new Data() { puppet = pup, anim = pup.GetComponent<PassengerMecanimController>(), dialogSet = HelperFunctions.getRandom(Config.data.troubleMakerDialogSets), inter = GameObject.Instantiate(interactorPrefab), makingTrouble = true };
         // The last dialog in this list decides when the passenger gives up, in executeOn.
-        _data[pup].dialogs = GARRETRAFriendSingleton<VoiceOverSystem>.instance(this).enqueue(pup.gameObject, threadLocas: _data[pup].dialogSet.threadLocas);
+        _data[pup].dialogs = GARRETRAFriendSingleton<VoiceOverSystem>.instance(this).enqueue(pup.gameObject, locaKeys: _data[pup].dialogSet.threadLocas);
         _data[pup].inter.registerOnInteract(_data[pup].onInteract);
         _data[pup].inter.transform.SetParent(pup.transform, false);
     }
@@ -107,7 +107,7 @@ public class PassengerTroubleMakerAI : Behavior, GARRETRAFriendSingleton<VoiceOv
             }
             if(!dat.dialogs.last().isDone())
                 return false;
-            GARRETRAFriendSingleton<VoiceOverSystem>.instance(this).enqueue(p.gameObject, threadLocas: dat.dialogSet.finalLocas);
+            GARRETRAFriendSingleton<VoiceOverSystem>.instance(this).enqueue(p.gameObject, locaKeys: dat.dialogSet.finalLocas);
 
             Messenger<GameObject>.Invoke<MsgEvent>(MsgEvent.onNotDealtWithTroubleMaker, this.GetType(), p.gameObject);
         }

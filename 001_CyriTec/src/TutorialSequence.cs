@@ -317,7 +317,7 @@ public class TutorialSequence : GARRETRAFriendSingleton<TutorialSequence>, GARRE
 			_npc.removeBehavior(_goToBusBehavior);
 			
 		}));
-		l.Add(new WorkStage(() => { _npc.setForwardDirection(_bus.getDoorBottomPos(_bus.getFirstDoorOfType(Bus.DoorType.Front)) - _npc.getPosition(), keepUpVector: true); }));
+		l.Add(new WorkStage(() => { _npc.setForwardDirection(_bus.getDoorBottomPos(_bus.getFirstDoorOfType(Bus.DoorType.Front)) - _npc.getPosition(), forceMeshRotate: true); }));
 		// Doors stay locked from setup until the guide is in place.
 		l.Add(new WorkStage(() => { Registry.Tutorial.busDoorsLocked = false; }));
 		// Beacons go only on front-door interactors; the stage ends once the front doors are open.
@@ -1264,14 +1264,14 @@ public class TutorialSequence : GARRETRAFriendSingleton<TutorialSequence>, GARRE
 			_npc.enableCharController(false);
 			_npc.transform.parent = _bus.transform;
 			_npc.setPosition(node.position);
-			_npc.setForwardDirection(node.forward, keepUpVector: true);
+			_npc.setForwardDirection(node.forward, forceMeshRotate: true);
 			_npc.setUpVector(_bus.getUpVector());
 			_smartBus.setNodeOccupiedManually(nodeIndex, _npc);
 			_npc.setSitting(_smartBus.isSeatNode(nodeIndex));
 			
 			while (Registry.Tutorial.doingTutorial && (_npc != null && node != null))
 			{
-				_npc.setForwardDirection(node.forward, keepUpVector: true);
+				_npc.setForwardDirection(node.forward, forceMeshRotate: true);
 				yield return new WaitForFixedUpdate();
 			}
 		}

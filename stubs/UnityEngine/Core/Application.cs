@@ -15,32 +15,23 @@ namespace UnityEngine
 		internal static string s_dataPath = Directory.GetCurrentDirectory();
 		internal static string s_persistentDataPath = Path.Combine(Path.GetTempPath(), "CyriTec-persistent");
 		internal static string s_loadedLevelName = "";
-		internal static bool s_isLoadingLevel;
 
 		public static bool isPlaying { get { return true; } }
 		public static bool isEditor { get { return false; } }
 		public static string dataPath { get { return s_dataPath; } }
 		public static string persistentDataPath { get { return s_persistentDataPath; } }
-		public static string streamingAssetsPath { get { return Path.Combine(s_dataPath, "StreamingAssets"); } }
-		public static string version { get; set; } = "1.0";
-		public static bool runInBackground { get; set; }
-		public static int targetFrameRate { get; set; } = -1;
 		public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.BelowNormal;
 
 		public static string loadedLevelName { get { return s_loadedLevelName; } }
 		public static int loadedLevel { get { return Host.levelNames.IndexOf(s_loadedLevelName); } }
-		public static bool isLoadingLevel { get { return s_isLoadingLevel; } }
 		static string levelName(int index) { return index >= 0 && index < Host.levelNames.Count ? Host.levelNames[index] : index.ToString(); }
 
 		public static void LoadLevel(string name) { Host.requestLoad(name, false); }
 		public static void LoadLevel(int index) { LoadLevel(levelName(index)); }
 		public static void LoadLevelAdditive(string name) { Host.requestLoad(name, true); }
-		public static void LoadLevelAdditive(int index) { LoadLevelAdditive(levelName(index)); }
-		public static AsyncOperation LoadLevelAsync(string name) { return Host.requestLoad(name, false); }
 		public static AsyncOperation LoadLevelAdditiveAsync(string name) { return Host.requestLoad(name, true); }
 
 		public static void Quit() { Host.quit(); }
-		public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }
 		public static void CaptureScreenshot(string filename, int superSize = 0) { }
 	}
 }

@@ -13,7 +13,6 @@ namespace UnityEngine
 		public Transform transform { get { return _gameObject.transform; } }
 		public override string name { get { return _gameObject?.name; } set { _gameObject.name = value; } }
 		public string tag { get { return _gameObject.tag; } set { _gameObject.tag = value; } }
-		public bool CompareTag(string tag) { return _gameObject.CompareTag(tag); }
 
 		internal override void destroyNow()
 		{
@@ -31,18 +30,11 @@ namespace UnityEngine
 
 		public Component GetComponent(Type type) { return _gameObject.GetComponent(type); }
 		public T GetComponent<T>() { return _gameObject.GetComponent<T>(); }
-		public Component GetComponent(string type) { return _gameObject.GetComponent(type); }
-		public Component[] GetComponents(Type type) { return _gameObject.GetComponents(type); }
 		public T[] GetComponents<T>() { return _gameObject.GetComponents<T>(); }
-		public void GetComponents<T>(List<T> results) { _gameObject.GetComponents(results); }
 		public T GetComponentInChildren<T>() { return _gameObject.GetComponentInChildren<T>(); }
-		public T GetComponentInChildren<T>(bool includeInactive) { return _gameObject.GetComponentInChildren<T>(includeInactive); }
 		public Component GetComponentInChildren(Type type) { return _gameObject.GetComponentInChildren(type); }
-		public Component GetComponentInChildren(Type type, bool includeInactive) { return _gameObject.GetComponentInChildren(type, includeInactive); }
 		public T[] GetComponentsInChildren<T>() { return _gameObject.GetComponentsInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return _gameObject.GetComponentsInChildren<T>(includeInactive); }
-		public void GetComponentsInChildren<T>(List<T> results) { _gameObject.GetComponentsInChildren(results); }
-		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { _gameObject.GetComponentsInChildren(includeInactive, results); }
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return _gameObject.GetComponentsInChildren(type, includeInactive); }
 		public T GetComponentInParent<T>() { return _gameObject.GetComponentInParent<T>(); }
 		public Component GetComponentInParent(Type type) { return _gameObject.GetComponentInParent(type); }
@@ -50,14 +42,7 @@ namespace UnityEngine
 		public T[] GetComponentsInParent<T>(bool includeInactive) { return _gameObject.GetComponentsInParent<T>(includeInactive); }
 		public Component[] GetComponentsInParent(Type type, bool includeInactive = false) { return _gameObject.GetComponentsInParent(type, includeInactive); }
 
-		public void SendMessage(string methodName) { _gameObject.SendMessage(methodName); }
-		public void SendMessage(string methodName, object value) { _gameObject.SendMessage(methodName, value); }
-		public void SendMessage(string methodName, SendMessageOptions options) { _gameObject.SendMessage(methodName, options); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options) { _gameObject.SendMessage(methodName, value, options); }
-		public void BroadcastMessage(string methodName) { _gameObject.BroadcastMessage(methodName); }
-		public void BroadcastMessage(string methodName, object parameter) { _gameObject.BroadcastMessage(methodName, parameter); }
 		public void BroadcastMessage(string methodName, SendMessageOptions options) { _gameObject.BroadcastMessage(methodName, options); }
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) { _gameObject.BroadcastMessage(methodName, parameter, options); }
 	}
 
 	public class Behaviour : Component

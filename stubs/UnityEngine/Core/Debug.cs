@@ -12,7 +12,7 @@ namespace UnityEngine
 
 		internal static void write(LogType type, string message, string stackTrace)
 		{
-			if (echo) Console.WriteLine(type == LogType.Log ? message : type + ": " + message);
+			if (echo) Console.WriteLine((type == LogType.Log ? message : type + ": " + message) + (type == LogType.Exception ? "\n" + stackTrace : ""));
 			if (s_inHandler) return;
 			s_inHandler = true;
 			try { Application.raiseLog(message, stackTrace, type); }
@@ -30,9 +30,6 @@ namespace UnityEngine
 		public static void LogException(Exception exception) { write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? ""); }
 		public static void LogException(Exception exception, Object context) { LogException(exception); }
 		public static void LogFormat(string format, params object[] args) { write(LogType.Log, string.Format(format, args), trace()); }
-		public static void LogFormat(Object context, string format, params object[] args) { write(LogType.Log, string.Format(format, args), trace()); }
-		public static void LogWarningFormat(string format, params object[] args) { write(LogType.Warning, string.Format(format, args), trace()); }
-		public static void LogErrorFormat(string format, params object[] args) { write(LogType.Error, string.Format(format, args), trace()); }
 		public static void Break() { }
 	}
 }

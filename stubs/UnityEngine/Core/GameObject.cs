@@ -31,7 +31,6 @@ namespace UnityEngine
 		public int layer { get; set; }
 		public string tag { get; set; } = "Untagged";
 		public bool isStatic { get; set; }
-		public bool CompareTag(string tag) { return this.tag == tag; }
 
 		// --- activation ---
 		public bool activeSelf { get { return _activeSelf; } }
@@ -101,10 +100,7 @@ namespace UnityEngine
 
 		public Component GetComponent(Type type) { return _components.FirstOrDefault(c => type.IsInstanceOfType(c)); }
 		public T GetComponent<T>() { foreach (Component c in _components) if (c is T r) return r; return default(T); }
-		public Component GetComponent(string type) { return _components.FirstOrDefault(c => c.GetType().Name == type); }
-		public Component[] GetComponents(Type type) { return _components.Where(c => type.IsInstanceOfType(c)).ToArray(); }
 		public T[] GetComponents<T>() { return _components.OfType<T>().ToArray(); }
-		public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(_components.OfType<T>()); }
 
 		IEnumerable<Component> inChildren(bool includeInactive)
 		{
@@ -119,14 +115,10 @@ namespace UnityEngine
 				if (includeInactive || t.gameObject.activeInHierarchy)
 					foreach (Component c in t.gameObject._components) yield return c;
 		}
-		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
-		public T GetComponentInChildren<T>(bool includeInactive) { return inChildren(includeInactive).OfType<T>().FirstOrDefault(); }
-		public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
-		public Component GetComponentInChildren(Type type, bool includeInactive) { return inChildren(includeInactive).FirstOrDefault(c => type.IsInstanceOfType(c)); }
+		public T GetComponentInChildren<T>() { return inChildren(false).OfType<T>().FirstOrDefault(); }
+		public Component GetComponentInChildren(Type type) { return inChildren(false).FirstOrDefault(c => type.IsInstanceOfType(c)); }
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return inChildren(includeInactive).OfType<T>().ToArray(); }
-		public void GetComponentsInChildren<T>(List<T> results) { GetComponentsInChildren(false, results); }
-		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(inChildren(includeInactive).OfType<T>()); }
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return inChildren(includeInactive).Where(c => type.IsInstanceOfType(c)).ToArray(); }
 		public T GetComponentInParent<T>() { return inParent(false).OfType<T>().FirstOrDefault(); }
 		public Component GetComponentInParent(Type type) { return inParent(false).FirstOrDefault(c => type.IsInstanceOfType(c)); }
@@ -135,14 +127,7 @@ namespace UnityEngine
 		public Component[] GetComponentsInParent(Type type, bool includeInactive = false) { return inParent(includeInactive).Where(c => type.IsInstanceOfType(c)).ToArray(); }
 
 		// --- messages ---
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options) { send(_components.ToArray(), methodName, value, options); }
-		public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) { send(inChildren(false).ToArray(), methodName, parameter, options); }
+		public void BroadcastMessage(string methodName, SendMessageOptions options) { send(inChildren(false).ToArray(), methodName, null, options); }
 		void send(Component[] targets, string methodName, object value, SendMessageOptions options)
 		{
 			bool found = false;
@@ -152,22 +137,6 @@ namespace UnityEngine
 				Debug.LogError("SendMessage " + methodName + " has no receiver!", this);
 		}
 
-		// --- finding ---
-		public static GameObject Find(string name)
-		{
-			return findAll<GameObject>().FirstOrDefault(g => g.activeInHierarchy && pathMatches(g.transform, name));
-		}
-		internal static bool pathMatches(Transform t, string path)
-		{
-			bool rooted = path.StartsWith("/");
-			string[] parts = path.Trim('/').Split('/');
-			for (int i = parts.Length - 1; i >= 0; i--, t = t._parent)
-				if (t == null || t.gameObject.name != parts[i]) return false;
-			return !rooted || t == null;
-		}
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-		public static GameObject FindGameObjectWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
-		public static GameObject[] FindGameObjectsWithTag(string tag) { return findAll<GameObject>().Where(g => g.activeInHierarchy && g.tag == tag).ToArray(); }
 
 		public static GameObject CreatePrimitive(PrimitiveType type) { return new GameObject(type.ToString()); }
 	}

@@ -39,7 +39,6 @@ namespace UnityEngine
 		public static void setKey(KeyCode key, bool down) { Input.set(Input.s_keys, key, down); }
 		public static void setMouseButton(int button, bool down) { setKey(KeyCode.Mouse0 + button, down); }
 		public static void setAxis(string axis, float value) { Input.s_axes[axis] = value; }
-		public static void setInputString(string s) { Input.s_inputString = s ?? ""; }
 
 		// --- frames ---
 		public static void step(int frames = 1)
@@ -107,7 +106,6 @@ namespace UnityEngine
 			var op = new AsyncOperation();
 			s_loads.Add(new KeyValuePair<string, bool>(name, additive));
 			s_loadOps.Add(op);
-			Application.s_isLoadingLevel = true;
 			return op;
 		}
 		static void performLoads()
@@ -126,7 +124,6 @@ namespace UnityEngine
 				op.progress = 1f;
 				op.isDone = true;
 			}
-			Application.s_isLoadingLevel = s_loads.Count > 0;
 		}
 
 		internal static void quit()
@@ -138,10 +135,10 @@ namespace UnityEngine
 		}
 
 		// --- message methods by name ---
-		static readonly Dictionary<string, MethodInfo> s_methods = new Dictionary<string, MethodInfo>();
+		static readonly Dictionary<(Type, string, bool), MethodInfo> s_methods = new Dictionary<(Type, string, bool), MethodInfo>();
 		internal static MethodInfo findMethod(Type type, string name, bool withArg)
 		{
-			string key = type.AssemblyQualifiedName + ":" + name + withArg;
+			var key = (type, name, withArg);
 			MethodInfo m;
 			if (s_methods.TryGetValue(key, out m)) return m;
 			for (Type t = type; m == null && t != null && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject); t = t.BaseType)

@@ -97,48 +97,22 @@ namespace UnityEngine
 		internal static HashSet<KeyCode> s_keys = new HashSet<KeyCode>(), s_prev = new HashSet<KeyCode>();
 		internal static readonly Dictionary<string, float> s_axes = new Dictionary<string, float>();
 		internal static Vector3 s_mousePosition;
-		internal static string s_inputString = "";
 		internal static readonly List<Touch> s_touches = new List<Touch>();
 
 		internal static void set(HashSet<KeyCode> keys, KeyCode key, bool down) { if (down) keys.Add(key); else keys.Remove(key); }
-		internal static void endFrame() { s_prev = new HashSet<KeyCode>(s_keys); s_inputString = ""; }
-		internal static void reset() { s_keys.Clear(); s_prev.Clear(); s_axes.Clear(); s_mousePosition = Vector3.zero; s_inputString = ""; s_touches.Clear(); }
-
-		static readonly Dictionary<string, KeyCode> s_names = new Dictionary<string, KeyCode>
-		{
-			{ "up", KeyCode.UpArrow }, { "down", KeyCode.DownArrow }, { "left", KeyCode.LeftArrow }, { "right", KeyCode.RightArrow },
-			{ "enter", KeyCode.KeypadEnter }, { "left ctrl", KeyCode.LeftControl }, { "right ctrl", KeyCode.RightControl },
-			{ "left cmd", KeyCode.LeftCommand }, { "right cmd", KeyCode.RightCommand }, { "page up", KeyCode.PageUp }, { "page down", KeyCode.PageDown },
-		};
-		static KeyCode keyOf(string name)
-		{
-			KeyCode k;
-			string n = name.ToLowerInvariant();
-			if (s_names.TryGetValue(n, out k)) return k;
-			if (n.Length == 1 && char.IsDigit(n[0])) return KeyCode.Alpha0 + (n[0] - '0');
-			if (n.Length == 3 && n[0] == '[' && char.IsDigit(n[1])) return KeyCode.Keypad0 + (n[1] - '0');
-			if (Enum.TryParse(n.Replace(" ", ""), true, out k)) return k;
-			throw new ArgumentException("Input Key named: " + name + " is unknown");
-		}
+		internal static void endFrame() { s_prev = new HashSet<KeyCode>(s_keys); }
+		internal static void reset() { s_keys.Clear(); s_prev.Clear(); s_axes.Clear(); s_mousePosition = Vector3.zero; s_touches.Clear(); }
 
 		public static bool GetKey(KeyCode key) { return s_keys.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return s_keys.Contains(key) && !s_prev.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return !s_keys.Contains(key) && s_prev.Contains(key); }
-		public static bool GetKey(string name) { return GetKey(keyOf(name)); }
-		public static bool GetKeyDown(string name) { return GetKeyDown(keyOf(name)); }
-		public static bool GetKeyUp(string name) { return GetKeyUp(keyOf(name)); }
 		public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
 		public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
 		public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
-		public static bool anyKey { get { return s_keys.Count > 0; } }
-		public static bool anyKeyDown { get { return s_keys.Any(k => !s_prev.Contains(k)); } }
-		public static string inputString { get { return s_inputString; } }
 		public static Vector3 mousePosition { get { return s_mousePosition; } }
-		public static Vector2 mouseScrollDelta { get { float v; return new Vector2(0f, s_axes.TryGetValue("Mouse ScrollWheel", out v) ? v : 0f); } }
 		public static float GetAxis(string axisName) { float v; return s_axes.TryGetValue(axisName, out v) ? v : 0f; }
 		public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
 		public static int touchCount { get { return s_touches.Count; } }
 		public static Touch GetTouch(int index) { return s_touches[index]; }
-		public static Touch[] touches { get { return s_touches.ToArray(); } }
 	}
 }

@@ -58,8 +58,7 @@ namespace UnityEngine
 			if (isNull(obj)) return;
 			s_pendingDestroy.Add(new KeyValuePair<Object, float>(obj, Time.time + t));
 		}
-		public static void DestroyImmediate(Object obj) { DestroyImmediate(obj, false); }
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
+		public static void DestroyImmediate(Object obj)
 		{
 			if (isNull(obj)) return;
 			obj.destroyNow();
@@ -104,13 +103,10 @@ namespace UnityEngine
 		internal static T[] findAll<T>() { return s_all.Values.OfType<T>().ToArray(); }
 
 		// --- instantiation ---
-		public static T Instantiate<T>(T original) where T : Object { return (T)clone(original, null, null, null, false); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)clone(original, null, position, rotation, false); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)clone(original, parent, position, rotation, false); }
-		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)clone(original, parent, null, null, false); }
-		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)clone(original, parent, null, null, worldPositionStays); }
+		public static T Instantiate<T>(T original) where T : Object { return (T)clone(original, null, null); }
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)clone(original, position, rotation); }
 
-		static Object clone(Object original, Transform parent, Vector3? pos, Quaternion? rot, bool worldStays)
+		static Object clone(Object original, Vector3? pos, Quaternion? rot)
 		{
 			if (isNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
 			GameObject srcGo = original as GameObject ?? (original as Component)?.gameObject;
@@ -128,11 +124,8 @@ namespace UnityEngine
 			root.name = srcGo.name + "(Clone)";
 			foreach (var kv in map) copyFields(kv.Key, kv.Value, map);
 			Transform t = root.transform, st = srcGo.transform;
-			t.position = st.position;
-			t.rotation = st.rotation;
-			if (parent != null) t.SetParent(parent, worldStays);
-			if (pos.HasValue) t.position = pos.Value;
-			if (rot.HasValue) t.rotation = rot.Value;
+			t.position = pos ?? st.position;
+			t.rotation = rot ?? st.rotation;
 			root.activateTree();
 			return original is GameObject ? root : map[original];
 		}

@@ -105,7 +105,6 @@ namespace UnityEngine
 		};
 
 		public static T[] FindObjectsOfTypeAll<T>() where T : Object { return Object.findAll<T>().Where(o => o).ToArray(); }
-		public static Object[] FindObjectsOfTypeAll(Type type) { return Object.findAll<Object>().Where(o => o && type.IsInstanceOfType(o)).ToArray(); }
 		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true, progress = 1f }; }
 		public static void UnloadAsset(Object assetToUnload) { }
 	}

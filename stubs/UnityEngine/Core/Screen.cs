@@ -14,8 +14,6 @@ namespace UnityEngine
 		public static int width { get; private set; } = 1920;
 		public static int height { get; private set; } = 1080;
 		public static bool fullScreen { get; set; } = true;
-		public static float dpi { get { return 96f; } }
-		public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
 		public static Resolution[] resolutions { get; } =
 		{
 			new Resolution { width = 1280, height = 720, refreshRate = 60 },

@@ -14,10 +14,9 @@ namespace UnityEngine
 
 		protected internal Transform() { }
 
-		public bool hasChanged { get; set; } = true;
-		public Vector3 localPosition { get { return _localPosition; } set { _localPosition = value; hasChanged = true; } }
-		public Quaternion localRotation { get { return _localRotation; } set { _localRotation = value; hasChanged = true; } }
-		public Vector3 localScale { get { return _localScale; } set { _localScale = value; hasChanged = true; } }
+		public Vector3 localPosition { get { return _localPosition; } set { _localPosition = value; } }
+		public Quaternion localRotation { get { return _localRotation; } set { _localRotation = value; } }
+		public Vector3 localScale { get { return _localScale; } set { _localScale = value; } }
 		public Vector3 position
 		{
 			get { return _parent == null ? _localPosition : _parent.TransformPoint(_localPosition); }
@@ -29,7 +28,6 @@ namespace UnityEngine
 			set { localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value; }
 		}
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-		public Vector3 localEulerAngles { get { return _localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 		public Vector3 lossyScale { get { return _parent == null ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale); } }
 		public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
 		public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
@@ -55,28 +53,14 @@ namespace UnityEngine
 			if (_parent != null) p = _parent.InverseTransformPoint(p);
 			return divide(Quaternion.Inverse(_localRotation) * (p - _localPosition), _localScale);
 		}
-		public Vector3 InverseTransformPoint(float x, float y, float z) { return InverseTransformPoint(new Vector3(x, y, z)); }
 		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-		public Vector3 TransformDirection(float x, float y, float z) { return TransformDirection(new Vector3(x, y, z)); }
 		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-		public Vector3 InverseTransformDirection(float x, float y, float z) { return InverseTransformDirection(new Vector3(x, y, z)); }
-		public Vector3 TransformVector(Vector3 v)
-		{
-			v = _localRotation * Vector3.Scale(_localScale, v);
-			return _parent == null ? v : _parent.TransformVector(v);
-		}
-		public Vector3 InverseTransformVector(Vector3 v)
-		{
-			if (_parent != null) v = _parent.InverseTransformVector(v);
-			return divide(Quaternion.Inverse(_localRotation) * v, _localScale);
-		}
 		static Vector3 divide(Vector3 v, Vector3 s)
 		{
 			return new Vector3(s.x == 0f ? 0f : v.x / s.x, s.y == 0f ? 0f : v.y / s.y, s.z == 0f ? 0f : v.z / s.z);
 		}
 
 		public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
-		public void LookAt(Transform target, Vector3 worldUp) { LookAt(target.position, worldUp); }
 		public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
 		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
 		{
@@ -151,9 +135,7 @@ namespace UnityEngine
 			if (_parent != null) _parent._children.Remove(this);
 			_parent = parent;
 			if (parent != null) parent._children.Add(this);
-			hasChanged = true;
 		}
-		public void DetachChildren() { foreach (Transform c in _children.ToArray()) c.SetParent(null, true); }
 		List<Transform> siblings { get { return _parent != null ? _parent._children : null; } }
 		public int GetSiblingIndex() { return siblings?.IndexOf(this) ?? 0; }
 		public void SetSiblingIndex(int index)
@@ -163,8 +145,6 @@ namespace UnityEngine
 			s.Remove(this);
 			s.Insert(Mathf.Clamp(index, 0, s.Count), this);
 		}
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
-		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
 
 		internal virtual void copyTo(Transform dst)
 		{
@@ -215,16 +195,6 @@ namespace UnityEngine
 				float w = d.x + pr.width * (_anchorMax.x - _anchorMin.x), h = d.y + pr.height * (_anchorMax.y - _anchorMin.y);
 				return new Rect(-_pivot.x * w, -_pivot.y * h, w, h);
 			}
-		}
-		public Vector2 offsetMin
-		{
-			get { Vector2 a = anchoredPosition, d = sizeDelta; return new Vector2(a.x - d.x * _pivot.x, a.y - d.y * _pivot.y); }
-			set { Vector2 o = value - offsetMin; sizeDelta -= o; anchoredPosition += new Vector2(o.x * (1f - _pivot.x), o.y * (1f - _pivot.y)); }
-		}
-		public Vector2 offsetMax
-		{
-			get { Vector2 a = anchoredPosition, d = sizeDelta; return new Vector2(a.x + d.x * (1f - _pivot.x), a.y + d.y * (1f - _pivot.y)); }
-			set { Vector2 o = value - offsetMax; sizeDelta += o; anchoredPosition += new Vector2(o.x * _pivot.x, o.y * _pivot.y); }
 		}
 		public void SetSizeWithCurrentAnchors(Axis axis, float size)
 		{

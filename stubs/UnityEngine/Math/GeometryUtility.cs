@@ -7,13 +7,8 @@ namespace UnityEngine
 		public static Plane[] CalculateFrustumPlanes(Camera camera)
 		{
 			Matrix4x4 view = Matrix4x4.TRS(camera.transform.position, camera.transform.rotation, new Vector3(1f, 1f, -1f)).inverse;
-			return CalculateFrustumPlanes(Matrix4x4.Perspective(camera.fieldOfView, camera.aspect, camera.nearClipPlane, camera.farClipPlane) * view);
-		}
-
-		public static Plane[] CalculateFrustumPlanes(Matrix4x4 m)
-		{
-			Vector4 r0 = row(m, 0), r1 = row(m, 1), r2 = row(m, 2), r3 = row(m, 3);
-			return new[] { plane(r3 + r0), plane(r3 - r0), plane(r3 + r1), plane(r3 - r1), plane(r3 + r2), plane(r3 - r2) };
+			Matrix4x4 m = Matrix4x4.Perspective(camera.fieldOfView, camera.aspect, camera.nearClipPlane, camera.farClipPlane) * view;
+			return new[] { plane(m, 0, 1f), plane(m, 0, -1f), plane(m, 1, 1f), plane(m, 1, -1f), plane(m, 2, 1f), plane(m, 2, -1f) };
 		}
 
 		public static bool TestPlanesAABB(Plane[] planes, Bounds bounds)
@@ -28,11 +23,11 @@ namespace UnityEngine
 			return true;
 		}
 
-		static Vector4 row(Matrix4x4 m, int r) { return new Vector4(m[r, 0], m[r, 1], m[r, 2], m[r, 3]); }
-		static Plane plane(Vector4 v)
+		// Row 3 plus or minus row r of the matrix, as a plane (Gribb-Hartmann).
+		static Plane plane(Matrix4x4 m, int r, float sign)
 		{
-			float l = new Vector3(v.x, v.y, v.z).magnitude;
-			return new Plane(new Vector3(v.x, v.y, v.z), v.w / l);
+			var n = new Vector3(m[3, 0] + sign * m[r, 0], m[3, 1] + sign * m[r, 1], m[3, 2] + sign * m[r, 2]);
+			return new Plane(n, (m[3, 3] + sign * m[r, 3]) / n.magnitude);
 		}
 	}
 }

@@ -21,7 +21,6 @@ namespace UnityEngine
 			if (string.IsNullOrEmpty(layerName)) return -1;
 			return System.Array.IndexOf(names, layerName);
 		}
-		public static string LayerToName(int layer) { return layer >= 0 && layer < 32 ? names[layer] : ""; }
 		public static int GetMask(params string[] layerNames)
 		{
 			int mask = 0;

@@ -40,33 +40,24 @@ namespace UnityEngine
 			}
 		}
 
-		public static Matrix4x4 zero => new Matrix4x4();
 		public static Matrix4x4 identity => new Matrix4x4 { m00 = 1f, m11 = 1f, m22 = 1f, m33 = 1f };
-
-		public Vector4 GetColumn(int i) { return new Vector4(this[0, i], this[1, i], this[2, i], this[3, i]); }
-		public void SetColumn(int i, Vector4 v) { this[0, i] = v.x; this[1, i] = v.y; this[2, i] = v.z; this[3, i] = v.w; }
 
 		public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
 		{
 			Vector3 r = q * new Vector3(s.x, 0f, 0f), u = q * new Vector3(0f, s.y, 0f), f = q * new Vector3(0f, 0f, s.z);
-			var m = new Matrix4x4();
-			m.SetColumn(0, new Vector4(r.x, r.y, r.z, 0f));
-			m.SetColumn(1, new Vector4(u.x, u.y, u.z, 0f));
-			m.SetColumn(2, new Vector4(f.x, f.y, f.z, 0f));
-			m.SetColumn(3, new Vector4(pos.x, pos.y, pos.z, 1f));
-			return m;
+			return new Matrix4x4 { m00 = r.x, m10 = r.y, m20 = r.z, m01 = u.x, m11 = u.y, m21 = u.z, m02 = f.x, m12 = f.y, m22 = f.z, m03 = pos.x, m13 = pos.y, m23 = pos.z, m33 = 1f };
 		}
 
-		public static Matrix4x4 Perspective(float fov, float aspect, float zNear, float zFar)
+		internal static Matrix4x4 Perspective(float fov, float aspect, float zNear, float zFar)
 		{
 			float c = 1f / (float)Math.Tan(fov * Mathf.Deg2Rad * 0.5f), d = zNear - zFar;
 			return new Matrix4x4 { m00 = c / aspect, m11 = c, m22 = (zFar + zNear) / d, m23 = 2f * zFar * zNear / d, m32 = -1f };
 		}
 
-		public Matrix4x4 inverse => Inverse(this);
+		public Matrix4x4 inverse => invert(this);
 
 		// General inverse by Gauss-Jordan elimination; a singular matrix gives zero, as Unity's.
-		public static Matrix4x4 Inverse(Matrix4x4 m)
+		static Matrix4x4 invert(Matrix4x4 m)
 		{
 			var a = new double[4, 8];
 			for (int r = 0; r < 4; r++) { for (int c = 0; c < 4; c++) a[r, c] = m[r, c]; a[r, r + 4] = 1.0; }
@@ -74,7 +65,7 @@ namespace UnityEngine
 			{
 				int p = c;
 				for (int r = c + 1; r < 4; r++) if (Math.Abs(a[r, c]) > Math.Abs(a[p, c])) p = r;
-				if (Math.Abs(a[p, c]) < 1e-12) return zero;
+				if (Math.Abs(a[p, c]) < 1e-12) return new Matrix4x4();
 				for (int k = 0; k < 8; k++) { double t = a[c, k]; a[c, k] = a[p, k]; a[p, k] = t; }
 				double inv = 1.0 / a[c, c];
 				for (int k = 0; k < 8; k++) a[c, k] *= inv;
@@ -92,13 +83,8 @@ namespace UnityEngine
 
 		public Vector3 MultiplyPoint(Vector3 v)
 		{
-			Vector3 p = MultiplyPoint3x4(v);
 			float w = m30 * v.x + m31 * v.y + m32 * v.z + m33;
-			return p / w;
-		}
-		public Vector3 MultiplyPoint3x4(Vector3 v)
-		{
-			return new Vector3(m00 * v.x + m01 * v.y + m02 * v.z + m03, m10 * v.x + m11 * v.y + m12 * v.z + m13, m20 * v.x + m21 * v.y + m22 * v.z + m23);
+			return new Vector3(m00 * v.x + m01 * v.y + m02 * v.z + m03, m10 * v.x + m11 * v.y + m12 * v.z + m13, m20 * v.x + m21 * v.y + m22 * v.z + m23) / w;
 		}
 		public Vector3 MultiplyVector(Vector3 v)
 		{
@@ -113,16 +99,21 @@ namespace UnityEngine
 					m[r, c] = a[r, 0] * b[0, c] + a[r, 1] * b[1, c] + a[r, 2] * b[2, c] + a[r, 3] * b[3, c];
 			return m;
 		}
-		public static Vector4 operator *(Matrix4x4 m, Vector4 v)
-		{
-			return new Vector4(row(m, 0, v), row(m, 1, v), row(m, 2, v), row(m, 3, v));
-		}
-		static float row(Matrix4x4 m, int r, Vector4 v) { return m[r, 0] * v.x + m[r, 1] * v.y + m[r, 2] * v.z + m[r, 3] * v.w; }
 
-		public static bool operator ==(Matrix4x4 a, Matrix4x4 b) { for (int i = 0; i < 16; i++) if (a[i] != b[i]) return false; return true; }
+		// Column by column, each equal when its squared difference is below 1e-10, as Unity's.
+		public static bool operator ==(Matrix4x4 a, Matrix4x4 b)
+		{
+			for (int c = 0; c < 4; c++)
+			{
+				float d = 0f;
+				for (int r = 0; r < 4; r++) d += (a[r, c] - b[r, c]) * (a[r, c] - b[r, c]);
+				if (d >= 9.99999944e-11f) return false;
+			}
+			return true;
+		}
 		public static bool operator !=(Matrix4x4 a, Matrix4x4 b) { return !(a == b); }
-		public override bool Equals(object o) { return o is Matrix4x4 m && this == m; }
-		public override int GetHashCode() { return GetColumn(0).GetHashCode() ^ (GetColumn(1).GetHashCode() << 2) ^ (GetColumn(2).GetHashCode() >> 2) ^ (GetColumn(3).GetHashCode() >> 1); }
+		public override bool Equals(object o) { if (!(o is Matrix4x4 m)) return false; for (int i = 0; i < 16; i++) if (!this[i].Equals(m[i])) return false; return true; }
+		public override int GetHashCode() { int h = 0; for (int i = 0; i < 16; i++) h = h * 31 + this[i].GetHashCode(); return h; }
 		public override string ToString()
 		{
 			var s = new System.Text.StringBuilder();

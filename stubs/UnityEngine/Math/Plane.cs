@@ -10,7 +10,6 @@ namespace UnityEngine
 		public Plane(Vector3 inNormal, float d) { m_Normal = inNormal.normalized; m_Distance = d; }
 
 		public Vector3 normal { get { return m_Normal; } set { m_Normal = value; } }
-		public float distance { get { return m_Distance; } set { m_Distance = value; } }
 
 		public float GetDistanceToPoint(Vector3 p) { return Vector3.Dot(m_Normal, p) + m_Distance; }
 		public bool GetSide(Vector3 p) { return GetDistanceToPoint(p) > 0f; }
@@ -18,7 +17,7 @@ namespace UnityEngine
 		{
 			float vdot = Vector3.Dot(ray.direction, m_Normal);
 			float ndot = -Vector3.Dot(ray.origin, m_Normal) - m_Distance;
-			if (Mathf.Approximately(vdot, 0f)) { enter = 0f; return false; }
+			if (Mathf.Abs(vdot) < 1e-6f) { enter = 0f; return false; }
 			enter = ndot / vdot;
 			return enter > 0f;
 		}

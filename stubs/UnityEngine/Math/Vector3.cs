@@ -5,7 +5,7 @@ namespace UnityEngine
 {
 	public struct Vector3
 	{
-		public const float kEpsilon = 1e-5f;
+		const float kEpsilon = 1e-5f;
 		public float x, y, z;
 
 		public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
@@ -30,7 +30,6 @@ namespace UnityEngine
 		public float sqrMagnitude => x * x + y * y + z * z;
 		public Vector3 normalized => Normalize(this);
 
-		public void Set(float newX, float newY, float newZ) { x = newX; y = newY; z = newZ; }
 		public void Normalize() { this = Normalize(this); }
 		public void Scale(Vector3 s) { x *= s.x; y *= s.y; z *= s.z; }
 
@@ -43,18 +42,10 @@ namespace UnityEngine
 		public static Vector3 Cross(Vector3 a, Vector3 b) { return new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x); }
 		public static float Distance(Vector3 a, Vector3 b) { return (a - b).magnitude; }
 		public static float SqrMagnitude(Vector3 v) { return v.sqrMagnitude; }
-		public static float Magnitude(Vector3 v) { return v.magnitude; }
 		public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
 		public static Vector3 Min(Vector3 a, Vector3 b) { return new Vector3(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Min(a.z, b.z)); }
 		public static Vector3 Max(Vector3 a, Vector3 b) { return new Vector3(Math.Max(a.x, b.x), Math.Max(a.y, b.y), Math.Max(a.z, b.z)); }
-		public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { return LerpUnclamped(a, b, Mathf.Clamp01(t)); }
-		public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t) { return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t); }
-		public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
-		{
-			Vector3 d = target - current;
-			float m = d.magnitude;
-			return m <= maxDistanceDelta || m == 0f ? target : current + d / m * maxDistanceDelta;
-		}
+		public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { t = Mathf.Clamp01(t); return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t); }
 
 		public static float Angle(Vector3 from, Vector3 to)
 		{
@@ -66,17 +57,16 @@ namespace UnityEngine
 		public static Vector3 Project(Vector3 v, Vector3 onNormal)
 		{
 			float s = Dot(onNormal, onNormal);
-			return s < Mathf.Epsilon ? zero : onNormal * (Dot(v, onNormal) / s);
+			return s < float.Epsilon ? zero : onNormal * (Dot(v, onNormal) / s);
 		}
 		public static Vector3 ProjectOnPlane(Vector3 v, Vector3 planeNormal) { return v - Project(v, planeNormal); }
-		public static Vector3 Reflect(Vector3 dir, Vector3 normal) { return -2f * Dot(normal, dir) * normal + dir; }
 
 		// Rotates direction a toward b by the fraction t of the angle between them; the length is interpolated linearly.
-		public static Vector3 Slerp(Vector3 a, Vector3 b, float t) { return SlerpUnclamped(a, b, Mathf.Clamp01(t)); }
-		public static Vector3 SlerpUnclamped(Vector3 a, Vector3 b, float t)
+		public static Vector3 Slerp(Vector3 a, Vector3 b, float t)
 		{
+			t = Mathf.Clamp01(t);
 			float la = a.magnitude, lb = b.magnitude;
-			if (la < kEpsilon || lb < kEpsilon) return LerpUnclamped(a, b, t);
+			if (la < kEpsilon || lb < kEpsilon) return Lerp(a, b, t);
 			Vector3 na = a / la;
 			float angle = Angle(a, b);
 			Vector3 dir = Quaternion.AngleAxis(angle * t, rotationAxis(na, b / lb)) * na;
@@ -86,7 +76,12 @@ namespace UnityEngine
 		public static Vector3 RotateTowards(Vector3 current, Vector3 target, float maxRadiansDelta, float maxMagnitudeDelta)
 		{
 			float lc = current.magnitude, lt = target.magnitude;
-			if (lc < kEpsilon || lt < kEpsilon) return MoveTowards(current, target, maxMagnitudeDelta);
+			if (lc < kEpsilon || lt < kEpsilon)
+			{
+				Vector3 d = target - current;
+				float m = d.magnitude;
+				return m <= maxMagnitudeDelta || m == 0f ? target : current + d / m * maxMagnitudeDelta;
+			}
 			Vector3 nc = current / lc, nt = target / lt;
 			float angle = Angle(nc, nt) * Mathf.Deg2Rad;
 			float step = Math.Min(angle, maxRadiansDelta);
@@ -115,7 +110,6 @@ namespace UnityEngine
 
 		public override bool Equals(object o) { return o is Vector3 v && x.Equals(v.x) && y.Equals(v.y) && z.Equals(v.z); }
 		public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2); }
-		public override string ToString() { return ToString("F1"); }
-		public string ToString(string format) { return "(" + x.ToString(format) + ", " + y.ToString(format) + ", " + z.ToString(format) + ")"; }
+		public override string ToString() { return "(" + x.ToString("F1") + ", " + y.ToString("F1") + ", " + z.ToString("F1") + ")"; }
 	}
 }

@@ -44,6 +44,7 @@ namespace UnityEngine.EventSystems
 
 		public bool used { get; private set; }
 		public void Use() { used = true; }
+		public void Reset() { used = false; }
 	}
 
 	public class PointerEventData : BaseEventData
@@ -54,30 +55,17 @@ namespace UnityEngine.EventSystems
 
 		public int pointerId = PointerInputModule.kMouseLeftId;
 		public Vector2 position;
-		public Vector2 delta;
 		public Vector2 scrollDelta;
 		public InputButton button;
-		public int clickCount;
-		public GameObject pointerEnter;
-		public GameObject pointerPress;
 		public RaycastResult pointerCurrentRaycast;
 	}
 
 	public struct RaycastResult
 	{
 		public GameObject gameObject;
-		public float distance;
-		public Vector3 worldPosition;
-		public Vector3 worldNormal;
-		public Vector2 screenPosition;
-
-		public bool isValid => gameObject != null;
 	}
 
-	public abstract class BaseInputModule : UIBehaviour
-	{
-		public abstract void Process();
-	}
+	public abstract class BaseInputModule : UIBehaviour { }
 
 	public abstract class PointerInputModule : BaseInputModule
 	{

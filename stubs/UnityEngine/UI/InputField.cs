@@ -5,7 +5,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-	public class InputField : Selectable, ISubmitHandler
+	public class InputField : Selectable
 	{
 		public delegate char OnValidateInput(string text, int charIndex, char addedChar);
 		public class SubmitEvent : UnityEvent<string> { }
@@ -55,10 +55,5 @@ namespace UnityEngine.UI
 
 		public override void OnSelect(BaseEventData eventData) { base.OnSelect(eventData); ActivateInputField(); }
 		public override void OnDeselect(BaseEventData eventData) { DeactivateInputField(); base.OnDeselect(eventData); }
-		public virtual void OnSubmit(BaseEventData eventData)
-		{
-			if (!IsActive() || !IsInteractable()) return;
-			if (!isFocused) ActivateInputField();
-		}
 	}
 }

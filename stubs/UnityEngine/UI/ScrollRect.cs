@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.UI.ScrollRect (engine stand-in): the normalised scroll position is kept (content is not moved), shared with
-// the scrollbars both ways; onValueChanged fires when it changes; a scroll wheel event moves it by scrollSensitivity pixels of content.
+// the scrollbars both ways; onValueChanged fires when it changes; a scroll wheel event moves it by scrollDelta pixels of content.
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -13,10 +13,6 @@ namespace UnityEngine.UI
 		Scrollbar m_Horizontal, m_Vertical;
 
 		public RectTransform content { get; set; }
-		public bool horizontal { get; set; } = true;
-		public bool vertical { get; set; } = true;
-		public float scrollSensitivity { get; set; } = 1f;
-		public Vector2 velocity { get; set; }
 		public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
 
 		public Scrollbar horizontalScrollbar
@@ -30,12 +26,6 @@ namespace UnityEngine.UI
 			set { if (m_Vertical) m_Vertical.onValueChanged.RemoveListener(setVertical); m_Vertical = value; if (m_Vertical) m_Vertical.onValueChanged.AddListener(setVertical); }
 		}
 
-		public Vector2 normalizedPosition
-		{
-			get { return m_Position; }
-			set { setPosition(value); }
-		}
-		public float horizontalNormalizedPosition { get { return m_Position.x; } set { setHorizontal(value); } }
 		public float verticalNormalizedPosition { get { return m_Position.y; } set { setVertical(value); } }
 
 		void setHorizontal(float v) { setPosition(new Vector2(v, m_Position.y)); }
@@ -55,10 +45,10 @@ namespace UnityEngine.UI
 			if (!IsActive() || content == null) return;
 			RectTransform view = transform as RectTransform;
 			Vector2 room = content.rect.size - (view != null ? view.rect.size : Vector2.zero);
-			Vector2 d = data.scrollDelta * scrollSensitivity;
+			Vector2 d = data.scrollDelta;
 			Vector2 p = m_Position;
-			if (vertical && room.y > 0f) p.y = Mathf.Clamp01(p.y + d.y / room.y);
-			if (horizontal && room.x > 0f) p.x = Mathf.Clamp01(p.x - d.x / room.x);
+			if (room.y > 0f) p.y = Mathf.Clamp01(p.y + d.y / room.y);
+			if (room.x > 0f) p.x = Mathf.Clamp01(p.x - d.x / room.x);
 			setPosition(p);
 		}
 	}

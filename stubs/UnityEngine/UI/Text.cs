@@ -5,7 +5,6 @@ namespace UnityEngine
 	public class TextGenerator
 	{
 		public int lineCount { get; internal set; }
-		public int characterCount { get; internal set; }
 	}
 }
 
@@ -26,7 +25,7 @@ namespace UnityEngine.UI
 
 		public TextGenerator cachedTextGenerator
 		{
-			get { m_Generator.lineCount = lines.Length; m_Generator.characterCount = m_Text.Length; return m_Generator; }
+			get { m_Generator.lineCount = lines.Length; return m_Generator; }
 		}
 		string[] lines => m_Text.Length == 0 ? new string[0] : m_Text.Split('\n');
 

@@ -17,7 +17,6 @@ namespace UnityEngine.Events
 	public class UnityEvent : UnityEventBase
 	{
 		public void AddListener(UnityAction call) { calls.Add(call); }
-		public void RemoveListener(UnityAction call) { calls.Remove(call); }
 		public void Invoke() { foreach (UnityAction c in calls.ToArray()) c(); }
 	}
 

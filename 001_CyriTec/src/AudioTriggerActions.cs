@@ -1,0 +1,5 @@
+public enum AudioTriggerActions
+{
+	Play,
+	Stop
+}

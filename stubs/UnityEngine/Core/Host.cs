@@ -36,7 +36,7 @@ namespace UnityEngine
 		}
 
 		public static Vector3 mousePosition { get { return Input.s_mousePosition; } set { Input.s_mousePosition = value; } }
-		public static void setKey(KeyCode key, bool down) { Input.set(Input.s_keys, key, down); }
+		public static void setKey(KeyCode key, bool down) { Input.setKey(key, down); }
 		public static void setMouseButton(int button, bool down) { setKey(KeyCode.Mouse0 + button, down); }
 		public static void setAxis(string axis, float value) { Input.s_axes[axis] = value; }
 
@@ -48,7 +48,7 @@ namespace UnityEngine
 				frame++;
 				Time.beginFrame(frameTime);
 				foreach (MonoBehaviour mb in live(false)) if (!mb._started && mb._onEnabled && mb) { mb._started = true; sendMessage(mb, "Start"); }
-				while (Time.s_fixedTime + Time.fixedDeltaTime <= Time.s_time)
+				while (Time.fixedDeltaTime > 0f && Time.s_fixedTime + Time.fixedDeltaTime <= Time.s_time)
 				{
 					Time.s_fixedTime += Time.fixedDeltaTime;
 					Time.s_inFixed = true;
@@ -61,7 +61,7 @@ namespace UnityEngine
 				runInvokes();
 				callAll("LateUpdate");
 				runCoroutines(2);
-				Object.performPendingDestroys(false);
+				Object.performPendingDestroys();
 				performLoads();
 				Input.endFrame();
 			}
@@ -99,30 +99,25 @@ namespace UnityEngine
 		}
 
 		// --- level loads (performed at the end of the frame) ---
-		static readonly List<KeyValuePair<string, bool>> s_loads = new List<KeyValuePair<string, bool>>();
-		static readonly List<AsyncOperation> s_loadOps = new List<AsyncOperation>();
+		static readonly List<(string name, bool additive, AsyncOperation op)> s_loads = new List<(string, bool, AsyncOperation)>();
 		internal static AsyncOperation requestLoad(string name, bool additive)
 		{
 			var op = new AsyncOperation();
-			s_loads.Add(new KeyValuePair<string, bool>(name, additive));
-			s_loadOps.Add(op);
+			s_loads.Add((name, additive, op));
 			return op;
 		}
 		static void performLoads()
 		{
-			for (int i = 0; i < s_loads.Count; i++)
+			foreach (var load in s_loads.ToArray())
 			{
-				AsyncOperation op = s_loadOps[i];
-				if (!op.allowSceneActivation) { op.progress = 0.9f; continue; }
-				var load = s_loads[i];
-				s_loads.RemoveAt(i);
-				s_loadOps.RemoveAt(i--);
-				if (!load.Value) { unloadScene(); Application.s_loadedLevelName = load.Key; }
-				if (!levelNames.Contains(load.Key)) levelNames.Add(load.Key);
-				try { onLoadLevel?.Invoke(load.Key, load.Value); }
+				if (!load.op.allowSceneActivation) { load.op.progress = 0.9f; continue; }
+				s_loads.Remove(load);
+				if (!load.additive) { unloadScene(); Application.s_loadedLevelName = load.name; }
+				if (!levelNames.Contains(load.name)) levelNames.Add(load.name);
+				try { onLoadLevel?.Invoke(load.name, load.additive); }
 				catch (Exception e) { Debug.LogException(e); }
-				op.progress = 1f;
-				op.isDone = true;
+				load.op.progress = 1f;
+				load.op.isDone = true;
 			}
 		}
 
@@ -178,7 +173,7 @@ namespace UnityEngine
 			if (routine == null) throw new NullReferenceException("routine is null");
 			if (!owner.gameObject.activeInHierarchy)
 			{
-				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!", owner);
+				Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!", owner);
 				return null;
 			}
 			var c = new Coroutine { owner = owner, root = routine, methodName = name };

@@ -1,7 +1,6 @@
-// Stand-in for UnityEngine.Input, KeyCode, Touch, Cursor (engine stand-in): key/mouse/axis state set by Host; Down/Up computed per frame.
+// Stand-in for UnityEngine.Input, KeyCode, Touch, Cursor (engine stand-in): key/mouse/axis state set by Host, Down/Up computed per frame; no touch screen.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine
 {
@@ -97,11 +96,10 @@ namespace UnityEngine
 		internal static HashSet<KeyCode> s_keys = new HashSet<KeyCode>(), s_prev = new HashSet<KeyCode>();
 		internal static readonly Dictionary<string, float> s_axes = new Dictionary<string, float>();
 		internal static Vector3 s_mousePosition;
-		internal static readonly List<Touch> s_touches = new List<Touch>();
 
-		internal static void set(HashSet<KeyCode> keys, KeyCode key, bool down) { if (down) keys.Add(key); else keys.Remove(key); }
+		internal static void setKey(KeyCode key, bool down) { if (down) s_keys.Add(key); else s_keys.Remove(key); }
 		internal static void endFrame() { s_prev = new HashSet<KeyCode>(s_keys); }
-		internal static void reset() { s_keys.Clear(); s_prev.Clear(); s_axes.Clear(); s_mousePosition = Vector3.zero; s_touches.Clear(); }
+		internal static void reset() { s_keys.Clear(); s_prev.Clear(); s_axes.Clear(); s_mousePosition = Vector3.zero; }
 
 		public static bool GetKey(KeyCode key) { return s_keys.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return s_keys.Contains(key) && !s_prev.Contains(key); }
@@ -112,7 +110,7 @@ namespace UnityEngine
 		public static Vector3 mousePosition { get { return s_mousePosition; } }
 		public static float GetAxis(string axisName) { float v; return s_axes.TryGetValue(axisName, out v) ? v : 0f; }
 		public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
-		public static int touchCount { get { return s_touches.Count; } }
-		public static Touch GetTouch(int index) { return s_touches[index]; }
+		public static int touchCount { get { return 0; } }
+		public static Touch GetTouch(int index) { throw new ArgumentException("Index out of bounds."); }
 	}
 }

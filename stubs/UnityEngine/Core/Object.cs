@@ -68,15 +68,14 @@ namespace UnityEngine
 			if (_destroyed) return;
 			_destroyed = true;
 			s_all.Remove(_id);
-			if (this is ScriptableObject) Host.sendMessage(this, "OnDisable");
-			if (this is ScriptableObject) Host.sendMessage(this, "OnDestroy");
+			if (this is ScriptableObject) { Host.sendMessage(this, "OnDisable"); Host.sendMessage(this, "OnDestroy"); }
 		}
-		internal static void performPendingDestroys(bool all)
+		internal static void performPendingDestroys()
 		{
 			for (int i = 0; i < s_pendingDestroy.Count; i++)
 			{
 				var e = s_pendingDestroy[i];
-				if (!all && e.Value > Time.time) continue;
+				if (e.Value > Time.time) continue;
 				s_pendingDestroy.RemoveAt(i--);
 				if (e.Key) e.Key.destroyNow();
 			}
@@ -122,12 +121,25 @@ namespace UnityEngine
 			var map = new Dictionary<Object, Object>();
 			GameObject root = cloneTree(srcGo, map);
 			root.name = srcGo.name + "(Clone)";
-			foreach (var kv in map) copyFields(kv.Key, kv.Value, map);
+			foreach (var kv in map)
+			{
+				serializationCallback(kv.Key, true);
+				copyFields(kv.Key, kv.Value, map);
+				serializationCallback(kv.Value, false);
+			}
 			Transform t = root.transform, st = srcGo.transform;
 			t.position = pos ?? st.position;
 			t.rotation = rot ?? st.rotation;
 			root.activateTree();
 			return original is GameObject ? root : map[original];
+		}
+
+		static void serializationCallback(Object o, bool before)
+		{
+			var r = o as ISerializationCallbackReceiver;
+			if (r == null) return;
+			try { if (before) r.OnBeforeSerialize(); else r.OnAfterDeserialize(); }
+			catch (Exception e) { Debug.LogException(e, o); }
 		}
 
 		static GameObject cloneTree(GameObject src, Dictionary<Object, Object> map)
@@ -200,6 +212,7 @@ namespace UnityEngine
 			Type type = v.GetType();
 			if (v is Array arr)
 			{
+				if (arr.Rank > 1) return s_skip;
 				Array na = Array.CreateInstance(type.GetElementType(), arr.Length);
 				for (int i = 0; i < arr.Length; i++) { object e = copyValue(arr.GetValue(i), map, depth + 1); if (e != s_skip) na.SetValue(e, i); }
 				return na;

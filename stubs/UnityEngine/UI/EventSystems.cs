@@ -8,7 +8,6 @@ namespace UnityEngine.EventSystems
 {
 	public abstract class UIBehaviour : MonoBehaviour
 	{
-		protected virtual void Awake() { }
 		protected virtual void OnEnable() { }
 		protected virtual void OnDisable() { }
 		public virtual bool IsActive() { return isActiveAndEnabled; }

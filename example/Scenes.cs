@@ -1,0 +1,313 @@
+// The start's scene builder (example/): builds each scene the game loads, by name, as Unity loads it from the scene file:
+// a GameObject for each object the game's code there looks up or holds a serialized reference to, with the game's own
+// components and the references the scene sets (serialized private fields by reflection), serializable fields filled as
+// Unity's serializer fills them, and a blank placeholder for each prefab or art reference the path touches.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using CyriTec;
+using UnityEngine;
+using UnityEngine.UI;
+using Object = UnityEngine.Object;
+
+namespace Example
+{
+	public static class Scenes
+	{
+		public const string first = "Intro", mainMenu = "MainMenu", loadingScreen = "LoadingScreen", game = "Game";
+		const BindingFlags fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+		static readonly List<GameObject> s_roots = new List<GameObject>();
+		static GameObject s_prefabs;
+
+		public static void load(string name, bool additive)
+		{
+			Debug.Log("Host: loading scene " + name + (additive ? " (additive)" : ""));
+			s_roots.Clear();
+			s_prefabs = null;
+			switch (name)
+			{
+				case first: buildFirst(); break;
+				case mainMenu: buildMainMenu(); break;
+				case loadingScreen: buildLoadingScreen(false); break;
+				case "LoadingScreenCity": case "LoadingScreenTutorial": buildLoadingScreen(true); break;
+				case game: buildGame(); break;
+				default:
+					if (Config.data.buildSceneNames.Contains(name)) Debug.Log("Host: scene " + name + " holds city art only");
+					else Debug.LogWarning("Host: there is no scene " + name);
+					break;
+			}
+			// As a scene load: every object is in place with its references before the first Awake.
+			foreach (GameObject root in s_roots) root.SetActive(true);
+		}
+
+		// --- the first scene: the persistent managers and the intro ---
+		static void buildFirst()
+		{
+			GameObject persistent = root("PersistentObjects");
+			set(add<PersistentGameObject>(persistent), "_singleInstanceBehavior", true);
+			add<SteamManager>(obj("SteamManager", persistent));
+			add<NetworkManager>(obj("NetworkManager", persistent));
+			LevelSwitcher switcher = add<LevelSwitcher>(obj("LevelSwitcher", persistent));
+			set(switcher, "mainMenuScene", mainMenu);
+			set(switcher, "gameScene", game);
+			add<InputSetup>(obj("InputSetup", persistent));
+			MusicManager music = add<MusicManager>(obj("MusicManager", persistent));
+			music.musicMixerGroup = blank<UnityEngine.Audio.AudioMixerGroup>();
+			music.musicMixerGroup.audioMixer = blank<UnityEngine.Audio.AudioMixer>();
+			add<NotificationSystem>(obj("NotificationSystem", persistent));
+			GameObject canvas = obj("Canvas", persistent);
+			add<Canvas>(canvas);
+			DialogueManager dialogues = add<DialogueManager>(obj("DialogueManager", canvas));
+			refs(dialogues, "_background");
+			dialogues.tutorialBanner = blank<Sprite>();
+			add<Image>(field<GameObject>(dialogues, "_background"));
+			refsIn(dialogues.gameObject, dialogues, false, "_driverSelectionDialogue", "_createJobOfferDialogue", "_driveDialogue", "_preferredControllerDialogue",
+				"_generalInputDialogue", "_jobFinishedDialogue", "_busRaceCompletedDialogue", "_tickCompletedDialogue",
+				"_parcourDriveCompletedDialogue", "_connectionIssueDialogue", "_acquireLockOverlay", "_joiningCompanyOverlay");
+			GeneralDialogue general = child<GeneralDialogue>(dialogues, "_generalDialogue", false);
+			refs(general, "closeButton", "dialogueImage", "buttonNo", "buttonNoLabel", "buttonOkYes", "buttonOkYesLabel", "buttonCancel", "buttonCancelLabel");
+			foreach (string text in new[] { "title", "dialogueText" })
+				add<LayoutElement>(child<Text>(general, text).gameObject);
+			GameObject fader = obj("FullscreenFader", canvas);
+			add<Image>(fader);
+			add<FullscreenFader>(fader);
+
+			GameObject intro = root("Intro");
+			VideoSceneBehavior videos = add<VideoSceneBehavior>(intro);
+			videos.nextLevel = mainMenu;
+			VideoObject video = add<VideoObject>(obj("IntroVideo", intro));
+			video.movie = blank<MovieTexture>();
+			videos.videoObjects.Add(video);
+		}
+
+		// --- the main menu: its state machine with the companies, mods and settings states ---
+		static void buildMainMenu()
+		{
+			GameObject canvas = root("Canvas");
+			add<Canvas>(canvas);
+			GameObject menuGo = obj("MainMenu", canvas);
+			MainMenuStateMachine menu = add<MainMenuStateMachine>(menuGo);
+			set(field<BasicMenuState.Type>(menu, "startState"), "_name", typeof(CompaniesMenuState).FullName);
+			refs(menu, "settingsButton", "settingsCancelButton", "quitButton", "modsButton", "creditsButton", "settingsStateObject");
+
+			CompaniesMenuState companies = state<CompaniesMenuState>(menuGo, "Companies");
+			CompanyEntriesController entries = child<CompanyEntriesController>(companies, "entriesController");
+			refs(entries, "companyCardsContainer", "onlineCompanyUpdateDisplay");
+			refs(field<OnlineCompanyUpdateDisplay>(entries, "onlineCompanyUpdateDisplay"), "updateDisplay", "updateIcon", "updateText");
+			GameObject newCard = template("NewCompanyCard");
+			NewCompanyEntry newEntry = add<NewCompanyEntry>(newCard);
+			refs(newEntry, "cardButton", "clickCardState", "enterNameState");
+			GameObject enterName = field<GameObject>(newEntry, "enterNameState");
+			refsIn(enterName, newEntry, true, "okButton", "cancelButton", "nameInput", "realismToggle");
+			set(entries, "newCompanyCardPrefab", newCard);
+			GameObject card = template("CompanyCard");
+			refs(add<LoadedCompanyEntry>(card), "cardButton", "loadButton", "deleteButton", "companyName", "balanceText", "reputationText", "bussesText",
+				"driversText", "districtsText", "isSharedText", "lastSaveTimeText", "updatingOverlay", "updatingIcon");
+			set(entries, "companyCardPrefab", card);
+
+			ModMenuState mods = state<ModMenuState>(menuGo, "Mods");
+			refs(mods, "doneButton", "turnOffButton", "entriesController");
+			TabletMenuSettingsState settings = state<TabletMenuSettingsState>(field<GameObject>(menu, "settingsStateObject"), "Settings");
+			refs(settings, "sessionStateButton", "settingsMenuStateMachine");
+		}
+
+		// --- the loading screens: the one before the game scene, and the ones that load the rest of the city additively ---
+		static void buildLoadingScreen(bool continueCityLoading)
+		{
+			// SceneLoader keeps its own (root) object alive into the next scene.
+			GameObject loader = root("SceneLoader");
+			add<Canvas>(loader);
+			SceneLoader sceneLoader = add<SceneLoader>(loader);
+			set(sceneLoader, "continueCityLoading", continueCityLoading);
+			refs(sceneLoader, "progressBar");
+		}
+
+		// --- the game scene: the session objects ---
+		static void buildGame()
+		{
+			GameObject cam = root("Main Camera");
+			cam.tag = "MainCamera";
+			add<Camera>(cam);
+			add<GARRETRACamera>(cam);
+			GameObject session = root("Session");
+			add<Company>(obj("Company", session));
+			add<CityLoader>(obj("CityLoader", session));
+			// The AI directors run only while the player drives.
+			AIDirector director = add<AIDirector>(obj("AIDirector", session));
+			add<TrafficDirector>(obj("TrafficDirector", director.gameObject)).enabled = false;
+			GameObject passengers = obj("PassengerDirector", director.gameObject);
+			add<PassengerDirector>(passengers).enabled = false;
+			InBusEventDirector inBus = add<InBusEventDirector>(passengers);
+			inBus.enabled = false;
+			refs(inBus, "troubleMakerInteractor", "doorBlockerInteractor");
+			NPCDialogueDirector talks = add<NPCDialogueDirector>(passengers);
+			talks.enabled = false;
+			GameObject voice = template("VoiceOverAudio");
+			add<AudioSource>(voice);
+			add<VirtualParenting>(voice);
+			set(talks, "audioPrefab", voice);
+			ModManager mods = add<ModManager>(obj("ModManager", session));
+			set(mods, "aiDirector", director);
+			mods.busPool = obj("BusPool", session).transform;
+
+			GameObject gsmGo = obj("GameSessionManager", session);
+			GameSessionManager gsm = add<GameSessionManager>(gsmGo);
+			GameObject tutorialGo = obj("TutorialController", gsmGo);
+			add<Canvas>(tutorialGo);
+			set(set(add<TutorialController>(tutorialGo), "aiDirector", director), "tutorialDialogueBgImage", blank<Sprite>());
+			set(gsm, "tutorialController", tutorialGo.GetComponent<TutorialController>());
+			CompanyManagementController management = child<CompanyManagementController>(gsm, "companyManagerController");
+			set(management, "aiDirector", director);
+			add<MissionSystem>(obj("MissionSystem", management.gameObject));
+			add<ChallengeSystem>(obj("ChallengeSystem", management.gameObject));
+			PlayerController player = child<PlayerController>(gsm, "ingameController");
+			player.aiDirector = director;
+			child<NotepadStateController>(gsm, "notepadState");
+			GameObject feedback = obj("SendFeedback", gsmGo);
+			add<SendFeedback>(feedback);
+			add<MantisConnector>(feedback);
+			add<GARRETRABugConnector>(feedback);
+			set(gsm, "sendFeedbackController", add<SendFeedbackMainState>(feedback));
+			DemoMenuController demo = child<DemoMenuController>(gsm, "demoMenuState");
+			set(set(demo, "aiDirector", director), "inBusEventDirector", inBus);
+			refs(demo, "canvas");
+			GameObject driver = template("Driver");
+			add<CharacterController>(driver);
+			player.driverPrefab = add<Driver>(driver);
+			refs(player.driverPrefab, "meshChild", "headTransform", "rightHandTransform", "_staticFinder");
+			ColliderFinder finder = field<ColliderFinder>(player.driverPrefab, "_staticFinder");
+			add<SphereCollider>(finder.gameObject);
+			finder.registerObjectOnTrigger = add<TriggerDelegate>(finder.gameObject);
+
+			GameObject tabletCanvas = root("TabletCanvas");
+			add<Canvas>(tabletCanvas);
+			GameObject tabletGo = obj("Tablet", tabletCanvas);
+			TabletMenuStateMachine tablet = add<TabletMenuStateMachine>(tabletGo);
+			refs(tablet, "uiContainer", "companyButton", "closeButton");
+			TabletMenuMapState map = state<TabletMenuMapState>(tabletGo, "Map");
+			refs(map, "mapContainer", "lineContainer", "cityMap", "_playerIcon", "_routeStopsContainer");
+			TabletMenuBusCustomizationState custom = state<TabletMenuBusCustomizationState>(tabletGo, "BusCustomization");
+			set(custom, "customizationGaragePrefab", add<CustomizationGarage>(template("CustomizationGarage")));
+		}
+
+		// --- building blocks ---
+		static GameObject root(string name)
+		{
+			GameObject go = obj(name, null, false);
+			s_roots.Add(go);
+			return go;
+		}
+
+		static GameObject obj(string name, GameObject parent, bool active = true)
+		{
+			GameObject go = new GameObject(name, typeof(RectTransform));
+			go.SetActive(active);
+			if (parent != null) go.transform.SetParent(parent.transform, false);
+			return go;
+		}
+
+		/// <summary>A prefab: active itself, kept under an inactive holder, so only its instances wake.</summary>
+		static GameObject template(string name)
+		{
+			if (s_prefabs == null) s_prefabs = obj("(prefabs)", null, false);
+			return obj(name, s_prefabs);
+		}
+
+		/// <summary>A menu state in its StateContainer below the state machine, inactive until the machine enters it.</summary>
+		static T state<T>(GameObject machine, string name) where T : BasicMenuState
+		{
+			GameObject container = obj(name, machine);
+			add<StateContainer>(container);
+			return add<T>(obj(typeof(T).Name, container, false));
+		}
+
+		static T add<T>(GameObject go) where T : Component { return (T)add(go, typeof(T)); }
+		static Component add(GameObject go, Type type)
+		{
+			Component c = go.AddComponent(type);
+			foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>()) serialized(mb, 0);
+			return c;
+		}
+
+		static T blank<T>() where T : Object { return (T)blank(typeof(T)); }
+		static Object blank(Type type)
+		{
+			Object o = (Object)Activator.CreateInstance(type, true);
+			o.name = "(blank " + type.Name + ")";
+			return o;
+		}
+
+		/// <summary>What a scene holds for a reference of this type: a GameObject, a component on its own GameObject, or a blank asset.</summary>
+		static object make(Type type, string name, GameObject parent, bool active)
+		{
+			if (type == typeof(GameObject)) return obj(name, parent, active);
+			if (!typeof(Component).IsAssignableFrom(type)) return blank(type);
+			GameObject go = obj(name, parent, active);
+			return type.IsInstanceOfType(go.transform) ? go.transform : add(go, type);
+		}
+
+		/// <summary>Sets each named serialized reference of c to a new object below c (or below parent).</summary>
+		static void refs(Component c, params string[] names) { refsIn(c.gameObject, c, true, names); }
+		static void refsIn(GameObject parent, Component c, bool active, params string[] names)
+		{
+			foreach (string name in names)
+			{
+				FieldInfo f = fieldOf(c.GetType(), name);
+				f.SetValue(c, make(f.FieldType, name, parent, active));
+			}
+		}
+
+		static T child<T>(Component c, string name, bool active = true)
+		{
+			refsIn(c.gameObject, c, active, name);
+			return field<T>(c, name);
+		}
+
+		/// <summary>Unity's serializer never leaves a serialized string, list, array or serializable class empty.</summary>
+		static void serialized(object o, int depth)
+		{
+			if (depth > 7) return;
+			for (Type t = o.GetType(); t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+				foreach (FieldInfo f in t.GetFields(fields))
+				{
+					if (f.IsInitOnly || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), true))) continue;
+					Type ft = f.FieldType;
+					object v = f.GetValue(o);
+					if (v == null)
+					{
+						if (ft == typeof(string)) v = "";
+						else if (ft.IsArray) v = Array.CreateInstance(ft.GetElementType(), 0);
+						else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) v = Activator.CreateInstance(ft);
+						else if (serializable(ft))
+							v = ft.GetConstructor(fields, null, Type.EmptyTypes, null) != null ? Activator.CreateInstance(ft, true) : System.Runtime.Serialization.FormatterServices.GetUninitializedObject(ft);
+						else continue;
+						f.SetValue(o, v);
+					}
+					if (serializable(ft)) serialized(v, depth + 1);
+				}
+		}
+
+		static bool serializable(Type t)
+		{
+			return t.IsClass && !t.IsAbstract && !t.IsGenericType && t.IsSerializable && t.Assembly != typeof(object).Assembly && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t);
+		}
+
+		static FieldInfo fieldOf(Type type, string name)
+		{
+			for (Type t = type; t != null; t = t.BaseType)
+			{
+				FieldInfo f = t.GetField(name, fields);
+				if (f != null) return f;
+			}
+			throw new MissingFieldException(type.Name, name);
+		}
+
+		static T set<T>(T o, string name, object value)
+		{
+			fieldOf(o.GetType(), name).SetValue(o, value);
+			return o;
+		}
+
+		internal static T field<T>(object o, string name) { return (T)fieldOf(o.GetType(), name).GetValue(o); }
+	}
+}

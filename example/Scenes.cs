@@ -165,7 +165,12 @@ namespace Example
 			child<NotepadStateController>(gsm, "notepadState");
 			GameObject feedback = obj("SendFeedback", gsmGo);
 			add<SendFeedback>(feedback);
-			add<MantisConnector>(feedback);
+			MantisConnector mantis = add<MantisConnector>(feedback);
+			// A setting points the bug tracker at this machine: by default the replacement server of stubs/MantisServer.
+			mantis.mantisurl = Environment.GetEnvironmentVariable("MANTIS_URL") ?? "http://127.0.0.1:8989";
+			mantis.projectName = "Game";
+			mantis.bugCategory = "bug";
+			mantis.feedbackCategory = "feedback";
 			add<GARRETRABugConnector>(feedback);
 			set(gsm, "sendFeedbackController", add<SendFeedbackMainState>(feedback));
 			DemoMenuController demo = child<DemoMenuController>(gsm, "demoMenuState");

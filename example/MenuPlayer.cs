@@ -57,7 +57,7 @@ namespace Example
 		}
 
 		/// <summary>A left click on the button's object, as the event system delivers it.</summary>
-		static void click(UIButton button)
+		public static void click(UIButton button)
 		{
 			if (!button.Element.IsActive() || !button.Element.IsInteractable())
 				Debug.LogWarning("Player: \"" + button.name + "\" cannot be clicked now");

@@ -34,15 +34,8 @@ namespace Example
 		/// <summary>Boots the game on the engine stand-in and steps it.</summary>
 		public static void run(string data, string company, int frames)
 		{
-			Host.reset();
-			// The game keeps CustomSettings, InputSetup and Saves/ one level above Application.dataPath.
-			Host.dataPath = Path.Combine(data, "Game_Data");
-			Host.persistentDataPath = Path.Combine(data, "Persistent");
-			Directory.CreateDirectory(Host.dataPath);
-			Debug.Log("Host: data folder " + data);
-			Host.onLoadLevel = Scenes.load;
 			var player = new MenuPlayer(company);
-			Application.LoadLevel(Scenes.first);
+			boot(data);
 			int n = 0;
 			while (n < frames && !Host.quitRequested)
 			{
@@ -52,6 +45,19 @@ namespace Example
 			}
 			Debug.Log(Host.quitRequested ? "Host: the game quit after " + n + " frames" : "Host: stopped after " + n + " frames");
 			report();
+		}
+
+		/// <summary>Sets the data folder and loads the first scene, as Unity does when the game starts; frames are stepped by the caller.</summary>
+		public static void boot(string data)
+		{
+			Host.reset();
+			// The game keeps CustomSettings, InputSetup and Saves/ one level above Application.dataPath.
+			Host.dataPath = Path.Combine(data, "Game_Data");
+			Host.persistentDataPath = Path.Combine(data, "Persistent");
+			Directory.CreateDirectory(Host.dataPath);
+			Debug.Log("Host: data folder " + data);
+			Host.onLoadLevel = Scenes.load;
+			Application.LoadLevel(Scenes.first);
 		}
 
 		/// <summary>What a player would see at the end: the game's state, the company in play and the saves in the data folder.</summary>

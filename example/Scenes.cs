@@ -12,12 +12,34 @@ using Object = UnityEngine.Object;
 
 namespace Example
 {
-	public static class Scenes
+	public static partial class Scenes
 	{
 		public const string first = "Intro", mainMenu = "MainMenu", loadingScreen = "LoadingScreen", game = "Game";
 		const BindingFlags fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 		static readonly List<GameObject> s_roots = new List<GameObject>();
 		static GameObject s_prefabs;
+		// What each part of a scene builder below hands on to the parts in the other Scenes.*.cs files.
+		static GameObject s_persistent, s_persistentCanvas, s_menuCanvas, s_menuGo, s_session, s_tabletGo;
+		static DialogueManager s_dialogues;
+		static MainMenuStateMachine s_menu;
+		static GameSessionManager s_gsm;
+		static AIDirector s_director;
+		static CompanyManagementController s_management;
+		static PlayerController s_player;
+		static TabletMenuStateMachine s_tablet;
+
+		// The parts the scenes gain per area (Scenes.<Area>.cs); each is called after the objects above are built.
+		static partial void buildFirstParts();
+		static partial void buildMainMenuParts();
+		static partial void buildGameManagement();
+		static partial void buildGameMissions();
+		static partial void buildGameDrive();
+		static partial void buildGameWorld();
+		static partial void buildGameOnline();
+		static partial void buildCityManagement(string name);
+		static partial void buildCityDrive(string name);
+		static partial void buildCityWorld(string name);
+		static partial void buildOther(string name, ref bool built);
 
 		public static void load(string name, bool additive)
 		{
@@ -32,8 +54,14 @@ namespace Example
 				case "LoadingScreenCity": case "LoadingScreenTutorial": buildLoadingScreen(true); break;
 				case game: buildGame(); break;
 				default:
-					if (Config.data.buildSceneNames.Contains(name)) Debug.Log("Host: scene " + name + " holds city art only");
-					else Debug.LogWarning("Host: there is no scene " + name);
+					bool built = false;
+					buildOther(name, ref built);
+					if (built) break;
+					if (!Config.data.buildSceneNames.Contains(name)) { Debug.LogWarning("Host: there is no scene " + name); break; }
+					Debug.Log("Host: scene " + name + " holds city art only");
+					buildCityManagement(name);
+					buildCityDrive(name);
+					buildCityWorld(name);
 					break;
 			}
 			// As a scene load: every object is in place with its references before the first Awake.
@@ -43,7 +71,8 @@ namespace Example
 		// --- the first scene: the persistent managers and the intro ---
 		static void buildFirst()
 		{
-			GameObject persistent = root("PersistentObjects");
+			s_persistent = root("PersistentObjects");
+			GameObject persistent = s_persistent;
 			set(add<PersistentGameObject>(persistent), "_singleInstanceBehavior", true);
 			add<SteamManager>(obj("SteamManager", persistent));
 			add<NetworkManager>(obj("NetworkManager", persistent));
@@ -55,9 +84,11 @@ namespace Example
 			music.musicMixerGroup = blank<UnityEngine.Audio.AudioMixerGroup>();
 			music.musicMixerGroup.audioMixer = blank<UnityEngine.Audio.AudioMixer>();
 			add<NotificationSystem>(obj("NotificationSystem", persistent));
-			GameObject canvas = obj("Canvas", persistent);
+			s_persistentCanvas = obj("Canvas", persistent);
+			GameObject canvas = s_persistentCanvas;
 			add<Canvas>(canvas);
-			DialogueManager dialogues = add<DialogueManager>(obj("DialogueManager", canvas));
+			s_dialogues = add<DialogueManager>(obj("DialogueManager", canvas));
+			DialogueManager dialogues = s_dialogues;
 			refs(dialogues, "_background");
 			dialogues.tutorialBanner = blank<Sprite>();
 			add<Image>(field<GameObject>(dialogues, "_background"));
@@ -78,15 +109,19 @@ namespace Example
 			VideoObject video = add<VideoObject>(obj("IntroVideo", intro));
 			video.movie = blank<MovieTexture>();
 			videos.videoObjects.Add(video);
+			buildFirstParts();
 		}
 
 		// --- the main menu: its state machine with the companies, mods and settings states ---
 		static void buildMainMenu()
 		{
-			GameObject canvas = root("Canvas");
+			s_menuCanvas = root("Canvas");
+			GameObject canvas = s_menuCanvas;
 			add<Canvas>(canvas);
-			GameObject menuGo = obj("MainMenu", canvas);
-			MainMenuStateMachine menu = add<MainMenuStateMachine>(menuGo);
+			s_menuGo = obj("MainMenu", canvas);
+			GameObject menuGo = s_menuGo;
+			s_menu = add<MainMenuStateMachine>(menuGo);
+			MainMenuStateMachine menu = s_menu;
 			set(field<BasicMenuState.Type>(menu, "startState"), "_name", typeof(CompaniesMenuState).FullName);
 			refs(menu, "settingsButton", "settingsCancelButton", "quitButton", "modsButton", "creditsButton", "settingsStateObject");
 
@@ -109,6 +144,7 @@ namespace Example
 			refs(mods, "doneButton", "turnOffButton", "entriesController");
 			TabletMenuSettingsState settings = state<TabletMenuSettingsState>(field<GameObject>(menu, "settingsStateObject"), "Settings");
 			refs(settings, "sessionStateButton", "settingsMenuStateMachine");
+			buildMainMenuParts();
 		}
 
 		// --- the loading screens: the one before the game scene, and the ones that load the rest of the city additively ---
@@ -129,11 +165,13 @@ namespace Example
 			cam.tag = "MainCamera";
 			add<Camera>(cam);
 			add<GARRETRACamera>(cam);
-			GameObject session = root("Session");
+			s_session = root("Session");
+			GameObject session = s_session;
 			add<Company>(obj("Company", session));
 			add<CityLoader>(obj("CityLoader", session));
 			// The AI directors run only while the player drives.
-			AIDirector director = add<AIDirector>(obj("AIDirector", session));
+			s_director = add<AIDirector>(obj("AIDirector", session));
+			AIDirector director = s_director;
 			add<TrafficDirector>(obj("TrafficDirector", director.gameObject)).enabled = false;
 			GameObject passengers = obj("PassengerDirector", director.gameObject);
 			add<PassengerDirector>(passengers).enabled = false;
@@ -151,16 +189,19 @@ namespace Example
 			mods.busPool = obj("BusPool", session).transform;
 
 			GameObject gsmGo = obj("GameSessionManager", session);
-			GameSessionManager gsm = add<GameSessionManager>(gsmGo);
+			s_gsm = add<GameSessionManager>(gsmGo);
+			GameSessionManager gsm = s_gsm;
 			GameObject tutorialGo = obj("TutorialController", gsmGo);
 			add<Canvas>(tutorialGo);
 			set(set(add<TutorialController>(tutorialGo), "aiDirector", director), "tutorialDialogueBgImage", blank<Sprite>());
 			set(gsm, "tutorialController", tutorialGo.GetComponent<TutorialController>());
-			CompanyManagementController management = child<CompanyManagementController>(gsm, "companyManagerController");
+			s_management = child<CompanyManagementController>(gsm, "companyManagerController");
+			CompanyManagementController management = s_management;
 			set(management, "aiDirector", director);
 			add<MissionSystem>(obj("MissionSystem", management.gameObject));
 			add<ChallengeSystem>(obj("ChallengeSystem", management.gameObject));
-			PlayerController player = child<PlayerController>(gsm, "ingameController");
+			s_player = child<PlayerController>(gsm, "ingameController");
+			PlayerController player = s_player;
 			player.aiDirector = director;
 			child<NotepadStateController>(gsm, "notepadState");
 			GameObject feedback = obj("SendFeedback", gsmGo);
@@ -186,13 +227,20 @@ namespace Example
 
 			GameObject tabletCanvas = root("TabletCanvas");
 			add<Canvas>(tabletCanvas);
-			GameObject tabletGo = obj("Tablet", tabletCanvas);
-			TabletMenuStateMachine tablet = add<TabletMenuStateMachine>(tabletGo);
+			s_tabletGo = obj("Tablet", tabletCanvas);
+			GameObject tabletGo = s_tabletGo;
+			s_tablet = add<TabletMenuStateMachine>(tabletGo);
+			TabletMenuStateMachine tablet = s_tablet;
 			refs(tablet, "uiContainer", "companyButton", "closeButton");
 			TabletMenuMapState map = state<TabletMenuMapState>(tabletGo, "Map");
 			refs(map, "mapContainer", "lineContainer", "cityMap", "_playerIcon", "_routeStopsContainer");
 			TabletMenuBusCustomizationState custom = state<TabletMenuBusCustomizationState>(tabletGo, "BusCustomization");
 			set(custom, "customizationGaragePrefab", add<CustomizationGarage>(template("CustomizationGarage")));
+			buildGameManagement();
+			buildGameMissions();
+			buildGameDrive();
+			buildGameWorld();
+			buildGameOnline();
 		}
 
 		// --- building blocks ---
@@ -313,6 +361,6 @@ namespace Example
 			return o;
 		}
 
-		internal static T field<T>(object o, string name) { return (T)fieldOf(o.GetType(), name).GetValue(o); }
+		public static T field<T>(object o, string name) { return (T)fieldOf(o.GetType(), name).GetValue(o); }
 	}
 }

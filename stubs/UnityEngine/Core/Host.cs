@@ -40,6 +40,14 @@ namespace UnityEngine
 		public static void setMouseButton(int button, bool down) { setKey(KeyCode.Mouse0 + button, down); }
 		public static void setAxis(string axis, float value) { Input.s_axes[axis] = value; }
 
+		// --- IMGUI: the OnGUI pass of each frame ---
+		/// <summary>The text of every IMGUI control drawn in the last OnGUI pass, in draw order.</summary>
+		public static IList<string> guiText { get { return GUI.s_drawn.AsReadOnly(); } }
+		/// <summary>Presses the IMGUI button with this text in the next OnGUI pass that draws it.</summary>
+		public static void pressGUI(string text) { GUI.s_press = text; }
+		/// <summary>Types text into the n-th text field or area (0-based, in draw order) of the next OnGUI pass.</summary>
+		public static void typeGUI(int field, string text) { GUI.s_typed[field] = text; }
+
 		// --- frames ---
 		public static void step(int frames = 1)
 		{
@@ -60,6 +68,8 @@ namespace UnityEngine
 				runCoroutines(0);
 				runInvokes();
 				callAll("LateUpdate");
+				GUI.beginPass();
+				callAll("OnGUI");
 				runCoroutines(2);
 				Object.performPendingDestroys();
 				performLoads();
@@ -87,6 +97,9 @@ namespace UnityEngine
 			quitRequested = false;
 			Time.reset();
 			Input.reset();
+			GUI.beginPass();
+			GUI.s_press = null;
+			GUI.s_typed.Clear();
 			Application.s_loadedLevelName = "";
 			PlayerPrefs.reload();
 		}

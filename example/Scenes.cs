@@ -212,7 +212,10 @@ namespace Example
 			mantis.projectName = "Game";
 			mantis.bugCategory = "bug";
 			mantis.feedbackCategory = "feedback";
-			add<GARRETRABugConnector>(feedback);
+			// The developers' bug form (SendFeedbackMainState enables it for their Steam ids) is reached through a setting too.
+			GARRETRABugConnector form = add<GARRETRABugConnector>(feedback);
+			form.url = Environment.GetEnvironmentVariable("BUG_FORM_URL") ?? "http://127.0.0.1:8990/";
+			form.enabled = false;
 			set(gsm, "sendFeedbackController", add<SendFeedbackMainState>(feedback));
 			DemoMenuController demo = child<DemoMenuController>(gsm, "demoMenuState");
 			set(set(demo, "aiDirector", director), "inBusEventDirector", inBus);

@@ -12,7 +12,7 @@ using System.Xml.Linq;
 public class MantisServer
 {
 	public class Attachment { public int id; public string name, fileType; public byte[] content; }
-	public class Issue { public int id, project; public string category, summary, description; public List<Attachment> attachments = new List<Attachment>(); }
+	public class Issue { public int id, project; public string category, summary, description, additional_information; public List<Attachment> attachments = new List<Attachment>(); }
 	class Project { public int id; public string name; public string[] categories; }
 
 	static readonly XNamespace soap = "http://schemas.xmlsoap.org/soap/envelope/", enc = "http://schemas.xmlsoap.org/soap/encoding/",
@@ -98,7 +98,7 @@ public class MantisServer
 			Func<string, XElement> issue = name => part(data, name);
 			XElement projectRef = issue("project"), projectId = part(projectRef, "id");
 			Project project = projectId != null && (int)projectId != 0 ? findProject((int)projectId) : findProject((string)part(projectRef, "name"));
-			Issue added = new Issue { id = issues.Count + 1, project = project.id, category = (string)issue("category"), summary = (string)issue("summary"), description = (string)issue("description") };
+			Issue added = new Issue { id = issues.Count + 1, project = project.id, category = (string)issue("category"), summary = (string)issue("summary"), description = (string)issue("description"), additional_information = (string)issue("additional_information") };
 			issues.Add(added);
 			Console.WriteLine("New issue #" + added.id + " in " + project.name + " [" + added.category + "]: " + added.summary);
 			return value("xsd:integer", added.id);

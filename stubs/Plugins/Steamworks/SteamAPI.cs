@@ -88,7 +88,7 @@ namespace Steamworks {
 	public static class SteamUser {
 		public static CSteamID GetSteamID() {
 			ulong id;
-			return new CSteamID(ulong.TryParse(Environment.GetEnvironmentVariable("STEAM_USER_ID"), out id) ? id : 76561190000000001UL);
+			return new CSteamID(ulong.TryParse(Environment.GetEnvironmentVariable("STEAM_USER_ID"), out id) ? id : 76561190000000100UL);
 		}
 	}
 

@@ -36,17 +36,17 @@ public class FeedbackJobTests
 		return string.Join("\n", Host.guiText);
 	}
 
+	/// <summary>Starts the game with these settings (the tracker at a free port, nothing listening yet); they are put back afterwards.</summary>
 	static void run(string steamId, string formUrl, Action test)
 	{
-		int port = freePort();
-		Environment.SetEnvironmentVariable("STEAM_USER_ID", steamId);
-		Environment.SetEnvironmentVariable("BUG_FORM_URL", formUrl);
-		Environment.SetEnvironmentVariable("MANTIS_URL", "http://127.0.0.1:" + port);
+		string[] names = { "STEAM_USER_ID", "BUG_FORM_URL", "MANTIS_URL" }, values = { steamId, formUrl, "http://127.0.0.1:" + freePort() };
+		string[] before = names.Select(Environment.GetEnvironmentVariable).ToArray();
+		for (int i = 0; i < names.Length; i++) Environment.SetEnvironmentVariable(names[i], values[i]);
 		try {
 			Play.start(Play.newData(), "Feedback Busses");
 			test();
 		} finally {
-			foreach (string name in new[] { "STEAM_USER_ID", "BUG_FORM_URL", "MANTIS_URL" }) Environment.SetEnvironmentVariable(name, null);
+			for (int i = 0; i < names.Length; i++) Environment.SetEnvironmentVariable(names[i], before[i]);
 			Directory.Delete(Play.data, true);
 		}
 	}

@@ -98,7 +98,8 @@ public static class Play
 	/// <summary>What a new process has: the game's static fields at their initial values (its types' initializers run again).</summary>
 	static void freshStatics()
 	{
-		foreach (Type t in typeof(Company).Assembly.GetTypes())
+		// Types without an initializer first: another type's initializer may set their statics (BUSLocaKeys sets GARRETRALocaKey's).
+		foreach (Type t in typeof(Company).Assembly.GetTypes().OrderBy(t => t.TypeInitializer != null))
 		{
 			if (t.ContainsGenericParameters) continue;
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))

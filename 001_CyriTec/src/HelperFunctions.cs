@@ -340,9 +340,11 @@ public static class HelperFunctions
 		}
 	}
 
-	/// The file's text, or an empty string if it does not exist.
+	/// The file's text, or an empty string if it does not exist. A relative path starts in the game's folder (the one above
+	/// Application.dataPath, where the player's settings, saves and mods are kept too).
 	public static string readFile(string path)
 	{
+		path = Path.Combine(Application.dataPath + "/..", path);
 		return File.Exists(path) ? File.ReadAllText(path) : string.Empty;
 	}
 

@@ -62,4 +62,63 @@ public class MenuJobTests
 		Play.answer("dlg_quitGame_title", "buttonOkYes");
 		Assert.True(Host.quitRequested);
 	});
+
+	[Fact]
+	public void creditsShowTheFileAndGoBackToTheMenu() => run(() =>
+	{
+		Play.start();
+		Play.click(menuRef<UIButton>("creditsButton"));
+		Play.until(() => Object.FindObjectOfType<CreditsBehavior>() != null && Object.FindObjectOfType<CreditsBehavior>().creditsText.text != "", "the credits");
+		Assert.Equal("<Not Found>", Object.FindObjectOfType<CreditsBehavior>().creditsText.text);
+		Play.click(Object.FindObjectOfType<CreditsBehavior>().backButton);
+		Play.until(() => Object.FindObjectOfType<MainMenuStateMachine>() != null, "the main menu");
+		File.WriteAllText(Path.Combine(Play.data, "credits.txt"), "Made by everyone");
+		Play.click(menuRef<UIButton>("creditsButton"));
+		Play.until(() => Object.FindObjectOfType<CreditsBehavior>() != null && Object.FindObjectOfType<CreditsBehavior>().creditsText.text == "Made by everyone", "the credits text");
+		Play.press(KeyCode.Escape);
+		Assert.Equal(Scenes.credits, Application.loadedLevelName);
+		Play.wait(20);
+		Play.press(KeyCode.Space);
+		Assert.Equal(Scenes.mainMenu, Application.loadedLevelName);
+	});
+
+	[Fact]
+	public void changelogOpensOnceForANewVersion() => run(() =>
+	{
+		Play.start();
+		Play.until(() => Host.guiText.Contains("Changelog v" + BuildInfo.version), "the changelog window");
+		Assert.Contains("<Not Found>", Host.guiText);
+		Assert.Equal(BuildInfo.version, PlayerPrefs.GetString("lastVersionLaunched"));
+		Host.pressGUI("Close");
+		Play.until(() => Host.guiText.Contains("Changelog"), "the changelog button");
+		File.WriteAllText(Path.Combine(Play.data, "changelog.txt"), "v1.0: buses");
+		Play.start();
+		Play.wait(1);
+		Assert.DoesNotContain("Changelog v" + BuildInfo.version, Host.guiText);
+		Host.pressGUI("Changelog");
+		Play.until(() => Host.guiText.Contains("v1.0: buses"), "the changelog text");
+	});
+
+	[Fact]
+	public void languageFollowsSteam() => run(() =>
+	{
+		string steam = Environment.GetEnvironmentVariable("STEAM_LANGUAGE");
+		try
+		{
+			Environment.SetEnvironmentVariable("STEAM_LANGUAGE", "german");
+			Play.start();
+			Assert.NotNull(Object.FindObjectOfType<SteamLanguageEnforcer>());
+			Play.until(() => Language.CurrentLanguage() == LanguageCode.DE, "German");
+			Assert.Equal("de-DE", Registry.currLanguageCultureInfo.Name);
+			Environment.SetEnvironmentVariable("STEAM_LANGUAGE", "klingon");
+			Play.start();
+			Play.until(() => Language.CurrentLanguage() == LanguageCode.EN, "English");
+			Assert.Equal("en-US", Registry.currLanguageCultureInfo.Name);
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("STEAM_LANGUAGE", steam);
+			Language.SwitchLanguage(LanguageCode.EN);
+		}
+	});
 }

@@ -121,4 +121,54 @@ public class MenuJobTests
 			Language.SwitchLanguage(LanguageCode.EN);
 		}
 	});
+
+	static string modIni(string pack, string mod, string type, string settings)
+	{
+		string dir = Path.Combine(Play.data, "Modding", pack, mod, "Data");
+		Directory.CreateDirectory(dir);
+		File.WriteAllText(Path.Combine(dir, type + ".ini"), "[General]\nName=" + mod + "\nActive=0\nBaseFolder=Files\n" + settings);
+		return Path.Combine(dir, type + ".ini");
+	}
+
+	static bool active(string ini)
+	{
+		var parser = new INIParser();
+		parser.Open(ini);
+		return parser.ReadValue("General", "Active", false);
+	}
+
+	/// <summary>The mod pack rows in list order, by the name they show.</summary>
+	static ModPackEntry[] packRows()
+	{
+		ModPackEntriesController list = Object.FindObjectOfType<ModPackEntriesController>();
+		return Enumerable.Range(0, list.transform.childCount).Select(i => list.transform.GetChild(i)).SelectMany(t => t.GetComponentsInChildren<ModPackEntry>()).ToArray();
+	}
+
+	static string rowName(ModPackEntry row) { return Path.GetFileName(Scenes.field<Text>(row, "modPackNameText").text); }
+
+	[Fact]
+	public void modsMenuTogglesReordersAndTurnsAllOff() => run(() =>
+	{
+		string traffic = modIni("PackA", "Rush", "Traffic", ""), music = modIni("PackB", "Tunes", "Music", "");
+		Directory.CreateDirectory(Path.Combine(Play.data, "Modding", "Broken", "One"));
+		Directory.CreateDirectory(Path.Combine(Play.data, "Modding", "Broken", "Two"));
+		Play.start();
+		Play.click(menuRef<UIButton>("modsButton"));
+		Play.until(() => packRows().Length == 2, "the mod packs");
+		Assert.Contains("Error: Only single folders are allowed for mod staging directories", Play.log);
+		Play.click(Scenes.field<UIToggle>(Object.FindObjectsOfType<ModEntry>().First(m => Scenes.field<Text>(m, "modNameText").text == "Rush"), "entryToggle"));
+		Assert.True(active(traffic));
+		string last = rowName(packRows()[1]);
+		Play.click(Scenes.field<UIButton>(packRows()[1], "prioUpButton"));
+		Assert.Equal(last, rowName(packRows()[0]));
+		ModMenuState menu = Object.FindObjectOfType<ModMenuState>();
+		Play.click(Scenes.field<UIButton>(menu, "turnOffButton"));
+		Assert.False(active(traffic) || active(music));
+		Play.click(Scenes.field<UIButton>(menu, "doneButton"));
+		Assert.IsType<CompaniesMenuState>(Object.FindObjectOfType<MainMenuStateMachine>().getCurrentState());
+		Play.start();
+		Play.click(menuRef<UIButton>("modsButton"));
+		Play.until(() => packRows().Length == 2, "the mod packs again");
+		Assert.Equal(last, rowName(packRows()[0]));
+	});
 }

@@ -32,10 +32,11 @@ public static class Play
 	/// company name, the menu player loads it (or creates it) and the game is stepped until the company is loaded.</summary>
 	public static void start(string dataFolder = null, string company = null)
 	{
-		freshStatics();
 		log.Clear();
 		data = dataFolder ?? data ?? newData();
 		Program.boot(data);
+		// After boot has set the data path, which the game's static initializers read (CustomSettings' file).
+		freshStatics();
 		var menu = new MenuPlayer(company);
 		until(() => { menu.act(); return Object.FindObjectOfType<NewCompanyEntry>() != null; }, "the main menu's cards");
 		if (company == null) return;
@@ -106,5 +107,20 @@ public static class Play
 				if (!f.IsLiteral) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
 			if (t.TypeInitializer != null) t.TypeInitializer.Invoke(null, null);
 		}
+	}
+
+	/// <summary>A left click on the toggle as the event system delivers it, then one frame.</summary>
+	public static void click(UIToggle toggle)
+	{
+		foreach (UnityEngine.EventSystems.IPointerClickHandler handler in toggle.GetComponents<UnityEngine.EventSystems.IPointerClickHandler>())
+			handler.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { button = UnityEngine.EventSystems.PointerEventData.InputButton.Left });
+		Host.step();
+	}
+
+	/// <summary>The slider dragged to the value (its drag sets the value), then one frame.</summary>
+	public static void slide(UISlider slider, float value)
+	{
+		slider.Element.value = value;
+		Host.step();
 	}
 }

@@ -38,8 +38,8 @@ public class ModManager : GARRETRAFriendSingleton<ModManager>
 		public bool active;
 
 		/// <summary>
-		/// Key into CustomSettings.data.modPriorities. createEntry sets it to the mod's folder
-		/// path.
+		/// Key into CustomSettings.data.modPriorities, as the Mods menu keys it: the mod's folder
+		/// path, or the published file id of a workshop item.
 		/// </summary>
 		public string priorityId;
 	}
@@ -238,7 +238,7 @@ public class ModManager : GARRETRAFriendSingleton<ModManager>
 							}
 							// The workshop id reaches bus and decal mods, so their ids differ from
 							// local ones.
-							modEntries[item2].Add(createEntry(item2, text3, text3 + "/Data", publishedFileId_t.m_PublishedFileId));
+							modEntries[item2].Add(createEntry(item2, publishedFileId_t.m_PublishedFileId.ToString(), text3 + "/Data", publishedFileId_t.m_PublishedFileId));
 						}
 					}
 				}

@@ -198,7 +198,7 @@ public class ModPackEntriesController : GARRETRAMonoBehaviour
             string pDir = Directory.GetDirectories(dir)[0];
             foreach(string s in Enum.GetNames(typeof(ModManager.ModType)))
             {
-                string path = pDir + "/" + s + ".ini";
+                string path = pDir + "/Data/" + s + ".ini";
                 if (!File.Exists(path))
                     continue;
                 parser.Open(path);
@@ -221,7 +221,7 @@ public class ModPackEntriesController : GARRETRAMonoBehaviour
                 string modDir = Directory.GetDirectories(pchFolder)[0];
                 foreach (string s in Enum.GetNames(typeof(ModManager.ModType)))
                 {
-                    string path = modDir + "/" + s + ".ini";
+                    string path = modDir + "/Data/" + s + ".ini";
                     if (!File.Exists(path))
                         continue;
                     parser.Open(path);

@@ -7,7 +7,7 @@ using System.Collections.Generic;
 
 /// <summary>
 /// Row for one mod pack: its name, priority buttons, and one ModEntry for each mod-type ini found
-/// in the pack root.
+/// in the pack root's Data folder.
 /// </summary>
 public class ModPackEntry : GARRETRAMonoBehaviour
 {
@@ -64,13 +64,13 @@ public class ModPackEntry : GARRETRAMonoBehaviour
         modPackNameText.text = tempSplit[tempSplit.Length - 1];
         List<Pair<string, string>> entries = new List<Pair<string, string>>();
         string fileName;
-        string path = modRootFolder;
+        string path = modRootFolder + "/Data";
         INIParserBUS tempParser = new INIParserBUS();
         foreach (ModManager.ModType type in Enum.GetValues(typeof(ModManager.ModType)))
         {
             fileName = Enum.GetName(typeof(ModManager.ModType), type);
-            // Each ModType name maps to "<name>.ini" in the pack root. Types without a file are
-            // skipped.
+            // Each ModType name maps to "Data/<name>.ini" in the pack root, as ModManager loads it.
+            // Types without a file are skipped.
             string tempPath = path + "/" + fileName + ".ini";
             if (!File.Exists(tempPath))
                 continue;

@@ -122,11 +122,11 @@ public class MenuJobTests
 		}
 	});
 
-	static string modIni(string pack, string mod, string type, string settings)
+	static string modIni(string pack, string mod, string type, bool on, string settings = "")
 	{
 		string dir = Path.Combine(Play.data, "Modding", pack, mod, "Data");
 		Directory.CreateDirectory(dir);
-		File.WriteAllText(Path.Combine(dir, type + ".ini"), "[General]\nName=" + mod + "\nActive=0\nBaseFolder=Files\n" + settings);
+		File.WriteAllText(Path.Combine(dir, type + ".ini"), "[General]\nName=" + mod + "\nActive=" + (on ? 1 : 0) + "\nBaseFolder=Files\n" + settings);
 		return Path.Combine(dir, type + ".ini");
 	}
 
@@ -149,7 +149,7 @@ public class MenuJobTests
 	[Fact]
 	public void modsMenuTogglesReordersAndTurnsAllOff() => run(() =>
 	{
-		string traffic = modIni("PackA", "Rush", "Traffic", ""), music = modIni("PackB", "Tunes", "Music", "");
+		string traffic = modIni("PackA", "Rush", "Traffic", false), music = modIni("PackB", "Tunes", "Music", false);
 		Directory.CreateDirectory(Path.Combine(Play.data, "Modding", "Broken", "One"));
 		Directory.CreateDirectory(Path.Combine(Play.data, "Modding", "Broken", "Two"));
 		Play.start();
@@ -170,5 +170,26 @@ public class MenuJobTests
 		Play.click(menuRef<UIButton>("modsButton"));
 		Play.until(() => packRows().Length == 2, "the mod packs again");
 		Assert.Equal(last, rowName(packRows()[0]));
+	});
+
+	[Fact]
+	public void activeModsApplyWhenTheGameStarts() => run(() =>
+	{
+		modIni("Pack", "Mod", "Traffic", true, "[Traffic Settings]\nMaxVehicleCount=7\nVehicleSpawnInterval=2.5\nStartVehicleCount=3\n[Passenger Settings]\nMaxPassengerCount=11\nPassengerSpawnInterval=4\n");
+		modIni("Pack", "Mod", "Bus", true, "[Settings]\nBusses=Red\n[Red]\nBase=0\nModel=red.dae\nName=Red Bus\n");
+		modIni("Pack", "Mod", "Music", true);
+		modIni("Pack", "Mod", "Decals", false);
+		string files = Path.Combine(Play.data, "Modding", "Pack", "Mod", "Data", "Files");
+		Directory.CreateDirectory(files);
+		File.WriteAllText(Path.Combine(files, "red.dae"), "<COLLADA/>");
+		File.WriteAllBytes(Path.Combine(files, "song.ogg"), new byte[16]);
+		Play.start(Play.data, "Modded");
+		ModManager mods = Object.FindObjectOfType<ModManager>();
+		AIDirector director = Object.FindObjectOfType<AIDirector>();
+		Assert.Equal(new[] { "7", "2.5", "3", "11", "4" }, new object[] { director.getTrafficDirector().maxTotalVehicleCount, director.getTrafficDirector().spawnInterval,
+			director.getTrafficDirector().initialSpawnCount, director.getPassengerDirector().maxPassengerCount, director.getPassengerDirector().spawnInterval }.Select(v => Convert.ToString(v, System.Globalization.CultureInfo.InvariantCulture)));
+		Assert.Equal("Red Bus", Config.data.getBusDB()["0_0_0"].modelName);
+		Assert.Single(mods.ModPlaylist);
+		Assert.Equal(new[] { ModManager.ModType.Music, ModManager.ModType.Bus, ModManager.ModType.Traffic }, mods.getActiveMods().Select(m => m.type).ToArray());
 	});
 }

@@ -186,7 +186,7 @@ namespace Example
 			set(talks, "audioPrefab", voice);
 			ModManager mods = add<ModManager>(obj("ModManager", session));
 			set(mods, "aiDirector", director);
-			mods.busPool = obj("BusPool", session).transform;
+			mods.busPool = obj("BusPool", session, false).transform;
 
 			GameObject gsmGo = obj("GameSessionManager", session);
 			s_gsm = add<GameSessionManager>(gsmGo);

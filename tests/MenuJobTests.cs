@@ -192,4 +192,115 @@ public class MenuJobTests
 		Assert.Single(mods.ModPlaylist);
 		Assert.Equal(new[] { ModManager.ModType.Music, ModManager.ModType.Bus, ModManager.ModType.Traffic }, mods.getActiveMods().Select(m => m.type).ToArray());
 	});
+
+	/// <summary>Opens the main menu's settings panel on the page of type T (its tab button) and returns the page.</summary>
+	static T settingsPage<T>() where T : BasicMenuState
+	{
+		if (!menuRef<GameObject>("settingsStateObject").activeSelf) Play.click(menuRef<UIButton>("settingsButton"));
+		Play.click(Object.FindObjectsOfType<StateButton>().First(b => Scenes.field<BasicMenuState.Type>(b, "switchToState").Value == typeof(T)));
+		return Object.FindObjectOfType<T>();
+	}
+
+	static void closeSettings()
+	{
+		Play.click(menuRef<UIButton>("settingsCancelButton"));
+		Assert.False(menuRef<GameObject>("settingsStateObject").activeSelf);
+	}
+
+	/// <summary>Opens the dropdown and picks its element with this text.</summary>
+	static void pick(Component dropdown, string text)
+	{
+		Play.click(dropdown);
+		Play.click(Scenes.field<RectTransform>(dropdown, "elementContainer").GetComponentsInChildren<UIBasicDropdownElement>().First(e => e.getElementString() == text));
+	}
+
+	[Fact]
+	public void gameSettingsAreSavedAndReadBack() => run(() =>
+	{
+		Play.start();
+		Play.click(menuRef<UIButton>("settingsButton"));
+		SettingsMenuGameState game = Object.FindObjectOfType<SettingsMenuGameState>();
+		Play.click(Scenes.field<UIToggle>(game, "subtitlesToggle"));
+		Play.slide(Scenes.field<UISlider>(game, "firstPersonFovSlider"), 120);
+		closeSettings();
+		Play.start();
+		Assert.False(CustomSettings.data.showSubtitles);
+		Assert.Equal(90, CustomSettings.data.firstPersonFoV);
+		Assert.False(Scenes.field<UIToggle>(settingsPage<SettingsMenuGameState>(), "subtitlesToggle").Element.isOn);
+	});
+
+	[Fact]
+	public void graphicsSettingsAreAppliedSavedAndReadBack() => run(() =>
+	{
+		try
+		{
+			Play.start();
+			SettingsMenuGraphicsState graphics = settingsPage<SettingsMenuGraphicsState>();
+			pick(Scenes.field<UIResolutionDropdown>(graphics, "resolutionDropdown"), "1920x1080");
+			pick(Scenes.field<UIResolutionDropdown>(graphics, "resolutionDropdown"), "1280x720");
+			pick(Scenes.field<UILocalizedDropdown>(graphics, "qualitySettingsDropdown"), "ui_settings_quality_low");
+			Assert.Equal(new[] { 1280, 720, 1 }, new[] { Screen.width, Screen.height, QualitySettings.GetQualityLevel() });
+			Assert.Equal(180, CustomSettings.data.viewDistance);
+			Play.slide(Scenes.field<UISlider>(graphics, "viewDistanceSlider"), 250);
+			closeSettings();
+			Play.start();
+			Assert.Equal(250, CustomSettings.data.viewDistance);
+			Assert.False(CustomSettings.data.usePSESSAO);
+			Assert.Equal(250, Scenes.field<UISlider>(settingsPage<SettingsMenuGraphicsState>(), "viewDistanceSlider").Element.value);
+		}
+		finally
+		{
+			Screen.SetResolution(1920, 1080, true);
+			QualitySettings.SetQualityLevel(5);
+		}
+	});
+
+	[Fact]
+	public void audioSettingsAreAppliedSavedAndReadBack() => run(() =>
+	{
+		Play.start();
+		SettingsMenuAudioState audio = settingsPage<SettingsMenuAudioState>();
+		string[] sliders = { "masterVolume", "musicVolume", "sfxVolume", "speechVolume", "ambientVolume" };
+		for (int i = 0; i < sliders.Length; i++)
+			Play.slide(Scenes.field<UISlider>(audio, sliders[i]), 10 * (i + 1));
+		Assert.Equal(0.2f, MusicManager.musicVolume, 3);
+		Play.start();
+		var s = CustomSettings.data;
+		Assert.Equal(new[] { 0.1f, 0.2f, 0.3f, 0.4f, 0.5f }, new[] { s.audioGlobalVolume, s.audioMusicVolume, s.audioFXVolume, s.audioSpeechVolume, s.audioAmbientVolume });
+		Assert.Equal(0.2f, MusicManager.musicVolume, 3);
+	});
+
+	static ControlSettingsEntry controlRow(string action)
+	{
+		return Object.FindObjectsOfType<ControlSettingsEntry>().First(e => Scenes.field<string>(e, "controlName") == action);
+	}
+
+	static string hornKey() { return Scenes.field<Text>(controlRow(InputSetup.soundHorn), "primaryKeyText").text; }
+
+	[Fact]
+	public void controlsAreReboundInvertedResetSavedAndReadBack() => run(() =>
+	{
+		Play.start();
+		settingsPage<SettingsMenuControlsState>();
+		Assert.Equal("H", hornKey());
+		Play.click(Scenes.field<UIButton>(controlRow(InputSetup.soundHorn), "primaryKeyButton"));
+		Play.press(KeyCode.M);
+		Play.answer("ui_settings_dialog_conflictKeyBinding_Title", "buttonNo");
+		Assert.Equal("H", hornKey());
+		Play.click(Scenes.field<UIButton>(controlRow(InputSetup.soundHorn), "primaryKeyButton"));
+		Play.press(KeyCode.K);
+		Assert.Equal("K", hornKey());
+		Play.click(Scenes.field<UIToggle>(Object.FindObjectOfType<ControlSettingsAxisInvert>(), "axisInvertToggle"));
+		closeSettings();
+		Play.start();
+		Assert.Equal("K", InputSetup.getAssignedButton(InputSetup.soundHorn));
+		SettingsMenuControlsState controls = settingsPage<SettingsMenuControlsState>();
+		Assert.True(Scenes.field<UIToggle>(Object.FindObjectOfType<ControlSettingsAxisInvert>(), "axisInvertToggle").Element.isOn);
+		Play.click(Scenes.field<UIButton>(controls, "resetButton"));
+		Play.answer("ui_settings_dialog_resetKeyBinding_Title", "buttonOkYes");
+		Assert.Equal("H", hornKey());
+		closeSettings();
+		Play.start();
+		Assert.Equal("H", InputSetup.getAssignedButton(InputSetup.soundHorn));
+	});
 }

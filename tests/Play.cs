@@ -109,10 +109,10 @@ public static class Play
 		}
 	}
 
-	/// <summary>A left click on the toggle as the event system delivers it, then one frame.</summary>
-	public static void click(UIToggle toggle)
+	/// <summary>A left click on a toggle, dropdown or other UI element as the event system delivers it, then one frame.</summary>
+	public static void click(Component element)
 	{
-		foreach (UnityEngine.EventSystems.IPointerClickHandler handler in toggle.GetComponents<UnityEngine.EventSystems.IPointerClickHandler>())
+		foreach (UnityEngine.EventSystems.IPointerClickHandler handler in element.GetComponents<UnityEngine.EventSystems.IPointerClickHandler>())
 			handler.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { button = UnityEngine.EventSystems.PointerEventData.InputButton.Left });
 		Host.step();
 	}

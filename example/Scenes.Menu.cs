@@ -18,17 +18,22 @@ namespace Example
 			UnityEngine.Audio.AudioMixerGroup fx = blank<UnityEngine.Audio.AudioMixerGroup>();
 			fx.audioMixer = blank<UnityEngine.Audio.AudioMixer>();
 			set(applier, "fxMixerGroup", fx);
-			// ConfigData's stock bus, which bus mods build on: a prefab (kept for the whole run) with its body under "geo".
 			ConfigData.BusModel stock = Config.data.getBusDB()["GARRETRADefaultBus_0"];
-			if (stock.prefab) return;
-			stock.prefab = obj("GARRETRADefaultBus_0", obj("(prefabs)", s_persistent, false));
-			add<Rigidbody>(stock.prefab);
-			EVP.VehicleController car = add<EVP.VehicleController>(stock.prefab);
+			if (!stock.prefab) stock.prefab = stockBus();
+		}
+
+		/// <summary>ConfigData's stock bus, which bus mods build on: a prefab (kept for the whole run) with its body under "geo".</summary>
+		static GameObject stockBus()
+		{
+			GameObject bus = obj("GARRETRADefaultBus_0", obj("(prefabs)", s_persistent, false));
+			add<Rigidbody>(bus);
+			EVP.VehicleController car = add<EVP.VehicleController>(bus);
 			car.wheels = new EVP.Wheel[4];
 			for (int i = 0; i < car.wheels.Length; i++)
-				car.wheels[i] = new EVP.Wheel { wheelCollider = add<WheelCollider>(obj("Wheel" + i, stock.prefab)) };
-			add<Bus>(stock.prefab);
-			obj("geo", stock.prefab);
+				car.wheels[i] = new EVP.Wheel { wheelCollider = add<WheelCollider>(obj("Wheel" + i, bus)) };
+			add<Bus>(bus);
+			obj("geo", bus);
+			return bus;
 		}
 
 		static partial void buildMainMenuParts()

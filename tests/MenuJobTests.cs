@@ -137,13 +137,14 @@ public class MenuJobTests
 		return parser.ReadValue("General", "Active", false);
 	}
 
-	/// <summary>The mod pack rows in list order, by the name they show.</summary>
+	/// <summary>The mod pack rows in list order.</summary>
 	static ModPackEntry[] packRows()
 	{
 		ModPackEntriesController list = Object.FindObjectOfType<ModPackEntriesController>();
 		return Enumerable.Range(0, list.transform.childCount).Select(i => list.transform.GetChild(i)).SelectMany(t => t.GetComponentsInChildren<ModPackEntry>()).ToArray();
 	}
 
+	// A row shows the mod folder's path after its last backslash: here, where paths use '/', the whole path.
 	static string rowName(ModPackEntry row) { return Path.GetFileName(Scenes.field<Text>(row, "modPackNameText").text); }
 
 	[Fact]

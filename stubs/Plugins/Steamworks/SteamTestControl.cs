@@ -1,5 +1,5 @@
 // Stand-in for Steamworks.NET, test-only control (not Steam API): only tests call it, to own an
-// app or DLC for the local user and to clear the in-memory Steam state between tests.
+// app or DLC for the local user, to read the achievements stored by StoreStats and to clear the in-memory Steam state between tests.
 namespace Steamworks {
 	public static class SteamTestControl {
 		public static void setOwned(uint appId, bool owned) {
@@ -9,6 +9,10 @@ namespace Steamworks {
 			else {
 				SteamApps.owned.Remove(appId);
 			}
+		}
+
+		public static bool isStored(string achievement) {
+			return SteamUserStats.stored.Contains(achievement);
 		}
 
 		public static void reset() {

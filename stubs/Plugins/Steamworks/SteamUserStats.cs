@@ -1,5 +1,6 @@
 // Stand-in for Steamworks.NET (Steam store and sign-in service): stats, achievements and
-// leaderboards of the local user, kept in process memory; results come through SteamAPI.RunCallbacks.
+// leaderboards of the local user, kept in process memory (achievements set, and those stored by StoreStats);
+// results come through SteamAPI.RunCallbacks.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -17,6 +18,7 @@ namespace Steamworks {
 		static readonly List<LeaderboardEntry_t[]> _downloads = new List<LeaderboardEntry_t[]>();
 		static readonly Dictionary<string, object> _stats = new Dictionary<string, object>();
 		static readonly HashSet<string> _achievements = new HashSet<string>();
+		internal static readonly HashSet<string> stored = new HashSet<string>();
 
 		public static bool SetStat(string name, int data) { _stats[name] = data; return true; }
 		public static bool SetStat(string name, float data) { _stats[name] = data; return true; }
@@ -35,7 +37,11 @@ namespace Steamworks {
 			return true;
 		}
 
-		public static bool StoreStats() { return true; }
+		public static bool StoreStats() {
+			stored.Clear();
+			stored.UnionWith(_achievements);
+			return true;
+		}
 
 		public static SteamAPICall_t FindLeaderboard(string name) {
 			int index = _boards.FindIndex(b => b.name == name);
@@ -113,6 +119,7 @@ namespace Steamworks {
 			_downloads.Clear();
 			_stats.Clear();
 			_achievements.Clear();
+			stored.Clear();
 		}
 	}
 }

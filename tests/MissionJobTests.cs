@@ -1,0 +1,239 @@
+using System;
+using System.IO;
+using System.Linq;
+using CyriTec;
+using Steamworks;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+// Missions, challenges and achievements from the start (issue 12). A drive itself is issue 13's: where a goal or a challenge
+// needs a finished drive, finishDrive hands management what a finished drive leaves behind (the session's completed route and
+// the drive's tick data) and runs the company tick that CompanyManagementController.executeCompanyTick runs on the way back
+// (Company.tick: the route's driven record and best reputation, the tick count).
+[Collection("Host")]
+public class MissionJobTests
+{
+	static Company company { get { return Object.FindObjectOfType<Company>(); } }
+	static Company.CompanyData data { get { return company.getCompanyData(); } }
+	static Company.CompanyData saved { get { return BUSSaveGamesManager.loadSaveGame(data.name).companyData; } }
+	static CompanyManagementController management { get { return Object.FindObjectOfType<GameSessionManager>().getCompanyManagementController(); } }
+
+	static void inManagement(string name, Action body)
+	{
+		string folder = Play.newData();
+		try
+		{
+			// The last test's objects go first, as at the end of a process, before the new one's statics are fresh.
+			UnityEngine.Host.reset();
+			Play.start(folder, name);
+			Play.answer("dlg_tutorial", "buttonNo");
+			Play.until(() => Play.state<CompanyManagementController>() != null && TabletMenuStateMachine.inst.getCurrentState() is TabletMenuRouteState, "management");
+			body();
+			// Until the city holds its bus stops (issue 13), the drive's runtime route logs that it found none.
+			Assert.Equal("", string.Join("\n", Play.errors().Split('\n').Where(l => l != "Error: A route with zero stops cannot exist!")));
+		}
+		finally
+		{
+			// Play.start's fresh statics can reset GARRETRALocaKey's key getter after BUSLocaKeys set it: set it again for later tests.
+			typeof(BUSLocaKeys).TypeInitializer.Invoke(null, null);
+			if (Directory.Exists(folder)) Directory.Delete(folder, true);
+		}
+	}
+
+	/// <summary>A finished drive of the route that reached rep of 10 possible reputation, as management's entry ticks it.</summary>
+	static void finishDrive(Company.CompanyData.RouteInfo route, int rep)
+	{
+		Registry.Session.activeRouteID = route.ID;
+		Registry.Session.activeRoute = new BusRouteRuntime(route.ID, route.route, false);
+		company.startNewTick(route.ID, "Player");
+		company.addTickReputation(rep, 10, Company.TickData.Event.PerfectBusStop);
+		Registry.Session.routeCompleted = true;
+		company.tick();
+		Registry.Session.routeCompleted = false;
+	}
+
+	static string[] goalLines()
+	{
+		return Object.FindObjectsOfType<UIMissionGoal>().Select(g => g.text.text + (g.toggle.isOn ? " done" : "")).OrderBy(s => s).ToArray();
+	}
+
+	[Fact]
+	public void missionGoalsAreMetTheRewardGivenOnceAndTheNextMissionSaved()
+	{
+		inManagement("Mission Busses", () =>
+		{
+			// The first poll starts mission 02 with its predefined route; no goal is met yet.
+			Play.until(() => saved.savedMission != null && saved.busRoutes.Count == 1, "mission 02 saved");
+			Assert.Equal(BUSLocaKeys.mission_02_Title, saved.savedMission.mission);
+			Assert.Empty(saved.savedMission.state.doneGoals);
+			Assert.Equal(new[] { "mission_02_GoalA", "mission_02_GoalB", "mission_02_GoalC", "mission_02_GoalD" }, goalLines());
+
+			finishDrive(data.busRoutes[0], 10);
+			Play.until(() => saved.savedMission.state.doneGoals.Count == 1, "goal A saved");
+			Assert.Equal(BUSLocaKeys.mission_02_GoalA, saved.savedMission.state.doneGoals[0]);
+			Assert.Equal("mission_02_GoalA done", goalLines()[0]);
+			Assert.Single(saved.ownedBusses);
+
+			// The cheat overlay (F8) completes the rest; after the closing briefing the reward bus, then mission 03.
+			Play.press(KeyCode.F8);
+			UnityEngine.Host.pressGUI("Complete Mission");
+			Play.until(() => saved.savedMission.mission.equals(BUSLocaKeys.mission_03_Title), "mission 03 saved", 10000);
+			Assert.True(saved.mission02RewardReceived);
+			Assert.Equal(2, saved.ownedBusses.Count);
+
+			// The next start goes on with mission 03; the reward is not given again.
+			UnityEngine.Host.reset();
+			Play.start(Play.data, "Mission Busses");
+			Play.until(() => Play.state<CompanyManagementController>() != null, "management on the second start");
+			Play.wait(2);
+			Assert.Equal(BUSLocaKeys.mission_03_Title, data.savedMission.mission);
+			Assert.Equal(2, data.ownedBusses.Count);
+		});
+	}
+
+	[Fact]
+	public void fromLevel12AChallengeIsGeneratedSavedAndItsRewardPaid()
+	{
+		inManagement("Challenge Busses", () =>
+		{
+			// A seeded run: the first challenge drawn is the route rating (index 0).
+			UnityEngine.Random.seed = 14;
+			Play.until(() => data.busRoutes.Count == 1, "mission 02's route");
+			Company.CompanyData.RouteInfo route = data.busRoutes[0];
+			finishDrive(route, 5);
+			while (Mathf.FloorToInt(data.reputationLevel) < 11)
+			{
+				Play.press(KeyCode.F7);
+				Play.wait(0.1f);
+			}
+			// Below level 12 the route page gets no challenge.
+			Play.wait(2);
+			Assert.Equal(-1, saved.activeChallengeID);
+			Play.press(KeyCode.F7);
+			Play.until(() => saved.activeChallengeID == 0, "route rating challenge saved");
+			Assert.Equal(new Vector2(0.6f, route.ID), saved.activeChallengeData);
+			Assert.Equal(1, saved.lastChallengeReceived);
+
+			// A better drive of the route meets the rating: the reward is paid and the challenge closed.
+			finishDrive(route, 10);
+			long money = data.money;
+			Play.until(() => saved.prevChallengeID == 0, "challenge done");
+			Assert.Equal(-1, saved.activeChallengeID);
+			Assert.Equal(2, saved.lastChallengeDone);
+			Assert.Equal(money + 25000, saved.money);
+		});
+	}
+
+	[Fact]
+	public void anAchievementIsGrantedStoredAndAnnounced()
+	{
+		SteamTestControl.reset();
+		inManagement("Achievement Busses", () =>
+		{
+			var received = new System.Collections.Generic.List<string>();
+			Messenger<string>.AddAnonymousListener("onAchievementReceive", received.Add);
+			try
+			{
+				while (data.reputationLevel < 10)
+				{
+					Play.press(KeyCode.F7);
+					Play.wait(0.1f);
+				}
+				Play.until(() => SteamTestControl.isStored("level10"), "level10 stored");
+				Assert.Equal(new[] { "level10" }, received);
+				Assert.False(SteamStatistics.hasAchievement("level20"));
+			}
+			finally
+			{
+				Messenger<string>.RemoveAnonymousListener("onAchievementReceive", received.Add);
+			}
+		});
+	}
+
+	[Fact]
+	public void missionGoalRules()
+	{
+		inManagement("Goal Busses", () =>
+		{
+			Play.until(() => saved.savedMission != null, "mission 02 saved");
+			Company.CompanyData.BusInfo bus = data.ownedBusses[0];
+			// A later goal can be met first: the bus painted, as the customization page's confirm leaves it.
+			bus.customization.mainColor = Color.red;
+			Play.until(() => saved.savedMission.state.doneGoals.Count == 1, "goal B");
+			Assert.Equal(BUSLocaKeys.mission_02_GoalB, saved.savedMission.state.doneGoals[0]);
+			// A decal whose texture does not resolve is no decal; an extended route counts once it is driven.
+			bus.customization.decalSlots[0].pos = Vector3.zero;
+			data.busRoutes[0].route.Add(3);
+			Play.wait(2);
+			Assert.Single(saved.savedMission.state.doneGoals);
+			finishDrive(data.busRoutes[0], 10);
+			Play.until(() => saved.savedMission.state.doneGoals.Count == 3, "goals A and C");
+			// The developer's next-goal cheat completes one goal: here the last one, and with it the mission.
+			Play.press(KeyCode.F8);
+			UnityEngine.Host.pressGUI("Complete Next Goal");
+			Play.until(() => saved.savedMission.state.doneGoals.Count == 4, "goal D by the cheat");
+			Assert.True(management.getMissionSystem().updateCurrentMission().isDone());
+		});
+	}
+
+	[Fact]
+	public void challengeRules()
+	{
+		inManagement("Rule Busses", () =>
+		{
+			UnityEngine.Random.seed = 14;
+			Play.until(() => data.busRoutes.Count == 1, "mission 02's route");
+			Company.CompanyData.RouteInfo route = data.busRoutes[0];
+			finishDrive(route, 5);
+			// Off the route page nothing is checked; back on it, the driven route gets its challenge.
+			TabletMenuStateMachine.inst.switchTo<TabletMenuMoneyState>();
+			while (data.reputationLevel < 12)
+			{
+				Play.press(KeyCode.F7);
+				Play.wait(0.1f);
+			}
+			Play.wait(3);
+			Assert.Equal(-1, data.activeChallengeID);
+			TabletMenuStateMachine.inst.switchTo<TabletMenuRouteState>();
+			Play.until(() => data.activeChallengeID == 0 && data.activeChallengeData.y == route.ID, "challenge on the driven route");
+			// Ten ticks without meeting it, and it is dropped unpaid.
+			for (int i = 0; i < 10; i++) finishDrive(route, 5);
+			long money = data.money;
+			Play.until(() => saved.activeChallengeID == -1, "challenge expired");
+			Assert.Equal(money, saved.money);
+			Assert.Equal(-1, saved.lastChallengeDone);
+		});
+	}
+
+	[Fact]
+	public void achievementRules()
+	{
+		SteamTestControl.reset();
+		inManagement("Fired Busses", () =>
+		{
+			var received = new System.Collections.Generic.List<string>();
+			Messenger<string>.AddAnonymousListener("onAchievementReceive", received.Add);
+			try
+			{
+				// With achievements off in the config a check that holds sets nothing: here a fired driver, as the driver page reports it.
+				Config.data.enableAchievements = false;
+				Messenger<GameObject>.InvokeAnonymously(MsgEvent.onDriverFired, null);
+				Play.wait(4);
+				Assert.False(SteamStatistics.hasAchievement("fireDriver"));
+				Config.data.enableAchievements = true;
+				Play.until(() => SteamTestControl.isStored("fireDriver"), "fireDriver stored");
+				// A song skipped on the bus radio; each achievement is announced once, though its check keeps holding.
+				Messenger<GameObject>.InvokeAnonymously(MsgEvent.onBusRadioSongSkipped, null);
+				Play.until(() => SteamTestControl.isStored("skipSong"), "skipSong stored");
+				Play.wait(4);
+				Assert.Equal(new[] { "fireDriver", "skipSong" }, received);
+			}
+			finally
+			{
+				Config.data.enableAchievements = true;
+				Messenger<string>.RemoveAnonymousListener("onAchievementReceive", received.Add);
+			}
+		});
+	}
+}

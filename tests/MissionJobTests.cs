@@ -24,8 +24,6 @@ public class MissionJobTests
 		string folder = Play.newData();
 		try
 		{
-			// The last test's objects go first, as at the end of a process, before the new one's statics are fresh.
-			UnityEngine.Host.reset();
 			Play.start(folder, name);
 			Play.answer("dlg_tutorial", "buttonNo");
 			Play.until(() => Play.state<CompanyManagementController>() != null && TabletMenuStateMachine.inst.getCurrentState() is TabletMenuRouteState, "management");
@@ -83,7 +81,6 @@ public class MissionJobTests
 			Assert.Equal(2, saved.ownedBusses.Count);
 
 			// The next start goes on with mission 03; the reward is not given again.
-			UnityEngine.Host.reset();
 			Play.start(Play.data, "Mission Busses");
 			Play.until(() => Play.state<CompanyManagementController>() != null, "management on the second start");
 			Play.wait(2);

@@ -32,6 +32,8 @@ public static class Play
 	/// company name, the menu player loads it (or creates it) and the game is stepped until the company is loaded.</summary>
 	public static void start(string dataFolder = null, string company = null)
 	{
+		// The previous game ends (its objects destroyed) before the new one's statics are fresh.
+		Host.reset();
 		log.Clear();
 		data = dataFolder ?? data ?? newData();
 		Program.boot(data);

@@ -28,6 +28,7 @@ namespace Example
 			CustomizationGarage garage = field<CustomizationGarage>(custom, "customizationGaragePrefab");
 			add<Camera>(obj("Camera", garage.gameObject));
 			fill(garage);
+			group(custom, "btnPaintJob", "btnDecals", "btnAds");
 
 			// The pages: each a state of the tablet's machine, its prefabs as templates.
 			TabletMenuMoneyState money = state<TabletMenuMoneyState>(tabletGo, "Company");
@@ -48,14 +49,17 @@ namespace Example
 			route.assignedDriverCount = add<Text>(obj("assignedDriverCount", route.gameObject));
 			add<UILocalization>(route.assignedDriverCount.gameObject);
 			fill(route);
+			group(route, "plannerToggle", "offersToggle");
 
 			TabletMenuDriverState drivers = state<TabletMenuDriverState>(tabletGo, "Driver");
 			set(child<DriverEntriesController>(drivers, "entriesController"), "_entryPrefab", prefab<DriverUIEntry>("DriverEntry"));
 			fill(drivers);
+			group(drivers, "myDriversButton", "driverApplicationButton");
 
 			TabletMenuBusState busses = state<TabletMenuBusState>(tabletGo, "Bus");
 			set(child<BusEntriesController>(busses, "entriesController"), "_entryPrefab", prefab<BusUIEntry>("BusEntry"));
 			fill(busses);
+			group(busses, "myBussesButton", "busShopButton");
 
 			TabletMenuStatisticsState statistics = state<TabletMenuStatisticsState>(tabletGo, "Statistics");
 			StatisticsMenuStateMachine statisticsMachine = machine<StatisticsMenuStateMachine>(statistics.gameObject, typeof(StatisticsCompanyStatsState));
@@ -112,8 +116,70 @@ namespace Example
 			add<Image>(field<UIToggle>(fill(overlay.GetComponent<MissionOverlay>()), "toggle").gameObject);
 		}
 
+		// The city part: a square of four two-lane streets (300 m a side) with an intersection at each corner, the bus stops
+		// of BusStopIDData along them and the company garage beside the first street.
 		static partial void buildCityManagement(string name)
 		{
+			if (name != "RoadNetwork") return;
+			GameObject city = root("RoadNetwork");
+			add<StreetSystem>(obj("StreetSystem", city));
+			add<NavigationGPS>(obj("NavigationGPS", city));
+			Vector3[] corners = { new Vector3(0, 0, 0), new Vector3(300, 0, 0), new Vector3(300, 0, 300), new Vector3(0, 0, 300) };
+			var streets = new Street[4];
+			for (int i = 0; i < 4; i++) streets[i] = street(city, "Street" + i, corners[i], corners[(i + 1) % 4]);
+			for (int i = 0; i < 4; i++)
+			{
+				// Corner i: the street leaving it (forward) and the one arriving at it.
+				Intersection corner = add<Intersection>(obj("Intersection" + i, city));
+				corner.transform.position = corners[i];
+				corner.connectedStreets.Add(streetInfo(streets[i], 1f, corners[i], corners[(i + 1) % 4]));
+				corner.connectedStreets.Add(streetInfo(streets[(i + 3) % 4], -1f, corners[i], corners[(i + 3) % 4]));
+			}
+			// A stop per BusStopIDData entry, spread along the streets, facing the driving direction.
+			var stops = BusStopID.data.busstops;
+			for (int i = 0; i < stops.Count; i++)
+			{
+				int side = i % 4;
+				Vector3 from = corners[side], to = corners[(side + 1) % 4], dir = (to - from).normalized;
+				GameObject stop = obj("Busstop " + stops[i].name, city);
+				stop.transform.position = from + dir * (100f + 100f * (i / 4)) + Vector3.Cross(Vector3.up, dir) * 5f;
+				stop.transform.forward = dir;
+				GameObject trigger = obj("BusFinder", stop);
+				add<BoxCollider>(trigger).isTrigger = true;
+				add<BusFinder>(trigger).registerObjectOnTrigger = add<TriggerDelegate>(trigger);
+				add<PassengerFinder>(obj("PassengerFinder", stop));
+				add<SmartBusstop>(stop);
+				add<BusStopID>(stop).busstopName = stops[i].name;
+			}
+			GameObject garage = obj("CompanyGarage Suburbs1", city);
+			garage.transform.position = new Vector3(50, 0, -20);
+			add<BusSpawnPoint>(obj("BusSpawnPoint", garage)).transform.forward = Vector3.right;
+			add<SpawnPoint>(obj("DriverSpawnPoint", garage));
+			set(add<CompanyGarage>(garage), "_identifier", CompanyGarage.ID.Suburbs1);
+		}
+
+		static Street street(GameObject city, string name, Vector3 from, Vector3 to)
+		{
+			GameObject go = obj(name, city);
+			add<GSDRoad>(go);
+			GSDSplineC spline = add<GSDSplineC>(obj("Spline", go));
+			spline.distance = Vector3.Distance(from, to);
+			for (int n = 0; n <= 3; n++)
+			{
+				GSDSplineN node = add<GSDSplineN>(obj("Node" + n, spline.gameObject));
+				node.pos = Vector3.Lerp(from, to, n / 3f);
+				node.tangent = to - from;
+				node.tDist = spline.distance * n / 3f;
+				spline.mNodes.Add(node);
+			}
+			return add<Street>(go);
+		}
+
+		static Intersection.StreetInfo streetInfo(Street street, float outgoing, Vector3 at, Vector3 other)
+		{
+			Vector3 dir = (other - at).normalized;
+			return new Intersection.StreetInfo { street = street, outgoingForwardFactor = outgoing, priorityStreet = true, streetStartPos = at + dir * 10f,
+				streetStartDir = dir, connectionStartPos = at + dir * 10f, connectionStartDir = dir, connectionTangentScale = 1f };
 		}
 
 		/// <summary>The dialogues management opens, on the persistent DialogueManager (wired once: it outlives the game scene).</summary>
@@ -130,6 +196,13 @@ namespace Example
 				}
 				fill(dialogue);
 			}
+		}
+
+		/// <summary>The page's toggles in one group, so one of them is always on.</summary>
+		static void group(Component page, params string[] toggles)
+		{
+			ToggleGroup group = add<ToggleGroup>(page.gameObject);
+			foreach (string toggle in toggles) field<UIToggle>(page, toggle).GetComponent<Toggle>().group = group;
 		}
 
 		/// <summary>A prefab with the component T, its references filled.</summary>

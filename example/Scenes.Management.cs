@@ -19,7 +19,7 @@ namespace Example
 			GameObject voice = template("VoiceOverSystemAudio");
 			add<AudioSource>(voice);
 			add<VirtualParenting>(voice);
-			add<VoiceOverSystem>(obj("VoiceOverSystem", s_session)).audioPrefab = voice;
+			fill(add<VoiceOverSystem>(obj("VoiceOverSystem", s_session))).audioPrefab = voice;
 			add<UISoundController>(obj("UISoundController", s_session));
 			managementDialogues();
 			GameObject beacon = prefab<HintBeacon>("HintBeacon");
@@ -41,6 +41,8 @@ namespace Example
 
 			TabletMenuRouteState route = state<TabletMenuRouteState>(tabletGo, "Route");
 			route.busstopElementPrefab = prefab<BusstopButton>("BusstopButton");
+			foreach (string label in new[] { "_outsideLabelTop", "_outsideLabelBottom" })
+				add<Text>(obj("Text", field<GameObject>(route.busstopElementPrefab.GetComponent<BusstopButton>(), label)));
 			route.listElementPrefab = prefab<RouteListElement>("RouteListElement");
 			route.busstopListElementPrefab = prefab<BusstopListElement>("BusstopListElement");
 			route.driverListElementPrefab = prefab<RouteDriverListElement>("RouteDriverListElement");

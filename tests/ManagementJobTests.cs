@@ -17,7 +17,7 @@ public class ManagementJobTests
 	static TabletMenuStateMachine tablet { get { return TabletMenuStateMachine.inst; } }
 
 	/// <summary>A new company whose player answers No to the tutorial, in management; the test's body, then the folder is deleted.</summary>
-	static void inManagement(string name, Action body, bool realisticBankruptcy = false)
+	static void inManagement(string name, Action body, bool realisticBankruptcy = false, string expectedError = "no error expected")
 	{
 		string folder = Play.newData();
 		try
@@ -27,7 +27,7 @@ public class ManagementJobTests
 			Play.answer("dlg_tutorial", "buttonNo");
 			Play.until(() => Play.state<CompanyManagementController>() != null && tablet.getCurrentState() != null, "management");
 			body();
-			Assert.Equal("", Play.errors());
+			Assert.Equal("", string.Join("\n", Play.errors().Split('\n').Where(l => l != "" && !l.Contains(expectedError))));
 		}
 		finally
 		{
@@ -166,5 +166,102 @@ public class ManagementJobTests
 			Assert.Equal(70000 + sellValue, saved.money);
 			Assert.Equal("Night Liner", saved.ownedBusses.Single().name);
 		}, realisticBankruptcy: true);
+	}
+
+	static BusstopButton stop(int id)
+	{
+		return Object.FindObjectsOfType<BusstopButton>().FirstOrDefault(b => b.getBusstopID().getID() == id);
+	}
+
+	static RouteListElement routeRow(int id) { return card<RouteListElement>(r => r.getRouteID() == id); }
+
+	static void saveRoute(TabletMenuRouteState page)
+	{
+		Play.click(page.saveRouteButton);
+		Play.answer("dlg_driveSavedRoute_title", "buttonNo");
+	}
+
+	[Fact]
+	public void routesAreCreatedEditedAndDeleted()
+	{
+		inManagement("Route Busses", () =>
+		{
+			Play.click(tablet.routeButton);
+			TabletMenuRouteState page = Object.FindObjectOfType<TabletMenuRouteState>();
+			Play.until(() => stop(4) != null, "the stops on the map");
+			Play.click(page.createRouteButton);
+			Play.until(() => page.inEditMode(), "editing the new route");
+			int id = page.getSelectedRouteID();
+			Play.click(stop(3));
+			Play.click(stop(4));
+			// Two stops are too few: refused with the game's dialogue, still editing.
+			Play.click(page.saveRouteButton);
+			Play.answer("dlg_routeNotValid_title", "buttonOkYes");
+			Assert.True(page.inEditMode());
+			Assert.Contains("Error: Too many or too few busstops on the route. Min 3, Max 20.", Play.log);
+			// Leaving the page while editing is vetoed; the player stays (Cancel).
+			Play.click(tablet.busButton);
+			Play.answer("dlg_saveRoute_title", "buttonCancel");
+			Assert.Same(page, tablet.getCurrentState());
+			Play.click(stop(0));
+			saveRoute(page);
+			Company.CompanyData.RouteInfo route = company.getBusRoute(id);
+			Assert.Equal(new[] { 3, 4, 0 }, route.route);
+			Assert.Equal(BusRouteRuntime.calcRouteLength(route.route), route.length);
+			Assert.True(route.length > 300 && route.duration > 0, route.length + " m, " + route.duration + " s");
+			// Edit: stop 4 out, stop 1 in, then stop 1 dragged up one place.
+			Play.click(Scenes.field<UIButton>(routeRow(id), "editButton"));
+			Play.until(() => page.inEditMode(), "editing");
+			Play.click(stop(4));
+			Play.click(stop(1));
+			BusstopListElement last = Object.FindObjectsOfType<BusstopListElement>().OrderBy(e => e.transform.GetSiblingIndex()).Last();
+			last.OnDrag(new PointerEventData(EventSystem.current) { position = last.transform.position + new UnityEngine.Vector3(0, 1000, 0) });
+			last.OnEndDrag(new PointerEventData(EventSystem.current));
+			saveRoute(page);
+			Assert.Equal(new[] { 3, 1, 0 }, company.getBusRoute(id).route);
+			Company.CompanyData.RouteInfo saved = restart("Route Busses").busRoutes.Find(r => r.ID == id);
+			Assert.Equal(new[] { 3, 1, 0 }, saved.route);
+			Assert.Equal(BusRouteRuntime.calcRouteLength(saved.route), saved.length);
+			Play.until(() => Play.state<CompanyManagementController>() != null && tablet.getCurrentState() != null, "management");
+			Play.click(tablet.routeButton);
+			Play.click(Scenes.field<UIButton>(routeRow(id), "deleteButton"));
+			Play.answer("dlg_deleteRoute_title", "buttonOkYes");
+			Play.until(() => company.getBusRoute(id) == null, "deleted");
+		}, expectedError: "Too many or too few busstops on the route. Min 3, Max 20.");
+	}
+
+	[Fact]
+	public void driversAreAssignedToARouteUpToItsMaximum()
+	{
+		inManagement("Assign Busses", () =>
+		{
+			Play.click(tablet.driverButton);
+			foreach (int id in data.availableDrivers.Take(2).ToList())
+			{
+				tap(Scenes.field<UIToggle>(Object.FindObjectOfType<TabletMenuDriverState>(), "driverApplicationButton"));
+				Play.click(Scenes.field<UIButton>(card<DriverUIEntry>(e => Scenes.field<DriverEntriesController.DriverEntry>(e, "_entry").ID == id), "hireButton"));
+				Play.until(() => data.hiredDrivers.Contains(id), "hired");
+			}
+			Play.click(tablet.routeButton);
+			TabletMenuRouteState page = Object.FindObjectOfType<TabletMenuRouteState>();
+			Company.CompanyData.RouteInfo route = data.busRoutes[0];
+			Assert.Equal(1, company.getMaxDriverCountForRoute(route));
+			Play.click(routeRow(route.ID));
+			Play.click(page.addDriverButton);
+			Play.click(card<RouteDriverListElement>(e => e.getDriverID() == data.hiredDrivers[0]));
+			Play.until(() => route.assignedDrivers.Count == 1, "assigned");
+			// The route takes one driver only: the add button goes off and a second assignment is refused.
+			Play.wait(0.2f);
+			Assert.False(page.addDriverButton.Element.interactable);
+			Play.click(page.addDriverButton);
+			Assert.Null(Object.FindObjectOfType<DriverSelectionDialogue>());
+			Assert.Equal(new[] { data.hiredDrivers[0] }, route.assignedDrivers);
+			Assert.Equal(new[] { data.hiredDrivers[0] }, restart("Assign Busses").busRoutes[0].assignedDrivers);
+			Play.until(() => Play.state<CompanyManagementController>() != null && tablet.getCurrentState() != null, "management");
+			Play.click(tablet.routeButton);
+			Play.click(routeRow(data.busRoutes[0].ID));
+			Play.click(Scenes.field<UIButton>(card<RouteDriverListElement>(e => e.transform.parent == Object.FindObjectOfType<TabletMenuRouteState>().driverListContainer), "_removeButton"));
+			Play.until(() => data.busRoutes[0].assignedDrivers.Count == 0, "unassigned");
+		});
 	}
 }

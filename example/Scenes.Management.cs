@@ -73,6 +73,7 @@ namespace Example
 			{
 				StatisticsLeaderboardState leaderboard = (StatisticsLeaderboardState)add(stateGo(statisticsMachine.gameObject, type.Name), type);
 				set(leaderboard, "statsLeaderboardPrefab", board);
+				set(leaderboard, "leaderboardNamePrefix", type.Name.Replace("Statistics", "").Replace("State", "") + (type != typeof(StatisticsRichestPlayersState) ? "_" : ""));
 				fill(leaderboard);
 			}
 			foreach (Type type in new[] { typeof(StatisticsCompanyStatsState), typeof(StatisticsRichestPlayersState), typeof(StatisticsStartupsState), typeof(StatisticsTopEarnersState) })
@@ -89,12 +90,21 @@ namespace Example
 
 			TabletMenuHelpState help = state<TabletMenuHelpState>(tabletGo, "Help");
 			GameObject chapterButton = prefab<UIBusToggle>("HelpChapterButton");
-			add<UILocalization>(obj("title", chapterButton));
+			add<UILocalization>(obj("title", chapterButton)).gameObject.AddComponent<Text>();
 			set(help, "topBarButtonPrefab", chapterButton);
 			add<ToggleGroup>(help.gameObject);
-			set(help, "chapterPrefab", prefab<HelpChapterVisualizer>("HelpChapter"));
-			set(help, "sectionPrefab", prefab<HelpSectionVisualizer>("HelpSection"));
-			set(help, "contentPrefab", prefab<HelpContentVisualizer>("HelpContent"));
+			GameObject chapter = prefab<HelpChapterVisualizer>("HelpChapter");
+			chapter.GetComponent<ScrollRect>().content = obj("Sections", chapter).transform as RectTransform;
+			add<Text>(field<UILocalization>(chapter.GetComponent<HelpChapterVisualizer>(), "chapterTitle").gameObject);
+			set(help, "chapterPrefab", chapter);
+			GameObject section = prefab<HelpSectionVisualizer>("HelpSection");
+			add<Text>(field<UILocalization>(section.GetComponent<HelpSectionVisualizer>(), "sectionTitle").gameObject);
+			add<UIButton>(obj("Toggle", section));
+			set(help, "sectionPrefab", section);
+			GameObject content = prefab<HelpContentVisualizer>("HelpContent");
+			add<UILocalization>(obj("Text", content)).gameObject.AddComponent<Text>();
+			add<Image>(obj("Image", content));
+			set(help, "contentPrefab", content);
 			fill(help);
 
 			// The tablet's buttons: planning buttons for management, in-game buttons for driving, shared settings and help.

@@ -264,4 +264,87 @@ public class ManagementJobTests
 			Play.until(() => data.busRoutes[0].assignedDrivers.Count == 0, "unassigned");
 		});
 	}
+
+	static string text(object owner, string field) { return Scenes.field<Text>(owner, field).text; }
+
+	[Fact]
+	public void companyPageShowsMoneyLevelAndTheLevelsUnlocks()
+	{
+		inManagement("Money Busses", () =>
+		{
+			Play.click(tablet.companyButton);
+			TickCompOverviewEntriesController overview = Object.FindObjectOfType<TickCompOverviewEntriesController>();
+			Assert.Equal("ui_level 1", text(overview, "levelText"));
+			Play.wait(0.5f);
+			Assert.Equal(250000L.toCurrency(), text(Object.FindObjectOfType<CompanyStatusBar>(), "_moneyTotal"));
+			// The next level (the developers' F7) brings its unlocks: a bus model and two driver applications.
+			int applicants = data.availableDrivers.Count;
+			Play.press(UnityEngine.KeyCode.F7);
+			Play.until(() => data.reputationLevel >= 2, "level 2");
+			Assert.Equal(3, data.unlockedBusModels);
+			Assert.Equal(applicants + 2, data.availableDrivers.Count);
+			Play.click(tablet.routeButton);
+			Play.click(tablet.companyButton);
+			Assert.Equal("ui_level 2", text(Object.FindObjectOfType<TickCompOverviewEntriesController>(), "levelText"));
+			Assert.Equal(3, restart("Money Busses").unlockedBusModels);
+		});
+	}
+
+	[Fact]
+	public void statisticsShowTheCompanyTotalsAndTheLeaderboards()
+	{
+		inManagement("Stats Busses", () =>
+		{
+			// The Steam stand-in holds the player's score on the richest players board.
+			Play.until(() => Scenes.field<bool>(SteamManager.inst, "_leaderboardHandlesReady"), "the leaderboard handles", 20000);
+			Steamworks.SteamUserStats.UploadLeaderboardScore(Scenes.field<System.Collections.Generic.Dictionary<string, Steamworks.SteamLeaderboard_t>>(SteamManager.inst, "leaderboardHandles")["RichestPlayers_sp"],
+				Steamworks.ELeaderboardUploadScoreMethod.k_ELeaderboardUploadScoreMethodKeepBest, 777000, null, 0);
+			Play.click(tablet.statisticsButton);
+			StatisticsCompanyStatsState stats = Object.FindObjectOfType<StatisticsCompanyStatsState>();
+			Assert.Equal("1", text(stats, "ownedBussesValue"));
+			Assert.Equal(data.busRoutes.Count.ToString(), text(stats, "routesNoValue"));
+			Play.click(card<StateButton>(b => b.name == "StatisticsRichestPlayersStateButton"));
+			Play.until(() => Object.FindObjectsOfType<UIStatisticsLeaderboardEntry>().Length >= 2, "friends and global entries");
+			foreach (UIStatisticsLeaderboardEntry entry in Object.FindObjectsOfType<UIStatisticsLeaderboardEntry>())
+			{
+				Assert.Equal("1", text(entry, "rankText"));
+				Assert.Equal(777000.toCurrency(), text(entry, "scoreText"));
+			}
+		});
+	}
+
+	[Fact]
+	public void helpShowsTheChaptersAndSectionsOfHelpStateData()
+	{
+		inManagement("Help Busses", () =>
+		{
+			Play.click(tablet.infoButton);
+			Assert.Equal(new[] { "help_chapter_company", "help_chapter_driving" }, Object.FindObjectsOfType<UIBusToggle>().Select(t => t.GetComponentInChildren<UILocalization>().GetComponent<Text>().text).Where(k => k.StartsWith("help_")).OrderBy(k => k));
+			Func<string[]> sections = () => Object.FindObjectsOfType<HelpSectionVisualizer>().Select(v => Scenes.field<UILocalization>(v, "sectionTitle").GetComponent<Text>().text).OrderBy(k => k).ToArray();
+			Assert.Equal(new[] { "help_section_drivers", "help_section_routes" }, sections());
+			tap(card<UIBusToggle>(t => t.GetComponentInChildren<UILocalization>().GetComponent<Text>().text == "help_chapter_driving"));
+			Assert.Equal(new[] { "help_section_tickets" }, sections());
+		});
+	}
+
+	[Fact]
+	public void sessionPageSavesAndReturnsToTheMainMenuOrQuits()
+	{
+		inManagement("Session Busses", () =>
+		{
+			Play.click(tablet.settingsButton);
+			SettingsMenuSessionState session = Object.FindObjectOfType<SettingsMenuSessionState>();
+			// In management there is no drive to resume or leave.
+			Assert.False(Scenes.field<UIButton>(session, "resumeGameButton").Element.interactable);
+			Assert.False(Scenes.field<UIButton>(session, "backToManagement").Element.interactable);
+			Play.click(Scenes.field<UIButton>(session, "toMainMenuButton"));
+			Play.until(() => Object.FindObjectOfType<NewCompanyEntry>() != null, "the main menu");
+			Assert.Contains(Object.FindObjectsOfType<LoadedCompanyEntry>(), c => text(c, "companyName") == "Session Busses");
+			Assert.True(restart("Session Busses").tutorialDone);
+			Play.until(() => Play.state<CompanyManagementController>() != null && tablet.getCurrentState() != null, "management");
+			Play.click(tablet.settingsButton);
+			Play.click(Scenes.field<UIButton>(Object.FindObjectOfType<SettingsMenuSessionState>(), "exitGameButton"));
+			Play.until(() => UnityEngine.Host.quitRequested, "quit");
+		});
+	}
 }

@@ -348,4 +348,56 @@ public class ManagementJobTests
 			Play.until(() => UnityEngine.Host.quitRequested, "quit");
 		});
 	}
+
+	[Fact]
+	public void tutorialYesStartsTheTutorialWithoutMarkingItDone()
+	{
+		string folder = Play.newData();
+		try
+		{
+			Play.start(folder, "Tutorial Busses");
+			Play.answer("dlg_tutorial", "buttonOkYes");
+			Play.until(() => Play.state<TutorialController>() == null && Play.state<GameMainState>() != null, "the tutorial started");
+			Assert.False(data.tutorialDone);
+		}
+		finally
+		{
+			UnityEngine.Host.reset();
+			typeof(BUSLocaKeys).TypeInitializer.Invoke(null, null);
+			if (Directory.Exists(folder)) Directory.Delete(folder, true);
+		}
+	}
+
+	// ---- the rules the pages rest on ----
+
+	[Fact]
+	public void busSellValueReputationLevelsUnlocksAndRouteTimings()
+	{
+		inManagement("Rule Busses", () =>
+		{
+			// Sell value: falls with the square of age, from the buy value to 40 % after 104 ticks, in hundreds.
+			int bus = data.ownedBusses[0].ID;
+			foreach (var ticks in new[] { new[] { 0, 150000 }, new[] { 52, 127500 }, new[] { 104, 60000 }, new[] { 300, 60000 }, new[] { 10, 149200 } })
+			{
+				data.ticksPassed = ticks[0];
+				Assert.Equal(ticks[1], company.getBusSellValue(bus));
+			}
+			Assert.Equal(-1, company.getBusSellValue(99));
+			// Reputation levels: linear between the thresholds, the rest needed to the next one.
+			Assert.Equal(1f, Company.calcReputationLevel(0));
+			Assert.Equal(1.5f, Company.calcReputationLevel(2500));
+			Assert.Equal(2f, Company.calcReputationLevel(5000));
+			Assert.Equal(2500, Company.getNeededReputationToNextLevel(2500));
+			// Unlocks: the table's entries below the level summed, two more driver applications a level past its end.
+			ConfigData.UnlockData level1 = company.getTotalUnlocksOfLevel(1), level3 = company.getTotalUnlocksOfLevel(3), level5 = company.getTotalUnlocksOfLevel(5);
+			Assert.Equal(new[] { 2, 3, 1 }, new[] { level1.newBusUnlocks, level1.newDriverApplications, level1.newCompanyGarages });
+			Assert.Equal(new[] { 4, 7 + 2, 1 }, new[] { level3.newBusUnlocks, level3.newDriverApplications, level3.newCompanyGarages });
+			Assert.Equal(7 + 6, level5.newDriverApplications);
+			// Route timings: the path along the streets, 30 km/h, 25 s a stop and 10 s for each of two crossings a stop.
+			float oneSide = BusRouteRuntime.calcRouteLength(new System.Collections.Generic.List<int> { 0, 1 });
+			Assert.InRange(oneSide, 290f, 330f);
+			Assert.Equal(oneSide / (30f / 3.6f) + 2 * 25f + 4 * 10f, BusRouteRuntime.calcRouteDuration(new System.Collections.Generic.List<int> { 0, 1 }), 3);
+			Assert.Equal(0f, BusRouteRuntime.calcRouteLength(new System.Collections.Generic.List<int> { 0, 77 }));
+		});
+	}
 }

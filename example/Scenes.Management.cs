@@ -19,7 +19,7 @@ namespace Example
 			GameObject voice = template("VoiceOverSystemAudio");
 			add<AudioSource>(voice);
 			add<VirtualParenting>(voice);
-			add<VoiceOverSystem>(obj("VoiceOverSystem", s_session)).audioPrefab = voice;
+			fill(add<VoiceOverSystem>(obj("VoiceOverSystem", s_session))).audioPrefab = voice;
 			add<UISoundController>(obj("UISoundController", s_session));
 			managementDialogues();
 			GameObject beacon = prefab<HintBeacon>("HintBeacon");
@@ -28,6 +28,7 @@ namespace Example
 			CustomizationGarage garage = field<CustomizationGarage>(custom, "customizationGaragePrefab");
 			add<Camera>(obj("Camera", garage.gameObject));
 			fill(garage);
+			group(custom, "btnPaintJob", "btnDecals", "btnAds");
 
 			// The pages: each a state of the tablet's machine, its prefabs as templates.
 			TabletMenuMoneyState money = state<TabletMenuMoneyState>(tabletGo, "Company");
@@ -40,6 +41,8 @@ namespace Example
 
 			TabletMenuRouteState route = state<TabletMenuRouteState>(tabletGo, "Route");
 			route.busstopElementPrefab = prefab<BusstopButton>("BusstopButton");
+			foreach (string label in new[] { "_outsideLabelTop", "_outsideLabelBottom" })
+				add<Text>(obj("Text", field<GameObject>(route.busstopElementPrefab.GetComponent<BusstopButton>(), label)));
 			route.listElementPrefab = prefab<RouteListElement>("RouteListElement");
 			route.busstopListElementPrefab = prefab<BusstopListElement>("BusstopListElement");
 			route.driverListElementPrefab = prefab<RouteDriverListElement>("RouteDriverListElement");
@@ -48,14 +51,17 @@ namespace Example
 			route.assignedDriverCount = add<Text>(obj("assignedDriverCount", route.gameObject));
 			add<UILocalization>(route.assignedDriverCount.gameObject);
 			fill(route);
+			group(route, "plannerToggle", "offersToggle");
 
 			TabletMenuDriverState drivers = state<TabletMenuDriverState>(tabletGo, "Driver");
 			set(child<DriverEntriesController>(drivers, "entriesController"), "_entryPrefab", prefab<DriverUIEntry>("DriverEntry"));
 			fill(drivers);
+			group(drivers, "myDriversButton", "driverApplicationButton");
 
 			TabletMenuBusState busses = state<TabletMenuBusState>(tabletGo, "Bus");
 			set(child<BusEntriesController>(busses, "entriesController"), "_entryPrefab", prefab<BusUIEntry>("BusEntry"));
 			fill(busses);
+			group(busses, "myBussesButton", "busShopButton");
 
 			TabletMenuStatisticsState statistics = state<TabletMenuStatisticsState>(tabletGo, "Statistics");
 			StatisticsMenuStateMachine statisticsMachine = machine<StatisticsMenuStateMachine>(statistics.gameObject, typeof(StatisticsCompanyStatsState));
@@ -67,6 +73,7 @@ namespace Example
 			{
 				StatisticsLeaderboardState leaderboard = (StatisticsLeaderboardState)add(stateGo(statisticsMachine.gameObject, type.Name), type);
 				set(leaderboard, "statsLeaderboardPrefab", board);
+				set(leaderboard, "leaderboardNamePrefix", type.Name.Replace("Statistics", "").Replace("State", "") + (type != typeof(StatisticsRichestPlayersState) ? "_" : ""));
 				fill(leaderboard);
 			}
 			foreach (Type type in new[] { typeof(StatisticsCompanyStatsState), typeof(StatisticsRichestPlayersState), typeof(StatisticsStartupsState), typeof(StatisticsTopEarnersState) })
@@ -83,12 +90,21 @@ namespace Example
 
 			TabletMenuHelpState help = state<TabletMenuHelpState>(tabletGo, "Help");
 			GameObject chapterButton = prefab<UIBusToggle>("HelpChapterButton");
-			add<UILocalization>(obj("title", chapterButton));
+			add<UILocalization>(obj("title", chapterButton)).gameObject.AddComponent<Text>();
 			set(help, "topBarButtonPrefab", chapterButton);
 			add<ToggleGroup>(help.gameObject);
-			set(help, "chapterPrefab", prefab<HelpChapterVisualizer>("HelpChapter"));
-			set(help, "sectionPrefab", prefab<HelpSectionVisualizer>("HelpSection"));
-			set(help, "contentPrefab", prefab<HelpContentVisualizer>("HelpContent"));
+			GameObject chapter = prefab<HelpChapterVisualizer>("HelpChapter");
+			chapter.GetComponent<ScrollRect>().content = obj("Sections", chapter).transform as RectTransform;
+			add<Text>(field<UILocalization>(chapter.GetComponent<HelpChapterVisualizer>(), "chapterTitle").gameObject);
+			set(help, "chapterPrefab", chapter);
+			GameObject section = prefab<HelpSectionVisualizer>("HelpSection");
+			add<Text>(field<UILocalization>(section.GetComponent<HelpSectionVisualizer>(), "sectionTitle").gameObject);
+			add<UIButton>(obj("Toggle", section));
+			set(help, "sectionPrefab", section);
+			GameObject content = prefab<HelpContentVisualizer>("HelpContent");
+			add<UILocalization>(obj("Text", content)).gameObject.AddComponent<Text>();
+			add<Image>(obj("Image", content));
+			set(help, "contentPrefab", content);
 			fill(help);
 
 			// The tablet's buttons: planning buttons for management, in-game buttons for driving, shared settings and help.
@@ -112,8 +128,70 @@ namespace Example
 			add<Image>(field<UIToggle>(fill(overlay.GetComponent<MissionOverlay>()), "toggle").gameObject);
 		}
 
+		// The city part: a square of four two-lane streets (300 m a side) with an intersection at each corner, the bus stops
+		// of BusStopIDData along them and the company garage beside the first street.
 		static partial void buildCityManagement(string name)
 		{
+			if (name != "RoadNetwork") return;
+			GameObject city = root("RoadNetwork");
+			add<StreetSystem>(obj("StreetSystem", city));
+			add<NavigationGPS>(obj("NavigationGPS", city));
+			Vector3[] corners = { new Vector3(0, 0, 0), new Vector3(300, 0, 0), new Vector3(300, 0, 300), new Vector3(0, 0, 300) };
+			var streets = new Street[4];
+			for (int i = 0; i < 4; i++) streets[i] = street(city, "Street" + i, corners[i], corners[(i + 1) % 4]);
+			for (int i = 0; i < 4; i++)
+			{
+				// Corner i: the street leaving it (forward) and the one arriving at it.
+				Intersection corner = add<Intersection>(obj("Intersection" + i, city));
+				corner.transform.position = corners[i];
+				corner.connectedStreets.Add(streetInfo(streets[i], 1f, corners[i], corners[(i + 1) % 4]));
+				corner.connectedStreets.Add(streetInfo(streets[(i + 3) % 4], -1f, corners[i], corners[(i + 3) % 4]));
+			}
+			// A stop per BusStopIDData entry, spread along the streets, facing the driving direction.
+			var stops = BusStopID.data.busstops;
+			for (int i = 0; i < stops.Count; i++)
+			{
+				int side = i % 4;
+				Vector3 from = corners[side], to = corners[(side + 1) % 4], dir = (to - from).normalized;
+				GameObject stop = obj("Busstop " + stops[i].name, city);
+				stop.transform.position = from + dir * (100f + 100f * (i / 4)) + Vector3.Cross(Vector3.up, dir) * 5f;
+				stop.transform.forward = dir;
+				GameObject trigger = obj("BusFinder", stop);
+				add<BoxCollider>(trigger).isTrigger = true;
+				add<BusFinder>(trigger).registerObjectOnTrigger = add<TriggerDelegate>(trigger);
+				add<PassengerFinder>(obj("PassengerFinder", stop));
+				add<SmartBusstop>(stop);
+				add<BusStopID>(stop).busstopName = stops[i].name;
+			}
+			GameObject garage = obj("CompanyGarage Suburbs1", city);
+			garage.transform.position = new Vector3(50, 0, -20);
+			add<BusSpawnPoint>(obj("BusSpawnPoint", garage)).transform.forward = Vector3.right;
+			add<SpawnPoint>(obj("DriverSpawnPoint", garage));
+			set(add<CompanyGarage>(garage), "_identifier", CompanyGarage.ID.Suburbs1);
+		}
+
+		static Street street(GameObject city, string name, Vector3 from, Vector3 to)
+		{
+			GameObject go = obj(name, city);
+			add<GSDRoad>(go);
+			GSDSplineC spline = add<GSDSplineC>(obj("Spline", go));
+			spline.distance = Vector3.Distance(from, to);
+			for (int n = 0; n <= 3; n++)
+			{
+				GSDSplineN node = add<GSDSplineN>(obj("Node" + n, spline.gameObject));
+				node.pos = Vector3.Lerp(from, to, n / 3f);
+				node.tangent = to - from;
+				node.tDist = spline.distance * n / 3f;
+				spline.mNodes.Add(node);
+			}
+			return add<Street>(go);
+		}
+
+		static Intersection.StreetInfo streetInfo(Street street, float outgoing, Vector3 at, Vector3 other)
+		{
+			Vector3 dir = (other - at).normalized;
+			return new Intersection.StreetInfo { street = street, outgoingForwardFactor = outgoing, priorityStreet = true, streetStartPos = at + dir * 10f,
+				streetStartDir = dir, connectionStartPos = at + dir * 10f, connectionStartDir = dir, connectionTangentScale = 1f };
 		}
 
 		/// <summary>The dialogues management opens, on the persistent DialogueManager (wired once: it outlives the game scene).</summary>
@@ -130,6 +208,13 @@ namespace Example
 				}
 				fill(dialogue);
 			}
+		}
+
+		/// <summary>The page's toggles in one group, so one of them is always on.</summary>
+		static void group(Component page, params string[] toggles)
+		{
+			ToggleGroup group = add<ToggleGroup>(page.gameObject);
+			foreach (string toggle in toggles) field<UIToggle>(page, toggle).GetComponent<Toggle>().group = group;
 		}
 
 		/// <summary>A prefab with the component T, its references filled.</summary>

@@ -413,7 +413,7 @@ public class TickCompOverviewEntriesController : GARRETRAMonoBehaviour,
     /// </summary>
     List<T> getListRange<T>(List<T> list, int from, int count)
     {
-        from = Mathf.Max(0, from);
+        from = Mathf.Clamp(from, 0, list.Count);
         count = Mathf.Min(Mathf.Max(list.Count - from, 0), count);
         return list.GetRange(from, count);
     }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine physics (engine stand-in): bodies, colliders and materials keep their values; nothing is simulated and every query finds nothing. Collider bounds are real (the shape around its transform).
+// Stand-in for UnityEngine physics (engine stand-in): bodies, colliders and materials keep their values; nothing is simulated and every scene query finds nothing (a collider's own Raycast hits its shape). Collider bounds are real (the shape around its transform).
 namespace UnityEngine
 {
 	public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
@@ -59,7 +59,25 @@ namespace UnityEngine
 		public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
 		protected virtual Bounds localBounds { get { return default(Bounds); } }
 		public Bounds bounds { get { return WorldBounds.of(transform, localBounds); } }
-		public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { hitInfo = default(RaycastHit); return false; }
+		// The ray against this collider's own shape (its local bounds, in its transform): geometry, no simulation.
+		public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
+		{
+			hitInfo = default(RaycastHit);
+			Bounds b = localBounds;
+			if (b.size == Vector3.zero) return false;
+			Vector3 o = transform.InverseTransformPoint(ray.origin), d = transform.InverseTransformPoint(ray.origin + ray.direction) - o;
+			float enter = 0f, exit = maxDistance;
+			for (int i = 0; i < 3; i++)
+			{
+				if (Mathf.Abs(d[i]) < 1e-9f) { if (o[i] < b.min[i] || o[i] > b.max[i]) return false; continue; }
+				float t0 = (b.min[i] - o[i]) / d[i], t1 = (b.max[i] - o[i]) / d[i];
+				enter = Mathf.Max(enter, Mathf.Min(t0, t1));
+				exit = Mathf.Min(exit, Mathf.Max(t0, t1));
+			}
+			if (enter > exit) return false;
+			hitInfo = new RaycastHit { point = ray.GetPoint(enter), distance = enter, collider = this };
+			return true;
+		}
 	}
 
 	public class BoxCollider : Collider

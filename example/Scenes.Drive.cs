@@ -1,0 +1,242 @@
+// The start's scene builder, a drive (example/): the drive and tick dialogues on the persistent DialogueManager, the weather
+// system with its entries, the vehicle setup with the cockpit's interactor prefabs, a bus prefab template per bus of ConfigData,
+// the session objects a drive looks up, and the tablet's in-game pages; in the city part what a drive needs beyond management's.
+using System;
+using System.Linq;
+using CyriTec;
+using UnityEngine;
+using UnityEngine.UI;
+using Object = UnityEngine.Object;
+
+namespace Example
+{
+	public static partial class Scenes
+	{
+		static partial void buildGameDrive()
+		{
+			GameObject session = s_session;
+			driveDialogues();
+			add<CoroutineExecutor>(obj("CoroutineExecutor", session));
+			add<QuadaTixListener>(obj("QuadaTixListener", session));
+			fill(add<QuickMenuController>(obj("QuickMenuController", session)));
+			add<ForceFeedbackManager>(obj("ForceFeedbackManager", session));
+			// The observer of the player's driving, on while a drive runs.
+			PlayerObserver observer = add<PlayerObserver>(obj("PlayerObserver", session));
+			observer.enabled = false;
+			set(s_management, "playerObserver", observer);
+			set(s_gsm.GetComponentsInChildren<DemoMenuController>(true)[0], "playerObserver", observer);
+			// What the route page and the voice-overs a drive plays still need: a filled subtitle, the stop buttons' name labels.
+			fill(session.GetComponentsInChildren<VoiceOverSystem>(true)[0]);
+			GameObject stopButton = s_tabletGo.GetComponentsInChildren<TabletMenuRouteState>(true)[0].busstopElementPrefab;
+			foreach (string label in new[] { "_outsideLabelTop", "_outsideLabelBottom" })
+				if (field<GameObject>(stopButton.GetComponent<BusstopButton>(), label).GetComponentsInChildren<Text>(true).Length == 0)
+					add<Text>(obj("Text", field<GameObject>(stopButton.GetComponent<BusstopButton>(), label)));
+
+			// The weather system: its particles as a prefab, an entry per weather with its tire friction and weight.
+			WeatherSystem weather = add<WeatherSystem>(obj("WeatherSystem", session));
+			GameObject particles = template("WeatherParticles");
+			add<ParticleSystem>(particles);
+			set(weather, "weatherParticleSystem", fill(add<WeatherParticleBehaviour>(particles)).gameObject);
+			float[] friction = { 1f, 0.95f, 0.8f };
+			int[] weights = { 6, 3, 2 };
+			foreach (WeatherSystem.Weather w in new[] { WeatherSystem.Weather.Normal, WeatherSystem.Weather.Overcast, WeatherSystem.Weather.Rain })
+			{
+				// Each weather renders through its own camera, off until its weather is set.
+				GameObject cam = obj("Camera " + w, weather.gameObject, false);
+				cam.tag = "MainCamera";
+				add<Camera>(cam);
+				add<GARRETRACamera>(cam);
+				weather.getWeatherEntries().Add(new WeatherSystem.WeatherEntry { weather = w, tireFriction = friction[(int)w], weight = weights[(int)w], camera = cam.GetComponent<Camera>() });
+			}
+
+			// A special event a route may bring: a holiday (more passengers and cashier requests).
+			add<SpecialEventHoliday>(obj("SpecialEventHoliday", s_director.gameObject));
+
+			// The cockpit's controls VehicleSetup puts at the bus model's locators: each an interactor (its hotkey, its trigger
+			// on the Interactible layer) with the observer that shows its state.
+			VehicleSetup setup = add<VehicleSetup>(obj("VehicleSetup", session));
+			setup.doorOpenerPrefabs.Add(cockpit<BusDoorInteractor, BusDoorObserver>("DoorButton"));
+			setup.kneelingTogglePrefabs.Add(cockpit<KneelingInteractor, KneelingObserver>("KneelingButton"));
+			setup.busstopBrakeTogglePrefab.Add(cockpit<BusstopBrakeInteractor, BusstopBrakeObserver>("BusstopBrakeButton"));
+			setup.handbrakePrefabs.Add(cockpit<HandbrakeInteractor, HandbrakeObserver>("Handbrake"));
+			setup.engineTogglePrefabs.Add(cockpit<TurnEngineOnInteractor, EngineStateObserver>("EngineButton"));
+			setup.lightSwitchPrefabs.Add(cockpit<VehLightSwitchInteractor, VehLightSwitchObserver>("LightSwitch"));
+			setup.warningLightButtonPrefabs.Add(cockpit<WarningLightInteractor, WarningLightButtonObserver>("WarningLightButton"));
+			setup.cruiseControlPrefabs.Add(cockpit<CruiseControlInteractor, CruiseControlObserver>("CruiseControlButton"));
+			setup.hornSoundTogglePrefab.Add(cockpit<SoundHornInteractor, Observer>("Horn"));
+			setup.vehicleEnterPrefabs.Add(cockpit<EnterVehicleInteractor, Observer>("VehicleEnter"));
+			setup.tabletPrefabs.Add(cockpit<OpenTabletInteractor, Observer>("Tablet"));
+			GameObject ignition = template("IgnitionLock");
+			fill(add<IgnitionObserver>(ignition));
+			foreach (bool right in new[] { false, true })
+				interactor<IgnitionInteractor>(obj(right ? "TurnRight" : "TurnLeft", ignition)).turnsRight = right;
+			setup.ignitionPrefabs.Add(ignition);
+			GameObject radio = template("BusRadio");
+			add<AudioSource>(radio);
+			add<BusRadio>(radio);
+			foreach (BusRadioInteractor.Action action in new[] { BusRadioInteractor.Action.OnOff, BusRadioInteractor.Action.NextTrack })
+			{
+				BusRadioInteractor button = interactor<BusRadioInteractor>(obj(action.ToString(), radio));
+				button.interactorAction = action;
+				button.actionLocaKey = "action_radio" + action;
+			}
+			setup.busRadioPrefabs.Add(radio);
+
+			// The bus of each ConfigData entry: a template with the parts VehicleSetup parses.
+			foreach (ConfigData.BusModel model in Config.data.getBusDB().Values)
+				model.prefab = busTemplate(model);
+		}
+
+		/// <summary>A cockpit control's prefab: the interactor on a trigger, with its observer (none for Observer itself).</summary>
+		static GameObject cockpit<TInteractor, TObserver>(string name) where TInteractor : Interactible
+		{
+			GameObject go = template(name);
+			interactor<TInteractor>(go);
+			if (typeof(TObserver) != typeof(Observer)) fill((Component)add(go, typeof(TObserver)));
+			return go;
+		}
+
+		static T interactor<T>(GameObject go) where T : Interactible
+		{
+			go.layer = LayerMask.NameToLayer("Interactible");
+			add<BoxCollider>(go).isTrigger = true;
+			return add<T>(go);
+		}
+
+		/// <summary>A bus as the model's prefab holds it: body, rigidbody, vehicle controller with four wheels, the doors with
+		/// their open positions, and a locator for each cockpit control, the seat and the centre of mass.</summary>
+		static GameObject busTemplate(ConfigData.BusModel model)
+		{
+			GameObject bus = template("Bus " + model.busId);
+			add<Rigidbody>(bus);
+			EVP.VehicleController car = add<EVP.VehicleController>(bus);
+			add<EVP.VehicleAudio>(bus);
+			add<VehicleExtraVisuals>(bus);
+			add<SmartBus>(bus);
+			add<BusCustomization>(bus);
+			float length = model.isBendyBus ? 18f : 12f;
+			GameObject body = obj("Body", bus);
+			body.layer = LayerMask.NameToLayer("Vehicle");
+			add<BoxCollider>(body).size = new Vector3(2.5f, 3f, length);
+			car.wheels = new EVP.Wheel[4];
+			for (int i = 0; i < 4; i++)
+			{
+				WheelCollider wheel = add<WheelCollider>(obj("WheelCollider" + i, bus));
+				wheel.transform.localPosition = new Vector3(i % 2 == 0 ? 1f : -1f, -1f, i < 2 ? length * 0.35f : -length * 0.35f);
+				car.wheels[i] = new EVP.Wheel { wheelCollider = wheel, wheelTransform = wheel.transform };
+			}
+			// A door group per door type, each door with its open position.
+			foreach (Bus.DoorType type in new[] { Bus.DoorType.Front, Bus.DoorType.Mid, Bus.DoorType.Rear })
+			{
+				float z = type == Bus.DoorType.Front ? length * 0.42f : type == Bus.DoorType.Mid ? 0f : -length * 0.35f;
+				GameObject door = obj("Door_" + type, obj("Doors_" + type, bus));
+				door.transform.localPosition = new Vector3(1.25f, 0f, z);
+				obj("Door_" + type + "_Open", door).transform.localPosition = new Vector3(0.2f, 0f, 0.8f);
+				locator("Door" + type, bus, new Vector3(-0.9f, 0.5f, length * 0.45f));
+				// The passengers' way in from this door: its root inside the door, the aisle, two seats.
+				Transform tree = locator("PassengerMoveTree_" + type, bus, new Vector3(0.8f, 0f, z));
+				GameObject aisle = obj("Aisle", tree.gameObject);
+				aisle.transform.localPosition = new Vector3(-0.8f, 0f, 0f);
+				for (int seat = 0; seat < 2; seat++)
+					obj("Row" + seat + "_Seat", aisle).transform.localPosition = new Vector3(seat == 0 ? -0.6f : 0.6f, 0.5f, -1f);
+			}
+			locator("DriverSeat", bus, new Vector3(-0.6f, 0f, length * 0.4f));
+			locator("CenterOfMass", bus, new Vector3(0f, -0.5f, 0f));
+			foreach (string control in new[] { "KneelingToggle", "BusstopBrakes", "Handbrake", "EngineToggle", "Ignition", "LightSwitch", "WarningLight",
+				"SteeringWheel", "CruiseControl", "Tablet", "BusRadio" })
+				locator(control, bus, new Vector3(-0.6f, 0.6f, length * 0.45f));
+			obj("_Target", locator("VehicleEnter", bus, new Vector3(1.3f, 0f, length * 0.42f)).gameObject).transform.localPosition = new Vector3(1f, 0f, 0f);
+			add<NavMeshObstacle>(obj("NavMeshObstacle", bus));
+			Bus b = add<Bus>(bus);
+			b.parseAndSetupVehicle = true;
+			return bus;
+		}
+
+		static Transform locator(string name, GameObject bus, Vector3 at)
+		{
+			GameObject go = obj("Locator_" + name, bus);
+			go.transform.localPosition = at;
+			return go.transform;
+		}
+
+		/// <summary>The dialogues a drive opens, on the persistent DialogueManager (wired once: it outlives the game scene).</summary>
+		static void driveDialogues()
+		{
+			DriveDialogue drive = field<DriveDialogue>(s_dialogues, "_driveDialogue");
+			if (field<UIButton>(drive, "driveButton") != null) return;
+			fill(drive);
+			BusListEntriesController list = field<BusListEntriesController>(drive, "busListEntriesController");
+			fill(list);
+			fill(field<Component>(s_dialogues, "_tickCompletedDialogue"));
+		}
+
+		static partial void buildCityDrive(string name)
+		{
+			if (name != "RoadNetwork") return;
+			if (!s_roots.Exists(r => r.name == "RoadNetwork")) cityFallback();
+		}
+
+		// Until this branch meets the management part's city (four streets, the stops of BusStopIDData and the garage), the
+		// same city stands here; with it in place this part adds nothing.
+		static void cityFallback()
+		{
+			GameObject city = root("RoadNetwork");
+			add<StreetSystem>(obj("StreetSystem", city));
+			add<NavigationGPS>(obj("NavigationGPS", city));
+			Vector3[] corners = { new Vector3(0, 0, 0), new Vector3(300, 0, 0), new Vector3(300, 0, 300), new Vector3(0, 0, 300) };
+			var streets = new Street[4];
+			for (int i = 0; i < 4; i++) streets[i] = driveStreet(city, "Street" + i, corners[i], corners[(i + 1) % 4]);
+			for (int i = 0; i < 4; i++)
+			{
+				Intersection corner = add<Intersection>(obj("Intersection" + i, city));
+				corner.transform.position = corners[i];
+				corner.connectedStreets.Add(driveStreetInfo(streets[i], 1f, corners[i], corners[(i + 1) % 4]));
+				corner.connectedStreets.Add(driveStreetInfo(streets[(i + 3) % 4], -1f, corners[i], corners[(i + 3) % 4]));
+			}
+			var stops = BusStopID.data.busstops;
+			for (int i = 0; i < stops.Count; i++)
+			{
+				int side = i % 4;
+				Vector3 from = corners[side], to = corners[(side + 1) % 4], dir = (to - from).normalized;
+				GameObject stop = obj("Busstop " + stops[i].name, city);
+				stop.transform.position = from + dir * (100f + 100f * (i / 4)) + Vector3.Cross(Vector3.up, dir) * 5f;
+				stop.transform.forward = dir;
+				GameObject trigger = obj("BusFinder", stop);
+				add<BoxCollider>(trigger).isTrigger = true;
+				add<BusFinder>(trigger).registerObjectOnTrigger = add<TriggerDelegate>(trigger);
+				add<PassengerFinder>(obj("PassengerFinder", stop));
+				add<SmartBusstop>(stop);
+				add<BusStopID>(stop).busstopName = stops[i].name;
+			}
+			GameObject garage = obj("CompanyGarage Suburbs1", city);
+			garage.transform.position = new Vector3(50, 0, -20);
+			add<BusSpawnPoint>(obj("BusSpawnPoint", garage)).transform.forward = Vector3.right;
+			add<SpawnPoint>(obj("DriverSpawnPoint", garage));
+			set(add<CompanyGarage>(garage), "_identifier", CompanyGarage.ID.Suburbs1);
+		}
+
+		static Street driveStreet(GameObject city, string name, Vector3 from, Vector3 to)
+		{
+			GameObject go = obj(name, city);
+			add<GSDRoad>(go);
+			GSDSplineC spline = add<GSDSplineC>(obj("Spline", go));
+			spline.distance = Vector3.Distance(from, to);
+			for (int n = 0; n <= 3; n++)
+			{
+				GSDSplineN node = add<GSDSplineN>(obj("Node" + n, spline.gameObject));
+				node.pos = Vector3.Lerp(from, to, n / 3f);
+				node.tangent = to - from;
+				node.tDist = spline.distance * n / 3f;
+				spline.mNodes.Add(node);
+			}
+			return add<Street>(go);
+		}
+
+		static Intersection.StreetInfo driveStreetInfo(Street street, float outgoing, Vector3 at, Vector3 other)
+		{
+			Vector3 dir = (other - at).normalized;
+			return new Intersection.StreetInfo { street = street, outgoingForwardFactor = outgoing, priorityStreet = true, streetStartPos = at + dir * 10f,
+				streetStartDir = dir, connectionStartPos = at + dir * 10f, connectionStartDir = dir, connectionTangentScale = 1f };
+		}
+	}
+}

@@ -1,0 +1,104 @@
+using System;
+using System.IO;
+using System.Linq;
+using CyriTec;
+using Example;
+using UnityEngine.EventSystems;
+using Xunit;
+using Object = UnityEngine.Object;
+
+// A drive from the start (issue 13): start it from the route page, the cockpit, the tablet, the end and the tick, weather, radio,
+// the session menu, the demo, the developer shortcuts and the tutorial's drive.
+[Collection("Host")]
+public class DriveJobTests
+{
+	static Company company { get { return Object.FindObjectOfType<Company>(); } }
+	static Company.CompanyData data { get { return company.getCompanyData(); } }
+	static TabletMenuStateMachine tablet { get { return TabletMenuStateMachine.inst; } }
+
+	/// <summary>A new company in management (the tutorial declined); the test's body, then the folder is deleted.</summary>
+	static void inManagement(string name, Action body)
+	{
+		string folder = Play.newData();
+		try
+		{
+			Play.start(folder, name);
+			Play.answer("dlg_tutorial", "buttonNo");
+			Play.until(() => Play.state<CompanyManagementController>() != null && tablet.getCurrentState() != null, "management");
+			body();
+			Assert.Equal("", Play.errors());
+		}
+		finally
+		{
+			// The run's objects go as at the end of a process, before the next start makes the statics fresh.
+			UnityEngine.Host.reset();
+			typeof(BUSLocaKeys).TypeInitializer.Invoke(null, null);
+			if (Directory.Exists(folder)) Directory.Delete(folder, true);
+		}
+	}
+
+	/// <summary>A new company driving its first route (the one management's first mission lays out): the route picked on the
+	/// route page, Drive pressed, the drive dialogue's quick start ticked, its Drive pressed; a holiday's notice is confirmed.</summary>
+	static void driving(string name, Action body)
+	{
+		inManagement(name, () =>
+		{
+			DriveDialogue dialogue = openDriveDialogue();
+			tap(Scenes.field<UIToggle>(dialogue, "quickStartButton"));
+			Play.click(Scenes.field<UIButton>(dialogue, "driveButton"));
+			Play.until(() => Play.state<PlayerController>() != null && Registry.player.getDrivenVehicle() != null, "driving");
+			if (Play.dialogue("specialEvent_Holiday") != null) Play.answer("specialEvent_Holiday", "buttonOkYes");
+			body();
+		});
+	}
+
+	/// <summary>On the route page: the first route picked, Drive pressed; the drive dialogue.</summary>
+	static DriveDialogue openDriveDialogue()
+	{
+		Play.click(tablet.routeButton);
+		Play.until(() => Object.FindObjectsOfType<RouteListElement>().Length == 1, "the first route");
+		Play.click(Object.FindObjectOfType<RouteListElement>());
+		Play.click(Object.FindObjectOfType<TabletMenuRouteState>().driveRouteButton);
+		DriveDialogue dialogue = null;
+		Play.until(() => (dialogue = Object.FindObjectOfType<DriveDialogue>()) != null, "the drive dialogue");
+		return dialogue;
+	}
+
+	/// <summary>A left click on the object (a toggle, a button), as the event system delivers it, then one frame.</summary>
+	static void tap(UnityEngine.Component c)
+	{
+		foreach (IPointerClickHandler handler in c.GetComponents<IPointerClickHandler>())
+			handler.OnPointerClick(new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left });
+		UnityEngine.Host.step();
+	}
+
+	[Fact]
+	public void aRouteIsDrivenWithTheCompanysBus()
+	{
+		driving("Drive Busses", () =>
+		{
+			Company.CompanyData.RouteInfo route = data.busRoutes.Single();
+			Assert.Equal(route.ID, Registry.Session.activeRouteID);
+			Assert.True(Registry.Session.quickStart && !Registry.Session.reverseDrive);
+			Assert.True(route.isBeingDriven(true));
+			Bus bus = Registry.spawnedBusses.Single();
+			Assert.Equal(data.ownedBusses.Single().ID, bus.ID);
+			Assert.Same(bus, Registry.player.getDrivenVehicle());
+			Assert.Equal(route.route, Enumerable.Range(0, Registry.Session.activeRoute.getStopCount()).Select(i => Registry.Session.activeRoute.getStop(i).busstopID));
+			Assert.Equal(route.ID, company.getTickData().routeID);
+			Assert.False(Registry.inManagementMode);
+		});
+	}
+
+	[Fact]
+	public void aDriveCancelledInItsDialogueLeavesTheRouteFree()
+	{
+		inManagement("Cancel Busses", () =>
+		{
+			Play.click(Scenes.field<UIButton>(openDriveDialogue(), "cancelButton"));
+			Play.wait(1);
+			Assert.False(data.busRoutes.Single().isBeingDriven(true));
+			Assert.NotNull(Play.state<CompanyManagementController>());
+		});
+	}
+}

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using CyriTec;
 using Example;
+using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -99,6 +100,31 @@ public class DriveJobTests
 			Play.wait(1);
 			Assert.False(data.busRoutes.Single().isBeingDriven(true));
 			Assert.NotNull(Play.state<CompanyManagementController>());
+		});
+	}
+
+	[Fact]
+	public void theCockpitsKeysWorkTheBus()
+	{
+		driving("Cockpit Busses", () =>
+		{
+			Bus bus = (Bus)Registry.player.getDrivenVehicle();
+			// The key springs back from the starter to the run position, the engine running.
+			Play.wait(1);
+			int light = bus.getVehicleLightState();
+			Assert.True(bus.getIgnitionState() == bus.getIgnitionMaxState() - 1 && bus.isEngineRunning());
+			// The ignition turned back to 1 stops the engine; the engine button cannot start it there.
+			foreach (KeyCode key in new[] { KeyCode.Alpha1, KeyCode.Alpha3, KeyCode.B, KeyCode.P, KeyCode.G, KeyCode.L, KeyCode.J, KeyCode.Z, KeyCode.H, KeyCode.H, KeyCode.PageDown, KeyCode.I })
+				Play.hold(key);
+			Assert.True(bus.areDoorsOpen(Bus.DoorType.Front) && bus.areDoorsOpen(Bus.DoorType.Rear) && !bus.areDoorsOpen(Bus.DoorType.Mid));
+			Assert.True(bus.isKneeling());
+			Assert.False(bus.getBusstopBrake());
+			Assert.Equal(1f, bus.getPermaHandbrakeInput());
+			Assert.NotEqual(light, bus.getVehicleLightState());
+			Assert.True(bus.areWarningLightsOn() && bus.cruiseControlEnabled());
+			Assert.Equal(2, company.getTickData().hornUseCount);
+			Assert.Equal(1, bus.getIgnitionState());
+			Assert.False(bus.isEngineRunning());
 		});
 	}
 }

@@ -106,4 +106,13 @@ public static class Play
 			if (t.TypeInitializer != null) t.TypeInitializer.Invoke(null, null);
 		}
 	}
+
+	/// <summary>Taps a key as a player does: down for a tenth of a second, then up for as long.</summary>
+	public static void hold(KeyCode key)
+	{
+		Host.setKey(key, true);
+		wait(0.1f);
+		Host.setKey(key, false);
+		wait(0.1f);
+	}
 }

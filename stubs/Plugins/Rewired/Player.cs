@@ -1,6 +1,6 @@
 // Stand-in for Rewired (input): a player reads its actions from the enabled maps of its
 // controllers; a held button counts as 1 (-1 for a negative contribution), an axis as its value,
-// and the strongest element wins.
+// and the strongest element wins. In a physics step (FixedUpdate) presses count per step, as Rewired's fixed update loop.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -36,10 +36,31 @@ namespace Rewired {
 		public float GetAxis(string actionName) { return axis(actionName, false); }
 		public float GetAxisRaw(string actionName) { return axis(actionName, true); }
 		public bool GetButton(string actionName) { return elements(actionName).Any(e => e.held()); }
-		public bool GetButtonDown(string actionName) { return elements(actionName).Any(e => e.down()); }
+		public bool GetButtonDown(string actionName) {
+			if (Time.inFixedTimeStep) return inFixedStep(actionName).down;
+			return elements(actionName).Any(e => e.down());
+		}
 		public bool GetButtonUp(string actionName) {
+			if (Time.inFixedTimeStep) return inFixedStep(actionName).up;
 			List<ActionElementMap> list = elements(actionName).ToList();
 			return list.Any(e => e.up()) && !list.Any(e => e.held());
+		}
+
+		// As Rewired's FixedUpdate loop: in a physics step a button's press (or release) counts once, at the first step
+		// that sees it, however many frames the step falls behind or ahead.
+		class FixedStepState { public double at = -1; public bool held, down, up; }
+		readonly Dictionary<string, FixedStepState> _fixedSteps = new Dictionary<string, FixedStepState>();
+		FixedStepState inFixedStep(string actionName) {
+			FixedStepState s;
+			if (!_fixedSteps.TryGetValue(actionName, out s)) _fixedSteps[actionName] = s = new FixedStepState();
+			if (s.at != Time.fixedTime) {
+				bool held = GetButton(actionName);
+				s.down = held && !s.held;
+				s.up = !held && s.held;
+				s.held = held;
+				s.at = Time.fixedTime;
+			}
+			return s;
 		}
 
 		public PlayerSaveData GetSaveData(bool userAssignableMapsOnly) {

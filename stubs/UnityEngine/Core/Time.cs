@@ -13,6 +13,7 @@ namespace UnityEngine
 		public static float unscaledDeltaTime { get { return s_unscaledDelta; } }
 		public static float realtimeSinceStartup { get { return (float)s_unscaledTime; } }
 		public static float fixedTime { get { return (float)s_fixedTime; } }
+		public static bool inFixedTimeStep { get { return s_inFixed; } }
 		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static float timeScale { get; set; } = 1f;
 		public static int frameCount { get { return Host.frame; } }

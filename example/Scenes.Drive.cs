@@ -82,6 +82,10 @@ namespace Example
 			}
 			setup.busRadioPrefabs.Add(radio);
 
+			// The ads a bus can carry: blank textures.
+			foreach (ConfigData.DecalInfo ad in Config.data.getAdTextures(true).Values)
+				if (ad.texture == null) ad.texture = new Texture2D(1, 1) { name = "(blank ad)" };
+
 			// The bus of each ConfigData entry: a template with the parts VehicleSetup parses.
 			foreach (ConfigData.BusModel model in Config.data.getBusDB().Values)
 				model.prefab = busTemplate(model);

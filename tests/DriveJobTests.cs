@@ -38,6 +38,14 @@ public class DriveJobTests
 		}
 	}
 
+	/// <summary>The company as the next start loads it from its save.</summary>
+	static Company.CompanyData restart(string name)
+	{
+		UnityEngine.Host.reset();
+		Play.start(Play.data, name);
+		return data;
+	}
+
 	/// <summary>A new company driving its first route (the one management's first mission lays out): the route picked on the
 	/// route page, Drive pressed, the drive dialogue's quick start ticked, its Drive pressed; a holiday's notice is confirmed.</summary>
 	static void driving(string name, Action body)
@@ -125,6 +133,78 @@ public class DriveJobTests
 			Assert.Equal(2, company.getTickData().hornUseCount);
 			Assert.Equal(1, bus.getIgnitionState());
 			Assert.False(bus.isEngineRunning());
+		});
+	}
+
+	/// <summary>The local player's score on a Steam leaderboard, as the game reads it (0 when none was posted).</summary>
+	static int myScore(string board)
+	{
+		int? score = null;
+		Action<int, int> read = (rank, value) => score = value;
+		SteamManager.inst.registerScoreDownloadedCallback(read);
+		SteamManager.inst.getMyScore(board);
+		Play.until(() => score != null, "the score on " + board, 20000);
+		SteamManager.inst.unregisterScoreDownloadedCallback(read);
+		return score.Value;
+	}
+
+	[Fact]
+	public void aFinishedDriveIsPaidOutByTheTick()
+	{
+		Steamworks.SteamTestControl.reset();
+		driving("Tick Busses", () =>
+		{
+			long money = data.money;
+			float reputation = data.reputation;
+			Play.hold(KeyCode.H);
+			// Confirm ends nothing while the route is not completed.
+			Play.press(KeyCode.Return);
+			Play.wait(1);
+			Assert.NotNull(Play.state<PlayerController>());
+			// F2 fakes the route's completion (one point of reputation) and ends the drive.
+			Play.press(KeyCode.F2);
+			Play.until(() => Play.state<CompanyManagementController>() != null, "management");
+			Play.until(() => Object.FindObjectOfType<TickCompletedDialogue>() != null, "the tick completed dialogue");
+			Assert.Equal(1, data.ticksPassed);
+			Assert.NotEqual(money, data.money);
+			Assert.True(data.reputation > reputation);
+			Assert.Equal(1, data.lastTickData.hornUseCount);
+			Assert.Equal(1, data.totalHornUseCount);
+			Assert.Equal(data.ticksPassed - 1, data.busRoutes.Single().lastTimeDriven);
+			Assert.Equal((int)data.money, myScore("RichestPlayers_sp"));
+			DateTime now = SteamManager.getCurrentSteamTime();
+			Assert.Equal((int)data.reputation, myScore("Startups_" + now.Year + "_" + now.Month + "_sp"));
+			Assert.Equal(1, restart("Tick Busses").ticksPassed);
+		});
+	}
+
+	[Fact]
+	public void theTickPaysAdsAndRouteIncomeAndChargesSalariesMaintenanceAndDebtInterest()
+	{
+		driving("Rules Busses", () =>
+		{
+			Company.CompanyData.BusInfo bus = data.ownedBusses.Single();
+			Company.CompanyData.RouteInfo route = data.busRoutes.Single();
+			int driverID = data.availableDrivers[0];
+			Company.CompanyData.DriverInfo driver = data.driverPool.Find(d => d.ID == driverID);
+			long salary = driver.costPerTick, income = Mathf.RoundToInt(driver.efficiency * 10000);
+			// An ad on the bus, a driver hired onto the route with its best result, the company 50 000 in debt.
+			company.StartCoroutine(company.performSyncedOperation(() =>
+			{
+				bus.customization.adSlots[0].pos = Vector3.zero;
+				bus.customization.adSlots[0].textureID = Config.data.getAdTextures(true).Keys.First();
+				company.hireDriver(driverID);
+				route.assignedDrivers.Add(driverID);
+				route.bestMoney = 10000;
+				route.bestReputation = 40;
+				company.addCompanyMoney(-300000);
+			}));
+			Play.wait(1);
+			Assert.Equal(-50000, data.money);
+			Play.press(KeyCode.F2);
+			Play.until(() => Object.FindObjectOfType<TickCompletedDialogue>() != null, "the tick completed dialogue");
+			Assert.Equal(new long[] { 500, -salary, -bus.costPerTick, income, -50000 / 15 }, data.lastCompanyMoneyEvents.Select(e => e.amount));
+			Assert.Equal(-50000 + 500 - salary - bus.costPerTick + income - 50000 / 15 + data.lastTickData.moneyEarn - data.lastTickData.moneyLoss, data.money);
 		});
 	}
 }

@@ -36,9 +36,11 @@ namespace Example
 		static partial void buildGameDrive();
 		static partial void buildGameWorld();
 		static partial void buildGameOnline();
+		static partial void buildGameEvents();
 		static partial void buildCityManagement(string name);
 		static partial void buildCityDrive(string name);
 		static partial void buildCityWorld(string name);
+		static partial void buildCityEvents(string name);
 		static partial void buildOther(string name, ref bool built);
 
 		public static void load(string name, bool additive)
@@ -62,6 +64,7 @@ namespace Example
 					buildCityManagement(name);
 					buildCityDrive(name);
 					buildCityWorld(name);
+					buildCityEvents(name);
 					break;
 			}
 			// As a scene load: every object is in place with its references before the first Awake.
@@ -241,6 +244,7 @@ namespace Example
 			buildGameDrive();
 			buildGameWorld();
 			buildGameOnline();
+			buildGameEvents();
 		}
 
 		// --- building blocks ---

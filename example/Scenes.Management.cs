@@ -17,7 +17,9 @@ namespace Example
 			GameObject tabletGo = s_tabletGo;
 			TabletMenuStateMachine tablet = s_tablet;
 			GameObject voice = template("VoiceOverSystemAudio");
-			add<AudioSource>(voice);
+			AudioSource voiceSource = add<AudioSource>(voice);
+			voiceSource.outputAudioMixerGroup = blank<UnityEngine.Audio.AudioMixerGroup>();
+			voiceSource.outputAudioMixerGroup.audioMixer = blank<UnityEngine.Audio.AudioMixer>();
 			add<VirtualParenting>(voice);
 			fill(add<VoiceOverSystem>(obj("VoiceOverSystem", s_session))).audioPrefab = voice;
 			add<UISoundController>(obj("UISoundController", s_session));

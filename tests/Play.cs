@@ -125,4 +125,13 @@ public static class Play
 		slider.Element.value = value;
 		Host.step();
 	}
+
+	/// <summary>Taps a key as a player does: down for a tenth of a second, then up for as long.</summary>
+	public static void hold(KeyCode key)
+	{
+		Host.setKey(key, true);
+		wait(0.1f);
+		Host.setKey(key, false);
+		wait(0.1f);
+	}
 }

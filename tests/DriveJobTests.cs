@@ -1,0 +1,211 @@
+using System;
+using System.IO;
+using System.Linq;
+using CyriTec;
+using Example;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+using Object = UnityEngine.Object;
+
+// A drive from the start (issue 13): start it from the route page, the cockpit, the tablet, the end and the tick, weather, radio,
+// the session menu, the demo, the developer shortcuts and the tutorial's drive.
+[Collection("Host")]
+public class DriveJobTests
+{
+	static Company company { get { return Object.FindObjectOfType<Company>(); } }
+	static Company.CompanyData data { get { return company.getCompanyData(); } }
+	static TabletMenuStateMachine tablet { get { return TabletMenuStateMachine.inst; } }
+
+	/// <summary>A new company in management (the tutorial declined); the test's body, then the folder is deleted.</summary>
+	static void inManagement(string name, Action body)
+	{
+		string folder = Play.newData();
+		try
+		{
+			Play.start(folder, name);
+			Play.answer("dlg_tutorial", "buttonNo");
+			Play.until(() => Play.state<CompanyManagementController>() != null && tablet.getCurrentState() != null, "management");
+			body();
+			System.Console.WriteLine(string.Join("\n", Play.log.FindAll(l => l.StartsWith("Exception")).ConvertAll(l => l.Substring(0, System.Math.Min(900, l.Length)))));
+			Assert.Equal("", Play.errors());
+		}
+		finally
+		{
+			// The run's objects go as at the end of a process, before the next start makes the statics fresh.
+			UnityEngine.Host.reset();
+			typeof(BUSLocaKeys).TypeInitializer.Invoke(null, null);
+			if (Directory.Exists(folder)) Directory.Delete(folder, true);
+		}
+	}
+
+	/// <summary>The company as the next start loads it from its save.</summary>
+	static Company.CompanyData restart(string name)
+	{
+		UnityEngine.Host.reset();
+		Play.start(Play.data, name);
+		return data;
+	}
+
+	/// <summary>A new company driving its first route (the one management's first mission lays out): the route picked on the
+	/// route page, Drive pressed, the drive dialogue's quick start ticked, its Drive pressed; a holiday's notice is confirmed.</summary>
+	static void driving(string name, Action body)
+	{
+		inManagement(name, () =>
+		{
+			DriveDialogue dialogue = openDriveDialogue();
+			tap(Scenes.field<UIToggle>(dialogue, "quickStartButton"));
+			Play.click(Scenes.field<UIButton>(dialogue, "driveButton"));
+			Play.until(() => Play.state<PlayerController>() != null && Registry.player.getDrivenVehicle() != null, "driving");
+			if (Play.dialogue("specialEvent_Holiday") != null) Play.answer("specialEvent_Holiday", "buttonOkYes");
+			body();
+		});
+	}
+
+	/// <summary>On the route page: the first route picked, Drive pressed; the drive dialogue.</summary>
+	static DriveDialogue openDriveDialogue()
+	{
+		Play.click(tablet.routeButton);
+		Play.until(() => Object.FindObjectsOfType<RouteListElement>().Length == 1, "the first route");
+		Play.click(Object.FindObjectOfType<RouteListElement>());
+		Play.click(Object.FindObjectOfType<TabletMenuRouteState>().driveRouteButton);
+		DriveDialogue dialogue = null;
+		Play.until(() => (dialogue = Object.FindObjectOfType<DriveDialogue>()) != null, "the drive dialogue");
+		return dialogue;
+	}
+
+	/// <summary>A left click on the object (a toggle, a button), as the event system delivers it, then one frame.</summary>
+	static void tap(UnityEngine.Component c)
+	{
+		foreach (IPointerClickHandler handler in c.GetComponents<IPointerClickHandler>())
+			handler.OnPointerClick(new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left });
+		UnityEngine.Host.step();
+	}
+
+	[Fact]
+	public void aRouteIsDrivenWithTheCompanysBus()
+	{
+		driving("Drive Busses", () =>
+		{
+			Company.CompanyData.RouteInfo route = data.busRoutes.Single();
+			Assert.Equal(route.ID, Registry.Session.activeRouteID);
+			Assert.True(Registry.Session.quickStart && !Registry.Session.reverseDrive);
+			Assert.True(route.isBeingDriven(true));
+			Bus bus = Registry.spawnedBusses.Single();
+			Assert.Equal(data.ownedBusses.Single().ID, bus.ID);
+			Assert.Same(bus, Registry.player.getDrivenVehicle());
+			Assert.Equal(route.route, Enumerable.Range(0, Registry.Session.activeRoute.getStopCount()).Select(i => Registry.Session.activeRoute.getStop(i).busstopID));
+			Assert.Equal(route.ID, company.getTickData().routeID);
+			Assert.False(Registry.inManagementMode);
+		});
+	}
+
+	[Fact]
+	public void aDriveCancelledInItsDialogueLeavesTheRouteFree()
+	{
+		inManagement("Cancel Busses", () =>
+		{
+			Play.click(Scenes.field<UIButton>(openDriveDialogue(), "cancelButton"));
+			Play.wait(1);
+			Assert.False(data.busRoutes.Single().isBeingDriven(true));
+			Assert.NotNull(Play.state<CompanyManagementController>());
+		});
+	}
+
+	[Fact]
+	public void theCockpitsKeysWorkTheBus()
+	{
+		driving("Cockpit Busses", () =>
+		{
+			Bus bus = (Bus)Registry.player.getDrivenVehicle();
+			// The key springs back from the starter to the run position, the engine running.
+			Play.wait(1);
+			int light = bus.getVehicleLightState();
+			Assert.True(bus.getIgnitionState() == bus.getIgnitionMaxState() - 1 && bus.isEngineRunning());
+			// The ignition turned back to 1 stops the engine; the engine button cannot start it there.
+			foreach (KeyCode key in new[] { KeyCode.Alpha1, KeyCode.Alpha3, KeyCode.B, KeyCode.P, KeyCode.G, KeyCode.L, KeyCode.J, KeyCode.Z, KeyCode.H, KeyCode.H, KeyCode.PageDown, KeyCode.I })
+				Play.hold(key);
+			Assert.True(bus.areDoorsOpen(Bus.DoorType.Front) && bus.areDoorsOpen(Bus.DoorType.Rear) && !bus.areDoorsOpen(Bus.DoorType.Mid));
+			Assert.True(bus.isKneeling());
+			Assert.False(bus.getBusstopBrake());
+			Assert.Equal(1f, bus.getPermaHandbrakeInput());
+			Assert.NotEqual(light, bus.getVehicleLightState());
+			Assert.True(bus.areWarningLightsOn() && bus.cruiseControlEnabled());
+			Assert.Equal(2, company.getTickData().hornUseCount);
+			Assert.Equal(1, bus.getIgnitionState());
+			Assert.False(bus.isEngineRunning());
+		});
+	}
+
+	/// <summary>The local player's score on a Steam leaderboard, as the game reads it (0 when none was posted).</summary>
+	static int myScore(string board)
+	{
+		int? score = null;
+		Action<int, int> read = (rank, value) => score = value;
+		SteamManager.inst.registerScoreDownloadedCallback(read);
+		SteamManager.inst.getMyScore(board);
+		Play.until(() => score != null, "the score on " + board, 20000);
+		SteamManager.inst.unregisterScoreDownloadedCallback(read);
+		return score.Value;
+	}
+
+	[Fact]
+	public void aFinishedDriveIsPaidOutByTheTick()
+	{
+		Steamworks.SteamTestControl.reset();
+		driving("Tick Busses", () =>
+		{
+			long money = data.money;
+			float reputation = data.reputation;
+			Play.hold(KeyCode.H);
+			// Confirm ends nothing while the route is not completed.
+			Play.press(KeyCode.Return);
+			Play.wait(1);
+			Assert.NotNull(Play.state<PlayerController>());
+			// F2 fakes the route's completion (one point of reputation) and ends the drive.
+			Play.press(KeyCode.F2);
+			Play.until(() => Play.state<CompanyManagementController>() != null, "management");
+			Play.until(() => Object.FindObjectOfType<TickCompletedDialogue>() != null, "the tick completed dialogue");
+			Assert.Equal(1, data.ticksPassed);
+			Assert.NotEqual(money, data.money);
+			Assert.True(data.reputation > reputation);
+			Assert.Equal(1, data.lastTickData.hornUseCount);
+			Assert.Equal(1, data.totalHornUseCount);
+			Assert.Equal(data.ticksPassed - 1, data.busRoutes.Single().lastTimeDriven);
+			Assert.Equal((int)data.money, myScore("RichestPlayers_sp"));
+			DateTime now = SteamManager.getCurrentSteamTime();
+			Assert.Equal((int)data.reputation, myScore("Startups_" + now.Year + "_" + now.Month + "_sp"));
+			Assert.Equal(1, restart("Tick Busses").ticksPassed);
+		});
+	}
+
+	[Fact]
+	public void theTickPaysAdsAndRouteIncomeAndChargesSalariesMaintenanceAndDebtInterest()
+	{
+		driving("Rules Busses", () =>
+		{
+			Company.CompanyData.BusInfo bus = data.ownedBusses.Single();
+			Company.CompanyData.RouteInfo route = data.busRoutes.Single();
+			int driverID = data.availableDrivers[0];
+			Company.CompanyData.DriverInfo driver = data.driverPool.Find(d => d.ID == driverID);
+			long salary = driver.costPerTick, income = Mathf.RoundToInt(driver.efficiency * 10000);
+			// An ad on the bus, a driver hired onto the route with its best result, the company 50 000 in debt.
+			company.StartCoroutine(company.performSyncedOperation(() =>
+			{
+				bus.customization.adSlots[0].pos = Vector3.zero;
+				bus.customization.adSlots[0].textureID = Config.data.getAdTextures(true).Keys.First();
+				company.hireDriver(driverID);
+				route.assignedDrivers.Add(driverID);
+				route.bestMoney = 10000;
+				route.bestReputation = 40;
+				company.addCompanyMoney(-300000);
+			}));
+			Play.wait(1);
+			Assert.Equal(-50000, data.money);
+			Play.press(KeyCode.F2);
+			Play.until(() => Object.FindObjectOfType<TickCompletedDialogue>() != null, "the tick completed dialogue");
+			Assert.Equal(new long[] { 500, -salary, -bus.costPerTick, income, -50000 / 15 }, data.lastCompanyMoneyEvents.Select(e => e.amount));
+			Assert.Equal(-50000 + 500 - salary - bus.costPerTick + income - 50000 / 15 + data.lastTickData.moneyEarn - data.lastTickData.moneyLoss, data.money);
+		});
+	}
+}

@@ -39,6 +39,10 @@ namespace ExitGames.Client.Photon.LoadBalancing {
 			}
 			MasterServerAddress = "in-process " + region;
 			State = ClientState.ConnectingToNameServer;
+			if (!LoadBalancingServer.connect(this)) {
+				receive(StatusCode.Disconnect);
+				return true;
+			}
 			receive(StatusCode.Connect);
 			receive(new OperationResponse { OperationCode = OperationCode.Authenticate });
 			return true;
@@ -49,11 +53,17 @@ namespace ExitGames.Client.Photon.LoadBalancing {
 			if (State == ClientState.Uninitialized || State == ClientState.Disconnecting || State == ClientState.Disconnected) {
 				return;
 			}
-			LoadBalancingServer.leave(this, true);
+			LoadBalancingServer.disconnect(this);
 			_incoming.Clear();
 			IsConnected = false;
 			State = ClientState.Disconnecting;
 			receive(StatusCode.Disconnect);
+		}
+
+		// The server went offline: what is queued is lost and the server's disconnect is reported.
+		internal void dropped() {
+			_incoming.Clear();
+			receive(StatusCode.DisconnectByServer);
 		}
 
 		public bool OpLeaveLobby() {

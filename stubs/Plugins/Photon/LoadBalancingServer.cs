@@ -13,13 +13,13 @@ namespace ExitGames.Client.Photon.LoadBalancing {
 		internal const byte RoomName = 255, ActorNr = 254, PropertiesChanged = 253, Properties = 251, Data = 245;
 		internal const byte UriPath = 209, WebRpcParameters = 208, WebRpcReturnCode = 207, WebRpcReturnMessage = 206;
 
-		class Actor {
+		internal class Actor {
 			public int number;
 			public string userId;
 			public LoadBalancingClient client;
 		}
 
-		class GameRoom {
+		internal class GameRoom {
 			public RoomOptions options;
 			public readonly Hashtable properties = new Hashtable();
 			public readonly List<Actor> actors = new List<Actor>();
@@ -27,7 +27,48 @@ namespace ExitGames.Client.Photon.LoadBalancing {
 
 		static readonly Dictionary<string, GameRoom> _rooms = new Dictionary<string, GameRoom>();
 		static readonly SortedDictionary<int, Hashtable> _jobs = new SortedDictionary<int, Hashtable>();
+		static readonly List<LoadBalancingClient> _connected = new List<LoadBalancingClient>();
 		static int _lastJobId;
+		internal static bool online = true;
+
+		// A client connects while the server is online; going offline drops every connected client.
+		internal static bool connect(LoadBalancingClient client) {
+			if (online && !_connected.Contains(client)) {
+				_connected.Add(client);
+			}
+			return online;
+		}
+
+		internal static void disconnect(LoadBalancingClient client) {
+			leave(client, true);
+			_connected.Remove(client);
+		}
+
+		internal static void setOnline(bool value) {
+			online = value;
+			if (!value) {
+				foreach (LoadBalancingClient client in _connected.ToArray()) {
+					disconnect(client);
+					client.dropped();
+				}
+			}
+		}
+
+		internal static GameRoom room(string name) {
+			GameRoom room;
+			_rooms.TryGetValue(name, out room);
+			return room;
+		}
+
+		internal static IEnumerable<string> roomNames { get { return _rooms.Keys; } }
+		internal static IEnumerable<Hashtable> jobs { get { return _jobs.Values; } }
+
+		internal static void reset() {
+			_rooms.Clear();
+			_jobs.Clear();
+			_connected.Clear();
+			online = true;
+		}
 
 		internal static void merge(Hashtable target, Hashtable changes) {
 			if (changes == null) {

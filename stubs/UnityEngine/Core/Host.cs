@@ -223,6 +223,8 @@ namespace UnityEngine
 				}
 				object y = top.Current;
 				if (y is IEnumerator nested) { c.stack.Push(nested); continue; }
+				// As Unity: a coroutine that has already finished is waited for without a frame's delay.
+				if (y is Coroutine finished && finished.done) continue;
 				c.wait = y;
 				c.yieldFrame = frame;
 				if (y is WaitForSeconds w) c.resumeAt = Time.s_time + w.seconds;

@@ -1,0 +1,51 @@
+// The start's scene builder, online play (example/): the tablet's Online pages (shareholders, chat, offers, changelog) in the
+// online state's own machine with their buttons, the company refresh button, and the dialogues and overlays online play opens
+// on the persistent DialogueManager (create job offer, job finished, connection issue, joining company).
+using System;
+using CyriTec;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Example
+{
+	public static partial class Scenes
+	{
+		static partial void buildGameOnline()
+		{
+			OnlineMenuStateMachine machine = s_tabletGo.GetComponentsInChildren<OnlineMenuStateMachine>(true)[0];
+			GameObject m = machine.gameObject;
+
+			OnlineMenuShareholderState shareholders = state<OnlineMenuShareholderState>(m, "Shareholders");
+			ShareholderEntriesController entries = child<ShareholderEntriesController>(shareholders, "shareholderEntriesController");
+			set(entries, "entryPrefab", prefab<ShareholderUIEntry>("ShareholderEntry"));
+			fill(entries);
+			fill(shareholders);
+
+			OnlineMenuChatState chat = state<OnlineMenuChatState>(m, "Chat");
+			UIInputField chatField = child<UIInputField>(chat, "inputField");
+			set(chat, "chatInput", chatField.GetComponent<InputField>());
+			GameObject chatEntry = prefab<ChatUIEntry>("ChatEntry");
+			set(chat, "billboardEntryPrefab", chatEntry);
+			fill(chat);
+
+			OnlineMenuOffersState offers = state<OnlineMenuOffersState>(m, "Offers");
+			CompanyOffersEntriesController offersList = child<CompanyOffersEntriesController>(offers, "_entriesController");
+			set(offersList, "entryPrefab", prefab<CompanyJobOfferEntry>("CompanyJobOfferEntry"));
+			fill(offersList);
+
+			OnlineMenuChangelogState changelog = state<OnlineMenuChangelogState>(m, "Changelog");
+			set(changelog, "changelogEntryPrefab", prefab<ChangelogUIEntry>("ChangelogEntry"));
+			fill(changelog);
+
+			foreach (Type type in new[] { typeof(OnlineMenuShareholderState), typeof(OnlineMenuChatState), typeof(OnlineMenuOffersState), typeof(OnlineMenuChangelogState) })
+				stateButton<StateButton>(m, type.Name + "Button", type);
+
+			// The refresh button sits in the tablet's UI container, next to the status bar.
+			GameObject refresh = obj("CompanyRefresh", s_tablet.uiContainer);
+			set(add<CompanyRefresh>(refresh), "refreshButton", add<UICompanyRefreshButton>(obj("refreshButton", refresh)));
+
+			foreach (string name in new[] { "_createJobOfferDialogue", "_jobFinishedDialogue", "_connectionIssueDialogue", "_joiningCompanyOverlay" })
+				fill(field<Component>(s_dialogues, name));
+		}
+	}
+}

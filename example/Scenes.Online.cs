@@ -44,6 +44,9 @@ namespace Example
 			GameObject refresh = obj("CompanyRefresh", s_tablet.uiContainer);
 			set(add<CompanyRefresh>(refresh), "refreshButton", add<UICompanyRefreshButton>(obj("refreshButton", refresh)));
 
+			// Missions' voice-overs play while the online pages wait in management: the subtitle objects the scene holds.
+			fill(s_session.GetComponentsInChildren<VoiceOverSystem>(true)[0]);
+
 			foreach (string name in new[] { "_createJobOfferDialogue", "_jobFinishedDialogue", "_connectionIssueDialogue", "_joiningCompanyOverlay" })
 				fill(field<Component>(s_dialogues, name));
 		}

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using CyriTec;
@@ -70,16 +71,81 @@ public class OnlineJobTests
 		return GARRETRASerializer.DeserializeCompressed<Company.CompanyData>((byte[])PhotonTestControl.roomProperty(room, NetworkManager.roomPropertyCompanyData));
 	}
 
-	/// <summary>Another game's client of the server, in the room, as that game's NetworkManager joins it.</summary>
-	static LoadBalancingClient otherGame(ulong user, string room)
+	static UICompanyRefreshButton refresh { get { return Example.Scenes.field<UICompanyRefreshButton>(Object.FindObjectOfType<CompanyRefresh>(), "refreshButton"); } }
+
+	static T find<T>(string name) where T : UnityEngine.Component { return Object.FindObjectsOfType<T>().First(c => c.name == name); }
+
+	/// <summary>The tablet's Online button, then the online page's own button.</summary>
+	static T openOnline<T>() where T : BasicMenuState
 	{
-		var client = new LoadBalancingClient(ConnectionProtocol.Udp) { UserId = user.ToString() };
-		client.ConnectToRegionMaster("eu");
-		client.Service();
-		client.Service();
-		client.OpJoinOrCreateRoom(room, 0, new RoomOptions { PlayerTtl = int.MaxValue, CheckUserOnJoin = true }, TypedLobby.Default);
-		client.Service();
-		return client;
+		Play.click(tablet.onlineButton);
+		Play.click(find<StateButton>(typeof(T).Name + "Button"));
+		return Object.FindObjectOfType<T>();
+	}
+
+	/// <summary>Types the message into the chat page's field and presses Post.</summary>
+	static void post(string message)
+	{
+		OnlineMenuChatState chat = Object.FindObjectOfType<OnlineMenuChatState>();
+		Example.Scenes.field<UnityEngine.UI.InputField>(chat, "chatInput").text = message;
+		Play.click(Example.Scenes.field<UIButton>(chat, "btnPost"));
+	}
+
+	/// <summary>Another game's client of the server in the company's room: joins as that game's NetworkManager joins, and
+	/// speaks the game's lock protocol (LockUpdate events: scalar clock, lowest actor wins) as its notifyListeners does.</summary>
+	class OtherGame : LoadBalancingClient
+	{
+		public int locker = -1, clock;
+		public readonly List<byte> events = new List<byte>();
+
+		public OtherGame(ulong user, string room) : base(ConnectionProtocol.Udp)
+		{
+			UserId = user.ToString();
+			ConnectToRegionMaster("eu");
+			Service();
+			Service();
+			OpJoinOrCreateRoom(room, 0, new RoomOptions { PlayerTtl = int.MaxValue, CheckUserOnJoin = true }, TypedLobby.Default);
+			Service();
+		}
+
+		public override void OnEvent(EventData e)
+		{
+			base.OnEvent(e);
+			events.Add(e.Code);
+			if (e.Code != (byte)NetworkManager.EventCode.LockUpdate) return;
+			var info = GARRETRASerializer.DeserializeCompressed<NetworkManager.LockUpdateInfo>((byte[])((Dictionary<byte, object>)e[245])[1]);
+			clock = Math.Max(clock, info.scalarClock);
+			if (info.scalarClock != clock) return;
+			if (info.lockerEntry.lockerId == -1 || locker == -1 || info.lockerEntry.lockerId < locker) locker = info.lockerEntry.lockerId;
+			if (info.requireImmediateResponse) send(false);
+		}
+
+		public void send(bool immediate)
+		{
+			var info = new NetworkManager.LockUpdateInfo { lockerEntry = new NetworkManager.CompanyLockData { lockerId = locker, senderId = LocalPlayer.ID }, scalarClock = clock, requireImmediateResponse = immediate };
+			OpRaiseEvent((byte)NetworkManager.EventCode.LockUpdate, new Dictionary<byte, object> { { 0, UserId }, { 1, GARRETRASerializer.SerializeAndCompress(info) } }, true, RaiseEventOptions.Default);
+		}
+
+		public void hold() { locker = LocalPlayer.ID; send(true); }
+		public void free() { locker = -1; clock++; send(false); }
+
+		/// <summary>Uploads the company as the game's save does: the room property, then CompanySaved to the others.</summary>
+		public void upload(Company.CompanyData changed)
+		{
+			CurrentRoom.SetCustomProperties(new Hashtable { { NetworkManager.roomPropertyCompanyData, GARRETRASerializer.SerializeAndCompress(changed) } });
+			OpRaiseEvent((byte)NetworkManager.EventCode.CompanySaved, null, true, RaiseEventOptions.Default);
+		}
+
+		/// <summary>Steps the game while this game stays alive (its lock update every half second, as lockUpdateRoutine sends it).</summary>
+		public void alive(float seconds)
+		{
+			for (float t = 0; t < seconds; t += 0.5f)
+			{
+				Play.wait(0.5f);
+				Service();
+				send(false);
+			}
+		}
 	}
 
 	[Fact]
@@ -103,7 +169,7 @@ public class OnlineJobTests
 			Company.CompanyData changed = roomData(room);
 			changed.money = 777;
 			UnityEngine.Host.reset();
-			otherGame(friend, room).CurrentRoom.SetCustomProperties(new Hashtable { { NetworkManager.roomPropertyCompanyData, GARRETRASerializer.SerializeAndCompress(changed) } });
+			new OtherGame(friend, room).upload(changed);
 			startAs(me, "Share Busses");
 			Play.until(() => network.isConnectedToPhotonRoom(), "the room rejoined");
 			Assert.Equal(room, network.getCurrentRoom().Name);
@@ -121,6 +187,94 @@ public class OnlineJobTests
 			Assert.NotNull(Play.dialogue("dlg_cannotLoadOnlineCompany_title"));
 			Play.wait(2);
 			Assert.Null(Object.FindObjectOfType<Company>());
+		});
+	}
+
+	[Fact]
+	public void stayInSync()
+	{
+		run(() =>
+		{
+			string room = shared("Sync Busses");
+			OtherGame other = new OtherGame(friend, room);
+			other.alive(1);
+			openOnline<OnlineMenuChatState>();
+
+			// The other shareholder holds the lock: the post waits behind the lock overlay.
+			other.hold();
+			other.alive(1);
+			post("hello");
+			other.alive(2);
+			Assert.Empty(data.blackboardLines);
+			Assert.True(company.isPerformingSyncedOperation());
+			Assert.True(Example.Scenes.field<AcquireLockOverlay>(DialogueManager.inst, "_acquireLockOverlay").gameObject.activeSelf);
+			// Its saved change reaches this company and shows the refresh button; then it frees the lock.
+			Company.CompanyData changed = roomData(room);
+			changed.money = 4321;
+			other.upload(changed);
+			other.alive(1);
+			Assert.Equal(4321, data.money);
+			Assert.True(refresh.gameObject.activeSelf);
+			other.free();
+			other.alive(2);
+
+			// The post took the lock, ran on the room's data, saved, uploaded and freed the lock.
+			Assert.Equal("hello", data.blackboardLines.Single().message);
+			Assert.Equal("hello", roomData(room).blackboardLines.Single().message);
+			Assert.Equal(4321, roomData(room).money);
+			Assert.Equal("hello", save("Sync Busses").companyData.blackboardLines.Single().message);
+			Assert.Equal(-1, other.locker);
+			Assert.Contains((byte)NetworkManager.EventCode.CompanySaved, other.events);
+
+			// The refresh button re-enters the page on the room's data and hides.
+			Play.click(refresh);
+			Assert.False(refresh.gameObject.activeSelf);
+
+			// After a disconnect the game rejoins its room, as the same actor.
+			PhotonTestControl.online = false;
+			Play.wait(8);
+			Assert.True(DialogueManager.inst.isConnectionIssueDialogueShowing());
+			PhotonTestControl.online = true;
+			Play.until(() => network.isConnectedToPhotonRoom() && !DialogueManager.inst.isConnectionIssueDialogueShowing(), "the room rejoined");
+			Assert.Equal(room, network.getCurrentRoom().Name);
+			Assert.Contains("1:" + me, PhotonTestControl.actors(room));
+		});
+	}
+
+	[Fact]
+	public void lockRules()
+	{
+		run(() =>
+		{
+			string room = shared("Lock Busses");
+			OtherGame other = new OtherGame(friend, room);
+			other.alive(1);
+			openOnline<OnlineMenuChatState>();
+			// Actors 2 and 1 claim the lock at once: both settle on the lowest actor, so the post runs at once.
+			other.hold();
+			post("first");
+			other.alive(1);
+			Assert.Equal(new[] { "first" }, data.blackboardLines.Select(l => l.message));
+			Assert.Equal(-1, other.locker);
+
+			// A holder that stays alive keeps the lock; after 10 s the operation stops waiting (and goes on, as the code does).
+			other.hold();
+			other.alive(1);
+			post("second");
+			other.alive(8);
+			Assert.Single(data.blackboardLines);
+			other.alive(3);
+			Assert.Equal(2, data.blackboardLines.Count);
+			Assert.Equal(1, Play.log.RemoveAll(l => l == "Error: Acquiring the lock for this synced operation took too long! Aborting."));
+
+			// A holder that goes silent loses the lock about 2 s later.
+			other.hold();
+			other.alive(1);
+			post("third");
+			Play.wait(1);
+			Assert.Equal(2, data.blackboardLines.Count);
+			Play.wait(3);
+			Assert.Equal("third", data.blackboardLines.Last().message);
 		});
 	}
 }

@@ -118,8 +118,20 @@ namespace Steamworks {
 		}
 	}
 
+	// Steam's server clock: the wall clock when the process first asks, then advanced by the host's real time
+	// (UnityEngine.Time.realtimeSinceStartup), which goes on across the game's restarts in the process.
 	public static class SteamUtils {
-		public static uint GetServerRealTime() { return (uint)DateTimeOffset.UtcNow.ToUnixTimeSeconds(); }
+		static readonly long s_start = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+		static double s_before, s_last;
+
+		public static uint GetServerRealTime() {
+			double now = UnityEngine.Time.realtimeSinceStartup;
+			if (now < s_last) {
+				s_before += s_last;
+			}
+			s_last = now;
+			return (uint)(s_start + s_before + now);
+		}
 	}
 
 	public static class SteamUGC {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using CyriTec;
 using ExitGames.Client.Photon;
 using ExitGames.Client.Photon.LoadBalancing;
@@ -24,6 +25,7 @@ public class OnlineJobTests
 	static void run(Action body)
 	{
 		string folder = Play.newData();
+		UnityEngine.Application.logMessageReceived += (m, t, ty) => { if (ty == UnityEngine.LogType.Exception || ty == UnityEngine.LogType.Error) Console.WriteLine("TRACE " + m + "\n" + t); };
 		try
 		{
 			PhotonTestControl.reset();
@@ -36,7 +38,6 @@ public class OnlineJobTests
 			Environment.SetEnvironmentVariable("STEAM_USER_ID", null);
 			UnityEngine.Host.reset();
 			PhotonTestControl.reset();
-			typeof(BUSLocaKeys).TypeInitializer.Invoke(null, null);
 			if (Directory.Exists(folder)) Directory.Delete(folder, true);
 		}
 	}
@@ -238,6 +239,52 @@ public class OnlineJobTests
 			Play.until(() => network.isConnectedToPhotonRoom() && !DialogueManager.inst.isConnectionIssueDialogueShowing(), "the room rejoined");
 			Assert.Equal(room, network.getCurrentRoom().Name);
 			Assert.Contains("1:" + me, PhotonTestControl.actors(room));
+		});
+	}
+
+	/// <summary>The texts of the list's rows, in order.</summary>
+	static string[] rows<T>(UnityEngine.Transform list, string text) where T : UnityEngine.Component
+	{
+		return Enumerable.Range(0, list.childCount).Select(i => Example.Scenes.field<UnityEngine.UI.Text>(list.GetChild(i).GetComponent<T>(), text).text).ToArray();
+	}
+
+	[Fact]
+	public void chatAndChangelog()
+	{
+		run(() =>
+		{
+			string room = shared("Chat Busses");
+			// The other shareholder's game has joined (its changelog line) and filled the board to its 200 lines.
+			OtherGame other = new OtherGame(friend, room);
+			Company.CompanyData theirs = roomData(room);
+			theirs.shareholders.Add(new Company.CompanyData.SteamPlayerInfo { steamID = friend, knownName = "Friend" });
+			var joined = new CompanyChangelog.JoinedCompany();
+			typeof(CompanyChangelog.Entry).GetField("actorSteamID", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(joined, friend);
+			theirs.changelogLines.Add(joined);
+			theirs.blackboardLines.AddRange(Enumerable.Range(0, 200).Select(i => new Company.CompanyData.BlackboardLine { steamID = friend, message = "line " + i }));
+			other.upload(theirs);
+			other.alive(1);
+
+			OnlineMenuChatState chat = openOnline<OnlineMenuChatState>();
+			post("\n");
+			other.alive(1);
+			Assert.Equal("line 199", data.blackboardLines.Last().message);
+			post("hello");
+			other.alive(1);
+			Assert.Equal(200, data.blackboardLines.Count);
+			Assert.Equal("line 1", data.blackboardLines[0].message);
+			Assert.Equal(me, data.blackboardLines.Last().steamID);
+			Assert.Equal("hello", roomData(room).blackboardLines.Last().message);
+			Assert.Contains((byte)NetworkManager.EventCode.CompanySaved, other.events);
+			UnityEngine.Transform board = Example.Scenes.field<UnityEngine.Transform>(chat, "billboardListTransform");
+			Assert.Equal(new[] { "Friend", "Player" }, new[] { 0, 199 }.Select(i => rows<ChatUIEntry>(board, "steamNameText")[i]));
+			Assert.Equal("hello", rows<ChatUIEntry>(board, "messageText").Last());
+
+			// The changelog page lists the company's entries with the Steam names (the other's last known one).
+			Play.click(find<StateButton>("OnlineMenuChangelogStateButton"));
+			OnlineMenuChangelogState changelog = Object.FindObjectOfType<OnlineMenuChangelogState>();
+			Assert.Equal(new[] { "Player changelog_joinedCompany", "Friend changelog_joinedCompany" },
+				rows<ChangelogUIEntry>(Example.Scenes.field<UnityEngine.Transform>(changelog, "changelogListTransform"), "logText"));
 		});
 	}
 

@@ -105,5 +105,7 @@ public static class Play
 				if (!f.IsLiteral) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
 			if (t.TypeInitializer != null) t.TypeInitializer.Invoke(null, null);
 		}
+		// BUSLocaKeys's initializer sets GARRETRALocaKey's key getter, which the loop may have reset after it.
+		typeof(BUSLocaKeys).TypeInitializer.Invoke(null, null);
 	}
 }

@@ -1,7 +1,7 @@
 // The start (example/): plays the host's part for the game, as Unity would: sets the data folder, builds each scene the
 // game loads (Scenes.cs), hands it the player's input (MenuPlayer.cs) and steps frames until the game quits or the frame count
 // is reached, printing the log.
-// Usage: example [--data DIR] [--company NAME] [--frames N]
+// Usage: example [--data DIR] [--company NAME] [--frames N] [+connect_lobby ID]
 using System;
 using System.IO;
 using UnityEngine;
@@ -21,9 +21,11 @@ namespace Example
 				if (args[i] == "--data" && value != null) data = Path.GetFullPath(value);
 				else if (args[i] == "--company" && value != null) company = value;
 				else if (args[i] == "--frames" && int.TryParse(value, out frames)) { }
+				// Steam starts the game so for an invite accepted before launch; the game reads it from the command line itself.
+				else if (args[i] == "+connect_lobby" && value != null) { }
 				else
 				{
-					Console.Error.WriteLine("usage: example [--data DIR] [--company NAME] [--frames N]");
+					Console.Error.WriteLine("usage: example [--data DIR] [--company NAME] [--frames N] [+connect_lobby ID]");
 					return 2;
 				}
 			}

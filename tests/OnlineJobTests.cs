@@ -6,6 +6,7 @@ using System.Reflection;
 using CyriTec;
 using ExitGames.Client.Photon;
 using ExitGames.Client.Photon.LoadBalancing;
+using Steamworks;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -15,21 +16,20 @@ using Object = UnityEngine.Object;
 [Collection("Host")]
 public class OnlineJobTests
 {
-	const ulong me = 76561190000000001UL, friend = 76561190000000002UL;
+	const ulong me = 76561190000000001UL, friend = 76561190000000002UL, stranger = 76561190000000003UL;
+	static readonly List<string> s_folders = new List<string>();
 	static Company company { get { return Object.FindObjectOfType<Company>(); } }
 	static Company.CompanyData data { get { return company.getCompanyData(); } }
 	static NetworkManager network { get { return Object.FindObjectOfType<NetworkManager>(); } }
 	static TabletMenuStateMachine tablet { get { return TabletMenuStateMachine.inst; } }
 
-	/// <summary>The test's body on a fresh data folder and fresh servers; the folder and the servers' state go afterwards.</summary>
+	/// <summary>The test's body on a fresh data folder and fresh servers; the folders and the servers' state go afterwards.</summary>
 	static void run(Action body)
 	{
-		string folder = Play.newData();
-		UnityEngine.Application.logMessageReceived += (m, t, ty) => { if (ty == UnityEngine.LogType.Exception || ty == UnityEngine.LogType.Error) Console.WriteLine("TRACE " + m + "\n" + t); };
 		try
 		{
 			PhotonTestControl.reset();
-			Play.data = folder;
+			Play.data = folder();
 			body();
 			Assert.Equal("", Play.errors());
 		}
@@ -38,8 +38,18 @@ public class OnlineJobTests
 			Environment.SetEnvironmentVariable("STEAM_USER_ID", null);
 			UnityEngine.Host.reset();
 			PhotonTestControl.reset();
-			if (Directory.Exists(folder)) Directory.Delete(folder, true);
+			SteamTestControl.reset();
+			foreach (string f in s_folders)
+				if (Directory.Exists(f)) Directory.Delete(f, true);
+			s_folders.Clear();
 		}
+	}
+
+	/// <summary>A new data folder: another machine's game.</summary>
+	static string folder()
+	{
+		s_folders.Add(Play.newData());
+		return s_folders.Last();
 	}
 
 	/// <summary>Starts the game as this Steam user (a new process) and loads the company; a new one skips the tutorial.</summary>
@@ -99,13 +109,13 @@ public class OnlineJobTests
 		public int locker = -1, clock;
 		public readonly List<byte> events = new List<byte>();
 
-		public OtherGame(ulong user, string room) : base(ConnectionProtocol.Udp)
+		public OtherGame(ulong user, string room, int actor = 0) : base(ConnectionProtocol.Udp)
 		{
 			UserId = user.ToString();
 			ConnectToRegionMaster("eu");
 			Service();
 			Service();
-			OpJoinOrCreateRoom(room, 0, new RoomOptions { PlayerTtl = int.MaxValue, CheckUserOnJoin = true }, TypedLobby.Default);
+			OpJoinOrCreateRoom(room, actor, new RoomOptions { PlayerTtl = int.MaxValue, CheckUserOnJoin = true }, TypedLobby.Default);
 			Service();
 		}
 
@@ -240,6 +250,93 @@ public class OnlineJobTests
 			Assert.Equal(room, network.getCurrentRoom().Name);
 			Assert.Contains("1:" + me, PhotonTestControl.actors(room));
 		});
+	}
+
+	/// <summary>The invite button on the shareholders page; returns the Steam lobby it made.</summary>
+	static CSteamID invite()
+	{
+		Play.click(Example.Scenes.field<UIButton>(openOnline<OnlineMenuShareholderState>(), "inviteFriendBtn"));
+		Play.wait(1);
+		return Example.Scenes.field<CSteamID>(Object.FindObjectOfType<SteamManager>(), "_createdLobbyID");
+	}
+
+	/// <summary>This user's game, started on its own data folder to the main menu, where the user accepts the invite in Steam.</summary>
+	static void acceptAs(ulong user, string dataFolder, CSteamID lobby)
+	{
+		Assert.Equal("", Play.errors());
+		UnityEngine.Host.reset();
+		Environment.SetEnvironmentVariable("STEAM_USER_ID", user.ToString());
+		Play.start(dataFolder);
+		SteamTestControl.acceptInvite(lobby.m_SteamID);
+	}
+
+	[Fact]
+	public void inviteAndJoin()
+	{
+		run(() =>
+		{
+			string room = shared("Invite Busses");
+			CSteamID lobby = invite();
+			Assert.Equal(me, SteamMatchmaking.GetLobbyOwner(lobby).m_SteamID);
+			Assert.Equal(me.ToString(), SteamMatchmaking.GetLobbyData(lobby, "invitor"));
+			Assert.Equal(room, SteamMatchmaking.GetLobbyData(lobby, "roomName"));
+
+			// The friend accepts in Steam: its game joins the room, saves the shared company and loads it.
+			string theirs = folder();
+			acceptAs(friend, theirs, lobby);
+			Play.answer("dlg_joinedCompany_title", "buttonOkYes");
+			Play.until(() => data.shareholders.Count == 2 && !company.isPerformingSyncedOperation(), "the friend a shareholder");
+			Assert.Equal(new[] { me, friend }, data.shareholders.Select(h => h.steamID));
+			Assert.Equal(new[] { me, friend }, roomData(room).shareholders.Select(h => h.steamID));
+			Assert.Contains("2:" + friend, PhotonTestControl.actors(room));
+			CompanySaveGameHeader header = BUSSaveGamesManager.loadSaveGameHeader("Invite Busses");
+			Assert.Equal(room, header.photonRoomName);
+			Assert.Equal(2, header.photonRoomActorNo);
+
+			// Accepted again with that save there, the game asks first; No keeps the save and the main menu.
+			acceptAs(friend, theirs, lobby);
+			Play.answer("dlg_saveGameDuplicate_title", "buttonNo");
+			Play.wait(2);
+			Assert.Null(Object.FindObjectOfType<Company>());
+			Assert.Equal(2, BUSSaveGamesManager.loadSaveGameHeader("Invite Busses").photonRoomActorNo);
+
+			// A player the owner has banned is refused.
+			Company.CompanyData banned = roomData(room);
+			banned.banList.Add(new Company.CompanyData.SteamPlayerInfo { steamID = stranger, knownName = "Stranger" });
+			new OtherGame(me, room, 1).upload(banned);
+			acceptAs(stranger, folder(), lobby);
+			Play.until(() => Play.dialogue("dlg_joinFailed_title") != null, "the join refused");
+			Assert.StartsWith("dlg_joinFailedBan_content_", Example.Scenes.field<UnityEngine.UI.Text>(Play.dialogue("dlg_joinFailed_title"), "dialogueText").text);
+			Play.wait(2);
+			Assert.False(BUSSaveGamesManager.existsSave("Invite Busses"));
+			Assert.DoesNotContain(PhotonTestControl.actors(room), a => a.Contains(stranger.ToString()));
+		});
+	}
+
+	[Fact]
+	public void anInviteWithoutLobbyDataFails()
+	{
+		// Steam starts the game with the accepted invite on its command line: that lobby gives no data, so after 10 s the join fails.
+		string data = Play.newData();
+		try
+		{
+			var psi = new System.Diagnostics.ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "example.exe") + "\" --data \"" + data + "\" --frames 1500 +connect_lobby 42")
+			{
+				UseShellExecute = false, RedirectStandardOutput = true, WorkingDirectory = Path.GetDirectoryName(Path.GetDirectoryName(UnityEngine.Host.resourcesPath)),
+			};
+			using (var p = System.Diagnostics.Process.Start(psi))
+			{
+				string log = p.StandardOutput.ReadToEnd();
+				p.WaitForExit();
+				Assert.Contains("Joining lobby 42", log);
+				Assert.Contains("Lobby data did not arrive after 10 seconds, aborting join!", log);
+				Assert.Contains("Host: dialogue open: dlg_joinFailed_title", log);
+			}
+		}
+		finally
+		{
+			if (Directory.Exists(data)) Directory.Delete(data, true);
+		}
 	}
 
 	/// <summary>The texts of the list's rows, in order.</summary>

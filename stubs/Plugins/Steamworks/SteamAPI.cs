@@ -11,7 +11,11 @@ namespace Steamworks {
 		static ulong _lastCall;
 
 		public static bool IsSteamRunning() { return true; }
-		public static bool Init() { return true; }
+		// A new process: the callbacks and results of the one before are gone.
+		public static bool Init() {
+			reset();
+			return true;
+		}
 		public static void Shutdown() { }
 
 		public static void RunCallbacks() {

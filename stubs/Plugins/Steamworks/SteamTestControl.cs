@@ -1,5 +1,6 @@
 // Stand-in for Steamworks.NET, test-only control (not Steam API): only tests call it, to own an
-// app or DLC for the local user and to clear the in-memory Steam state between tests.
+// app or DLC for the local user, to accept an invite as the user would in Steam's UI, and to clear
+// the in-memory Steam state between tests.
 namespace Steamworks {
 	public static class SteamTestControl {
 		public static void setOwned(uint appId, bool owned) {
@@ -9,6 +10,11 @@ namespace Steamworks {
 			else {
 				SteamApps.owned.Remove(appId);
 			}
+		}
+
+		// The local user accepts an invite to the lobby in Steam's own UI: the running game gets Steam's join request.
+		public static void acceptInvite(ulong lobby) {
+			SteamAPI.queueCallback(new GameLobbyJoinRequested_t { m_steamIDLobby = new CSteamID(lobby) });
 		}
 
 		public static void reset() {

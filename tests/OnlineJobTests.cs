@@ -35,7 +35,7 @@ public class OnlineJobTests
 		}
 		finally
 		{
-			Environment.SetEnvironmentVariable("STEAM_USER_ID", null);
+			setUser(me);
 			UnityEngine.Host.reset();
 			PhotonTestControl.reset();
 			SteamTestControl.reset();
@@ -45,6 +45,13 @@ public class OnlineJobTests
 		}
 	}
 
+	/// <summary>The Steam user the next start of the game runs as: me ("Player"), or Friend1, Friend2.</summary>
+	static void setUser(ulong user)
+	{
+		Environment.SetEnvironmentVariable("STEAM_USER_ID", user == me ? null : user.ToString());
+		Environment.SetEnvironmentVariable("STEAM_USER_NAME", user == me ? null : "Friend" + (user - me));
+	}
+
 	/// <summary>A new data folder: another machine's game.</summary>
 	static string folder()
 	{
@@ -52,14 +59,16 @@ public class OnlineJobTests
 		return s_folders.Last();
 	}
 
-	/// <summary>Starts the game as this Steam user (a new process) and loads the company; a new one skips the tutorial.</summary>
-	static void startAs(ulong user, string name)
+	/// <summary>Starts the game as this Steam user (a new process) on this data folder (the machine; at first mine) and loads
+	/// the company; a new one skips the tutorial.</summary>
+	static void startAs(ulong user, string name, string dataFolder = null)
 	{
 		Assert.Equal("", Play.errors());
 		UnityEngine.Host.reset();
-		Environment.SetEnvironmentVariable("STEAM_USER_ID", user.ToString());
-		bool isNew = !File.Exists(Path.Combine(Play.data, "Saves", "Games", name + ".save"));
-		Play.start(Play.data, name);
+		setUser(user);
+		dataFolder = dataFolder ?? s_folders[0];
+		bool isNew = !File.Exists(Path.Combine(dataFolder, "Saves", "Games", name + ".save"));
+		Play.start(dataFolder, name);
 		if (isNew) Play.answer("dlg_tutorial", "buttonNo");
 		Play.until(() => Play.state<CompanyManagementController>() != null && tablet.getCurrentState() != null, "management");
 	}
@@ -265,7 +274,7 @@ public class OnlineJobTests
 	{
 		Assert.Equal("", Play.errors());
 		UnityEngine.Host.reset();
-		Environment.SetEnvironmentVariable("STEAM_USER_ID", user.ToString());
+		setUser(user);
 		Play.start(dataFolder);
 		SteamTestControl.acceptInvite(lobby.m_SteamID);
 	}
@@ -310,6 +319,129 @@ public class OnlineJobTests
 			Play.wait(2);
 			Assert.False(BUSSaveGamesManager.existsSave("Invite Busses"));
 			Assert.DoesNotContain(PhotonTestControl.actors(room), a => a.Contains(stranger.ToString()));
+		});
+	}
+
+	static UnityEngine.Transform holderList { get { return Example.Scenes.field<UnityEngine.RectTransform>(Object.FindObjectOfType<ShareholderEntriesController>(), "listTransformRect"); } }
+
+	/// <summary>The shareholders page's rows: name and online state.</summary>
+	static string[] holders()
+	{
+		UnityEngine.Transform list = holderList;
+		return rows<ShareholderUIEntry>(list, "shareholderName").Zip(rows<ShareholderUIEntry>(list, "onlineField"), (n, o) => n + " " + o).ToArray();
+	}
+
+	/// <summary>The row's ban (or leave, on one's own row) or unban button, when shown.</summary>
+	static UIButton rowButton(string name, string button)
+	{
+		ShareholderUIEntry row = holderList.GetComponentsInChildren<ShareholderUIEntry>().Single(r => Example.Scenes.field<UnityEngine.UI.Text>(r, "shareholderName").text == name);
+		UIButton b = Example.Scenes.field<UIButton>(row, button);
+		return b.gameObject.activeSelf ? b : null;
+	}
+
+	[Fact]
+	public void shareholders()
+	{
+		run(() =>
+		{
+			string room = shared("Holder Busses");
+			CSteamID lobby = invite();
+			string theirs = folder();
+			acceptAs(friend, theirs, lobby);
+			Play.answer("dlg_joinedCompany_title", "buttonOkYes");
+			Play.until(() => data.shareholders.Count == 2 && !company.isPerformingSyncedOperation(), "the friend a shareholder");
+
+			// The owner's page: each shareholder online while their game is seen, else offline; the owner bans and unbans.
+			startAs(me, "Holder Busses");
+			openOnline<OnlineMenuShareholderState>();
+			OtherGame other = new OtherGame(friend, room, 2);
+			other.alive(1);
+			Assert.Equal(new[] { "Player ui_shareholders_online", "Friend1 ui_shareholders_online" }, holders());
+			Play.wait(11);
+			Assert.Equal(new[] { "Player ui_shareholders_online", "Friend1 ui_shareholders_offline" }, holders());
+			Assert.Null(rowButton("Player", "unbanButton"));
+			Play.click(rowButton("Friend1", "banButton"));
+			Play.answer("dlg_banPlayer_title", "buttonOkYes");
+			Play.wait(1);
+			Assert.Equal(new[] { friend }, data.banList.Select(b => b.steamID));
+			Assert.Equal(new[] { me }, roomData(room).shareholders.Select(h => h.steamID));
+			Assert.IsType<CompanyChangelog.BannedPlayer>(roomData(room).changelogLines.Last());
+			Assert.Equal(new[] { "Player ui_shareholders_online", "Friend1 ui_shareholders_banned" }, holders());
+
+			// The banned player's game goes back to the main menu within 5 s and deletes its save.
+			other.Disconnect();
+			UnityEngine.Host.reset();
+			setUser(friend);
+			Play.start(theirs, "Holder Busses");
+			Play.until(() => Play.dialogue("dlg_youHaveBeenBanned_title") != null, "the ban noticed within 5 s", 5 * 60);
+			Play.answer("dlg_youHaveBeenBanned_title", "buttonOkYes");
+			Play.until(() => UnityEngine.Application.loadedLevelName == Example.Scenes.mainMenu, "the main menu");
+			Assert.False(BUSSaveGamesManager.existsSave("Holder Busses"));
+
+			// The owner unbans.
+			startAs(me, "Holder Busses");
+			openOnline<OnlineMenuShareholderState>();
+			Play.wait(1);
+			Play.click(rowButton("Friend1", "unbanButton"));
+			Play.answer("dlg_unbanPlayer_title", "buttonOkYes");
+			Play.until(() => roomData(room).banList.Count == 0, "the unban uploaded");
+			Assert.IsType<CompanyChangelog.UnbannedPlayer>(roomData(room).changelogLines.Last());
+
+			// A shareholder who is not the owner leaves: the save goes and the game returns to the main menu.
+			acceptAs(stranger, folder(), lobby);
+			Play.answer("dlg_joinedCompany_title", "buttonOkYes");
+			Play.until(() => data.shareholders.Count == 2 && !company.isPerformingSyncedOperation(), "the stranger a shareholder");
+			openOnline<OnlineMenuShareholderState>();
+			Play.wait(1);
+			Assert.Null(rowButton("Player", "banButton"));
+			Play.click(rowButton("Friend2", "banButton"));
+			Play.answer("dlg_leaveCompany_title", "buttonOkYes");
+			Play.until(() => UnityEngine.Application.loadedLevelName == Example.Scenes.mainMenu, "the main menu");
+			Assert.False(BUSSaveGamesManager.existsSave("Holder Busses"));
+			Assert.Equal(new[] { me }, roomData(room).shareholders.Select(h => h.steamID));
+			Assert.IsType<CompanyChangelog.LeftCompany>(roomData(room).changelogLines.Last());
+		});
+	}
+
+	[Fact]
+	public void banRules()
+	{
+		run(() =>
+		{
+			string room = shared("Ban Busses");
+			CSteamID lobby = invite();
+			string theirs = folder();
+			acceptAs(friend, theirs, lobby);
+			Play.answer("dlg_joinedCompany_title", "buttonOkYes");
+			Play.until(() => data.shareholders.Count == 2 && !company.isPerformingSyncedOperation(), "the friend a shareholder");
+			Assert.Equal("", Play.errors());
+			UnityEngine.Host.reset();
+
+			// The owner's game bans the friend, and another player has joined meanwhile.
+			Company.CompanyData changed = roomData(room);
+			changed.shareholders.RemoveAll(h => h.steamID == friend);
+			changed.banList.Add(new Company.CompanyData.SteamPlayerInfo { steamID = friend, knownName = "Friend1" });
+			changed.shareholders.Add(new Company.CompanyData.SteamPlayerInfo { steamID = stranger, knownName = "Friend2" });
+			OtherGame owner = new OtherGame(me, room, 1);
+			owner.upload(changed);
+			owner.Disconnect();
+
+			// The friend's main menu learns of the ban from the room: its card tells and deletes the save.
+			setUser(friend);
+			Play.start(theirs);
+			Play.answer("dlg_joinFailed_title", "buttonOkYes");
+			Assert.False(BUSSaveGamesManager.existsSave("Ban Busses"));
+
+			// The owner leaves: the next shareholder owns the company.
+			startAs(me, "Ban Busses");
+			openOnline<OnlineMenuShareholderState>();
+			Play.wait(1);
+			Play.click(rowButton("Player", "banButton"));
+			Play.answer("dlg_leaveCompany_title", "buttonOkYes");
+			Play.until(() => UnityEngine.Application.loadedLevelName == Example.Scenes.mainMenu, "the main menu");
+			Assert.Equal(stranger, roomData(room).owner);
+			Assert.Equal(new[] { stranger }, roomData(room).shareholders.Select(h => h.steamID));
+			Assert.False(BUSSaveGamesManager.existsSave("Ban Busses"));
 		});
 	}
 

@@ -40,6 +40,13 @@ namespace Example
 			foreach (Type type in new[] { typeof(OnlineMenuShareholderState), typeof(OnlineMenuChatState), typeof(OnlineMenuOffersState), typeof(OnlineMenuChangelogState) })
 				stateButton<StateButton>(m, type.Name + "Button", type);
 
+			// The route page's list of others' offers: each row is a toggle of the list's group.
+			GameObject offerEntry = template("JobOfferEntry");
+			set(add<JobOfferUIEntry>(offerEntry), "listToggle", add<UIToggle>(offerEntry));
+			fill(offerEntry.GetComponent<JobOfferUIEntry>());
+			TabletMenuRouteState route = s_tabletGo.GetComponentsInChildren<TabletMenuRouteState>(true)[0];
+			set(field<JobOfferEntriesController>(route, "jobOffersController"), "entryPrefab", offerEntry);
+
 			// The refresh button sits in the tablet's UI container, next to the status bar.
 			GameObject refresh = obj("CompanyRefresh", s_tablet.uiContainer);
 			set(add<CompanyRefresh>(refresh), "refreshButton", add<UICompanyRefreshButton>(obj("refreshButton", refresh)));
@@ -47,7 +54,8 @@ namespace Example
 			// Missions' voice-overs play while the online pages wait in management: the subtitle objects the scene holds.
 			fill(s_session.GetComponentsInChildren<VoiceOverSystem>(true)[0]);
 
-			foreach (string name in new[] { "_createJobOfferDialogue", "_jobFinishedDialogue", "_connectionIssueDialogue", "_joiningCompanyOverlay" })
+			// The drive dialogue opens from an offer's Drive as from a route's (the drives' part of the scene wires it in full).
+			foreach (string name in new[] { "_createJobOfferDialogue", "_jobFinishedDialogue", "_connectionIssueDialogue", "_joiningCompanyOverlay", "_driveDialogue" })
 				fill(field<Component>(s_dialogues, name));
 		}
 	}

@@ -45,11 +45,12 @@ public class OnlineJobTests
 		}
 	}
 
-	/// <summary>The Steam user the next start of the game runs as: me ("Player"), or Friend1, Friend2.</summary>
+	/// <summary>The Steam user the next start of the game runs as: me ("Player"), or Friend1 (my friend), Friend2.</summary>
 	static void setUser(ulong user)
 	{
 		Environment.SetEnvironmentVariable("STEAM_USER_ID", user == me ? null : user.ToString());
 		Environment.SetEnvironmentVariable("STEAM_USER_NAME", user == me ? null : "Friend" + (user - me));
+		Environment.SetEnvironmentVariable("STEAM_USER_FRIENDS", user == friend ? me.ToString() : null);
 	}
 
 	/// <summary>A new data folder: another machine's game.</summary>
@@ -154,6 +155,13 @@ public class OnlineJobTests
 		{
 			CurrentRoom.SetCustomProperties(new Hashtable { { NetworkManager.roomPropertyCompanyData, GARRETRASerializer.SerializeAndCompress(changed) } });
 			OpRaiseEvent((byte)NetworkManager.EventCode.CompanySaved, null, true, RaiseEventOptions.Default);
+		}
+
+		/// <summary>Steps the game, this game alive, until the condition holds.</summary>
+		public void until(Func<bool> condition, string what)
+		{
+			for (int i = 0; i < 40 && !condition(); i++) alive(0.5f);
+			Assert.True(condition(), "not reached: " + what);
 		}
 
 		/// <summary>Steps the game while this game stays alive (its lock update every half second, as lockUpdateRoutine sends it).</summary>
@@ -400,6 +408,107 @@ public class OnlineJobTests
 			Assert.False(BUSSaveGamesManager.existsSave("Holder Busses"));
 			Assert.Equal(new[] { me }, roomData(room).shareholders.Select(h => h.steamID));
 			Assert.IsType<CompanyChangelog.LeftCompany>(roomData(room).changelogLines.Last());
+		});
+	}
+
+	/// <summary>Offers a job on the web service as a game's NetworkManager.createJobOffer does.</summary>
+	static void offer(LoadBalancingClient client, string owner, string companyName, string offerName, bool friendsOnly)
+	{
+		client.OpWebRpc(NetworkManager.JOB_WEBHOOK_NAME, new Hashtable { { "Type", "Add" }, { "AppId", "YOUR_PHOTON_APP_ID" }, { "Owner", owner }, { "CompanyName", companyName }, { "FriendsOnly", friendsOnly },
+			{ "Data", new Hashtable { { "BusStops", new[] { 0, 1, 2 } }, { "RouteName", "1" }, { "OfferName", offerName }, { "ReverseRoute", false } } } });
+		client.Service();
+	}
+
+	/// <summary>A left click on the toggle's object, as the event system delivers it, then one frame.</summary>
+	static void click(UnityEngine.Component toggle)
+	{
+		foreach (UnityEngine.EventSystems.IPointerClickHandler h in toggle.GetComponents<UnityEngine.EventSystems.IPointerClickHandler>())
+			h.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { button = UnityEngine.EventSystems.PointerEventData.InputButton.Left });
+		UnityEngine.Host.step();
+	}
+
+	/// <summary>The names on the route page's offer list.</summary>
+	static string[] offerRows(JobOfferEntriesController offers)
+	{
+		return rows<JobOfferUIEntry>(Example.Scenes.field<UnityEngine.RectTransform>(offers, "listTransform"), "offerName");
+	}
+
+	[Fact]
+	public void jobOffers()
+	{
+		run(() =>
+		{
+			string room = shared("Offer Busses");
+			// A co-shareholder's game has offered nine jobs of the company.
+			OtherGame other = new OtherGame(stranger, room);
+			for (int i = 0; i < 9; i++) offer(other, stranger.ToString(), room, "Their job " + i, false);
+			other.alive(1);
+
+			// The route page: the company's route, Offer, a name, friends only, Create: the job goes to the server's table and the
+			// route keeps its id.
+			Play.click(tablet.routeButton);
+			TabletMenuRouteState routes = Object.FindObjectOfType<TabletMenuRouteState>();
+			Play.click(routes.getRouteListElement(1));
+			Play.click(routes.offerJobButton);
+			CreateJobOfferDialogue dialogue = Example.Scenes.field<CreateJobOfferDialogue>(DialogueManager.inst, "_createJobOfferDialogue");
+			other.until(() => dialogue.gameObject.activeSelf, "the offer dialogue");
+			Example.Scenes.field<UnityEngine.UI.InputField>(dialogue, "_offerNameText").text = "Morning run";
+			click(Example.Scenes.field<UnityEngine.UI.Toggle>(dialogue, "_friendsOnlyToggle"));
+			Play.click(Example.Scenes.field<UIButton>(dialogue, "_createButton"));
+			other.until(() => company.getBusRoute(1).onlineId != -1 && !company.isPerformingSyncedOperation(), "the offer made");
+			Hashtable job = PhotonTestControl.jobs().Last();
+			Assert.Equal(10, PhotonTestControl.jobs().Length);
+			Assert.Equal(new object[] { me.ToString(), room, true }, new[] { job["Owner"], job["CompanyName"], job["FriendsOnly"] });
+			Assert.Equal("Morning run", ((Hashtable)job["Data"])["OfferName"]);
+			Assert.Equal(10, company.getBusRoute(1).onlineId);
+			Assert.Equal(10, roomData(room).busRoutes.Single().onlineId);
+			// The eleventh is refused.
+			Play.click(routes.offerJobButton);
+			other.until(() => Play.dialogue("dlg_tooManyJobOffers_title") != null, "the offer refused");
+			Play.answer("dlg_tooManyJobOffers_title", "buttonOkYes");
+
+			// The offers page lists the company's offers and deletes one.
+			OnlineMenuOffersState offers = openOnline<OnlineMenuOffersState>();
+			UnityEngine.Transform list = Example.Scenes.field<UnityEngine.RectTransform>(Object.FindObjectOfType<CompanyOffersEntriesController>(), "entriesContainer");
+			other.until(() => list.childCount == 10, "the offers listed");
+			Assert.Equal("Morning run", rows<CompanyJobOfferEntry>(list, "offerNameText").Last());
+			Play.click(Example.Scenes.field<UIButton>(list.GetChild(0).GetComponent<CompanyJobOfferEntry>(), "deleteButton"));
+			other.until(() => list.childCount == 9, "the offer deleted");
+			Assert.Equal(9, PhotonTestControl.jobs().Length);
+			Assert.DoesNotContain(PhotonTestControl.jobs(), j => (string)((Hashtable)j["Data"])["OfferName"] == "Their job 0");
+			other.Disconnect();
+
+			// A friend's own company: the route page's offers of others, global and friends; the friend drives mine.
+			startAs(friend, "Driver Busses", folder());
+			Play.click(tablet.routeButton);
+			routes = Object.FindObjectOfType<TabletMenuRouteState>();
+			click(Example.Scenes.field<UIBusToggle>(routes, "offersToggle"));
+			JobOfferEntriesController others = Example.Scenes.field<JobOfferEntriesController>(routes, "jobOffersController");
+			Play.until(() => offerRows(others).Length > 0, "the global offers");
+			Assert.Equal(Enumerable.Range(1, 8).Select(i => "Their job " + i), offerRows(others));
+			click(Example.Scenes.field<UIBusToggle>(others, "friendsToggle"));
+			Play.until(() => offerRows(others).Length == 1, "the friends' offers");
+			Assert.Equal(new[] { "Morning run" }, offerRows(others));
+			click(Example.Scenes.field<UIToggle>(Example.Scenes.field<UnityEngine.RectTransform>(others, "listTransform").GetChild(0).GetComponent<JobOfferUIEntry>(), "listToggle"));
+			Play.click(Example.Scenes.field<UIButton>(others, "driveButton"));
+			Assert.Equal(10, Registry.Session.activeJobID);
+			Assert.True(Example.Scenes.field<DriveDialogue>(DialogueManager.inst, "_driveDialogue").gameObject.activeSelf);
+			// No drive yet in this branch: the result is reported as the finished drive reports it (CompanyManagementController.executeCompanyTick).
+			network.finishJob(Registry.Session.activeJobID, 4000, 12, 300f, 0.9f);
+			Play.until(() => PhotonTestControl.jobs().Last()["FinishedData"] != null, "the result reported");
+			Assert.Equal(4000, ((Hashtable)PhotonTestControl.jobs().Last()["FinishedData"])["MoneyChange"]);
+
+			// The offering company is paid on its next check, with the job-complete dialogue; the offer goes from the server.
+			long money = roomData(room).money;
+			startAs(me, "Offer Busses");
+			JobFinishedDialogue finished = Example.Scenes.field<JobFinishedDialogue>(DialogueManager.inst, "_jobFinishedDialogue");
+			Play.until(() => finished.gameObject.activeSelf, "the job-complete dialogue", 10 * 60);
+			Play.click(Example.Scenes.field<UIButton>(finished, "okBtn"));
+			Play.until(() => !company.isPerformingSyncedOperation(), "paid");
+			Assert.Equal(money + 4000, data.money);
+			Assert.Equal(new[] { 10 }, data.completedJobIds);
+			Assert.Equal(money + 4000, roomData(room).money);
+			Assert.DoesNotContain(PhotonTestControl.jobs(), j => (string)((Hashtable)j["Data"])["OfferName"] == "Morning run");
 		});
 	}
 

@@ -1,5 +1,5 @@
 // Stand-in for Steamworks.NET (Steam store and sign-in service): Steam counts as running with one
-// local user (id and name from STEAM_USER_ID / STEAM_USER_NAME); results of API calls are queued
+// local user (id, name and friends from STEAM_USER_ID / STEAM_USER_NAME / STEAM_USER_FRIENDS); results of API calls are queued
 // and delivered to Callback<T>/CallResult<T> by SteamAPI.RunCallbacks.
 using System;
 using System.Collections.Generic;
@@ -106,8 +106,17 @@ namespace Steamworks {
 			return id == SteamUser.GetSteamID() ? GetPersonaName() : "[unknown]";
 		}
 
-		public static int GetFriendCount(EFriendFlags flags) { return 0; }
-		public static CSteamID GetFriendByIndex(int index, EFriendFlags flags) { return CSteamID.Nil; }
+		// The user's friends: the ids in STEAM_USER_FRIENDS, separated by commas (none by default).
+		static string[] friends() {
+			return (Environment.GetEnvironmentVariable("STEAM_USER_FRIENDS") ?? string.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+		}
+
+		public static int GetFriendCount(EFriendFlags flags) { return friends().Length; }
+
+		public static CSteamID GetFriendByIndex(int index, EFriendFlags flags) {
+			string[] ids = friends();
+			return index >= 0 && index < ids.Length ? new CSteamID(ulong.Parse(ids[index])) : CSteamID.Nil;
+		}
 		public static void ActivateGameOverlayInviteDialog(CSteamID lobby) { }
 	}
 

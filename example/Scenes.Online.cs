@@ -1,6 +1,7 @@
 // The start's scene builder, online play (example/): the tablet's Online pages (shareholders, chat, offers, changelog) in the
 // online state's own machine with their buttons, the company refresh button, and the dialogues and overlays online play opens
-// on the persistent DialogueManager (create job offer, job finished, connection issue, joining company).
+// on the persistent DialogueManager (create job offer, job finished, connection issue, joining company), and the route page's
+// rows of others' job offers.
 using System;
 using CyriTec;
 using UnityEngine;
@@ -24,8 +25,7 @@ namespace Example
 			OnlineMenuChatState chat = state<OnlineMenuChatState>(m, "Chat");
 			UIInputField chatField = child<UIInputField>(chat, "inputField");
 			set(chat, "chatInput", chatField.GetComponent<InputField>());
-			GameObject chatEntry = prefab<ChatUIEntry>("ChatEntry");
-			set(chat, "billboardEntryPrefab", chatEntry);
+			set(chat, "billboardEntryPrefab", prefab<ChatUIEntry>("ChatEntry"));
 			fill(chat);
 
 			OnlineMenuOffersState offers = state<OnlineMenuOffersState>(m, "Offers");

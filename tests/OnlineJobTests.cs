@@ -468,7 +468,7 @@ public class OnlineJobTests
 			Play.answer("dlg_tooManyJobOffers_title", "buttonOkYes");
 
 			// The offers page lists the company's offers and deletes one.
-			OnlineMenuOffersState offers = openOnline<OnlineMenuOffersState>();
+			openOnline<OnlineMenuOffersState>();
 			UnityEngine.Transform list = Example.Scenes.field<UnityEngine.RectTransform>(Object.FindObjectOfType<CompanyOffersEntriesController>(), "entriesContainer");
 			other.until(() => list.childCount == 10, "the offers listed");
 			Assert.Equal("Morning run", rows<CompanyJobOfferEntry>(list, "offerNameText").Last());

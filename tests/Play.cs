@@ -109,6 +109,8 @@ public static class Play
 				if (!f.IsLiteral) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
 			if (t.TypeInitializer != null) t.TypeInitializer.Invoke(null, null);
 		}
+		// BUSLocaKeys's initializer sets GARRETRALocaKey's key getter, which the loop may have reset after it.
+		typeof(BUSLocaKeys).TypeInitializer.Invoke(null, null);
 	}
 
 	/// <summary>A left click on a toggle, dropdown or other UI element as the event system delivers it, then one frame.</summary>

@@ -154,6 +154,7 @@ namespace Example
 			add<NavMeshObstacle>(obj("NavMeshObstacle", bus));
 			Bus b = add<Bus>(bus);
 			b.parseAndSetupVehicle = true;
+			busExterior(bus, length);
 			return bus;
 		}
 

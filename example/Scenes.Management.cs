@@ -1,6 +1,6 @@
-// The start's scene builder, company management (example/): the tablet's management pages (company, routes, drivers, buses,
-// statistics, online, settings/session, help), its buttons and status bar, the dialogues these pages open on the persistent
-// DialogueManager, and in the city part the bus stops, the streets between them and the company garage.
+// The start's scene builder, company management (example/): the tablet's management pages (company, routes, drivers, buses
+// and their customization, statistics, online, settings/session, help), its buttons and status bar, the dialogues these pages
+// open on the persistent DialogueManager, and in the city part the bus stops, the streets between them and the company garage.
 using System;
 using System.Reflection;
 using CyriTec;
@@ -31,6 +31,7 @@ namespace Example
 			add<Camera>(obj("Camera", garage.gameObject));
 			fill(garage);
 			group(custom, "btnPaintJob", "btnDecals", "btnAds");
+			customizationPage(custom);
 
 			// The pages: each a state of the tablet's machine, its prefabs as templates.
 			TabletMenuMoneyState money = state<TabletMenuMoneyState>(tabletGo, "Company");
@@ -194,6 +195,44 @@ namespace Example
 			Vector3 dir = (other - at).normalized;
 			return new Intersection.StreetInfo { street = street, outgoingForwardFactor = outgoing, priorityStreet = true, streetStartPos = at + dir * 10f,
 				streetStartDir = dir, connectionStartPos = at + dir * 10f, connectionStartDir = dir, connectionTangentScale = 1f };
+		}
+
+		/// <summary>The customization page: each grid in its own panel (the page shows and hides a grid's parent), one entry chosen
+		/// at a time, entries of the grid's kind; the bus image measured from its lower left corner, as the page reads its pixels
+		/// into the garage camera's render texture. The decals and ads: blank textures, a projector prefab and a material.</summary>
+		static void customizationPage(TabletMenuBusCustomizationState custom)
+		{
+			foreach (string name in new[] { "slotsContainer", "decalsContainer", "colorsContainer" })
+			{
+				CustomizationUIContainer grid = field<CustomizationUIContainer>(custom, name);
+				grid.transform.SetParent(obj(name + "Panel", custom.gameObject).transform, false);
+				ToggleGroup items = add<ToggleGroup>(grid.gameObject);
+				foreach (string item in new[] { "noneItem", "firstItem" })
+				{
+					set(field<CustomizationUIItem>(grid, item), "itemType", name == "slotsContainer" ? CustomizationUIItem.ItemType.Slot
+						: name == "decalsContainer" ? CustomizationUIItem.ItemType.Decal : CustomizationUIItem.ItemType.Color);
+					field<CustomizationUIItem>(grid, item).Element.group = items;
+				}
+			}
+			RectTransform image = field<RawImage>(custom, "busImage").rectTransform;
+			image.pivot = Vector2.zero;
+			image.sizeDelta = new Vector2(800f, 450f);
+			foreach (ConfigData.DecalInfo decal in Config.data.getDecalTextures(false, true).Values)
+				if (decal.texture == null) decal.texture = new Texture2D(1, 1) { name = "(blank decal)" };
+			if (Config.data.decalPrefab != null) return;
+			Config.data.decalPrefab = template("Decal");
+			add<GARRETRADecalProjector>(Config.data.decalPrefab);
+			add<DecalVisualizer>(Config.data.decalPrefab);
+			Config.data.customizationDecalMaterials = new System.Collections.Generic.List<Material> { new Material((Shader)null) { name = "(blank decal material)" } };
+		}
+
+		/// <summary>A bus body's exterior mesh (its box), painted through its colorable material; the bus holds it as its prefab does.</summary>
+		static void busExterior(GameObject bus, float length)
+		{
+			GameObject exterior = obj("Exterior_Main", bus.transform.Find("geo").gameObject);
+			add<MeshFilter>(exterior).sharedMesh = new Mesh { name = "(blank body)", bounds = new Bounds(new Vector3(0f, 1.5f, 0f), new Vector3(2.5f, 3f, length)) };
+			add<MeshRenderer>(exterior).sharedMaterial = new Material((Shader)null) { name = "Body_Colorable" };
+			bus.GetComponent<Vehicle>().mainExteriorMesh = exterior.GetComponent<MeshRenderer>();
 		}
 
 		/// <summary>The dialogues management opens, on the persistent DialogueManager (wired once: it outlives the game scene).</summary>

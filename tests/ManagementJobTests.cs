@@ -31,9 +31,6 @@ public class ManagementJobTests
 		}
 		finally
 		{
-			UnityEngine.Host.reset();
-			// Play.start's fresh statics can reset GARRETRALocaKey's key getter after BUSLocaKeys set it: set it again for later tests.
-			typeof(BUSLocaKeys).TypeInitializer.Invoke(null, null);
 			if (Directory.Exists(folder)) Directory.Delete(folder, true);
 		}
 	}
@@ -76,8 +73,6 @@ public class ManagementJobTests
 	/// <summary>The company as the next start loads it from its save.</summary>
 	static Company.CompanyData restart(string name)
 	{
-		// The last run's objects go first, as at the end of a process, before the new one's statics are fresh.
-		UnityEngine.Host.reset();
 		Play.start(Play.data, name);
 		return data;
 	}
@@ -167,6 +162,67 @@ public class ManagementJobTests
 			Assert.Equal(70000 + sellValue, saved.money);
 			Assert.Equal("Night Liner", saved.ownedBusses.Single().name);
 		}, realisticBankruptcy: true);
+	}
+
+	[Fact]
+	public void aBusIsPaintedDecoratedAndAdvertisedAndItsLookAppliedToTheOthers()
+	{
+		inManagement("Paint Busses", () =>
+		{
+			// A second bus of the model, then the first one's customization page: its lock taken.
+			Play.click(tablet.busButton);
+			tap(Scenes.field<UIToggle>(Object.FindObjectOfType<TabletMenuBusState>(), "busShopButton"));
+			Play.click(Scenes.field<UIButton>(card<BusUIEntry>(e => Scenes.field<BusEntriesController.BusEntry>(e, "_entry").busModel == "GARRETRADefaultBus_0"), "buyButton"));
+			Play.until(() => data.ownedBusses.Count == 2, "bought");
+			tap(Scenes.field<UIToggle>(Object.FindObjectOfType<TabletMenuBusState>(), "myBussesButton"));
+			Company.CompanyData.BusInfo bus = data.ownedBusses[0], other = data.ownedBusses[1];
+			Play.click(Scenes.field<UIButton>(card<BusUIEntry>(e => Scenes.field<BusEntriesController.BusEntry>(e, "_entry").ID == bus.ID), "customizeButton"));
+			Play.until(() => tablet.getCurrentState() is TabletMenuBusCustomizationState, "the customization page");
+			Assert.NotEqual(0UL, bus.lockedBy);
+			TabletMenuBusCustomizationState page = (TabletMenuBusCustomizationState)tablet.getCurrentState();
+			Func<string, string, CustomizationUIItem> item = (grid, id) => card<CustomizationUIItem>(i => i.id == id && i.transform.parent == Scenes.field<CustomizationUIContainer>(page, grid).transform);
+			Action confirm = () => { Play.click(Scenes.field<UIButton>(page, "btnConfirm")); Play.wait(0.5f); };
+			// Paint: the fourth colour is locked at level 1; a chosen colour cancelled keeps the old one and costs nothing.
+			Play.click(item("colorsContainer", "GARRETRADefaultColor_1"));
+			Play.click(item("colorsContainer", "GARRETRADefaultColor_3"));
+			confirm();
+			UnityEngine.Color blue = Config.data.getBusColors()["GARRETRADefaultColor_1"];
+			Assert.Equal(blue, bus.customization.mainColor);
+			Assert.Equal(100000 - 2500, data.money);
+			Play.click(item("colorsContainer", "GARRETRADefaultColor_2"));
+			Play.click(Scenes.field<UIButton>(page, "btnCancel"));
+			confirm();
+			Assert.Equal(blue, bus.customization.mainColor);
+			Assert.Equal(100000 - 2500, data.money);
+			// A decal and an ad, each in its first slot, placed with a click on the bus in the garage's picture.
+			UnityEngine.RectTransform image = Scenes.field<UnityEngine.UI.RawImage>(page, "busImage").rectTransform;
+			foreach (string[] tab in new[] { new[] { "btnDecals", "GARRETRADefaultDecal__00" }, new[] { "btnAds", "GARRETRADefaultAd_01" } })
+			{
+				tap(Scenes.field<UIToggle>(page, tab[0]));
+				Play.click(item("slotsContainer", "0"));
+				Play.click(item("decalsContainer", tab[1]));
+				UnityEngine.Host.mousePosition = image.TransformPoint(image.rect.center);
+				Play.hold(UnityEngine.KeyCode.Mouse0);
+				confirm();
+			}
+			Assert.Equal("GARRETRADefaultDecal__00", bus.customization.decalSlots[0].textureID);
+			Assert.Equal("GARRETRADefaultAd_01", bus.customization.adSlots[0].textureID);
+			Assert.Equal(100000 - 2500 - 1000 - 2000, data.money);
+			// The look applied to the other bus of the model, at its cost.
+			Play.click(Scenes.field<UIButton>(page, "btnApplyToAll"));
+			Play.answer("dlg_applyCustomizationToOthers_title", "buttonOkYes");
+			Play.until(() => other.customization.mainColor == blue, "applied to all");
+			Assert.Equal(100000 - 2 * (2500 + 1000 + 2000), data.money);
+			Play.click(Scenes.field<UIButton>(page, "btnExit"));
+			Play.until(() => bus.lockedBy == 0, "the lock released");
+			Company.CompanyData saved = restart("Paint Busses");
+			foreach (Company.CompanyData.BusInfo b in saved.ownedBusses)
+			{
+				Assert.Equal(blue, b.customization.mainColor);
+				Assert.True(b.customization.hasDecals() && b.customization.hasAds());
+			}
+			Assert.Equal(100000 - 2 * (2500 + 1000 + 2000), saved.money);
+		});
 	}
 
 	static BusstopButton stop(int id)
@@ -362,8 +418,6 @@ public class ManagementJobTests
 		}
 		finally
 		{
-			UnityEngine.Host.reset();
-			typeof(BUSLocaKeys).TypeInitializer.Invoke(null, null);
 			if (Directory.Exists(folder)) Directory.Delete(folder, true);
 		}
 	}

@@ -138,6 +138,7 @@ namespace UnityEngine
 		}
 
 
-		public static GameObject CreatePrimitive(PrimitiveType type) { return new GameObject(type.ToString()); }
+		// As Unity's, with a mesh filter and a renderer (the mesh itself left out).
+		public static GameObject CreatePrimitive(PrimitiveType type) { return new GameObject(type.ToString(), typeof(MeshFilter), typeof(MeshRenderer)); }
 	}
 }

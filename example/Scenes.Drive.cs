@@ -32,6 +32,22 @@ namespace Example
 				if (field<GameObject>(stopButton.GetComponent<BusstopButton>(), label).GetComponentsInChildren<Text>(true).Length == 0)
 					add<Text>(obj("Text", field<GameObject>(stopButton.GetComponent<BusstopButton>(), label)));
 
+			// The tablet's map page while driving: the route's stops, the garages, traffic markers.
+			TabletMenuMapState map = s_tabletGo.GetComponentsInChildren<TabletMenuMapState>(true)[0];
+			GameObject stop = prefab<BusstopButton>("RouteStop");
+			foreach (string label in new[] { "_outsideLabelTop", "_outsideLabelBottom" })
+				add<Text>(obj("Text", field<GameObject>(stop.GetComponent<BusstopButton>(), label)));
+			set(map, "_routeStopPrefab", stop);
+			map.garageIconPrefab = template("GarageIcon");
+			set(map, "trafficIndicationPrefab", template("TrafficIndication").transform);
+			fill(map);
+
+			// The tablet's balance page while driving: the drive's money and reputation so far, row by row.
+			TabletMenuBalanceState balance = state<TabletMenuBalanceState>(s_tabletGo, "Balance");
+			foreach (string list in new[] { "moneyEntries", "reputationEntries" })
+				fill(set(child<Component>(balance, list), "_entryPrefab", prefab<MoneyRepEntry>("MoneyRepEntry")));
+			fill(balance);
+
 			// The weather system: its particles as a prefab, an entry per weather with its tire friction and weight.
 			WeatherSystem weather = add<WeatherSystem>(obj("WeatherSystem", session));
 			GameObject particles = template("WeatherParticles");

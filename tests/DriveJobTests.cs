@@ -5,6 +5,7 @@ using CyriTec;
 using Example;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -205,6 +206,34 @@ public class DriveJobTests
 			Play.until(() => Object.FindObjectOfType<TickCompletedDialogue>() != null, "the tick completed dialogue");
 			Assert.Equal(new long[] { 500, -salary, -bus.costPerTick, income, -50000 / 15 }, data.lastCompanyMoneyEvents.Select(e => e.amount));
 			Assert.Equal(-50000 + 500 - salary - bus.costPerTick + income - 50000 / 15 + data.lastTickData.moneyEarn - data.lastTickData.moneyLoss, data.money);
+		});
+	}
+
+	[Fact]
+	public void theTabletOpensOnTheMapShowsTheBalanceAndClosesBackToTheDrive()
+	{
+		driving("Tablet Busses", () =>
+		{
+			// A ticket sold, as the cashier books it.
+			company.earnTickMoney(12f, Company.TickData.Event.Ticket);
+			Play.hold(KeyCode.M);
+			// The press that opened the tablet does not close it again.
+			Play.until(() => Object.FindObjectOfType<GameSessionManager>().isInNotepad() && tablet.getCurrentState() is TabletMenuMapState, "the tablet's map");
+			Assert.Equal(0.001f, Time.timeScale);
+			// The map marks the next stop.
+			Play.until(() => Scenes.field<RectTransform>(tablet.getCurrentState(), "_routeStopsContainer").GetComponentsInChildren<BusstopButton>(true).Length == 1, "the next stop on the map");
+			Assert.Equal(Registry.Session.activeRoute.getNextStop().busstopID, Scenes.field<RectTransform>(tablet.getCurrentState(), "_routeStopsContainer").GetComponentsInChildren<BusstopButton>(true)[0].getBusstopID().getID());
+			Assert.True(tablet.balanceButton.Element.interactable && !tablet.routeButton.Element.interactable);
+			Play.click(tablet.balanceButton);
+			TabletMenuBalanceState balance = (TabletMenuBalanceState)tablet.getCurrentState();
+			float duration = BusRouteRuntime.calcRouteDuration(Registry.Session.activeRoute.getRawRoute());
+			Assert.Equal(Company.extrapolatMoneyPerTick(12f, duration).toCurrency(), Scenes.field<Text>(Scenes.field<MoneyEntriesController>(balance, "moneyEntries"), "_sum").text);
+			Assert.Equal(1, Scenes.field<Component>(balance, "moneyEntries").GetComponentsInChildren<MoneyRepEntry>().Length);
+			Assert.Equal(company.getTickData().getReputationPercentage(true), Scenes.field<Slider>(balance, "reputation").value);
+			Play.hold(KeyCode.M);
+			Play.until(() => Play.state<PlayerController>() != null, "driving again");
+			Assert.Equal(1f, Time.timeScale);
+			Assert.False(tablet.uiContainer.activeSelf);
 		});
 	}
 }

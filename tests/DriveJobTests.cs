@@ -53,13 +53,28 @@ public class DriveJobTests
 	{
 		inManagement(name, () =>
 		{
-			DriveDialogue dialogue = openDriveDialogue();
-			tap(Scenes.field<UIToggle>(dialogue, "quickStartButton"));
-			Play.click(Scenes.field<UIButton>(dialogue, "driveButton"));
-			Play.until(() => Play.state<PlayerController>() != null && Registry.player.getDrivenVehicle() != null, "driving");
-			if (Play.dialogue("specialEvent_Holiday") != null) Play.answer("specialEvent_Holiday", "buttonOkYes");
+			drive();
 			body();
 		});
+	}
+
+	/// <summary>From management: the first route driven, quick start ticked.</summary>
+	static void drive()
+	{
+		DriveDialogue dialogue = openDriveDialogue();
+		if (!Registry.Session.quickStart) tap(Scenes.field<UIToggle>(dialogue, "quickStartButton"));
+		Play.click(Scenes.field<UIButton>(dialogue, "driveButton"));
+		Play.until(() => Play.state<PlayerController>() != null && Registry.player.getDrivenVehicle() != null, "driving");
+		if (Play.dialogue("specialEvent_Holiday") != null) Play.answer("specialEvent_Holiday", "buttonOkYes");
+	}
+
+	/// <summary>While driving: Menu opens the tablet's options on the session page; the page.</summary>
+	static SettingsMenuSessionState sessionMenu()
+	{
+		Play.press(KeyCode.Escape);
+		SettingsMenuSessionState page = null;
+		Play.until(() => (page = Object.FindObjectOfType<SettingsMenuSessionState>()) != null && Object.FindObjectOfType<GameSessionManager>().isInNotepad(), "the session page");
+		return page;
 	}
 
 	/// <summary>On the route page: the first route picked, Drive pressed; the drive dialogue.</summary>
@@ -234,6 +249,38 @@ public class DriveJobTests
 			Play.until(() => Play.state<PlayerController>() != null, "driving again");
 			Assert.Equal(1f, Time.timeScale);
 			Assert.False(tablet.uiContainer.activeSelf);
+		});
+	}
+
+	[Fact]
+	public void theSessionMenuResumesResetsTheBusLeavesForManagementAndTheMainMenu()
+	{
+		driving("Session Busses", () =>
+		{
+			Bus bus = (Bus)Registry.player.getDrivenVehicle();
+			Play.click(Scenes.field<UIButton>(sessionMenu(), "resumeGameButton"));
+			Play.until(() => Play.state<PlayerController>() != null, "driving again");
+			// The bus off the road (as physics leaves it): reset puts it back on a lane.
+			Vector3 onLane = bus.getPosition();
+			bus.setPosition(onLane + bus.getStrafeDirection() * 30f);
+			Play.click(Scenes.field<UIButton>(sessionMenu(), "resetBusButton"));
+			Play.until(() => Vector3.Distance(bus.getPosition(), onLane) < 5f && Play.state<PlayerController>() != null, "the bus back on the street");
+			long money = data.money;
+			// No to leaving keeps the drive; Yes goes back to management without a payout.
+			Play.click(Scenes.field<UIButton>(sessionMenu(), "backToManagement"));
+			Play.answer("dlg_returnToManagement_title", "buttonNo");
+			Assert.True(Object.FindObjectOfType<GameSessionManager>().isInNotepad());
+			Play.click(Scenes.field<UIButton>(Object.FindObjectOfType<SettingsMenuSessionState>(), "backToManagement"));
+			Play.answer("dlg_returnToManagement_title", "buttonOkYes");
+			Play.until(() => Play.state<CompanyManagementController>() != null, "management");
+			Play.wait(1);
+			Assert.Equal(0, data.ticksPassed);
+			Assert.Equal(money, data.money);
+			Assert.Null(Object.FindObjectOfType<TickCompletedDialogue>());
+			drive();
+			Play.click(Scenes.field<UIButton>(sessionMenu(), "toMainMenuButton"));
+			Play.answer("dlg_returnToManagement_title", "buttonOkYes");
+			Play.until(() => UnityEngine.Application.loadedLevelName == Scenes.mainMenu, "the main menu");
 		});
 	}
 }

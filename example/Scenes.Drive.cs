@@ -18,7 +18,14 @@ namespace Example
 			driveDialogues();
 			add<CoroutineExecutor>(obj("CoroutineExecutor", session));
 			add<QuadaTixListener>(obj("QuadaTixListener", session));
-			fill(add<QuickMenuController>(obj("QuickMenuController", session)));
+			// The quick menu lists the controls in reach, a row (a button with its label) each.
+			QuickMenuController quickMenu = add<QuickMenuController>(obj("QuickMenuController", session));
+			GameObject row = template("QuickMenuItem");
+			QuickMenuItem item = add<QuickMenuItem>(row);
+			set(item, "itemLabel", add<Text>(obj("Label", row)));
+			set(item, "uiButton", add<UIButton>(obj("Button", row)));
+			set(quickMenu, "itemPrefab", row);
+			fill(quickMenu);
 			add<ForceFeedbackManager>(obj("ForceFeedbackManager", session));
 			// The observer of the player's driving, on while a drive runs.
 			PlayerObserver observer = add<PlayerObserver>(obj("PlayerObserver", session));
@@ -98,7 +105,12 @@ namespace Example
 			}
 			setup.busRadioPrefabs.Add(radio);
 
-			// The ads a bus can carry: blank textures.
+			// The radio's songs (the default ones, a DLC's) and the ads a bus can carry: blank clips and textures.
+			if (Config.data.defaultRadioTracks.Count == 0)
+			{
+				Config.data.defaultRadioTracks.AddRange(new[] { blank<AudioClip>(), blank<AudioClip>() });
+				foreach (ConfigData.DLCInfo dlc in Config.data.DLCs) dlc.tracks.Add(blank<AudioClip>());
+			}
 			foreach (ConfigData.DecalInfo ad in Config.data.getAdTextures(true).Values)
 				if (ad.texture == null) ad.texture = new Texture2D(1, 1) { name = "(blank ad)" };
 

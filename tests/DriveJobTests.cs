@@ -283,4 +283,66 @@ public class DriveJobTests
 			Play.until(() => UnityEngine.Application.loadedLevelName == Scenes.mainMenu, "the main menu");
 		});
 	}
+
+	[Fact]
+	public void eachDriveSetsAWeightedWeatherAndItsTireFriction()
+	{
+		driving("Weather Busses", () =>
+		{
+			WeatherSystem weather = Object.FindObjectOfType<WeatherSystem>();
+			WeatherSystem.WeatherEntry entry = weather.getWeatherEntries().Find(e => e.weather == weather.getCurrentWeather());
+			Assert.True(entry.weight > 0);
+			Assert.Equal(entry.tireFriction, Registry.spawnedBusses.Single().getCarControl().tireFriction);
+			// The weather's own camera renders; the others stay off.
+			Assert.Same(entry.camera, GARRETRACamera.main);
+			Assert.Equal(1, weather.getWeatherEntries().Count(e => e.camera.gameObject.activeSelf));
+		});
+	}
+
+	/// <summary>Toggle QuickMenu, then the row of the control in reach with this action clicked.</summary>
+	static void quickMenu(string action)
+	{
+		if (!QuickMenuController.inst.isMenuShowing()) Play.press(KeyCode.Tab);
+		QuickMenuItem row = null;
+		Play.until(() => (row = Object.FindObjectsOfType<QuickMenuItem>().FirstOrDefault(r => Scenes.field<Text>(r, "itemLabel").text == action)) != null, "the quick menu's " + action);
+		Play.click(row.getButton());
+		Play.wait(0.5f);
+	}
+
+	[Fact]
+	public void theRadioPlaysAndSkipsSongsAndTheMusicFollowsTheGame()
+	{
+		Steamworks.SteamTestControl.setOwned(443430, true);
+		int skipped = 0;
+		Action<GameObject> onSkip = go => skipped++;
+		Messenger<GameObject>.AddAnonymousListener(MsgEvent.onBusRadioSongSkipped, onSkip);
+		try
+		{
+			inManagement("Radio Busses", () =>
+			{
+				MusicManager music = Object.FindObjectOfType<MusicManager>();
+				Assert.Equal(MusicManager.MusicState.CompanyManagement, Scenes.field<MusicManager.MusicState>(music, "_scheduledChange"));
+				drive();
+				Assert.Equal(MusicManager.MusicState.TurnedOff, Scenes.field<MusicManager.MusicState>(music, "_scheduledChange"));
+				BusRadio radio = Registry.spawnedBusses[0].GetComponentInChildren<BusRadio>();
+				// The default songs and the owned DLC's.
+				Assert.Equal(3, Scenes.field<System.Collections.Generic.List<AudioClip>>(radio, "_radioTracks").Count);
+				// Next while the radio is off skips nothing.
+				quickMenu("action_radioNextTrack");
+				Assert.Equal(0, skipped);
+				quickMenu("action_radioOnOff");
+				Assert.True(Scenes.field<bool>(radio, "_active"));
+				quickMenu("action_radioNextTrack");
+				Assert.Equal(1, skipped);
+				UnityEngine.Host.reset();
+				Play.start(Play.data);
+				Assert.Equal(MusicManager.MusicState.MainMenu, Scenes.field<MusicManager.MusicState>(Object.FindObjectOfType<MusicManager>(), "_scheduledChange"));
+			});
+		}
+		finally
+		{
+			Messenger<GameObject>.RemoveAnonymousListener(MsgEvent.onBusRadioSongSkipped, onSkip);
+			Steamworks.SteamTestControl.setOwned(443430, false);
+		}
+	}
 }

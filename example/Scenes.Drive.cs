@@ -27,6 +27,8 @@ namespace Example
 			set(quickMenu, "itemPrefab", row);
 			fill(quickMenu);
 			add<ForceFeedbackManager>(obj("ForceFeedbackManager", session));
+			// The developers' debug overlay (F8), drawn in the IMGUI pass.
+			add<CheatingGUI>(obj("CheatingGUI", session));
 			// The observer of the player's driving, on while a drive runs.
 			PlayerObserver observer = add<PlayerObserver>(obj("PlayerObserver", session));
 			observer.enabled = false;

@@ -345,4 +345,42 @@ public class DriveJobTests
 			Steamworks.SteamTestControl.setOwned(443430, false);
 		}
 	}
+
+	[Fact]
+	public void theDeveloperShortcutsDoWhatTheCodeSays()
+	{
+		inManagement("Dev Busses", () =>
+		{
+			long money = data.money;
+			int level = Mathf.FloorToInt(data.reputationLevel), districts = data.unlockedDistricts;
+			Play.press(KeyCode.F6);
+			Play.press(KeyCode.F7);
+			Play.until(() => data.money == money + 200000 && Mathf.FloorToInt(data.reputationLevel) == level + 1, "F6's money and F7's level");
+			// F8's overlay: management's cheats.
+			Play.press(KeyCode.F8);
+			Assert.Contains("Complete Next Goal", UnityEngine.Host.guiText);
+			UnityEngine.Host.pressGUI("Unlock District");
+			Play.until(() => data.unlockedDistricts == districts + 1, "a district unlocked");
+			drive();
+			// While driving the overlay offers the drive's cheats, not management's.
+			Assert.DoesNotContain("Unlock District", UnityEngine.Host.guiText);
+			Assert.Contains("Spawn Wheelchair @ Next Stop", UnityEngine.Host.guiText);
+			Bus bus = (Bus)Registry.player.getDrivenVehicle();
+			Play.press(KeyCode.F6);
+			Vector3 stop = Registry.Session.activeRoute.getNextStop().busstop.getPosition();
+			Assert.InRange(Vector3.Distance(bus.getPosition(), stop), 25f, 45f);
+			Play.hold(KeyCode.P);
+			Assert.False(bus.getBusstopBrake());
+			Play.press(KeyCode.F3);
+			Play.wait(0.1f);
+			Assert.True(bus.getBusstopBrake());
+			PlayerController player = Play.state<PlayerController>();
+			Play.press(KeyCode.F12);
+			Assert.True(player.isGhostCamActive());
+			Play.press(KeyCode.F12);
+			Assert.False(player.isGhostCamActive());
+			Play.press(KeyCode.F11);
+			Assert.Single(Directory.GetFiles(Play.data, "BUS16_*.png"));
+		});
+	}
 }

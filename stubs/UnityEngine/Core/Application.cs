@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Application (engine stand-in): paths set by Host, LoadLevel* handed to Host.onLoadLevel at the end of the frame, Quit, logMessageReceived.
+// Stand-in for UnityEngine.Application (engine stand-in): paths set by Host, LoadLevel* handed to Host.onLoadLevel at the end of the frame, Quit, logMessageReceived, CaptureScreenshot (a blank image).
 using System;
 using System.IO;
 
@@ -32,6 +32,12 @@ namespace UnityEngine
 		public static AsyncOperation LoadLevelAdditiveAsync(string name) { return Host.requestLoad(name, true); }
 
 		public static void Quit() { Host.quit(); }
-		public static void CaptureScreenshot(string filename, int superSize = 0) { }
+		// Nothing is rendered: the file holds a blank image of the screen's size (times superSize), beside the game's data
+		// folder as a desktop build writes it.
+		public static void CaptureScreenshot(string filename, int superSize = 0)
+		{
+			int factor = Math.Max(superSize, 1);
+			File.WriteAllBytes(Path.Combine(Path.Combine(s_dataPath, ".."), filename), new Texture2D(Screen.width * factor, Screen.height * factor).EncodeToPNG());
+		}
 	}
 }

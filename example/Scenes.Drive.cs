@@ -27,8 +27,8 @@ namespace Example
 			set(quickMenu, "itemPrefab", row);
 			fill(quickMenu);
 			add<ForceFeedbackManager>(obj("ForceFeedbackManager", session));
-			// The developers' debug overlay (F8), drawn in the IMGUI pass.
-			add<CheatingGUI>(obj("CheatingGUI", session));
+			// The developers' debug overlay (F8), drawn in the IMGUI pass (unless the missions' part put it in).
+			if (session.GetComponentsInChildren<CheatingGUI>(true).Length == 0) add<CheatingGUI>(obj("CheatingGUI", session));
 			// The observer of the player's driving, on while a drive runs.
 			PlayerObserver observer = add<PlayerObserver>(obj("PlayerObserver", session));
 			observer.enabled = false;
@@ -76,6 +76,17 @@ namespace Example
 
 			// A special event a route may bring: a holiday (more passengers and cashier requests).
 			add<SpecialEventHoliday>(obj("SpecialEventHoliday", s_director.gameObject));
+
+			// The demo's menu: its screens (the third starts the drive), the weather, where the driver and the demo's bus start:
+			// on the street before the demo route's first stop.
+			DemoMenuController demo = s_gsm.GetComponentsInChildren<DemoMenuController>(true)[0];
+			demo.weatherSystem = weather;
+			for (int i = 0; i < 4; i++) demo.screens.Add(obj("DemoScreen" + i, field<Canvas>(demo, "canvas").gameObject));
+			demo.busspawnPosition = obj("DemoBusSpawn", demo.gameObject).transform;
+			demo.busspawnPosition.position = new Vector3(280f, 0f, 303f);
+			demo.busspawnPosition.forward = Vector3.left;
+			demo.playerSpawnPos = obj("DemoPlayerSpawn", demo.gameObject).transform;
+			demo.playerSpawnPos.position = new Vector3(280f, 0f, 308f);
 
 			// The cockpit's controls VehicleSetup puts at the bus model's locators: each an interactor (its hotkey, its trigger
 			// on the Interactible layer) with the observer that shows its state.

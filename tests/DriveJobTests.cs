@@ -383,4 +383,40 @@ public class DriveJobTests
 			Assert.Single(Directory.GetFiles(Play.data, "BUS16_*.png"));
 		});
 	}
+
+	[Fact]
+	public void theDemoDrivesItsRouteFromItsMenuAndReturnsThere()
+	{
+		string folder = Play.newData();
+		try
+		{
+			Play.start(folder);
+			Config.data.isDemoVersion = true;
+			var player = new MenuPlayer("Demo Busses");
+			Play.until(() => { player.act(); return Object.FindObjectOfType<GameSessionManager>() != null && Play.state<DemoMenuController>() != null; }, "the demo menu");
+			Play.until(() => Registry.sceneLoaderDone, "the city");
+			// Menu does nothing in the demo's menu.
+			Play.press(KeyCode.Escape);
+			Assert.NotNull(Play.state<DemoMenuController>());
+			Play.press(KeyCode.Space);
+			Play.press(KeyCode.Space);
+			Play.until(() => Play.state<PlayerController>() != null && Registry.player.getDrivenVehicle() != null, "the demo drive");
+			Assert.Equal(new[] { 27, 28, 24, 44, 0 }, Enumerable.Range(0, Registry.Session.activeRoute.getStopCount()).Select(i => Registry.Session.activeRoute.getStop(i).busstopID));
+			Assert.StartsWith("Bus " + CustomSettings.data.demoVersionBusmodel, Registry.spawnedBusses.Single().name);
+			Assert.Equal(WeatherSystem.Weather.Normal, Object.FindObjectOfType<WeatherSystem>().getCurrentWeather());
+			SettingsMenuSessionState session = sessionMenu();
+			Assert.False(Scenes.field<UIButton>(session, "toMainMenuButton").Element.interactable || Scenes.field<UIButton>(session, "exitGameButton").Element.interactable);
+			Play.click(Scenes.field<UIButton>(session, "resumeGameButton"));
+			Play.until(() => Play.state<PlayerController>() != null, "driving again");
+			Play.press(KeyCode.F2);
+			Play.until(() => Play.state<DemoMenuController>() != null, "back in the demo menu");
+			Assert.Equal("", Play.errors());
+		}
+		finally
+		{
+			Config.data.isDemoVersion = false;
+			UnityEngine.Host.reset();
+			if (Directory.Exists(folder)) Directory.Delete(folder, true);
+		}
+	}
 }

@@ -16,8 +16,16 @@ namespace Example
 		{
 			GameObject session = s_session;
 			driveDialogues();
+			// The notices a drive shows: several in the sidebar, one message, one hint at a time (on the persistent object).
+			NotificationSystem notices = s_persistent.GetComponentsInChildren<NotificationSystem>(true)[0];
+			if (notices.notificationConfiguration.Count == 0)
+				foreach (NotificationType type in new[] { NotificationType.Sidebar, NotificationType.Message, NotificationType.Hint })
+					notices.notificationConfiguration.Add(new NotificationSystem.NotificationConfig { notificationType = type, maxDisplayableCount = type == NotificationType.Sidebar ? 4 : 1 });
 			add<CoroutineExecutor>(obj("CoroutineExecutor", session));
 			add<QuadaTixListener>(obj("QuadaTixListener", session));
+			// The scene's event system: the quick menu selects its rows through it.
+			if (!s_roots.Exists(r => r.GetComponentsInChildren<UnityEngine.EventSystems.EventSystem>(true).Length > 0))
+				add<UnityEngine.EventSystems.EventSystem>(obj("EventSystem", session));
 			// The quick menu lists the controls in reach, a row (a button with its label) each.
 			QuickMenuController quickMenu = add<QuickMenuController>(obj("QuickMenuController", session));
 			GameObject row = template("QuickMenuItem");
@@ -102,6 +110,7 @@ namespace Example
 			setup.hornSoundTogglePrefab.Add(cockpit<SoundHornInteractor, Observer>("Horn"));
 			setup.vehicleEnterPrefabs.Add(cockpit<EnterVehicleInteractor, Observer>("VehicleEnter"));
 			setup.tabletPrefabs.Add(cockpit<OpenTabletInteractor, Observer>("Tablet"));
+			setup.lightTogglePrefabs.Add(cockpit<LightToggleInteractor, LightToggleObserver>("LightToggle"));
 			GameObject ignition = template("IgnitionLock");
 			fill(add<IgnitionObserver>(ignition));
 			foreach (bool right in new[] { false, true })
@@ -177,20 +186,27 @@ namespace Example
 				GameObject door = obj("Door_" + type, obj("Doors_" + type, bus));
 				door.transform.localPosition = new Vector3(1.25f, 0f, z);
 				obj("Door_" + type + "_Open", door).transform.localPosition = new Vector3(0.2f, 0f, 0.8f);
-				locator("Door" + type, bus, new Vector3(-0.9f, 0.5f, length * 0.45f));
+				// The front door's button sits by the door, in reach from the seat and from outside.
+				locator("Door" + type, bus, type == Bus.DoorType.Front ? new Vector3(1.3f, 0.8f, z) : new Vector3(-0.9f, 0.5f, length * 0.45f));
 				// The passengers' way in from this door: its root inside the door, the aisle, two seats.
 				Transform tree = locator("PassengerMoveTree_" + type, bus, new Vector3(0.8f, 0f, z));
 				GameObject aisle = obj("Aisle", tree.gameObject);
 				aisle.transform.localPosition = new Vector3(-0.8f, 0f, 0f);
 				for (int seat = 0; seat < 2; seat++)
-					obj("Row" + seat + "_Seat", aisle).transform.localPosition = new Vector3(seat == 0 ? -0.6f : 0.6f, 0.5f, -1f);
+					obj("Row" + seat + "_Seat" + (type == Bus.DoorType.Front && seat == 0 ? "_Guide" : ""), aisle).transform.localPosition = new Vector3(seat == 0 ? -0.6f : 0.6f, 0.5f, -1f);
 			}
 			locator("DriverSeat", bus, new Vector3(-0.6f, 0f, length * 0.4f));
 			locator("CenterOfMass", bus, new Vector3(0f, -0.5f, 0f));
 			foreach (string control in new[] { "KneelingToggle", "BusstopBrakes", "Handbrake", "EngineToggle", "Ignition", "LightSwitch", "WarningLight",
-				"SteeringWheel", "CruiseControl", "Tablet", "BusRadio" })
+				"SteeringWheel", "CruiseControl", "Tablet", "BusRadio", "LightToggle_Cockpit", "LightToggle_Cashier", "LightToggle_Passenger" })
 				locator(control, bus, new Vector3(-0.6f, 0.6f, length * 0.45f));
 			obj("_Target", locator("VehicleEnter", bus, new Vector3(1.3f, 0f, length * 0.42f)).gameObject).transform.localPosition = new Vector3(1f, 0f, 0f);
+			// The cockpit's volume: the player inside it walks in first person and may take the seat.
+			GameObject cockpitVolume = obj("FirstPersonVolume", bus);
+			cockpitVolume.transform.localPosition = new Vector3(0f, 1f, length * 0.38f);
+			add<BoxCollider>(cockpitVolume).isTrigger = true;
+			cockpitVolume.GetComponent<BoxCollider>().size = new Vector3(2.4f, 2.5f, 3f);
+			add<FirstPersonCamVolume>(cockpitVolume).registerObjectOnTrigger = add<TriggerDelegate>(cockpitVolume);
 			add<NavMeshObstacle>(obj("NavMeshObstacle", bus));
 			Bus b = add<Bus>(bus);
 			b.parseAndSetupVehicle = true;
@@ -219,6 +235,36 @@ namespace Example
 		{
 			if (name != "RoadNetwork") return;
 			if (!s_roots.Exists(r => r.name == "RoadNetwork")) cityFallback();
+			GameObject city = s_roots.Find(r => r.name == "RoadNetwork");
+
+			// The tutorial: its own bus parked on the first street, the guide at its front door, the player a few steps away,
+			// and six stops (C to H) in driving order around the square.
+			TutorialSequence tutorial = add<TutorialSequence>(obj("TutorialSequence", city));
+			GameObject bus = busTemplate(Config.data.getBuiltinBusModels()[0]);
+			bus.name = "TutorialBus";
+			set(tutorial, "busPrefab", bus);
+			set(tutorial, "busSpawnPoint", spawnPoint("TutorialBusSpawn", tutorial, new Vector3(150f, 0f, -3f), Vector3.right));
+			set(tutorial, "tutorialNPCSpawnPoint", spawnPoint("TutorialGuideSpawn", tutorial, new Vector3(153f, 0f, -7f), Vector3.left));
+			set(tutorial, "playerSpawnPoint", spawnPoint("TutorialPlayerSpawn", tutorial, new Vector3(138f, 0f, -7f), Vector3.right));
+			GameObject guide = template("TutorialGuide");
+			add<CharacterController>(guide);
+			add<CapsuleCollider>(guide);
+			add<NavMeshAgent>(guide);
+			add<Animator>(guide);
+			fill(add<PassengerMecanimController>(guide));
+			fill(add<CharacterNPC>(guide));
+			set(tutorial, "tutorialNPCPrefab", guide);
+			set(tutorial, "activateDuringTutorial", obj("TutorialOnly", tutorial.gameObject, false));
+			SmartBusstop[] stops = city.GetComponentsInChildren<SmartBusstop>(true);
+			set(tutorial, "busStops", new System.Collections.Generic.List<SmartBusstop>(new[] { 4, 1, 5, 2, 6, 3 }.Select(i => stops[i])));
+		}
+
+		static Transform spawnPoint(string name, Component parent, Vector3 at, Vector3 forward)
+		{
+			Transform t = obj(name, parent.gameObject).transform;
+			t.position = at;
+			t.forward = forward;
+			return t;
 		}
 
 		// Until this branch meets the management part's city (four streets, the stops of BusStopIDData and the garage), the

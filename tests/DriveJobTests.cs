@@ -299,7 +299,7 @@ public class DriveJobTests
 		});
 	}
 
-	/// <summary>Toggle QuickMenu, then the row of the control in reach with this action clicked.</summary>
+	/// <summary>Toggle QuickMenu, the row of the control in reach with this action clicked, the menu closed again.</summary>
 	static void quickMenu(string action)
 	{
 		if (!QuickMenuController.inst.isMenuShowing()) Play.press(KeyCode.Tab);
@@ -307,6 +307,7 @@ public class DriveJobTests
 		Play.until(() => (row = Object.FindObjectsOfType<QuickMenuItem>().FirstOrDefault(r => Scenes.field<Text>(r, "itemLabel").text == action)) != null, "the quick menu's " + action);
 		Play.click(row.getButton());
 		Play.wait(0.5f);
+		if (QuickMenuController.inst.isMenuShowing()) Play.press(KeyCode.Tab);
 	}
 
 	[Fact]
@@ -334,6 +335,7 @@ public class DriveJobTests
 				Assert.True(Scenes.field<bool>(radio, "_active"));
 				quickMenu("action_radioNextTrack");
 				Assert.Equal(1, skipped);
+				Assert.Equal("", Play.errors());
 				UnityEngine.Host.reset();
 				Play.start(Play.data);
 				Assert.Equal(MusicManager.MusicState.MainMenu, Scenes.field<MusicManager.MusicState>(Object.FindObjectOfType<MusicManager>(), "_scheduledChange"));
@@ -415,6 +417,90 @@ public class DriveJobTests
 		finally
 		{
 			Config.data.isDemoVersion = false;
+			UnityEngine.Host.reset();
+			if (Directory.Exists(folder)) Directory.Delete(folder, true);
+		}
+	}
+
+	/// <summary>Walks the driver as a player does: the mouse turns the view towards the target, W walks on until it is near.</summary>
+	static void walkTo(Vector3 target, float within)
+	{
+		Play.until(() =>
+		{
+			Vector3 view = GARRETRACamera.main.transform.forward, way = target - Registry.player.getPosition();
+			view.y = way.y = 0f;
+			float angle = Vector3.Angle(view, way);
+			UnityEngine.Host.setAxis("Mouse X", angle > 5f ? Mathf.Sign(Vector3.Cross(view, way).y) * Mathf.Min(1f, angle / 20f) : 0f);
+			UnityEngine.Host.setKey(KeyCode.W, angle <= 5f && way.magnitude > within);
+			return way.magnitude <= within;
+		}, "the driver at " + target);
+		UnityEngine.Host.setKey(KeyCode.W, false);
+	}
+
+	/// <summary>Steps until the tutorial shows the message with this key.</summary>
+	static void message(string key)
+	{
+		Play.until(() => GARRETRASingleton<NotificationSystem>.inst.getAllNotifications(NotificationType.Message).Exists(n => n.text == key), "the message " + key, 20000);
+	}
+
+	[Fact]
+	public void theTutorialsDriveRunsItsStagesOnItsBus()
+	{
+		string folder = Play.newData();
+		try
+		{
+			Play.start(folder, "Tutorial Busses");
+			Play.answer("dlg_tutorial", "buttonOkYes");
+			Play.until(() => Play.state<PlayerController>() != null, "the tutorial");
+			Assert.True(Registry.Tutorial.doingTutorial);
+			Bus bus = Registry.spawnedBusses.Single();
+			Assert.Equal(WeatherSystem.Weather.Normal, Object.FindObjectOfType<WeatherSystem>().getCurrentWeather());
+			Assert.Equal(6, Registry.Session.activeRoute.getStopCount());
+			// The doors stay locked until the guide has brought the player to the bus.
+			Assert.False(bus.GetComponentsInChildren<BusDoorInteractor>()[0].isValidFor(Registry.player));
+			// Walk, look around, walk up to the guide.
+			message("message_tutCharMoveControls");
+			Play.hold(KeyCode.W);
+			message("message_tutCharCamContros");
+			UnityEngine.Host.setAxis("Mouse X", 1f);
+			UnityEngine.Host.step();
+			UnityEngine.Host.setAxis("Mouse X", 0f);
+			message("message_tutGoToGuide");
+			walkTo(Object.FindObjectOfType<CharacterNPC>().getPosition(), 6f);
+			// The guide leads to the bus: open its front door from outside, get in.
+			message("message_tutOpenDoorsFromOutside");
+			walkTo(bus.GetComponentsInChildren<BusDoorInteractor>().Single(d => d.affectedDoors == Bus.DoorType.Front).getPosition(), 2f);
+			quickMenu("action_door_Front");
+			message("message_tutEnterCockpit");
+			// In through the open door: the physics step reports the driver inside the cockpit's volume.
+			FirstPersonCamVolume cockpit = bus.GetComponentInChildren<FirstPersonCamVolume>();
+			walkTo(cockpit.transform.position, 1.5f);
+			UnityEngine.Host.trigger(cockpit.GetComponent<Collider>(), Registry.player.GetComponent<CharacterController>());
+			quickMenu("action_enterCockpit");
+			// Ignition to start, headlights, the lights inside, doors closed, parking brake off.
+			message("message_tutTurnOnIgnition");
+			foreach (KeyCode key in new[] { KeyCode.PageUp, KeyCode.PageUp, KeyCode.PageUp })
+				Play.hold(key);
+			message("message_tutTurnOnHeadlights");
+			Play.hold(KeyCode.L);
+			Play.hold(KeyCode.L);
+			message("message_tutTurnOnInBusLights");
+			foreach (string group in new[] { "Cockpit", "Cashier", "Passenger" })
+				quickMenu("action_lightToggle_" + group);
+			message("message_tutCloseAllDoors");
+			Play.hold(KeyCode.Alpha1);
+			message("message_tutReleaseParkingBrake");
+			Play.hold(KeyCode.G);
+			message("message_tutChangeToThirdPerson");
+			Play.press(KeyCode.C);
+			// Driving off needs the bus to move, which nothing here simulates: the tutorial waits there.
+			message("message_tutBusControls");
+			Assert.False(company.getCompanyData().tutorialDone);
+			// The guide finds no way to walk: navigation is not simulated.
+			Assert.Equal("", string.Join("\n", Play.errors().Split('\n').Where(l => l != "" && !l.StartsWith("Error: requesting path failed!"))));
+		}
+		finally
+		{
 			UnityEngine.Host.reset();
 			if (Directory.Exists(folder)) Directory.Delete(folder, true);
 		}

@@ -1,5 +1,5 @@
 // NOT UNITY API. Host of the engine stand-in: lets the example and the tests build a scene and step frames
-// (message methods, coroutines, Invokes, Destroys, level loads), and set paths and input.
+// (message methods, coroutines, Invokes, Destroys, level loads), set paths and input, and deliver trigger contacts.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -47,6 +47,15 @@ namespace UnityEngine
 		public static void pressGUI(string text) { GUI.s_press = text; }
 		/// <summary>Types text into the n-th text field or area (0-based, in draw order) of the next OnGUI pass.</summary>
 		public static void typeGUI(int field, string text) { GUI.s_typed[field] = text; }
+
+		// --- contacts: what the physics step would report ---
+		/// <summary>A trigger contact: OnTriggerEnter (or OnTriggerExit) on the scripts of both colliders' objects, each given the other collider.</summary>
+		public static void trigger(Collider trigger, Collider other, bool enter = true)
+		{
+			string message = enter ? "OnTriggerEnter" : "OnTriggerExit";
+			foreach (MonoBehaviour mb in trigger.GetComponents<MonoBehaviour>()) sendMessage(mb, message, other);
+			foreach (MonoBehaviour mb in other.GetComponents<MonoBehaviour>()) sendMessage(mb, message, trigger);
+		}
 
 		// --- frames ---
 		public static void step(int frames = 1)

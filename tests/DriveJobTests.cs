@@ -127,6 +127,56 @@ public class DriveJobTests
 		});
 	}
 
+	/// <summary>The company's data changed as the game's own methods change it, in a synced operation.</summary>
+	static void change(Action action)
+	{
+		company.StartCoroutine(company.performSyncedOperation(action));
+		Play.wait(0.5f);
+	}
+
+	/// <summary>On the route page: the first route's Drive pressed, the refusal with this title confirmed.</summary>
+	static void refused(string title)
+	{
+		Play.click(tablet.routeButton);
+		Play.click(Object.FindObjectOfType<RouteListElement>());
+		Play.click(Object.FindObjectOfType<TabletMenuRouteState>().driveRouteButton);
+		Play.answer(title, "buttonOkYes");
+		Assert.Null(Object.FindObjectOfType<DriveDialogue>());
+	}
+
+	[Fact]
+	public void theDriveChecksRefuseALockedRouteMoreDriversThanBussesTooFewStopsNoBusAndBankruptcy()
+	{
+		inManagement("Refused Busses", () =>
+		{
+			Company.CompanyData.RouteInfo route = data.busRoutes.Single();
+			change(() => company.lockBusRoute(route.ID));
+			refused("dlg_routeStillLocked_title");
+			// The refusal opens the locked route for editing; cancel frees it.
+			Play.click(Object.FindObjectOfType<TabletMenuRouteState>().cancelRouteButton);
+			Play.wait(0.5f);
+			change(() =>
+			{
+				foreach (int driver in data.availableDrivers.Take(2).ToList())
+				{
+					company.hireDriver(driver);
+					route.assignedDrivers.Add(driver);
+				}
+			});
+			refused("dlg_moreDriverThanBusses_title");
+			change(() => { route.assignedDrivers.Clear(); route.route.RemoveAt(2); });
+			refused("dlg_routeActionImpossible_title");
+			change(() => route.route.Add(2));
+			company.StartCoroutine(company.sellBus(data.ownedBusses.Single().ID));
+			Play.wait(0.5f);
+			refused("dlg_noBusses_title");
+			// Realistic bankruptcy past the debt limit with two buses or fewer: the game is over.
+			change(() => { data.realisticBankruptcy = true; company.addCompanyMoney(-500000); });
+			refused("dlg_gameOver_title");
+			Play.until(() => UnityEngine.Application.loadedLevelName == Scenes.mainMenu, "the main menu");
+		});
+	}
+
 	[Fact]
 	public void theCockpitsKeysWorkTheBus()
 	{

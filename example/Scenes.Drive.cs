@@ -1,12 +1,10 @@
 // The start's scene builder, a drive (example/): the drive and tick dialogues on the persistent DialogueManager, the weather
 // system with its entries, the vehicle setup with the cockpit's interactor prefabs, a bus prefab template per bus of ConfigData,
 // the session objects a drive looks up, and the tablet's in-game pages; in the city part what a drive needs beyond management's.
-using System;
 using System.Linq;
 using CyriTec;
 using UnityEngine;
 using UnityEngine.UI;
-using Object = UnityEngine.Object;
 
 namespace Example
 {

@@ -100,18 +100,24 @@ public class DriveJobTests
 	[Fact]
 	public void aRouteIsDrivenWithTheCompanysBus()
 	{
-		driving("Drive Busses", () =>
+		inManagement("Drive Busses", () =>
 		{
+			Play.click(Scenes.field<UIButton>(openDriveDialogue(), "driveButton"));
+			Play.until(() => Play.state<PlayerController>() != null, "driving");
 			Company.CompanyData.RouteInfo route = data.busRoutes.Single();
 			Assert.Equal(route.ID, Registry.Session.activeRouteID);
-			Assert.True(Registry.Session.quickStart && !Registry.Session.reverseDrive);
+			Assert.False(Registry.Session.quickStart || Registry.Session.reverseDrive);
 			Assert.True(route.isBeingDriven(true));
-			Bus bus = Registry.spawnedBusses.Single();
-			Assert.Equal(data.ownedBusses.Single().ID, bus.ID);
-			Assert.Same(bus, Registry.player.getDrivenVehicle());
 			Assert.Equal(route.route, Enumerable.Range(0, Registry.Session.activeRoute.getStopCount()).Select(i => Registry.Session.activeRoute.getStop(i).busstopID));
 			Assert.Equal(route.ID, company.getTickData().routeID);
 			Assert.False(Registry.inManagementMode);
+			// Without quick start the company's bus and its driver wait at the garage.
+			Bus bus = Registry.spawnedBusses.Single();
+			Assert.Equal(data.ownedBusses.Single().ID, bus.ID);
+			CompanyGarage garage = Registry.Session.activeRoute.getStartingGarage();
+			Assert.Equal(garage.getBusSpawnPointPosition(0, false), bus.getPosition());
+			Assert.Equal(garage.getPlayerSpawnPoint().position, Registry.player.getPosition());
+			Assert.Null(Registry.player.getDrivenVehicle());
 		});
 	}
 

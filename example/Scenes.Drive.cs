@@ -77,6 +77,7 @@ namespace Example
 				cam.tag = "MainCamera";
 				add<Camera>(cam);
 				add<GARRETRACamera>(cam);
+				add<RainEffect>(cam).enabled = false;
 				weather.getWeatherEntries().Add(new WeatherSystem.WeatherEntry { weather = w, tireFriction = friction[(int)w], weight = weights[(int)w], camera = cam.GetComponent<Camera>() });
 			}
 
@@ -226,7 +227,11 @@ namespace Example
 			fill(drive);
 			BusListEntriesController list = field<BusListEntriesController>(drive, "busListEntriesController");
 			fill(list);
-			fill(field<Component>(s_dialogues, "_tickCompletedDialogue"));
+			Component tick = field<Component>(s_dialogues, "_tickCompletedDialogue");
+			GameObject entry = obj("TickLeaderboardEntry", obj("(prefabs)", s_dialogues.gameObject, false));
+			fill(add<UILeaderboardEntry>(entry));
+			set(tick, "entryPrefab", entry);
+			fill(tick);
 		}
 
 		static partial void buildCityDrive(string name)

@@ -246,6 +246,8 @@ public class DriveJobTests
 			Assert.Equal((int)data.money, myScore("RichestPlayers_sp"));
 			DateTime now = SteamManager.getCurrentSteamTime();
 			Assert.Equal((int)data.reputation, myScore("Startups_" + now.Year + "_" + now.Month + "_sp"));
+			// The dialogue lists the player on its friends' and global boards.
+			Play.until(() => Object.FindObjectsOfType<UILeaderboardEntry>().Length == 2, "the dialogue's leaderboards");
 			Assert.Equal(1, restart("Tick Busses").ticksPassed);
 		});
 	}

@@ -1,12 +1,10 @@
 // The start's scene builder, a drive (example/): the drive and tick dialogues on the persistent DialogueManager, the weather
 // system with its entries, the vehicle setup with the cockpit's interactor prefabs, a bus prefab template per bus of ConfigData,
 // the session objects a drive looks up, and the tablet's in-game pages; in the city part what a drive needs beyond management's.
-using System;
 using System.Linq;
 using CyriTec;
 using UnityEngine;
 using UnityEngine.UI;
-using Object = UnityEngine.Object;
 
 namespace Example
 {
@@ -16,10 +14,27 @@ namespace Example
 		{
 			GameObject session = s_session;
 			driveDialogues();
+			// The notices a drive shows: several in the sidebar, one message, one hint at a time (on the persistent object).
+			NotificationSystem notices = s_persistent.GetComponentsInChildren<NotificationSystem>(true)[0];
+			if (notices.notificationConfiguration.Count == 0)
+				foreach (NotificationType type in new[] { NotificationType.Sidebar, NotificationType.Message, NotificationType.Hint })
+					notices.notificationConfiguration.Add(new NotificationSystem.NotificationConfig { notificationType = type, maxDisplayableCount = type == NotificationType.Sidebar ? 4 : 1 });
 			add<CoroutineExecutor>(obj("CoroutineExecutor", session));
 			add<QuadaTixListener>(obj("QuadaTixListener", session));
-			fill(add<QuickMenuController>(obj("QuickMenuController", session)));
+			// The scene's event system: the quick menu selects its rows through it.
+			if (!s_roots.Exists(r => r.GetComponentsInChildren<UnityEngine.EventSystems.EventSystem>(true).Length > 0))
+				add<UnityEngine.EventSystems.EventSystem>(obj("EventSystem", session));
+			// The quick menu lists the controls in reach, a row (a button with its label) each.
+			QuickMenuController quickMenu = add<QuickMenuController>(obj("QuickMenuController", session));
+			GameObject row = template("QuickMenuItem");
+			QuickMenuItem item = add<QuickMenuItem>(row);
+			set(item, "itemLabel", add<Text>(obj("Label", row)));
+			set(item, "uiButton", add<UIButton>(obj("Button", row)));
+			set(quickMenu, "itemPrefab", row);
+			fill(quickMenu);
 			add<ForceFeedbackManager>(obj("ForceFeedbackManager", session));
+			// The developers' debug overlay (F8), drawn in the IMGUI pass (unless the missions' part put it in).
+			if (session.GetComponentsInChildren<CheatingGUI>(true).Length == 0) add<CheatingGUI>(obj("CheatingGUI", session));
 			// The observer of the player's driving, on while a drive runs.
 			PlayerObserver observer = add<PlayerObserver>(obj("PlayerObserver", session));
 			observer.enabled = false;
@@ -31,6 +46,22 @@ namespace Example
 			foreach (string label in new[] { "_outsideLabelTop", "_outsideLabelBottom" })
 				if (field<GameObject>(stopButton.GetComponent<BusstopButton>(), label).GetComponentsInChildren<Text>(true).Length == 0)
 					add<Text>(obj("Text", field<GameObject>(stopButton.GetComponent<BusstopButton>(), label)));
+
+			// The tablet's map page while driving: the route's stops, the garages, traffic markers.
+			TabletMenuMapState map = s_tabletGo.GetComponentsInChildren<TabletMenuMapState>(true)[0];
+			GameObject stop = prefab<BusstopButton>("RouteStop");
+			foreach (string label in new[] { "_outsideLabelTop", "_outsideLabelBottom" })
+				add<Text>(obj("Text", field<GameObject>(stop.GetComponent<BusstopButton>(), label)));
+			set(map, "_routeStopPrefab", stop);
+			map.garageIconPrefab = template("GarageIcon");
+			set(map, "trafficIndicationPrefab", template("TrafficIndication").transform);
+			fill(map);
+
+			// The tablet's balance page while driving: the drive's money and reputation so far, row by row.
+			TabletMenuBalanceState balance = state<TabletMenuBalanceState>(s_tabletGo, "Balance");
+			foreach (string list in new[] { "moneyEntries", "reputationEntries" })
+				fill(set(child<Component>(balance, list), "_entryPrefab", prefab<MoneyRepEntry>("MoneyRepEntry")));
+			fill(balance);
 
 			// The weather system: its particles as a prefab, an entry per weather with its tire friction and weight.
 			WeatherSystem weather = add<WeatherSystem>(obj("WeatherSystem", session));
@@ -46,11 +77,23 @@ namespace Example
 				cam.tag = "MainCamera";
 				add<Camera>(cam);
 				add<GARRETRACamera>(cam);
+				add<RainEffect>(cam).enabled = false;
 				weather.getWeatherEntries().Add(new WeatherSystem.WeatherEntry { weather = w, tireFriction = friction[(int)w], weight = weights[(int)w], camera = cam.GetComponent<Camera>() });
 			}
 
 			// A special event a route may bring: a holiday (more passengers and cashier requests).
 			add<SpecialEventHoliday>(obj("SpecialEventHoliday", s_director.gameObject));
+
+			// The demo's menu: its screens (the third starts the drive), the weather, where the driver and the demo's bus start:
+			// on the street before the demo route's first stop.
+			DemoMenuController demo = s_gsm.GetComponentsInChildren<DemoMenuController>(true)[0];
+			demo.weatherSystem = weather;
+			for (int i = 0; i < 4; i++) demo.screens.Add(obj("DemoScreen" + i, field<Canvas>(demo, "canvas").gameObject));
+			demo.busspawnPosition = obj("DemoBusSpawn", demo.gameObject).transform;
+			demo.busspawnPosition.position = new Vector3(280f, 0f, 303f);
+			demo.busspawnPosition.forward = Vector3.left;
+			demo.playerSpawnPos = obj("DemoPlayerSpawn", demo.gameObject).transform;
+			demo.playerSpawnPos.position = new Vector3(280f, 0f, 308f);
 
 			// The cockpit's controls VehicleSetup puts at the bus model's locators: each an interactor (its hotkey, its trigger
 			// on the Interactible layer) with the observer that shows its state.
@@ -66,6 +109,7 @@ namespace Example
 			setup.hornSoundTogglePrefab.Add(cockpit<SoundHornInteractor, Observer>("Horn"));
 			setup.vehicleEnterPrefabs.Add(cockpit<EnterVehicleInteractor, Observer>("VehicleEnter"));
 			setup.tabletPrefabs.Add(cockpit<OpenTabletInteractor, Observer>("Tablet"));
+			setup.lightTogglePrefabs.Add(cockpit<LightToggleInteractor, LightToggleObserver>("LightToggle"));
 			GameObject ignition = template("IgnitionLock");
 			fill(add<IgnitionObserver>(ignition));
 			foreach (bool right in new[] { false, true })
@@ -82,7 +126,13 @@ namespace Example
 			}
 			setup.busRadioPrefabs.Add(radio);
 
-			// The ads a bus can carry: blank textures.
+			// The radio's songs (the default ones, a DLC's) and the ads a bus can carry: blank clips and textures.
+			if (Config.data.defaultRadioTracks.Count == 0)
+			{
+				// Blank songs of three minutes.
+				Config.data.defaultRadioTracks.AddRange(new[] { AudioClip.Create("Song", 180 * 44100, 2, 44100, false), AudioClip.Create("Song", 180 * 44100, 2, 44100, false) });
+				foreach (ConfigData.DLCInfo dlc in Config.data.DLCs) dlc.tracks.Add(AudioClip.Create("DLC Song", 180 * 44100, 2, 44100, false));
+			}
 			foreach (ConfigData.DecalInfo ad in Config.data.getAdTextures(true).Values)
 				if (ad.texture == null) ad.texture = new Texture2D(1, 1) { name = "(blank ad)" };
 
@@ -137,20 +187,27 @@ namespace Example
 				GameObject door = obj("Door_" + type, obj("Doors_" + type, bus));
 				door.transform.localPosition = new Vector3(1.25f, 0f, z);
 				obj("Door_" + type + "_Open", door).transform.localPosition = new Vector3(0.2f, 0f, 0.8f);
-				locator("Door" + type, bus, new Vector3(-0.9f, 0.5f, length * 0.45f));
+				// The front door's button sits by the door, in reach from the seat and from outside.
+				locator("Door" + type, bus, type == Bus.DoorType.Front ? new Vector3(1.3f, 0.8f, z) : new Vector3(-0.9f, 0.5f, length * 0.45f));
 				// The passengers' way in from this door: its root inside the door, the aisle, two seats.
 				Transform tree = locator("PassengerMoveTree_" + type, bus, new Vector3(0.8f, 0f, z));
 				GameObject aisle = obj("Aisle", tree.gameObject);
 				aisle.transform.localPosition = new Vector3(-0.8f, 0f, 0f);
 				for (int seat = 0; seat < 2; seat++)
-					obj("Row" + seat + "_Seat", aisle).transform.localPosition = new Vector3(seat == 0 ? -0.6f : 0.6f, 0.5f, -1f);
+					obj("Row" + seat + "_Seat" + (type == Bus.DoorType.Front && seat == 0 ? "_Guide" : ""), aisle).transform.localPosition = new Vector3(seat == 0 ? -0.6f : 0.6f, 0.5f, -1f);
 			}
 			locator("DriverSeat", bus, new Vector3(-0.6f, 0f, length * 0.4f));
 			locator("CenterOfMass", bus, new Vector3(0f, -0.5f, 0f));
 			foreach (string control in new[] { "KneelingToggle", "BusstopBrakes", "Handbrake", "EngineToggle", "Ignition", "LightSwitch", "WarningLight",
-				"SteeringWheel", "CruiseControl", "Tablet", "BusRadio" })
+				"SteeringWheel", "CruiseControl", "Tablet", "BusRadio", "LightToggle_Cockpit", "LightToggle_Cashier", "LightToggle_Passenger" })
 				locator(control, bus, new Vector3(-0.6f, 0.6f, length * 0.45f));
 			obj("_Target", locator("VehicleEnter", bus, new Vector3(1.3f, 0f, length * 0.42f)).gameObject).transform.localPosition = new Vector3(1f, 0f, 0f);
+			// The cockpit's volume: the player inside it walks in first person and may take the seat.
+			GameObject cockpitVolume = obj("FirstPersonVolume", bus);
+			cockpitVolume.transform.localPosition = new Vector3(0f, 1f, length * 0.38f);
+			add<BoxCollider>(cockpitVolume).isTrigger = true;
+			cockpitVolume.GetComponent<BoxCollider>().size = new Vector3(2.4f, 2.5f, 3f);
+			add<FirstPersonCamVolume>(cockpitVolume).registerObjectOnTrigger = add<TriggerDelegate>(cockpitVolume);
 			add<NavMeshObstacle>(obj("NavMeshObstacle", bus));
 			Bus b = add<Bus>(bus);
 			b.parseAndSetupVehicle = true;
@@ -173,80 +230,46 @@ namespace Example
 			fill(drive);
 			BusListEntriesController list = field<BusListEntriesController>(drive, "busListEntriesController");
 			fill(list);
-			Component tickDialogue = field<Component>(s_dialogues, "_tickCompletedDialogue");
-			// Its leaderboard entry prefab outlives the game scene with it, below an inactive holder.
-			GameObject entry = obj("TickLeaderboardEntry", obj("(prefabs)", tickDialogue.gameObject, false));
-			set(tickDialogue, "entryPrefab", fill(add<UILeaderboardEntry>(entry)).gameObject);
-			fill(tickDialogue);
+			Component tick = field<Component>(s_dialogues, "_tickCompletedDialogue");
+			GameObject entry = obj("TickLeaderboardEntry", obj("(prefabs)", s_dialogues.gameObject, false));
+			fill(add<UILeaderboardEntry>(entry));
+			set(tick, "entryPrefab", entry);
+			fill(tick);
 		}
 
 		static partial void buildCityDrive(string name)
 		{
 			if (name != "RoadNetwork") return;
-			if (!s_roots.Exists(r => r.name == "RoadNetwork")) cityFallback();
+			GameObject city = s_roots.Find(r => r.name == "RoadNetwork");
+
+			// The tutorial: its own bus parked on the first street, the guide at its front door, the player a few steps away,
+			// and six stops (C to H) in driving order around the square.
+			TutorialSequence tutorial = add<TutorialSequence>(obj("TutorialSequence", city));
+			GameObject bus = busTemplate(Config.data.getBuiltinBusModels()[0]);
+			bus.name = "TutorialBus";
+			set(tutorial, "busPrefab", bus);
+			set(tutorial, "busSpawnPoint", spawnPoint("TutorialBusSpawn", tutorial, new Vector3(150f, 0f, -3f), Vector3.right));
+			set(tutorial, "tutorialNPCSpawnPoint", spawnPoint("TutorialGuideSpawn", tutorial, new Vector3(153f, 0f, -7f), Vector3.left));
+			set(tutorial, "playerSpawnPoint", spawnPoint("TutorialPlayerSpawn", tutorial, new Vector3(138f, 0f, -7f), Vector3.right));
+			GameObject guide = template("TutorialGuide");
+			add<CharacterController>(guide);
+			add<CapsuleCollider>(guide);
+			add<NavMeshAgent>(guide);
+			add<Animator>(guide);
+			fill(add<PassengerMecanimController>(guide));
+			fill(add<CharacterNPC>(guide));
+			set(tutorial, "tutorialNPCPrefab", guide);
+			set(tutorial, "activateDuringTutorial", obj("TutorialOnly", tutorial.gameObject, false));
+			SmartBusstop[] stops = city.GetComponentsInChildren<SmartBusstop>(true);
+			set(tutorial, "busStops", new System.Collections.Generic.List<SmartBusstop>(new[] { 4, 1, 5, 2, 6, 3 }.Select(i => stops[i])));
 		}
 
-		// Until this branch meets the management part's city (four streets, the stops of BusStopIDData and the garage), the
-		// same city stands here; with it in place this part adds nothing.
-		static void cityFallback()
+		static Transform spawnPoint(string name, Component parent, Vector3 at, Vector3 forward)
 		{
-			GameObject city = root("RoadNetwork");
-			add<StreetSystem>(obj("StreetSystem", city));
-			add<NavigationGPS>(obj("NavigationGPS", city));
-			Vector3[] corners = { new Vector3(0, 0, 0), new Vector3(300, 0, 0), new Vector3(300, 0, 300), new Vector3(0, 0, 300) };
-			var streets = new Street[4];
-			for (int i = 0; i < 4; i++) streets[i] = driveStreet(city, "Street" + i, corners[i], corners[(i + 1) % 4]);
-			for (int i = 0; i < 4; i++)
-			{
-				Intersection corner = add<Intersection>(obj("Intersection" + i, city));
-				corner.transform.position = corners[i];
-				corner.connectedStreets.Add(driveStreetInfo(streets[i], 1f, corners[i], corners[(i + 1) % 4]));
-				corner.connectedStreets.Add(driveStreetInfo(streets[(i + 3) % 4], -1f, corners[i], corners[(i + 3) % 4]));
-			}
-			var stops = BusStopID.data.busstops;
-			for (int i = 0; i < stops.Count; i++)
-			{
-				int side = i % 4;
-				Vector3 from = corners[side], to = corners[(side + 1) % 4], dir = (to - from).normalized;
-				GameObject stop = obj("Busstop " + stops[i].name, city);
-				stop.transform.position = from + dir * (100f + 100f * (i / 4)) + Vector3.Cross(Vector3.up, dir) * 5f;
-				stop.transform.forward = dir;
-				GameObject trigger = obj("BusFinder", stop);
-				add<BoxCollider>(trigger).isTrigger = true;
-				add<BusFinder>(trigger).registerObjectOnTrigger = add<TriggerDelegate>(trigger);
-				add<PassengerFinder>(obj("PassengerFinder", stop));
-				add<SmartBusstop>(stop);
-				add<BusStopID>(stop).busstopName = stops[i].name;
-			}
-			GameObject garage = obj("CompanyGarage Suburbs1", city);
-			garage.transform.position = new Vector3(50, 0, -20);
-			add<BusSpawnPoint>(obj("BusSpawnPoint", garage)).transform.forward = Vector3.right;
-			add<SpawnPoint>(obj("DriverSpawnPoint", garage));
-			set(add<CompanyGarage>(garage), "_identifier", CompanyGarage.ID.Suburbs1);
-		}
-
-		static Street driveStreet(GameObject city, string name, Vector3 from, Vector3 to)
-		{
-			GameObject go = obj(name, city);
-			add<GSDRoad>(go);
-			GSDSplineC spline = add<GSDSplineC>(obj("Spline", go));
-			spline.distance = Vector3.Distance(from, to);
-			for (int n = 0; n <= 3; n++)
-			{
-				GSDSplineN node = add<GSDSplineN>(obj("Node" + n, spline.gameObject));
-				node.pos = Vector3.Lerp(from, to, n / 3f);
-				node.tangent = to - from;
-				node.tDist = spline.distance * n / 3f;
-				spline.mNodes.Add(node);
-			}
-			return add<Street>(go);
-		}
-
-		static Intersection.StreetInfo driveStreetInfo(Street street, float outgoing, Vector3 at, Vector3 other)
-		{
-			Vector3 dir = (other - at).normalized;
-			return new Intersection.StreetInfo { street = street, outgoingForwardFactor = outgoing, priorityStreet = true, streetStartPos = at + dir * 10f,
-				streetStartDir = dir, connectionStartPos = at + dir * 10f, connectionStartDir = dir, connectionTangentScale = 1f };
+			Transform t = obj(name, parent.gameObject).transform;
+			t.position = at;
+			t.forward = forward;
+			return t;
 		}
 	}
 }

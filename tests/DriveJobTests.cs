@@ -5,6 +5,7 @@ using CyriTec;
 using Example;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -53,13 +54,28 @@ public class DriveJobTests
 	{
 		inManagement(name, () =>
 		{
-			DriveDialogue dialogue = openDriveDialogue();
-			tap(Scenes.field<UIToggle>(dialogue, "quickStartButton"));
-			Play.click(Scenes.field<UIButton>(dialogue, "driveButton"));
-			Play.until(() => Play.state<PlayerController>() != null && Registry.player.getDrivenVehicle() != null, "driving");
-			if (Play.dialogue("specialEvent_Holiday") != null) Play.answer("specialEvent_Holiday", "buttonOkYes");
+			drive();
 			body();
 		});
+	}
+
+	/// <summary>From management: the first route driven, quick start ticked.</summary>
+	static void drive()
+	{
+		DriveDialogue dialogue = openDriveDialogue();
+		if (!Registry.Session.quickStart) tap(Scenes.field<UIToggle>(dialogue, "quickStartButton"));
+		Play.click(Scenes.field<UIButton>(dialogue, "driveButton"));
+		Play.until(() => Play.state<PlayerController>() != null && Registry.player.getDrivenVehicle() != null, "driving");
+		if (Play.dialogue("specialEvent_Holiday") != null) Play.answer("specialEvent_Holiday", "buttonOkYes");
+	}
+
+	/// <summary>While driving: Menu opens the tablet's options on the session page; the page.</summary>
+	static SettingsMenuSessionState sessionMenu()
+	{
+		Play.press(KeyCode.Escape);
+		SettingsMenuSessionState page = null;
+		Play.until(() => (page = Object.FindObjectOfType<SettingsMenuSessionState>()) != null && Object.FindObjectOfType<GameSessionManager>().isInNotepad(), "the session page");
+		return page;
 	}
 
 	/// <summary>On the route page: the first route picked, Drive pressed; the drive dialogue.</summary>
@@ -85,18 +101,24 @@ public class DriveJobTests
 	[Fact]
 	public void aRouteIsDrivenWithTheCompanysBus()
 	{
-		driving("Drive Busses", () =>
+		inManagement("Drive Busses", () =>
 		{
+			Play.click(Scenes.field<UIButton>(openDriveDialogue(), "driveButton"));
+			Play.until(() => Play.state<PlayerController>() != null, "driving");
 			Company.CompanyData.RouteInfo route = data.busRoutes.Single();
 			Assert.Equal(route.ID, Registry.Session.activeRouteID);
-			Assert.True(Registry.Session.quickStart && !Registry.Session.reverseDrive);
+			Assert.False(Registry.Session.quickStart || Registry.Session.reverseDrive);
 			Assert.True(route.isBeingDriven(true));
-			Bus bus = Registry.spawnedBusses.Single();
-			Assert.Equal(data.ownedBusses.Single().ID, bus.ID);
-			Assert.Same(bus, Registry.player.getDrivenVehicle());
 			Assert.Equal(route.route, Enumerable.Range(0, Registry.Session.activeRoute.getStopCount()).Select(i => Registry.Session.activeRoute.getStop(i).busstopID));
 			Assert.Equal(route.ID, company.getTickData().routeID);
 			Assert.False(Registry.inManagementMode);
+			// Without quick start the company's bus and its driver wait at the garage.
+			Bus bus = Registry.spawnedBusses.Single();
+			Assert.Equal(data.ownedBusses.Single().ID, bus.ID);
+			CompanyGarage garage = Registry.Session.activeRoute.getStartingGarage();
+			Assert.Equal(garage.getBusSpawnPointPosition(0, false), bus.getPosition());
+			Assert.Equal(garage.getPlayerSpawnPoint().position, Registry.player.getPosition());
+			Assert.Null(Registry.player.getDrivenVehicle());
 		});
 	}
 
@@ -109,6 +131,56 @@ public class DriveJobTests
 			Play.wait(1);
 			Assert.False(data.busRoutes.Single().isBeingDriven(true));
 			Assert.NotNull(Play.state<CompanyManagementController>());
+		});
+	}
+
+	/// <summary>The company's data changed as the game's own methods change it, in a synced operation.</summary>
+	static void change(Action action)
+	{
+		company.StartCoroutine(company.performSyncedOperation(action));
+		Play.wait(0.5f);
+	}
+
+	/// <summary>On the route page: the first route's Drive pressed, the refusal with this title confirmed.</summary>
+	static void refused(string title)
+	{
+		Play.click(tablet.routeButton);
+		Play.click(Object.FindObjectOfType<RouteListElement>());
+		Play.click(Object.FindObjectOfType<TabletMenuRouteState>().driveRouteButton);
+		Play.answer(title, "buttonOkYes");
+		Assert.Null(Object.FindObjectOfType<DriveDialogue>());
+	}
+
+	[Fact]
+	public void theDriveChecksRefuseALockedRouteMoreDriversThanBussesTooFewStopsNoBusAndBankruptcy()
+	{
+		inManagement("Refused Busses", () =>
+		{
+			Company.CompanyData.RouteInfo route = data.busRoutes.Single();
+			change(() => company.lockBusRoute(route.ID));
+			refused("dlg_routeStillLocked_title");
+			// The refusal opens the locked route for editing; cancel frees it.
+			Play.click(Object.FindObjectOfType<TabletMenuRouteState>().cancelRouteButton);
+			Play.wait(0.5f);
+			change(() =>
+			{
+				foreach (int driver in data.availableDrivers.Take(2).ToList())
+				{
+					company.hireDriver(driver);
+					route.assignedDrivers.Add(driver);
+				}
+			});
+			refused("dlg_moreDriverThanBusses_title");
+			change(() => { route.assignedDrivers.Clear(); route.route.RemoveAt(2); });
+			refused("dlg_routeActionImpossible_title");
+			change(() => route.route.Add(2));
+			company.StartCoroutine(company.sellBus(data.ownedBusses.Single().ID));
+			Play.wait(0.5f);
+			refused("dlg_noBusses_title");
+			// Realistic bankruptcy past the debt limit with two buses or fewer: the game is over.
+			change(() => { data.realisticBankruptcy = true; company.addCompanyMoney(-500000); });
+			refused("dlg_gameOver_title");
+			Play.until(() => UnityEngine.Application.loadedLevelName == Scenes.mainMenu, "the main menu");
 		});
 	}
 
@@ -175,6 +247,8 @@ public class DriveJobTests
 			Assert.Equal((int)data.money, myScore("RichestPlayers_sp"));
 			DateTime now = SteamManager.getCurrentSteamTime();
 			Assert.Equal((int)data.reputation, myScore("Startups_" + now.Year + "_" + now.Month + "_sp"));
+			// The dialogue lists the player on its friends' and global boards.
+			Play.until(() => Object.FindObjectsOfType<UILeaderboardEntry>().Length == 2, "the dialogue's leaderboards");
 			Assert.Equal(1, restart("Tick Busses").ticksPassed);
 		});
 	}
@@ -207,5 +281,287 @@ public class DriveJobTests
 			Assert.Equal(new long[] { 500, -salary, -bus.costPerTick, income, -50000 / 15 }, data.lastCompanyMoneyEvents.Select(e => e.amount));
 			Assert.Equal(-50000 + 500 - salary - bus.costPerTick + income - 50000 / 15 + data.lastTickData.moneyEarn - data.lastTickData.moneyLoss, data.money);
 		});
+	}
+
+	[Fact]
+	public void theTabletOpensOnTheMapShowsTheBalanceAndClosesBackToTheDrive()
+	{
+		driving("Tablet Busses", () =>
+		{
+			// A ticket sold, as the cashier books it.
+			company.earnTickMoney(12f, Company.TickData.Event.Ticket);
+			Play.hold(KeyCode.M);
+			// The press that opened the tablet does not close it again.
+			Play.until(() => Object.FindObjectOfType<GameSessionManager>().isInNotepad() && tablet.getCurrentState() is TabletMenuMapState, "the tablet's map");
+			Assert.Equal(0.001f, Time.timeScale);
+			// The map marks the next stop.
+			Play.until(() => Scenes.field<RectTransform>(tablet.getCurrentState(), "_routeStopsContainer").GetComponentsInChildren<BusstopButton>(true).Length == 1, "the next stop on the map");
+			Assert.Equal(Registry.Session.activeRoute.getNextStop().busstopID, Scenes.field<RectTransform>(tablet.getCurrentState(), "_routeStopsContainer").GetComponentsInChildren<BusstopButton>(true)[0].getBusstopID().getID());
+			Assert.True(tablet.balanceButton.Element.interactable && !tablet.routeButton.Element.interactable);
+			Play.click(tablet.balanceButton);
+			TabletMenuBalanceState balance = (TabletMenuBalanceState)tablet.getCurrentState();
+			float duration = BusRouteRuntime.calcRouteDuration(Registry.Session.activeRoute.getRawRoute());
+			Assert.Equal(Company.extrapolatMoneyPerTick(12f, duration).toCurrency(), Scenes.field<Text>(Scenes.field<MoneyEntriesController>(balance, "moneyEntries"), "_sum").text);
+			Assert.Equal(1, Scenes.field<Component>(balance, "moneyEntries").GetComponentsInChildren<MoneyRepEntry>().Length);
+			Assert.Equal(company.getTickData().getReputationPercentage(true), Scenes.field<Slider>(balance, "reputation").value);
+			Play.hold(KeyCode.M);
+			Play.until(() => Play.state<PlayerController>() != null, "driving again");
+			Assert.Equal(1f, Time.timeScale);
+			Assert.False(tablet.uiContainer.activeSelf);
+		});
+	}
+
+	[Fact]
+	public void theSessionMenuResumesResetsTheBusLeavesForManagementAndTheMainMenu()
+	{
+		driving("Session Busses", () =>
+		{
+			Bus bus = (Bus)Registry.player.getDrivenVehicle();
+			Play.click(Scenes.field<UIButton>(sessionMenu(), "resumeGameButton"));
+			Play.until(() => Play.state<PlayerController>() != null, "driving again");
+			// The bus off the road (as physics leaves it): reset puts it back on a lane.
+			Vector3 onLane = bus.getPosition();
+			bus.setPosition(onLane + bus.getStrafeDirection() * 30f);
+			Play.click(Scenes.field<UIButton>(sessionMenu(), "resetBusButton"));
+			Play.until(() => Vector3.Distance(bus.getPosition(), onLane) < 5f && Play.state<PlayerController>() != null, "the bus back on the street");
+			long money = data.money;
+			// No to leaving keeps the drive; Yes goes back to management without a payout.
+			Play.click(Scenes.field<UIButton>(sessionMenu(), "backToManagement"));
+			Play.answer("dlg_returnToManagement_title", "buttonNo");
+			Assert.True(Object.FindObjectOfType<GameSessionManager>().isInNotepad());
+			Play.click(Scenes.field<UIButton>(Object.FindObjectOfType<SettingsMenuSessionState>(), "backToManagement"));
+			Play.answer("dlg_returnToManagement_title", "buttonOkYes");
+			Play.until(() => Play.state<CompanyManagementController>() != null, "management");
+			Play.wait(1);
+			Assert.Equal(0, data.ticksPassed);
+			Assert.Equal(money, data.money);
+			Assert.Null(Object.FindObjectOfType<TickCompletedDialogue>());
+			drive();
+			Play.click(Scenes.field<UIButton>(sessionMenu(), "toMainMenuButton"));
+			Play.answer("dlg_returnToManagement_title", "buttonOkYes");
+			Play.until(() => UnityEngine.Application.loadedLevelName == Scenes.mainMenu, "the main menu");
+		});
+	}
+
+	[Fact]
+	public void eachDriveSetsAWeightedWeatherAndItsTireFriction()
+	{
+		driving("Weather Busses", () =>
+		{
+			WeatherSystem weather = Object.FindObjectOfType<WeatherSystem>();
+			WeatherSystem.WeatherEntry entry = weather.getWeatherEntries().Find(e => e.weather == weather.getCurrentWeather());
+			Assert.True(entry.weight > 0);
+			Assert.Equal(entry.tireFriction, Registry.spawnedBusses.Single().getCarControl().tireFriction);
+			// The weather's own camera renders; the others stay off.
+			Assert.Same(entry.camera, GARRETRACamera.main);
+			Assert.Equal(1, weather.getWeatherEntries().Count(e => e.camera.gameObject.activeSelf));
+		});
+	}
+
+	/// <summary>Toggle QuickMenu, the row of the control in reach with this action clicked, the menu closed again.</summary>
+	static void quickMenu(string action)
+	{
+		if (!QuickMenuController.inst.isMenuShowing()) Play.press(KeyCode.Tab);
+		QuickMenuItem row = null;
+		Play.until(() => (row = Object.FindObjectsOfType<QuickMenuItem>().FirstOrDefault(r => Scenes.field<Text>(r, "itemLabel").text == action)) != null, "the quick menu's " + action);
+		Play.click(row.getButton());
+		Play.wait(0.5f);
+		if (QuickMenuController.inst.isMenuShowing()) Play.press(KeyCode.Tab);
+	}
+
+	[Fact]
+	public void theRadioPlaysAndSkipsSongsAndTheMusicFollowsTheGame()
+	{
+		Steamworks.SteamTestControl.setOwned(443430, true);
+		int skipped = 0;
+		Action<GameObject> onSkip = go => skipped++;
+		Messenger<GameObject>.AddAnonymousListener(MsgEvent.onBusRadioSongSkipped, onSkip);
+		try
+		{
+			inManagement("Radio Busses", () =>
+			{
+				MusicManager music = Object.FindObjectOfType<MusicManager>();
+				Assert.Equal(MusicManager.MusicState.CompanyManagement, Scenes.field<MusicManager.MusicState>(music, "_scheduledChange"));
+				drive();
+				Assert.Equal(MusicManager.MusicState.TurnedOff, Scenes.field<MusicManager.MusicState>(music, "_scheduledChange"));
+				BusRadio radio = Registry.spawnedBusses[0].GetComponentInChildren<BusRadio>();
+				// The default songs and the owned DLC's.
+				Assert.Equal(3, Scenes.field<System.Collections.Generic.List<AudioClip>>(radio, "_radioTracks").Count);
+				// Next while the radio is off skips nothing.
+				quickMenu("action_radioNextTrack");
+				Assert.Equal(0, skipped);
+				quickMenu("action_radioOnOff");
+				Assert.True(Scenes.field<bool>(radio, "_active"));
+				quickMenu("action_radioNextTrack");
+				Assert.Equal(1, skipped);
+				Assert.Equal("", Play.errors());
+				UnityEngine.Host.reset();
+				Play.start(Play.data);
+				Assert.Equal(MusicManager.MusicState.MainMenu, Scenes.field<MusicManager.MusicState>(Object.FindObjectOfType<MusicManager>(), "_scheduledChange"));
+			});
+		}
+		finally
+		{
+			Messenger<GameObject>.RemoveAnonymousListener(MsgEvent.onBusRadioSongSkipped, onSkip);
+			Steamworks.SteamTestControl.setOwned(443430, false);
+		}
+	}
+
+	[Fact]
+	public void theDeveloperShortcutsDoWhatTheCodeSays()
+	{
+		inManagement("Dev Busses", () =>
+		{
+			long money = data.money;
+			int level = Mathf.FloorToInt(data.reputationLevel), districts = data.unlockedDistricts;
+			Play.press(KeyCode.F6);
+			Play.press(KeyCode.F7);
+			Play.until(() => data.money == money + 200000 && Mathf.FloorToInt(data.reputationLevel) == level + 1, "F6's money and F7's level");
+			// F8's overlay: management's cheats.
+			Play.press(KeyCode.F8);
+			Assert.Contains("Complete Next Goal", UnityEngine.Host.guiText);
+			UnityEngine.Host.pressGUI("Unlock District");
+			Play.until(() => data.unlockedDistricts == districts + 1, "a district unlocked");
+			drive();
+			// While driving the overlay offers the drive's cheats, not management's.
+			Assert.DoesNotContain("Unlock District", UnityEngine.Host.guiText);
+			Assert.Contains("Spawn Wheelchair @ Next Stop", UnityEngine.Host.guiText);
+			Bus bus = (Bus)Registry.player.getDrivenVehicle();
+			Play.press(KeyCode.F6);
+			Vector3 stop = Registry.Session.activeRoute.getNextStop().busstop.getPosition();
+			Assert.InRange(Vector3.Distance(bus.getPosition(), stop), 25f, 45f);
+			Play.hold(KeyCode.P);
+			Assert.False(bus.getBusstopBrake());
+			Play.press(KeyCode.F3);
+			Play.wait(0.1f);
+			Assert.True(bus.getBusstopBrake());
+			PlayerController player = Play.state<PlayerController>();
+			Play.press(KeyCode.F12);
+			Assert.True(player.isGhostCamActive());
+			Play.press(KeyCode.F12);
+			Assert.False(player.isGhostCamActive());
+			Play.press(KeyCode.F11);
+			Assert.Single(Directory.GetFiles(Play.data, "BUS16_*.png"));
+		});
+	}
+
+	[Fact]
+	public void theDemoDrivesItsRouteFromItsMenuAndReturnsThere()
+	{
+		string folder = Play.newData();
+		try
+		{
+			Play.start(folder);
+			Config.data.isDemoVersion = true;
+			var player = new MenuPlayer("Demo Busses");
+			Play.until(() => { player.act(); return Object.FindObjectOfType<GameSessionManager>() != null && Play.state<DemoMenuController>() != null; }, "the demo menu");
+			Play.until(() => Registry.sceneLoaderDone, "the city");
+			// Menu does nothing in the demo's menu.
+			Play.press(KeyCode.Escape);
+			Assert.NotNull(Play.state<DemoMenuController>());
+			Play.press(KeyCode.Space);
+			Play.press(KeyCode.Space);
+			Play.until(() => Play.state<PlayerController>() != null && Registry.player.getDrivenVehicle() != null, "the demo drive");
+			Assert.Equal(new[] { 27, 28, 24, 44, 0 }, Enumerable.Range(0, Registry.Session.activeRoute.getStopCount()).Select(i => Registry.Session.activeRoute.getStop(i).busstopID));
+			Assert.StartsWith("Bus " + CustomSettings.data.demoVersionBusmodel, Registry.spawnedBusses.Single().name);
+			Assert.Equal(WeatherSystem.Weather.Normal, Object.FindObjectOfType<WeatherSystem>().getCurrentWeather());
+			SettingsMenuSessionState session = sessionMenu();
+			Assert.False(Scenes.field<UIButton>(session, "toMainMenuButton").Element.interactable || Scenes.field<UIButton>(session, "exitGameButton").Element.interactable);
+			Play.click(Scenes.field<UIButton>(session, "resumeGameButton"));
+			Play.until(() => Play.state<PlayerController>() != null, "driving again");
+			Play.press(KeyCode.F2);
+			Play.until(() => Play.state<DemoMenuController>() != null, "back in the demo menu");
+			Assert.Equal("", Play.errors());
+		}
+		finally
+		{
+			Config.data.isDemoVersion = false;
+			UnityEngine.Host.reset();
+			if (Directory.Exists(folder)) Directory.Delete(folder, true);
+		}
+	}
+
+	/// <summary>Walks the driver as a player does: the mouse turns the view towards the target, W walks on until it is near.</summary>
+	static void walkTo(Vector3 target, float within)
+	{
+		Play.until(() =>
+		{
+			Vector3 view = GARRETRACamera.main.transform.forward, way = target - Registry.player.getPosition();
+			view.y = way.y = 0f;
+			float angle = Vector3.Angle(view, way);
+			UnityEngine.Host.setAxis("Mouse X", angle > 5f ? Mathf.Sign(Vector3.Cross(view, way).y) * Mathf.Min(1f, angle / 20f) : 0f);
+			UnityEngine.Host.setKey(KeyCode.W, angle <= 5f && way.magnitude > within);
+			return way.magnitude <= within;
+		}, "the driver at " + target);
+		UnityEngine.Host.setKey(KeyCode.W, false);
+	}
+
+	/// <summary>Steps until the tutorial shows the message with this key.</summary>
+	static void message(string key)
+	{
+		Play.until(() => GARRETRASingleton<NotificationSystem>.inst.getAllNotifications(NotificationType.Message).Exists(n => n.text == key), "the message " + key, 20000);
+	}
+
+	[Fact]
+	public void theTutorialsDriveRunsItsStagesOnItsBus()
+	{
+		string folder = Play.newData();
+		try
+		{
+			Play.start(folder, "Tutorial Busses");
+			Play.answer("dlg_tutorial", "buttonOkYes");
+			Play.until(() => Play.state<PlayerController>() != null, "the tutorial");
+			Assert.True(Registry.Tutorial.doingTutorial);
+			Bus bus = Registry.spawnedBusses.Single();
+			Assert.Equal(WeatherSystem.Weather.Normal, Object.FindObjectOfType<WeatherSystem>().getCurrentWeather());
+			Assert.Equal(6, Registry.Session.activeRoute.getStopCount());
+			// The doors stay locked until the guide has brought the player to the bus.
+			Assert.False(bus.GetComponentsInChildren<BusDoorInteractor>()[0].isValidFor(Registry.player));
+			// Walk, look around, walk up to the guide.
+			message("message_tutCharMoveControls");
+			Play.hold(KeyCode.W);
+			message("message_tutCharCamContros");
+			UnityEngine.Host.setAxis("Mouse X", 1f);
+			UnityEngine.Host.step();
+			UnityEngine.Host.setAxis("Mouse X", 0f);
+			message("message_tutGoToGuide");
+			walkTo(Object.FindObjectOfType<CharacterNPC>().getPosition(), 6f);
+			// The guide leads to the bus: open its front door from outside, get in.
+			message("message_tutOpenDoorsFromOutside");
+			walkTo(bus.GetComponentsInChildren<BusDoorInteractor>().Single(d => d.affectedDoors == Bus.DoorType.Front).getPosition(), 2f);
+			quickMenu("action_door_Front");
+			message("message_tutEnterCockpit");
+			// In through the open door: the physics step reports the driver inside the cockpit's volume.
+			FirstPersonCamVolume cockpit = bus.GetComponentInChildren<FirstPersonCamVolume>();
+			walkTo(cockpit.transform.position, 1.5f);
+			UnityEngine.Host.trigger(cockpit.GetComponent<Collider>(), Registry.player.GetComponent<CharacterController>());
+			quickMenu("action_enterCockpit");
+			// Ignition to start, headlights, the lights inside, doors closed, parking brake off.
+			message("message_tutTurnOnIgnition");
+			foreach (KeyCode key in new[] { KeyCode.PageUp, KeyCode.PageUp, KeyCode.PageUp })
+				Play.hold(key);
+			message("message_tutTurnOnHeadlights");
+			Play.hold(KeyCode.L);
+			Play.hold(KeyCode.L);
+			message("message_tutTurnOnInBusLights");
+			foreach (string group in new[] { "Cockpit", "Cashier", "Passenger" })
+				quickMenu("action_lightToggle_" + group);
+			message("message_tutCloseAllDoors");
+			Play.hold(KeyCode.Alpha1);
+			message("message_tutReleaseParkingBrake");
+			Play.hold(KeyCode.G);
+			message("message_tutChangeToThirdPerson");
+			Play.press(KeyCode.C);
+			// Driving off needs the bus to move, which nothing here simulates: the tutorial waits there.
+			message("message_tutBusControls");
+			Assert.False(company.getCompanyData().tutorialDone);
+			// The guide finds no way to walk: navigation is not simulated.
+			Assert.Equal("", string.Join("\n", Play.errors().Split('\n').Where(l => l != "" && !l.StartsWith("Error: requesting path failed!"))));
+		}
+		finally
+		{
+			UnityEngine.Host.reset();
+			if (Directory.Exists(folder)) Directory.Delete(folder, true);
+		}
 	}
 }

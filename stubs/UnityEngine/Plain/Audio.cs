@@ -7,6 +7,12 @@ namespace UnityEngine
 	public class AudioClip : Object
 	{
 		public float length { get; internal set; }
+
+		/// <summary>A silent clip of lengthSamples samples at frequency Hz.</summary>
+		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
+		{
+			return new AudioClip { name = name, length = (float)lengthSamples / frequency };
+		}
 	}
 
 	public class AudioSource : Behaviour

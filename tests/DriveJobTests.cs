@@ -18,12 +18,13 @@ public class DriveJobTests
 	static Company.CompanyData data { get { return company.getCompanyData(); } }
 	static TabletMenuStateMachine tablet { get { return TabletMenuStateMachine.inst; } }
 
-	/// <summary>A new company in management (the tutorial declined); the test's body, then the folder is deleted.</summary>
-	static void inManagement(string name, Action body)
+	/// <summary>A new company in management (the tutorial declined), with an active mod of these types; the test's body, then the folder is deleted.</summary>
+	static void inManagement(string name, Action body, params string[] mods)
 	{
 		string folder = Play.newData();
 		try
 		{
+			foreach (string type in mods) mod(folder, type);
 			Play.start(folder, name);
 			Play.answer("dlg_tutorial", "buttonNo");
 			Play.until(() => Play.state<CompanyManagementController>() != null && tablet.getCurrentState() != null, "management");
@@ -40,6 +41,21 @@ public class DriveJobTests
 		}
 	}
 
+	/// <summary>A mod pack's mod of this type, active (its .ini as tests/MenuJobTests.cs writes one), its files two songs of one second.</summary>
+	static void mod(string folder, string type)
+	{
+		string files = Path.Combine(folder, "Modding", "Pack", "Mod", "Data", "Files");
+		Directory.CreateDirectory(files);
+		File.WriteAllText(Path.Combine(files, "..", type + ".ini"), "[General]\nName=Mod\nActive=1\nBaseFolder=Files\n");
+		// A .wav header: 44100 bytes a second (at 28), 44100 bytes of data (at 40).
+		byte[] wav = System.Text.Encoding.ASCII.GetBytes("RIFF    WAVEfmt                     data    ");
+		BitConverter.GetBytes(16).CopyTo(wav, 16);
+		BitConverter.GetBytes(44100).CopyTo(wav, 28);
+		BitConverter.GetBytes(44100).CopyTo(wav, 40);
+		File.WriteAllBytes(Path.Combine(files, "one.wav"), wav);
+		File.WriteAllBytes(Path.Combine(files, "two.wav"), wav);
+	}
+
 	/// <summary>The company as the next start loads it from its save.</summary>
 	static Company.CompanyData restart(string name)
 	{
@@ -48,25 +64,14 @@ public class DriveJobTests
 		return data;
 	}
 
-	/// <summary>A new company driving its first route (the one management's first mission lays out): the route picked on the
-	/// route page, Drive pressed, the drive dialogue's quick start ticked, its Drive pressed; a holiday's notice is confirmed.</summary>
+	/// <summary>A new company driving its first route (the one management's first mission lays out), quick start ticked.</summary>
 	static void driving(string name, Action body)
 	{
 		inManagement(name, () =>
 		{
-			drive();
+			Drive.route();
 			body();
 		});
-	}
-
-	/// <summary>From management: the first route driven, quick start ticked.</summary>
-	static void drive()
-	{
-		DriveDialogue dialogue = openDriveDialogue();
-		if (!Registry.Session.quickStart) tap(Scenes.field<UIToggle>(dialogue, "quickStartButton"));
-		Play.click(Scenes.field<UIButton>(dialogue, "driveButton"));
-		Play.until(() => Play.state<PlayerController>() != null && Registry.player.getDrivenVehicle() != null, "driving");
-		if (Play.dialogue("specialEvent_Holiday") != null) Play.answer("specialEvent_Holiday", "buttonOkYes");
 	}
 
 	/// <summary>While driving: Menu opens the tablet's options on the session page; the page.</summary>
@@ -78,32 +83,12 @@ public class DriveJobTests
 		return page;
 	}
 
-	/// <summary>On the route page: the first route picked, Drive pressed; the drive dialogue.</summary>
-	static DriveDialogue openDriveDialogue()
-	{
-		Play.click(tablet.routeButton);
-		Play.until(() => Object.FindObjectsOfType<RouteListElement>().Length == 1, "the first route");
-		Play.click(Object.FindObjectOfType<RouteListElement>());
-		Play.click(Object.FindObjectOfType<TabletMenuRouteState>().driveRouteButton);
-		DriveDialogue dialogue = null;
-		Play.until(() => (dialogue = Object.FindObjectOfType<DriveDialogue>()) != null, "the drive dialogue");
-		return dialogue;
-	}
-
-	/// <summary>A left click on the object (a toggle, a button), as the event system delivers it, then one frame.</summary>
-	static void tap(UnityEngine.Component c)
-	{
-		foreach (IPointerClickHandler handler in c.GetComponents<IPointerClickHandler>())
-			handler.OnPointerClick(new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left });
-		UnityEngine.Host.step();
-	}
-
 	[Fact]
 	public void aRouteIsDrivenWithTheCompanysBus()
 	{
 		inManagement("Drive Busses", () =>
 		{
-			Play.click(Scenes.field<UIButton>(openDriveDialogue(), "driveButton"));
+			Play.click(Scenes.field<UIButton>(Drive.openDialogue(), "driveButton"));
 			Play.until(() => Play.state<PlayerController>() != null, "driving");
 			Company.CompanyData.RouteInfo route = data.busRoutes.Single();
 			Assert.Equal(route.ID, Registry.Session.activeRouteID);
@@ -127,7 +112,7 @@ public class DriveJobTests
 	{
 		inManagement("Cancel Busses", () =>
 		{
-			Play.click(Scenes.field<UIButton>(openDriveDialogue(), "cancelButton"));
+			Play.click(Scenes.field<UIButton>(Drive.openDialogue(), "cancelButton"));
 			Play.wait(1);
 			Assert.False(data.busRoutes.Single().isBeingDriven(true));
 			Assert.NotNull(Play.state<CompanyManagementController>());
@@ -254,6 +239,27 @@ public class DriveJobTests
 	}
 
 	[Fact]
+	public void noScoreIsPostedWhileATrafficModIsActive()
+	{
+		Steamworks.SteamTestControl.reset();
+		inManagement("Traffic Busses", () =>
+		{
+			Drive.route();
+			// A ticket sold, as the cashier books it: the drive earns something for the earnings board.
+			company.earnTickMoney(12f, Company.TickData.Event.Ticket);
+			Drive.finish();
+			TickCompletedDialogue dialogue = null;
+			Play.until(() => (dialogue = Object.FindObjectOfType<TickCompletedDialogue>()) != null, "the tick completed dialogue");
+			Assert.True(Scenes.field<GameObject>(dialogue, "modNotice").activeSelf);
+			DateTime now = SteamManager.getCurrentSteamTime();
+			int week = SteamManager.inst.getBiWeeklyWeekNumber();
+			Assert.NotEqual(0, SteamManager.inst.BiWeeklyEarningsScore);
+			foreach (string board in new[] { "RichestPlayers_sp", "Startups_" + now.Year + "_" + now.Month + "_sp", "TopEarners_" + now.Year + "_" + week + "_" + (week + 1) })
+				Assert.Equal(0, myScore(board));
+		}, "Traffic");
+	}
+
+	[Fact]
 	public void theTickPaysAdsAndRouteIncomeAndChargesSalariesMaintenanceAndDebtInterest()
 	{
 		driving("Rules Busses", () =>
@@ -336,7 +342,7 @@ public class DriveJobTests
 			Assert.Equal(0, data.ticksPassed);
 			Assert.Equal(money, data.money);
 			Assert.Null(Object.FindObjectOfType<TickCompletedDialogue>());
-			drive();
+			Drive.route();
 			Play.click(Scenes.field<UIButton>(sessionMenu(), "toMainMenuButton"));
 			Play.answer("dlg_returnToManagement_title", "buttonOkYes");
 			Play.until(() => UnityEngine.Application.loadedLevelName == Scenes.mainMenu, "the main menu");
@@ -382,7 +388,7 @@ public class DriveJobTests
 			{
 				MusicManager music = Object.FindObjectOfType<MusicManager>();
 				Assert.Equal(MusicManager.MusicState.CompanyManagement, Scenes.field<MusicManager.MusicState>(music, "_scheduledChange"));
-				drive();
+				Drive.route();
 				Assert.Equal(MusicManager.MusicState.TurnedOff, Scenes.field<MusicManager.MusicState>(music, "_scheduledChange"));
 				BusRadio radio = Registry.spawnedBusses[0].GetComponentInChildren<BusRadio>();
 				// The default songs and the owned DLC's.
@@ -408,6 +414,21 @@ public class DriveJobTests
 	}
 
 	[Fact]
+	public void withAMusicModTheRadioPlaysTheModPlaylist()
+	{
+		inManagement("Playlist Busses", () =>
+		{
+			Drive.route();
+			BusRadio radio = Registry.spawnedBusses[0].GetComponentInChildren<BusRadio>();
+			Assert.Equal(new[] { "one", "two" }, Scenes.field<System.Collections.Generic.List<AudioClip>>(radio, "_radioTracks").Select(c => c.name).OrderBy(n => n));
+			// The first song plays out its second, then the second song plays.
+			quickMenu("action_radioOnOff");
+			Play.wait(1);
+			Assert.Equal(1, Scenes.field<int>(radio, "_currentPlayingIndex"));
+		}, "Music");
+	}
+
+	[Fact]
 	public void theDeveloperShortcutsDoWhatTheCodeSays()
 	{
 		inManagement("Dev Busses", () =>
@@ -422,7 +443,7 @@ public class DriveJobTests
 			Assert.Contains("Complete Next Goal", UnityEngine.Host.guiText);
 			UnityEngine.Host.pressGUI("Unlock District");
 			Play.until(() => data.unlockedDistricts == districts + 1, "a district unlocked");
-			drive();
+			Drive.route();
 			// While driving the overlay offers the drive's cheats, not management's.
 			Assert.DoesNotContain("Unlock District", UnityEngine.Host.guiText);
 			Assert.Contains("Spawn Wheelchair @ Next Stop", UnityEngine.Host.guiText);

@@ -1,4 +1,5 @@
 // Stand-in for UnityEngine.WWW and WWWForm (engine stand-in): file:// is read at once, http(s) is fetched in the background with System.Net.WebClient; forms encode as Unity does (url-encoded, or multipart with binary data).
+// An audio clip keeps its name and is not decoded: its length is what a .wav header tells (data size / byte rate), otherwise three minutes.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -94,8 +95,15 @@ namespace UnityEngine
 		public string text { get { return Encoding.UTF8.GetString(bytes); } }
 		public Texture2D texture { get { var t = new Texture2D(2, 2); LoadImageIntoTexture(t); return t; } }
 		public void LoadImageIntoTexture(Texture2D tex) { tex.loadImage(bytes); }
-		// The clip keeps its name only; the sound is not decoded.
-		public AudioClip GetAudioClip(bool threeD = true) { return new AudioClip { name = Path.GetFileNameWithoutExtension(_url) }; }
+		public AudioClip GetAudioClip(bool threeD = true) { return new AudioClip { name = Path.GetFileNameWithoutExtension(_url), length = wavLength(bytes) }; }
+
+		static float wavLength(byte[] b)
+		{
+			if (b.Length >= 36 && Encoding.ASCII.GetString(b, 0, 4) == "RIFF" && Encoding.ASCII.GetString(b, 8, 4) == "WAVE" && BitConverter.ToInt32(b, 28) > 0)
+				for (int i = 12, size; i + 8 <= b.Length && (size = BitConverter.ToInt32(b, i + 4)) >= 0; i += 8 + size + (size & 1))
+					if (Encoding.ASCII.GetString(b, i, 4) == "data") return (float)size / BitConverter.ToInt32(b, 28);
+			return 180f;
+		}
 		public void Dispose() { }
 	}
 }

@@ -7,10 +7,8 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// Missions, challenges and achievements from the start (issue 12). A drive itself is issue 13's: where a goal or a challenge
-// needs a finished drive, finishDrive hands management what a finished drive leaves behind (the session's completed route and
-// the drive's tick data) and runs the company tick that CompanyManagementController.executeCompanyTick runs on the way back
-// (Company.tick: the route's driven record and best reputation, the tick count).
+// Missions, challenges and achievements from the start (issue 12). Where a goal or a challenge needs a finished drive, the
+// route is driven from the route page and finished with F2 (tests/Drive.cs); management's entry ticks it.
 [Collection("Host")]
 public class MissionJobTests
 {
@@ -28,8 +26,7 @@ public class MissionJobTests
 			Play.answer("dlg_tutorial", "buttonNo");
 			Play.until(() => Play.state<CompanyManagementController>() != null && TabletMenuStateMachine.inst.getCurrentState() is TabletMenuRouteState, "management");
 			body();
-			// Until the city holds its bus stops (issue 13), the drive's runtime route logs that it found none.
-			Assert.Equal("", string.Join("\n", Play.errors().Split('\n').Where(l => l != "Error: A route with zero stops cannot exist!")));
+			Assert.Equal("", Play.errors());
 		}
 		finally
 		{
@@ -39,16 +36,14 @@ public class MissionJobTests
 		}
 	}
 
-	/// <summary>A finished drive of the route that reached rep of 10 possible reputation, as management's entry ticks it.</summary>
-	static void finishDrive(Company.CompanyData.RouteInfo route, int rep)
+	/// <summary>Mission 02's route driven from the route page and finished with F2 (one of ten possible reputation); before the
+	/// end a stop served perfectly books rep of ten more, as the stop books it. Back on the route page.</summary>
+	static void drive(int rep = 0)
 	{
-		Registry.Session.activeRouteID = route.ID;
-		Registry.Session.activeRoute = new BusRouteRuntime(route.ID, route.route, false);
-		company.startNewTick(route.ID, "Player");
-		company.addTickReputation(rep, 10, Company.TickData.Event.PerfectBusStop);
-		Registry.Session.routeCompleted = true;
-		company.tick();
-		Registry.Session.routeCompleted = false;
+		Drive.route();
+		if (rep > 0) company.addTickReputation(rep, 10, Company.TickData.Event.PerfectBusStop);
+		Drive.finish();
+		Play.click(TabletMenuStateMachine.inst.routeButton);
 	}
 
 	static string[] goalLines()
@@ -67,7 +62,7 @@ public class MissionJobTests
 			Assert.Empty(saved.savedMission.state.doneGoals);
 			Assert.Equal(new[] { "mission_02_GoalA", "mission_02_GoalB", "mission_02_GoalC", "mission_02_GoalD" }, goalLines());
 
-			finishDrive(data.busRoutes[0], 10);
+			drive();
 			Play.until(() => saved.savedMission.state.doneGoals.Count == 1, "goal A saved");
 			Assert.Equal(BUSLocaKeys.mission_02_GoalA, saved.savedMission.state.doneGoals[0]);
 			Assert.Equal("mission_02_GoalA done", goalLines()[0]);
@@ -98,7 +93,7 @@ public class MissionJobTests
 			UnityEngine.Random.seed = 14;
 			Play.until(() => data.busRoutes.Count == 1, "mission 02's route");
 			Company.CompanyData.RouteInfo route = data.busRoutes[0];
-			finishDrive(route, 5);
+			drive();
 			while (Mathf.FloorToInt(data.reputationLevel) < 11)
 			{
 				Play.press(KeyCode.F7);
@@ -109,11 +104,11 @@ public class MissionJobTests
 			Assert.Equal(-1, saved.activeChallengeID);
 			Play.press(KeyCode.F7);
 			Play.until(() => saved.activeChallengeID == 0, "route rating challenge saved");
-			Assert.Equal(new Vector2(0.6f, route.ID), saved.activeChallengeData);
+			Assert.Equal(new Vector2(0.2f, route.ID), saved.activeChallengeData);
 			Assert.Equal(1, saved.lastChallengeReceived);
 
 			// A better drive of the route meets the rating: the reward is paid and the challenge closed.
-			finishDrive(route, 10);
+			drive(10);
 			long money = data.money;
 			Play.until(() => saved.prevChallengeID == 0, "challenge done");
 			Assert.Equal(-1, saved.activeChallengeID);
@@ -164,7 +159,7 @@ public class MissionJobTests
 			data.busRoutes[0].route.Add(3);
 			Play.wait(2);
 			Assert.Single(saved.savedMission.state.doneGoals);
-			finishDrive(data.busRoutes[0], 10);
+			drive();
 			Play.until(() => saved.savedMission.state.doneGoals.Count == 3, "goals A and C");
 			// The developer's next-goal cheat completes one goal: here the last one, and with it the mission.
 			Play.press(KeyCode.F8);
@@ -182,7 +177,7 @@ public class MissionJobTests
 			UnityEngine.Random.seed = 14;
 			Play.until(() => data.busRoutes.Count == 1, "mission 02's route");
 			Company.CompanyData.RouteInfo route = data.busRoutes[0];
-			finishDrive(route, 5);
+			drive();
 			// Off the route page nothing is checked; back on it, the driven route gets its challenge.
 			TabletMenuStateMachine.inst.switchTo<TabletMenuMoneyState>();
 			while (data.reputationLevel < 12)
@@ -195,7 +190,7 @@ public class MissionJobTests
 			TabletMenuStateMachine.inst.switchTo<TabletMenuRouteState>();
 			Play.until(() => data.activeChallengeID == 0 && data.activeChallengeData.y == route.ID, "challenge on the driven route");
 			// Ten ticks without meeting it, and it is dropped unpaid.
-			for (int i = 0; i < 10; i++) finishDrive(route, 5);
+			for (int i = 0; i < 10; i++) drive();
 			long money = data.money;
 			Play.until(() => saved.activeChallengeID == -1, "challenge expired");
 			Assert.Equal(money, saved.money);

@@ -492,11 +492,13 @@ public class OnlineJobTests
 			click(Example.Scenes.field<UIToggle>(Example.Scenes.field<UnityEngine.RectTransform>(others, "listTransform").GetChild(0).GetComponent<JobOfferUIEntry>(), "listToggle"));
 			Play.click(Example.Scenes.field<UIButton>(others, "driveButton"));
 			Assert.Equal(10, Registry.Session.activeJobID);
-			Assert.True(Example.Scenes.field<DriveDialogue>(DialogueManager.inst, "_driveDialogue").gameObject.activeSelf);
-			// No drive yet in this branch: the result is reported as the finished drive reports it (CompanyManagementController.executeCompanyTick).
-			network.finishJob(Registry.Session.activeJobID, 4000, 12, 300f, 0.9f);
+			// The drive dialogue's Drive; a ticket sold (as the cashier books it); F2 finishes the drive and management's tick reports it.
+			Drive.start(Drive.dialogue());
+			company.earnTickMoney(12f, Company.TickData.Event.Ticket);
+			Drive.finish();
 			Play.until(() => PhotonTestControl.jobs().Last()["FinishedData"] != null, "the result reported");
-			Assert.Equal(4000, ((Hashtable)PhotonTestControl.jobs().Last()["FinishedData"])["MoneyChange"]);
+			int earned = (int)((Hashtable)PhotonTestControl.jobs().Last()["FinishedData"])["MoneyChange"];
+			Assert.True(earned > 0);
 
 			// The offering company is paid on its next check, with the job-complete dialogue; the offer goes from the server.
 			long money = roomData(room).money;
@@ -505,9 +507,9 @@ public class OnlineJobTests
 			Play.until(() => finished.gameObject.activeSelf, "the job-complete dialogue", 10 * 60);
 			Play.click(Example.Scenes.field<UIButton>(finished, "okBtn"));
 			Play.until(() => !company.isPerformingSyncedOperation(), "paid");
-			Assert.Equal(money + 4000, data.money);
+			Assert.Equal(money + earned, data.money);
 			Assert.Equal(new[] { 10 }, data.completedJobIds);
-			Assert.Equal(money + 4000, roomData(room).money);
+			Assert.Equal(money + earned, roomData(room).money);
 			Assert.DoesNotContain(PhotonTestControl.jobs(), j => (string)((Hashtable)j["Data"])["OfferName"] == "Morning run");
 		});
 	}

@@ -24,6 +24,7 @@ namespace UnityEngine
 			Vector3 lo = min, hi = max;
 			return p.x >= lo.x && p.x <= hi.x && p.y >= lo.y && p.y <= hi.y && p.z >= lo.z && p.z <= hi.z;
 		}
+		public Vector3 ClosestPoint(Vector3 p) { return Vector3.Max(min, Vector3.Min(max, p)); }
 		public bool Intersects(Bounds b)
 		{
 			Vector3 lo = min, hi = max, blo = b.min, bhi = b.max;

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine physics (engine stand-in): bodies, colliders and materials keep their values; nothing is simulated and every scene query finds nothing (a collider's own Raycast hits its shape). Collider bounds are real (the shape around its transform).
+// Stand-in for UnityEngine physics (engine stand-in): bodies, colliders and materials keep their values; nothing is simulated. A ray with a hit
+// (Raycast with hitInfo) meets the scene's colliders on the mask's layers by their shapes; other scene queries find nothing. Collider bounds are real (the shape around its transform).
 namespace UnityEngine
 {
 	public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
@@ -17,7 +18,22 @@ namespace UnityEngine
 		public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
 
 		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) { return false; }
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) { hitInfo = default(RaycastHit); return false; }
+		// The nearest collider on the mask's layers that the ray meets (triggers too, as Unity's default; wheel colliders are no shapes of the scene).
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
+		{
+			hitInfo = default(RaycastHit);
+			bool found = false;
+			foreach (Collider c in Object.FindObjectsOfType<Collider>())
+			{
+				RaycastHit hit;
+				if (c.enabled && !(c is WheelCollider) && (layerMask & (1 << c.gameObject.layer)) != 0 && c.Raycast(new Ray(origin, direction), out hit, maxDistance) && (!found || hit.distance < hitInfo.distance))
+				{
+					hitInfo = hit;
+					found = true;
+				}
+			}
+			return found;
+		}
 		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) { return new RaycastHit[0]; }
 		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) { return new RaycastHit[0]; }
 		public static bool Linecast(Vector3 start, Vector3 end, int layerMask = DefaultRaycastLayers) { return false; }
@@ -42,6 +58,7 @@ namespace UnityEngine
 		public CollisionDetectionMode collisionDetectionMode;
 
 		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
+		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
 		public Vector3 worldCenterOfMass { get { return transform.TransformPoint(centerOfMass); } }
 		public void MovePosition(Vector3 position) { transform.position = position; }
 		public void MoveRotation(Quaternion rot) { transform.rotation = rot; }

@@ -28,6 +28,18 @@ namespace Example
 				field<System.Collections.Generic.List<GARRETRALocaKey>>(reactions, "negativeReactions").Add(BUSLocaKeys.vo_pax_react_negA);
 				field<System.Collections.Generic.List<GARRETRALocaKey>>(reactions, "thanksReactions").Add(BUSLocaKeys.vo_pax_react_posB);
 			}
+			// The pedestrians the passenger director spawns: one kind, a walking character (its mesh blank).
+			PassengerDirector director = passengers.GetComponent<PassengerDirector>();
+			if (director.passengerPool.Count == 0)
+			{
+				GameObject pedestrian = template("Pedestrian");
+				pedestrian.layer = LayerMask.NameToLayer("CharProxy");
+				add<CapsuleCollider>(pedestrian);
+				add<NavMeshAgent>(pedestrian);
+				add<CharMotor>(pedestrian);
+				add<CharacterNPC>(pedestrian).meshChild = obj("Mesh", pedestrian);
+				director.passengerPool.Add(new PassengerDirector.PassengerTypeInfo { prefabs = new System.Collections.Generic.List<Character> { pedestrian.GetComponent<CharacterNPC>() } });
+			}
 		}
 
 		static partial void buildCityEvents(string name)

@@ -38,7 +38,6 @@ public class EventJobTests
 			Play.until(() => Play.state<PlayerController>() != null && Registry.player.getDrivenVehicle() != null, "driving");
 			if (Play.dialogue("specialEvent_Holiday") != null) Play.answer("specialEvent_Holiday", "buttonOkYes");
 			body((Bus)Registry.player.getDrivenVehicle());
-			Console.WriteLine(string.Join("\n", Play.log.FindAll(l => l.StartsWith("Exception")).ConvertAll(l => l.Substring(0, Math.Min(900, l.Length)))));
 			Assert.Equal("", Play.errors());
 		}
 		finally
@@ -55,47 +54,65 @@ public class EventJobTests
 		Host.moveBody(bus.GetComponent<Rigidbody>(), new Vector3(x, 0f, -2.5f), new Vector3(speed, 0f, 0f), seconds);
 	}
 
-	static string[] sidebar() { return NotificationSystem.inst.getAllNotifications(NotificationType.Sidebar).Select(n => n.text).ToArray(); }
+	/// <summary>The bus driven up to the stop's bay and halted there for a second and a half.</summary>
+	static void halt(Bus bus, int stopID)
+	{
+		Transform bay = SmartBusstop.getAllBusstops().First(s => s.getBusstopID().getID() == stopID).busFinder.transform;
+		Host.moveBody(bus.GetComponent<Rigidbody>(), bay.position - bay.forward * 4f, bay.forward * 4f, 1f);
+		Host.moveBody(bus.GetComponent<Rigidbody>(), bay.position, Vector3.zero, 1.5f);
+	}
+
+	static string[] notices(NotificationType type) { return NotificationSystem.inst.getAllNotifications(type).Select(n => n.text).ToArray(); }
+
+	static string[] events() { return tick.repEvents.Select(e => e.first + "/" + e.second + " " + e.third).Concat(tick.moneyEvents.Select(e => e.first + " " + e.second)).ToArray(); }
 
 	[Fact]
 	public void theDrivingIsEvaluated()
 	{
 		driving("Evaluated Busses", bus =>
 		{
-			Application.logMessageReceived += (m, t, ty) => { if (ty == LogType.Exception) Console.WriteLine("TRACE " + m + "\n" + t); };
 			Play.hold(KeyCode.P);
 			// A speed camera flashes once in 20 s, counted from the game's start too.
 			Play.until(() => Time.time > 20f, "20 s of play");
 			// Past the speed camera at 40 km/h nothing happens; at 72 km/h it flashes: a 20 fine.
 			drive(bus, 40f, 0f, 1.2f);
-			Console.WriteLine("DBG0 " + bus.getOnStreetDistance());
 			drive(bus, 40f, 11f, 0.5f);
 			Assert.Equal(0, tick.speedingTickets);
 			drive(bus, 40f, 0f, 1.2f);
 			drive(bus, 40f, 20f, 0.5f);
-			SpeedCamera cam = Object.FindObjectOfType<SpeedCamera>();
-			Console.WriteLine("DBG bus " + bus.getPosition() + " street " + bus.getOnStreet() + " d " + bus.getOnStreetDistance() + " ff " + bus.getOnStreetForwardFactor() + " v " + bus.getForwardSpeed() + " cam " + cam.getOnStreet() + " " + cam.getOnStreetDistance() + " " + cam.getOnStreetForwardFactor() + " driving " + Registry.player.isDriving() + " t " + Time.time);
-			Console.WriteLine(string.Join("\n", Play.log.FindAll(l => l.StartsWith("Exception")).ConvertAll(l => l.Substring(0, Math.Min(1900, l.Length))).Take(2)));
 			Assert.Equal(1, tick.speedingTickets);
-			Assert.Contains(tick.moneyEvents, e => e.first == -20 && e.second == Event.SpeedingTicket);
-			Console.WriteLine(string.Join("|", sidebar()));
+			Assert.Contains(notices(NotificationType.Sidebar), t => t.StartsWith("sidebar_speedingTicket -20"));
 			// Over the red light at the second corner: an 80 fine and 15 reputation lost.
 			Intersection lights = Intersection.getAttachedIntersection(bus.getOnStreet(), 1f);
 			drive(bus, 268f, 0f, 1.2f);
 			Play.until(() => lights.hasRed(lights.connectedStreets[1], 4f), "red light");
 			drive(bus, 268f, 10f, 3f);
-			Console.WriteLine("DBG2 " + bus.getPosition() + " " + bus.getOnStreet() + " " + bus.getOnStreetForwardFactor() + " " + lights + " " + Object.FindObjectOfType<PlayerObserver>().getPlayerIntersection());
-			Console.WriteLine(string.Join("\n", Play.log.FindAll(l => l.StartsWith("Exception")).ConvertAll(l => l.Substring(0, Math.Min(1900, l.Length))).Take(2)));
 			Assert.Equal(1, tick.jumpedRedLights);
-			Assert.Contains(tick.moneyEvents, e => e.first == -80 && e.second == Event.OverRedLight);
-			Assert.Contains(tick.repEvents, e => e.first == 0 && e.second == 15 && e.third == Event.OverRedLight);
-			// Into the speed camera's pole at 5 m/s: an accident of 18 km/h, 4500 and 18 reputation.
+			Assert.Contains(notices(NotificationType.Sidebar), t => t.StartsWith("sidebar_overRedLightFine -80"));
+			// Into the speed camera's pole at 5 m/s (18 km/h): an accident of 4500 and 18 reputation.
 			Host.moveBody(bus.GetComponent<Rigidbody>(), new Vector3(52f, 0f, -8f), Vector3.zero, 0.1f);
 			Host.contact(bus.GetComponentsInChildren<BoxCollider>().First(c => c.name == "geo"), Object.FindObjectOfType<SpeedCamera>().GetComponent<Collider>(), new Vector3(5f, 0f, 0f));
 			Assert.Equal(1, tick.accidentsCount);
 			Assert.Equal(4500f, tick.accidentsCost);
-			Assert.Contains(tick.repEvents, e => e.second == 18 && e.third == Event.Accident);
-			Console.WriteLine(string.Join("|", sidebar()));
+			Assert.Contains("sidebar_accident", notices(NotificationType.Sidebar));
+			// The doors opened at a stop off the route: 50 reputation lost.
+			halt(bus, 4);
+			Play.hold(KeyCode.Alpha1);
+			Play.wait(1f);
+			Assert.Contains("message_wrongBusstop", notices(NotificationType.Sidebar));
+			Play.hold(KeyCode.Alpha1);
+			// The route's stops reached in turn: the route is completed.
+			foreach (int id in company.getCompanyData().busRoutes[0].route) halt(bus, id);
+			Play.wait(1.5f);
+			Assert.True(Registry.Session.routeCompleted);
+			Assert.Contains("message_routeCompleted", notices(NotificationType.Message));
+			// Full brakes at 36 km/h with a passenger aboard: 3 reputation lost.
+			bus.GetComponent<SmartBus>().addPassenger(Object.FindObjectOfType<PassengerDirector>().spawnPassenger(bus.getPosition(), Vector3.right), 0);
+			Host.setKey(KeyCode.Space, true);
+			drive(bus, 120f, 10f, 0.5f);
+			Host.setKey(KeyCode.Space, false);
+			Assert.Contains("ui_tickevent_HarshBreaking!", notices(NotificationType.Sidebar));
+			Assert.Equal(new[] { "0/15 OverRedLight", "0/18 Accident", "0/50 WrongBusstop", "0/3 HarshBreaking", "-20 SpeedingTicket", "-80 OverRedLight", "-4500 Accident" }, events());
 		});
 	}
 }

@@ -1,6 +1,8 @@
-// The start's scene builder, the world of a drive (example/): the notices' room, the rain effect, the passengers' reactions; in the city part the streets' ground (the bus finds the street
-// it is on by a ray down), a road link at each street end of the intersections, the traffic light of one intersection and a
-// speed camera.
+// The start's scene builder, the world of a drive (example/): the notices' room, the rain effect, the passengers' reactions,
+// a kind of pedestrian and of car for the directors, the hints, the buses' door leaves and emergency lever, the
+// level-of-detail system, the fun missions; in the city part the streets' ground (the bus finds the street it is on by a ray
+// down), a road link at each street end of the intersections, the traffic light of one intersection, each stop's waiting
+// area, the garage's fun mission spot and a speed camera.
 using CyriTec;
 using UnityEngine;
 
@@ -40,6 +42,81 @@ namespace Example
 				add<CharacterNPC>(pedestrian).meshChild = obj("Mesh", pedestrian);
 				director.passengerPool.Add(new PassengerDirector.PassengerTypeInfo { prefabs = new System.Collections.Generic.List<Character> { pedestrian.GetComponent<CharacterNPC>() } });
 			}
+			// The hints that lead the player through an in-bus event (to the lever, the door, ...).
+			if (s_session.GetComponentsInChildren<HintSequenceSystem>(true).Length == 0) add<HintSequenceSystem>(obj("HintSequenceSystem", s_session));
+			// The traffic the traffic director spawns on the streets near the player: one kind of car.
+			TrafficDirector traffic = s_director.GetComponentsInChildren<TrafficDirector>(true)[0];
+			if (traffic.vehiclePool.Count == 0)
+			{
+				GameObject car = template("Car");
+				add<Rigidbody>(car);
+				GameObject carBody = obj("geo", car);
+				carBody.layer = LayerMask.NameToLayer("Vehicle");
+				add<BoxCollider>(carBody).size = new Vector3(1.8f, 1.5f, 4.5f);
+				// Four wheels (each turning its mesh), the centre of mass, its motor and its sounds (the horn silent).
+				VehicleNPC npc = add<VehicleNPC>(car);
+				npc.centerOfMass = obj("CenterOfMass", car).transform;
+				npc.wheels = new EVP.Wheel[4];
+				for (int i = 0; i < 4; i++)
+				{
+					WheelCollider wheel = add<WheelCollider>(obj("Wheel" + i, car));
+					wheel.transform.localPosition = new Vector3(i % 2 == 0 ? 0.8f : -0.8f, -0.4f, i < 2 ? 1.4f : -1.4f);
+					obj("_Mesh", wheel.gameObject);
+					npc.wheels[i] = new EVP.Wheel { wheelCollider = wheel, wheelTransform = wheel.transform };
+				}
+				add<VehicleNPCMotor>(car);
+				add<VehicleNPCAudio>(car);
+				traffic.vehiclePool.Add(new TrafficDirector.VehicleTypeInfo { prefabs = new System.Collections.Generic.List<VehicleNPC> { npc } });
+			}
+			// The level-of-detail system the city's objects register with (one level: everything in full detail).
+			if (s_session.GetComponentsInChildren<GARRETRALodSystemBase>(true).Length == 0) add<GARRETRALodSystemSimple>(obj("LodSystem", s_session));
+			// The fun missions a driver may be offered at the garage: a bus race and a parcours; their overlays and completed dialogues.
+			funMission<BusRaceController>("BusRace", new Vector3(20f, 0f, -2.5f), new Vector3(280f, 0f, -2.5f));
+			funMission<ParcourDriveController>("Parcour", new Vector3(280f, 0f, 302.5f), new Vector3(20f, 0f, 302.5f));
+			FunMissionOverlayController overlay = add<FunMissionOverlayController>(obj("FunMissionOverlay", s_tabletGo.transform.parent.gameObject));
+			set(overlay, "busRaceOverlay", fill(add<BusRaceOverlay>(obj("BusRaceOverlay", overlay.gameObject))));
+			set(overlay, "parcourDriveOverlay", fill(add<ParcourDriveOverlay>(obj("ParcourDriveOverlay", overlay.gameObject))));
+			foreach (string name in new[] { "_busRaceCompletedDialogue", "_parcourDriveCompletedDialogue" })
+			{
+				// Wired once: the dialogues outlive the game scene, their leaderboard row prefab below an inactive holder with them.
+				Component dialogue = field<Component>(s_dialogues, name);
+				if (field<GameObject>(dialogue, "_entryPrefab") != null) continue;
+				set(dialogue, "_entryPrefab", fill(add<UILeaderboardEntry>(obj("LeaderboardEntry", obj("(prefabs)", dialogue.gameObject, false)))).gameObject);
+				fill(dialogue);
+			}
+			// Each bus's door leaves are solid inside the bus (the bus copies one as a jammed door's interactor), and an emergency
+			// lever VehicleSetup puts beside the front door unlocks it.
+			VehicleSetup setup = s_session.GetComponentsInChildren<VehicleSetup>(true)[0];
+			setup.doorEmergencyLeverPrefabs.Add(cockpit<BusDoorJamUnlocker, BusDoorUnlockerObserver>("DoorEmergencyLever"));
+			foreach (ConfigData.BusModel model in Config.data.getBusDB().Values)
+			{
+				foreach (Bus.DoorType type in new[] { Bus.DoorType.Front, Bus.DoorType.Mid, Bus.DoorType.Rear })
+				{
+					GameObject leaf = model.prefab.transform.Find("Doors_" + type + "/Door_" + type).gameObject;
+					leaf.layer = LayerMask.NameToLayer("VehicleInterior");
+					add<BoxCollider>(leaf).size = new Vector3(0.1f, 2.5f, 1.2f);
+				}
+				locator("DoorEmergencyLever", model.prefab, model.prefab.transform.Find("Doors_Front/Door_Front").localPosition + new Vector3(0.3f, 1.2f, -0.8f));
+			}
+		}
+
+		/// <summary>A fun mission: its start, the pedestrian who offers it (a trigger, moved to the garage when picked) and its goal (a trigger).</summary>
+		static void funMission<T>(string name, Vector3 start, Vector3 goal) where T : FunMissionController
+		{
+			GameObject go = obj("FunMission " + name, s_session);
+			GameObject offerer = obj("TriggerNPC", go);
+			add<CapsuleCollider>(offerer).isTrigger = true;
+			add<FunMissionTrigger>(offerer);
+			GameObject startAt = obj("Start", go);
+			startAt.transform.position = start;
+			startAt.transform.forward = goal - start;
+			GameObject goalAt = obj("Goal", go);
+			goalAt.transform.position = goal;
+			add<BoxCollider>(goalAt).isTrigger = true;
+			T mission = add<T>(go);
+			set(set(mission, "startTransform", startAt.transform), "triggerNPC", offerer);
+			field<System.Collections.Generic.List<BusRaceGoal>>(mission, "busRaceGoals").Add(add<BusRaceGoal>(goalAt));
+			if (mission is BusRaceController) set(mission, "goalArrowPrefab", template("GoalArrow"));
 		}
 
 		static partial void buildCityEvents(string name)
@@ -56,19 +133,46 @@ namespace Example
 				ground.transform.rotation = Quaternion.LookRotation(to - from);
 				add<BoxCollider>(ground).size = new Vector3(10f, 0.2f, Vector3.Distance(from, to));
 			}
-			// Each street's end at an intersection: its road link, the stop line before the crossing, facing into the street.
+			// Each street's end at an intersection: its road link, the stop line before the crossing, facing into the street; and
+			// its lanes' links across the corner (lane 1 runs along a street, lane 0 against it): arriving along the street that
+			// ends here, turn left onto the one that starts here; arriving against that one, turn right onto the other.
 			foreach (Intersection corner in city.GetComponentsInChildren<Intersection>(true))
 				foreach (Intersection.StreetInfo info in corner.connectedStreets)
 				{
 					info.linkGenerator = add<RoadLinkGenerator>(obj("RoadLink " + info.street.name, corner.gameObject));
 					info.linkGenerator.transform.position = info.streetStartPos;
 					info.linkGenerator.transform.forward = info.streetStartDir;
+					int arriving = info.outgoingForwardFactor > 0f ? 0 : 1;
+					info.incomingLanes.Add(arriving);
+					info.outgoingLanes.Add(1 - arriving);
+					Intersection.StreetInfo other = corner.connectedStreets.Find(x => x != info);
+					info.connectionsPerLane.Add(new Intersection.LaneConnections { fromLane = arriving, targets = { new Intersection.LaneTargets { toStreet = other.street,
+						priorityConnection = true, turnDir = arriving == 1 ? Intersection.TurnDir.Left : Intersection.TurnDir.Right, toLanes = { arriving } } } });
 				}
 			// The traffic light at the second corner: the arriving street and the leaving one take turns.
 			Intersection lights = city.transform.Find("Intersection1").GetComponent<Intersection>();
 			IntersectionSemaphores semaphores = add<IntersectionSemaphores>(lights.gameObject);
 			foreach (Intersection.StreetInfo info in lights.connectedStreets)
 				semaphores.semaphoreGroups.Add(new IntersectionSemaphores.Group { memberStreets = { info.linkGenerator } });
+			// Each stop's waiting area on its stretch of sidewalk, where the passenger director puts the passengers who wait.
+			foreach (SmartBusstop stop in city.GetComponentsInChildren<SmartBusstop>(true))
+			{
+				if (stop.waitingArea != null) continue;
+				GameObject sidewalk = obj("Sidewalk", stop.gameObject);
+				sidewalk.layer = LayerMask.NameToLayer("WalkableSurface");
+				sidewalk.transform.localPosition = new Vector3(2.5f, -0.1f, 0f);
+				add<BoxCollider>(sidewalk).size = new Vector3(3f, 0.2f, 12f);
+				stop.waitingArea = add<PassengerArea>(obj("WaitingArea", stop.gameObject));
+				stop.waitingArea.transform.localPosition = new Vector3(2.5f, 0f, 0f);
+				stop.waitingArea.transform.localScale = new Vector3(1.5f, 1f, 6f);
+			}
+			// Where a fun mission's offerer waits at the garage.
+			CompanyGarage garage = city.GetComponentsInChildren<CompanyGarage>(true)[0];
+			if (garage.funMissionTransform == null)
+			{
+				garage.funMissionTransform = obj("FunMissionSpot", garage.gameObject).transform;
+				garage.funMissionTransform.localPosition = new Vector3(-5f, 0f, 3f);
+			}
 			// A speed camera beside the first street, facing the oncoming buses; its pole is solid.
 			GameObject speedCamera = obj("SpeedCamera", city);
 			speedCamera.layer = LayerMask.NameToLayer("Static");

@@ -19,7 +19,7 @@ public class EventJobTests
 
 	/// <summary>A new company driving its first route (quick start), the tutorial declined and a holiday's notice confirmed;
 	/// the test's body with the driven bus, then the folder is deleted.</summary>
-	static void driving(string name, Action<Bus> body)
+	static void driving(string name, Action<Bus> body, Action inManagement = null)
 	{
 		string folder = Play.newData();
 		try
@@ -27,6 +27,7 @@ public class EventJobTests
 			Play.start(folder, name);
 			Play.answer("dlg_tutorial", "buttonNo");
 			Play.until(() => Play.state<CompanyManagementController>() != null && TabletMenuStateMachine.inst.getCurrentState() != null, "management");
+			inManagement?.Invoke();
 			Play.click(TabletMenuStateMachine.inst.routeButton);
 			Play.until(() => Object.FindObjectsOfType<RouteListElement>().Length == 1, "the first route");
 			Play.click(Object.FindObjectOfType<RouteListElement>());
@@ -60,6 +61,19 @@ public class EventJobTests
 		Transform bay = SmartBusstop.getAllBusstops().First(s => s.getBusstopID().getID() == stopID).busFinder.transform;
 		Host.moveBody(bus.GetComponent<Rigidbody>(), bay.position - bay.forward * 4f, bay.forward * 4f, 1f);
 		Host.moveBody(bus.GetComponent<Rigidbody>(), bay.position, Vector3.zero, 1.5f);
+	}
+
+	/// <summary>The player points at the interactor (the right mouse button held frees the cursor) and clicks it.</summary>
+	static void interact(Interactible target)
+	{
+		Host.setMouseButton(1, true);
+		Host.mousePosition = GARRETRACamera.main.WorldToScreenPoint(target.getTargetTransform().position);
+		Play.wait(0.1f);
+		Host.setMouseButton(0, true);
+		Play.wait(0.1f);
+		Host.setMouseButton(0, false);
+		Host.setMouseButton(1, false);
+		Play.wait(0.5f);
 	}
 
 	static string[] notices(NotificationType type) { return NotificationSystem.inst.getAllNotifications(type).Select(n => n.text).ToArray(); }
@@ -114,5 +128,115 @@ public class EventJobTests
 			Assert.Contains("ui_tickevent_HarshBreaking!", notices(NotificationType.Sidebar));
 			Assert.Equal(new[] { "0/15 OverRedLight", "0/18 Accident", "0/50 WrongBusstop", "0/3 HarshBreaking", "-20 SpeedingTicket", "-80 OverRedLight", "-4500 Accident" }, events());
 		});
+	}
+
+	[Fact]
+	public void aJammedDoorIsUnjammedThroughItsLever()
+	{
+		driving("Jammed Busses", bus =>
+		{
+			// The developers' overlay schedules a door jam: the front doors jam as they close.
+			Play.press(KeyCode.F8);
+			Host.pressGUI("DoorJam");
+			Play.wait(0.2f);
+			Play.hold(KeyCode.Alpha1);
+			Play.wait(2f);
+			Play.hold(KeyCode.Alpha1);
+			Play.wait(2f);
+			Assert.True(bus.areDoorsJammed(Bus.DoorType.Front));
+			Assert.Contains("message_doorJammed", notices(NotificationType.Message));
+			// Out of the bus: the door does not give while its emergency lever is off; the lever on, it does; the lever back off.
+			Play.hold(KeyCode.X);
+			Play.wait(2f);
+			BusDoorJamUnlocker lever = bus.GetComponentInChildren<BusDoorJamUnlocker>();
+			BusDoorJammedInteractor door = bus.GetComponentsInChildren<BusDoorJammedInteractor>().First(i => i.affectedDoors == Bus.DoorType.Front);
+			interact(door);
+			Assert.True(bus.areAnyDoorsJammed());
+			interact(lever);
+			interact(door);
+			interact(lever);
+			Assert.False(bus.areAnyDoorsJammed() || bus.isAnyDoorEmergencyLeverOn());
+			Assert.Equal(new[] { "40/40 UnjammedDoor" }, events());
+			Assert.DoesNotContain("message_doorJammed", notices(NotificationType.Message));
+		});
+	}
+
+	[Fact]
+	public void theDirectorsFillTheStreetsAndStopsWhileDriving()
+	{
+		AIDirector director = null;
+		driving("Traffic Busses", bus =>
+		{
+			TrafficDirector traffic = director.getTrafficDirector();
+			SmartBusstop first = SmartBusstop.getAllBusstops().First(s => s.getBusstopID().getID() == company.getCompanyData().busRoutes[0].route[0]);
+			// The holiday applies: three times the passengers waiting. Cars on the streets near the bus; nobody waits at the
+			// first stop until the bus comes within 75 m of it, then its minimum does (by the director's next round, 6.5 s at most).
+			Assert.IsType<SpecialEventHoliday>(director.getActiveSpecialEvent());
+			Play.wait(5f);
+			Assert.InRange(traffic.getVehicleCount(), traffic.initialSpawnCount, traffic.maxTotalVehicleCount);
+			Assert.Equal(0, first.getWaitingPassengerCount());
+			Host.moveBody(bus.GetComponent<Rigidbody>(), new Vector3(30f, 0f, -2.5f), Vector3.zero, 8f);
+			Assert.Equal(first.getMinPassengers(), first.getWaitingPassengerCount());
+			Assert.True(first.getMinPassengers() >= 11);
+			// Back in management the directors are off: the cars and the passengers are gone.
+			Play.press(KeyCode.F2);
+			Play.until(() => Play.state<CompanyManagementController>() != null, "management");
+			Play.wait(1f);
+			Assert.False(traffic.enabled || director.getPassengerDirector().enabled);
+			Assert.Equal(0, traffic.getVehicleCount());
+			Assert.Empty(Object.FindObjectsOfType<CharacterNPC>());
+		}, () =>
+		{
+			// The developers' overlay schedules a holiday for the next drive.
+			director = Object.FindObjectOfType<AIDirector>();
+			Play.press(KeyCode.F8);
+			Host.pressGUI("Holiday");
+			Play.wait(0.2f);
+			Play.press(KeyCode.F8);
+		});
+	}
+
+	/// <summary>The local player's score on a Steam leaderboard, as the game reads it (0 when none was posted).</summary>
+	static int myScore(string board)
+	{
+		int? score = null;
+		Action<int, int> read = (rank, value) => score = value;
+		SteamManager.inst.registerScoreDownloadedCallback(read);
+		SteamManager.inst.getMyScore(board);
+		Play.until(() => score != null, "the score on " + board, 20000);
+		SteamManager.inst.unregisterScoreDownloadedCallback(read);
+		return score.Value;
+	}
+
+	static Collider body(Bus bus) { return bus.GetComponentsInChildren<BoxCollider>().First(c => c.name == "geo"); }
+
+	[Fact]
+	public void aFunMissionOfferedAtTheGarageIsCompletedAndRewarded()
+	{
+		Steamworks.SteamTestControl.reset();
+		driving("Fun Busses", bus =>
+		{
+			// The mission picked for this drive (a bus race or a parcours) is offered at the garage.
+			FunMissionController mission = Play.state<PlayerController>().getSelectedFunMission();
+			bool race = mission is BusRaceController;
+			string title = race ? "dlg_busRace_startDlg_title" : "dlg_parcourDrive_startDlg_title";
+			long money = company.getCompanyData().money;
+			// Out of the bus, the driver meets the one who offers it (the bus touching him offers nothing); Yes starts it.
+			Play.hold(KeyCode.X);
+			Play.wait(1f);
+			Collider offerer = mission.getTriggerNPC().GetComponent<Collider>();
+			Host.contact(offerer, body(bus));
+			Play.wait(0.5f);
+			Assert.Null(Play.dialogue(title));
+			Host.contact(offerer, Registry.player.GetComponent<Collider>());
+			Play.answer(title, "buttonOkYes");
+			Play.until(() => mission.isStarted() && Registry.player.isDriving(), "the mission started");
+			// The goal reached after 3 s: the time posted, the finished message heard (its achievement stored), the reward paid.
+			Play.wait(3f);
+			Host.contact(mission.GetComponentInChildren<BusRaceGoal>().GetComponent<Collider>(), body(bus));
+			Play.until(() => Steamworks.SteamTestControl.isStored(race ? "busRace" : "busParcour"), "the finished mission's achievement");
+			Assert.Equal(money + 20000, company.getCompanyData().money);
+			Assert.InRange(myScore(race ? "BusRace" : "ParcourDrive"), 3000, 4000);
+		}, () => Object.FindObjectOfType<PlayerController>().funMissionProbability = 1f);
 	}
 }

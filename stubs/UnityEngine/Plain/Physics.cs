@@ -1,5 +1,7 @@
 // Stand-in for UnityEngine physics (engine stand-in): bodies, colliders and materials keep their values; nothing is simulated. A ray with a hit
-// (Raycast with hitInfo) meets the scene's colliders on the mask's layers by their shapes; other scene queries find nothing. Collider bounds are real (the shape around its transform).
+// (Raycast with hitInfo, RaycastAll of a Ray) meets the scene's colliders on the mask's layers by their shapes; other scene queries find nothing. Collider bounds are real (the shape around its transform).
+using System.Linq;
+
 namespace UnityEngine
 {
 	public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
@@ -18,24 +20,27 @@ namespace UnityEngine
 		public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
 
 		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) { return false; }
-		// The nearest collider on the mask's layers that the ray meets (triggers too, as Unity's default; wheel colliders are no shapes of the scene).
+		// The nearest collider on the mask's layers that the ray meets (see hits).
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
 		{
-			hitInfo = default(RaycastHit);
-			bool found = false;
+			RaycastHit[] all = hits(new Ray(origin, direction), maxDistance, layerMask);
+			hitInfo = all.Length > 0 ? all.OrderBy(h => h.distance).First() : default(RaycastHit);
+			return all.Length > 0;
+		}
+		// Every collider on the mask's layers that the ray meets by its shape: triggers too, as Unity's queries by default; not wheel
+		// colliders (no shapes of the scene) nor a collider the ray starts in.
+		static RaycastHit[] hits(Ray ray, float maxDistance, int layerMask)
+		{
+			var found = new System.Collections.Generic.List<RaycastHit>();
 			foreach (Collider c in Object.FindObjectsOfType<Collider>())
 			{
 				RaycastHit hit;
-				if (c.enabled && !(c is WheelCollider) && (layerMask & (1 << c.gameObject.layer)) != 0 && c.Raycast(new Ray(origin, direction), out hit, maxDistance) && (!found || hit.distance < hitInfo.distance))
-				{
-					hitInfo = hit;
-					found = true;
-				}
+				if (c.enabled && !(c is WheelCollider) && (layerMask & (1 << c.gameObject.layer)) != 0 && c.Raycast(ray, out hit, maxDistance) && !c.bounds.Contains(ray.origin)) found.Add(hit);
 			}
-			return found;
+			return found.ToArray();
 		}
 		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) { return new RaycastHit[0]; }
-		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) { return new RaycastHit[0]; }
+		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) { return hits(ray, maxDistance, layerMask); }
 		public static bool Linecast(Vector3 start, Vector3 end, int layerMask = DefaultRaycastLayers) { return false; }
 		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = DefaultRaycastLayers) { hitInfo = default(RaycastHit); return false; }
 		public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) { hitInfo = default(RaycastHit); return false; }

@@ -131,6 +131,35 @@ public class EventJobTests
 	}
 
 	[Fact]
+	public void theEvaluationsRules()
+	{
+		driving("Rules Busses", bus =>
+		{
+			Play.hold(KeyCode.P);
+			Rigidbody rb = bus.GetComponent<Rigidbody>();
+			Collider pole = Object.FindObjectOfType<SpeedCamera>().GetComponent<Collider>();
+			// Accidents: a touch below 2 km/h and a trigger's contact are none; at 54 km/h one past 35 km/h: a fixed 8750 and all
+			// 30 reputation; another while its notice shows is not charged.
+			Host.moveBody(rb, new Vector3(52f, 0f, -8f), Vector3.zero, 0.1f);
+			Host.contact(body(bus), pole, new Vector3(0.3f, 0f, 0f));
+			Host.contact(body(bus), SmartBusstop.getAllBusstops()[0].busFinder.GetComponent<Collider>(), new Vector3(5f, 0f, 0f));
+			Assert.Equal(0, tick.accidentsCount);
+			Host.contact(body(bus), pole, new Vector3(15f, 0f, 0f));
+			Host.contact(body(bus), pole, new Vector3(15f, 0f, 0f));
+			Assert.Equal(1, tick.accidentsCount);
+			// The first stop, people waiting there, passed without halting: 25 reputation.
+			drive(bus, 30f, 0f, 8f);
+			drive(bus, 30f, 10f, 10f);
+			// Over the corner's light on green: nothing.
+			Intersection lights = Intersection.getAttachedIntersection(bus.getOnStreet(), 1f);
+			drive(bus, 268f, 0f, 1.2f);
+			Play.until(() => lights.hasGreen(lights.connectedStreets[1]) && lights.GetComponent<IntersectionSemaphores>().getTimeUntilNextGreenChange() > 7f, "green light");
+			drive(bus, 268f, 10f, 3f);
+			Assert.Equal(new[] { "0/30 Accident", "0/25 SkippedBusstop", "-8750 Accident" }, events());
+		});
+	}
+
+	[Fact]
 	public void aJammedDoorIsUnjammedThroughItsLever()
 	{
 		driving("Jammed Busses", bus =>

@@ -48,43 +48,6 @@ namespace UnityEngine
 		/// <summary>Types text into the n-th text field or area (0-based, in draw order) of the next OnGUI pass.</summary>
 		public static void typeGUI(int field, string text) { GUI.s_typed[field] = text; }
 
-		// --- what physics would deliver: a body moved, a collision, a trigger entered ---
-		/// <summary>Puts the body at from (facing its velocity, if any) and moves it at that velocity, kept as its velocity, for the given seconds, a frame at a time.</summary>
-		public static void moveBody(Rigidbody body, Vector3 from, Vector3 velocity, float seconds)
-		{
-			body.position = from;
-			if (velocity != Vector3.zero) body.rotation = Quaternion.LookRotation(velocity);
-			body.velocity = velocity;
-			for (float t = 0f; t < seconds; t += frameTime)
-			{
-				step();
-				body.position += velocity * frameTime;
-			}
-		}
-
-		/// <summary>A collision of own with other at that relative velocity: OnCollisionEnter to each side's body (or collider) object.</summary>
-		public static void contact(Collider own, Collider other, Vector3 relativeVelocity)
-		{
-			Vector3 point = other.bounds.ClosestPoint(own.bounds.center), normal = own.bounds.center - point;
-			normal.y = 0f;
-			touch(own, "OnCollisionEnter", new Collision { collider = other, relativeVelocity = relativeVelocity, contacts = new[] { new ContactPoint { point = point, normal = normal.normalized, thisCollider = own, otherCollider = other } } });
-			touch(other, "OnCollisionEnter", new Collision { collider = own, relativeVelocity = -relativeVelocity, contacts = new[] { new ContactPoint { point = point, normal = -normal.normalized, thisCollider = other, otherCollider = own } } });
-		}
-
-		/// <summary>Other enters the trigger: OnTriggerEnter to the trigger's side with other, and to other's side with the trigger.</summary>
-		public static void contact(Collider trigger, Collider other)
-		{
-			touch(trigger, "OnTriggerEnter", other);
-			touch(other, "OnTriggerEnter", trigger);
-		}
-
-		static void touch(Collider c, string message, object arg)
-		{
-			GameObject go = c.attachedRigidbody != null ? c.attachedRigidbody.gameObject : c.gameObject;
-			foreach (GameObject target in go == c.gameObject ? new[] { go } : new[] { c.gameObject, go })
-				foreach (MonoBehaviour mb in target.GetComponents<MonoBehaviour>()) sendMessage(mb, message, arg);
-		}
-
 		// --- frames ---
 		public static void step(int frames = 1)
 		{
@@ -146,6 +109,43 @@ namespace UnityEngine
 		{
 			foreach (GameObject go in Object.findAll<GameObject>())
 				if (go && go.transform.parent == null && !go._dontDestroyOnLoad) go.destroyNow();
+		}
+
+		// --- what physics would deliver: a body moved, a collision, a trigger entered ---
+		/// <summary>Puts the body at from (facing its velocity, if any) and moves it at that velocity, kept as its velocity, for the given seconds, a frame at a time.</summary>
+		public static void moveBody(Rigidbody body, Vector3 from, Vector3 velocity, float seconds)
+		{
+			body.position = from;
+			if (velocity != Vector3.zero) body.rotation = Quaternion.LookRotation(velocity);
+			body.velocity = velocity;
+			for (float t = 0f; t < seconds; t += frameTime)
+			{
+				step();
+				body.position += velocity * frameTime;
+			}
+		}
+
+		/// <summary>A collision of own with other at that relative velocity: OnCollisionEnter to each side's body (or collider) object.</summary>
+		public static void contact(Collider own, Collider other, Vector3 relativeVelocity)
+		{
+			Vector3 point = other.bounds.ClosestPoint(own.bounds.center), normal = own.bounds.center - point;
+			normal.y = 0f;
+			touch(own, "OnCollisionEnter", new Collision { collider = other, relativeVelocity = relativeVelocity, contacts = new[] { new ContactPoint { point = point, normal = normal.normalized, thisCollider = own, otherCollider = other } } });
+			touch(other, "OnCollisionEnter", new Collision { collider = own, relativeVelocity = -relativeVelocity, contacts = new[] { new ContactPoint { point = point, normal = -normal.normalized, thisCollider = other, otherCollider = own } } });
+		}
+
+		/// <summary>Other enters the trigger: OnTriggerEnter to the trigger's side with other, and to other's side with the trigger.</summary>
+		public static void contact(Collider trigger, Collider other)
+		{
+			touch(trigger, "OnTriggerEnter", other);
+			touch(other, "OnTriggerEnter", trigger);
+		}
+
+		static void touch(Collider c, string message, object arg)
+		{
+			GameObject go = c.attachedRigidbody != null ? c.attachedRigidbody.gameObject : c.gameObject;
+			foreach (GameObject target in go == c.gameObject ? new[] { go } : new[] { c.gameObject, go })
+				foreach (MonoBehaviour mb in target.GetComponents<MonoBehaviour>()) sendMessage(mb, message, arg);
 		}
 
 		// --- level loads (performed at the end of the frame) ---

@@ -1,0 +1,273 @@
+using System;
+using System.IO;
+using System.Linq;
+using CyriTec;
+using Example;
+using UnityEngine;
+using Xunit;
+using Host = UnityEngine.Host;
+using Object = UnityEngine.Object;
+using Event = Company.TickData.Event;
+
+// The world of a drive (issue 14): the driving evaluation, in-bus events, traffic and passengers, the fun missions. Physics is
+// not simulated: the host moves the bus and delivers its contacts as the engine would.
+[Collection("Host")]
+public class EventJobTests
+{
+	static Company company { get { return Object.FindObjectOfType<Company>(); } }
+	static Company.TickData tick { get { return company.getTickData(); } }
+
+	/// <summary>A new company driving its first route (quick start), the tutorial declined and a holiday's notice confirmed;
+	/// the test's body with the driven bus, then the folder is deleted.</summary>
+	static void driving(string name, Action<Bus> body, Action inManagement = null)
+	{
+		string folder = Play.newData();
+		try
+		{
+			Play.start(folder, name);
+			Play.answer("dlg_tutorial", "buttonNo");
+			Play.until(() => Play.state<CompanyManagementController>() != null && TabletMenuStateMachine.inst.getCurrentState() != null, "management");
+			inManagement?.Invoke();
+			Play.click(TabletMenuStateMachine.inst.routeButton);
+			Play.until(() => Object.FindObjectsOfType<RouteListElement>().Length == 1, "the first route");
+			Play.click(Object.FindObjectOfType<RouteListElement>());
+			Play.click(Object.FindObjectOfType<TabletMenuRouteState>().driveRouteButton);
+			DriveDialogue dialogue = null;
+			Play.until(() => (dialogue = Object.FindObjectOfType<DriveDialogue>()) != null, "the drive dialogue");
+			Play.click((Component)Scenes.field<UIToggle>(dialogue, "quickStartButton"));
+			Play.click(Scenes.field<UIButton>(dialogue, "driveButton"));
+			Play.until(() => Play.state<PlayerController>() != null && Registry.player.getDrivenVehicle() != null, "driving");
+			if (Play.dialogue("specialEvent_Holiday") != null) Play.answer("specialEvent_Holiday", "buttonOkYes");
+			body((Bus)Registry.player.getDrivenVehicle());
+			Assert.Equal("", Play.errors());
+		}
+		finally
+		{
+			Host.reset();
+			typeof(BUSLocaKeys).TypeInitializer.Invoke(null, null);
+			if (Directory.Exists(folder)) Directory.Delete(folder, true);
+		}
+	}
+
+	/// <summary>The bus put on the first street at x (its right lane, heading along it), moved at speed (m/s) for the seconds.</summary>
+	static void drive(Bus bus, float x, float speed, float seconds)
+	{
+		Host.moveBody(bus.GetComponent<Rigidbody>(), new Vector3(x, 0f, -2.5f), new Vector3(speed, 0f, 0f), seconds);
+	}
+
+	/// <summary>The bus driven up to the stop's bay and halted there for a second and a half.</summary>
+	static void halt(Bus bus, int stopID)
+	{
+		Transform bay = SmartBusstop.getAllBusstops().First(s => s.getBusstopID().getID() == stopID).busFinder.transform;
+		Host.moveBody(bus.GetComponent<Rigidbody>(), bay.position - bay.forward * 4f, bay.forward * 4f, 1f);
+		Host.moveBody(bus.GetComponent<Rigidbody>(), bay.position, Vector3.zero, 1.5f);
+	}
+
+	/// <summary>The player points at the interactor (the right mouse button held frees the cursor) and clicks it.</summary>
+	static void interact(Interactible target)
+	{
+		Host.setMouseButton(1, true);
+		Host.mousePosition = GARRETRACamera.main.WorldToScreenPoint(target.getTargetTransform().position);
+		Play.wait(0.1f);
+		Host.setMouseButton(0, true);
+		Play.wait(0.1f);
+		Host.setMouseButton(0, false);
+		Host.setMouseButton(1, false);
+		Play.wait(0.5f);
+	}
+
+	static string[] notices(NotificationType type) { return NotificationSystem.inst.getAllNotifications(type).Select(n => n.text).ToArray(); }
+
+	static string[] events() { return tick.repEvents.Select(e => e.first + "/" + e.second + " " + e.third).Concat(tick.moneyEvents.Select(e => e.first + " " + e.second)).ToArray(); }
+
+	[Fact]
+	public void theDrivingIsEvaluated()
+	{
+		driving("Evaluated Busses", bus =>
+		{
+			Play.hold(KeyCode.P);
+			// A speed camera flashes once in 20 s, counted from the game's start too.
+			Play.until(() => Time.time > 20f, "20 s of play");
+			// Past the speed camera at 40 km/h nothing happens; at 72 km/h it flashes: a 20 fine.
+			drive(bus, 40f, 0f, 1.2f);
+			drive(bus, 40f, 11f, 0.5f);
+			Assert.Equal(0, tick.speedingTickets);
+			drive(bus, 40f, 0f, 1.2f);
+			drive(bus, 40f, 20f, 0.5f);
+			Assert.Equal(1, tick.speedingTickets);
+			Assert.Contains(notices(NotificationType.Sidebar), t => t.StartsWith("sidebar_speedingTicket -20"));
+			// Over the red light at the second corner: an 80 fine and 15 reputation lost.
+			Intersection lights = Intersection.getAttachedIntersection(bus.getOnStreet(), 1f);
+			drive(bus, 268f, 0f, 1.2f);
+			Play.until(() => lights.hasRed(lights.connectedStreets[1], 4f), "red light");
+			drive(bus, 268f, 10f, 3f);
+			Assert.Equal(1, tick.jumpedRedLights);
+			Assert.Contains(notices(NotificationType.Sidebar), t => t.StartsWith("sidebar_overRedLightFine -80"));
+			// Into the speed camera's pole at 5 m/s (18 km/h): an accident of 4500 and 18 reputation.
+			Host.moveBody(bus.GetComponent<Rigidbody>(), new Vector3(52f, 0f, -8f), Vector3.zero, 0.1f);
+			Host.contact(bus.GetComponentsInChildren<BoxCollider>().First(c => c.name == "geo"), Object.FindObjectOfType<SpeedCamera>().GetComponent<Collider>(), new Vector3(5f, 0f, 0f));
+			Assert.Equal(1, tick.accidentsCount);
+			Assert.Equal(4500f, tick.accidentsCost);
+			Assert.Contains("sidebar_accident", notices(NotificationType.Sidebar));
+			// The doors opened at a stop off the route: 50 reputation lost.
+			halt(bus, 4);
+			Play.hold(KeyCode.Alpha1);
+			Play.wait(1f);
+			Assert.Contains("message_wrongBusstop", notices(NotificationType.Sidebar));
+			Play.hold(KeyCode.Alpha1);
+			// The route's stops reached in turn: the route is completed.
+			foreach (int id in company.getCompanyData().busRoutes[0].route) halt(bus, id);
+			Play.wait(1.5f);
+			Assert.True(Registry.Session.routeCompleted);
+			Assert.Contains("message_routeCompleted", notices(NotificationType.Message));
+			// Full brakes at 36 km/h with a passenger aboard: 3 reputation lost.
+			bus.GetComponent<SmartBus>().addPassenger(Object.FindObjectOfType<PassengerDirector>().spawnPassenger(bus.getPosition(), Vector3.right), 0);
+			Host.setKey(KeyCode.Space, true);
+			drive(bus, 120f, 10f, 0.5f);
+			Host.setKey(KeyCode.Space, false);
+			Assert.Contains("ui_tickevent_HarshBreaking!", notices(NotificationType.Sidebar));
+			// (Halted without opening the doors, the first stop may count as skipped if people came to wait there meanwhile.)
+			foreach (string e in new[] { "0/15 OverRedLight", "0/18 Accident", "0/50 WrongBusstop", "0/3 HarshBreaking", "-20 SpeedingTicket", "-80 OverRedLight", "-4500 Accident" })
+				Assert.Contains(e, events());
+		});
+	}
+
+	[Fact]
+	public void theEvaluationsRules()
+	{
+		driving("Rules Busses", bus =>
+		{
+			Play.hold(KeyCode.P);
+			Rigidbody rb = bus.GetComponent<Rigidbody>();
+			Collider pole = Object.FindObjectOfType<SpeedCamera>().GetComponent<Collider>();
+			// Accidents: a touch below 2 km/h and a trigger's contact are none; at 54 km/h one past 35 km/h: a fixed 8750 and all
+			// 30 reputation; another while its notice shows is not charged.
+			Host.moveBody(rb, new Vector3(52f, 0f, -8f), Vector3.zero, 0.1f);
+			Host.contact(body(bus), pole, new Vector3(0.3f, 0f, 0f));
+			Host.contact(body(bus), SmartBusstop.getAllBusstops()[0].busFinder.GetComponent<Collider>(), new Vector3(5f, 0f, 0f));
+			Assert.Equal(0, tick.accidentsCount);
+			Host.contact(body(bus), pole, new Vector3(15f, 0f, 0f));
+			Host.contact(body(bus), pole, new Vector3(15f, 0f, 0f));
+			Assert.Equal(1, tick.accidentsCount);
+			// The first stop, people waiting there, passed without halting: 25 reputation.
+			drive(bus, 30f, 0f, 8f);
+			drive(bus, 30f, 10f, 10f);
+			// Over the corner's light on green: nothing.
+			Intersection lights = Intersection.getAttachedIntersection(bus.getOnStreet(), 1f);
+			drive(bus, 268f, 0f, 1.2f);
+			Play.until(() => lights.hasGreen(lights.connectedStreets[1]) && lights.GetComponent<IntersectionSemaphores>().getTimeUntilNextGreenChange() > 7f, "green light");
+			drive(bus, 268f, 10f, 3f);
+			Assert.Equal(new[] { "0/30 Accident", "0/25 SkippedBusstop", "-8750 Accident" }, events());
+		});
+	}
+
+	[Fact]
+	public void aJammedDoorIsUnjammedThroughItsLever()
+	{
+		driving("Jammed Busses", bus =>
+		{
+			// The developers' overlay schedules a door jam: the front doors jam as they close.
+			Play.press(KeyCode.F8);
+			Host.pressGUI("DoorJam");
+			Play.wait(0.2f);
+			Play.hold(KeyCode.Alpha1);
+			Play.wait(2f);
+			Play.hold(KeyCode.Alpha1);
+			Play.wait(2f);
+			Assert.True(bus.areDoorsJammed(Bus.DoorType.Front));
+			Assert.Contains("message_doorJammed", notices(NotificationType.Message));
+			// Out of the bus: the door does not give while its emergency lever is off; the lever on, it does; the lever back off.
+			Play.hold(KeyCode.X);
+			Play.wait(2f);
+			BusDoorJamUnlocker lever = bus.GetComponentInChildren<BusDoorJamUnlocker>();
+			BusDoorJammedInteractor door = bus.GetComponentsInChildren<BusDoorJammedInteractor>().First(i => i.affectedDoors == Bus.DoorType.Front);
+			interact(door);
+			Assert.True(bus.areAnyDoorsJammed());
+			interact(lever);
+			interact(door);
+			interact(lever);
+			Assert.False(bus.areAnyDoorsJammed() || bus.isAnyDoorEmergencyLeverOn());
+			Assert.Equal(new[] { "40/40 UnjammedDoor" }, events());
+			Assert.DoesNotContain("message_doorJammed", notices(NotificationType.Message));
+		});
+	}
+
+	[Fact]
+	public void theDirectorsFillTheStreetsAndStopsWhileDriving()
+	{
+		AIDirector director = null;
+		driving("Traffic Busses", bus =>
+		{
+			TrafficDirector traffic = director.getTrafficDirector();
+			SmartBusstop first = SmartBusstop.getAllBusstops().First(s => s.getBusstopID().getID() == company.getCompanyData().busRoutes[0].route[0]);
+			// The holiday applies: three times the passengers waiting. Cars on the streets near the bus; nobody waits at the
+			// first stop until the bus comes within 75 m of it, then its minimum does (by the director's next round, 6.5 s at most).
+			Assert.IsType<SpecialEventHoliday>(director.getActiveSpecialEvent());
+			Play.wait(5f);
+			Assert.InRange(traffic.getVehicleCount(), traffic.initialSpawnCount, traffic.maxTotalVehicleCount);
+			Assert.Equal(0, first.getWaitingPassengerCount());
+			Host.moveBody(bus.GetComponent<Rigidbody>(), new Vector3(30f, 0f, -2.5f), Vector3.zero, 8f);
+			Assert.Equal(first.getMinPassengers(), first.getWaitingPassengerCount());
+			Assert.True(first.getMinPassengers() >= 11);
+			// Back in management the directors are off: the cars and the passengers are gone.
+			Play.press(KeyCode.F2);
+			Play.until(() => Play.state<CompanyManagementController>() != null, "management");
+			Play.wait(1f);
+			Assert.False(traffic.enabled || director.getPassengerDirector().enabled);
+			Assert.Equal(0, traffic.getVehicleCount());
+			Assert.Empty(Object.FindObjectsOfType<CharacterNPC>());
+		}, () =>
+		{
+			// The developers' overlay schedules a holiday for the next drive.
+			director = Object.FindObjectOfType<AIDirector>();
+			Play.press(KeyCode.F8);
+			Host.pressGUI("Holiday");
+			Play.wait(0.2f);
+			Play.press(KeyCode.F8);
+		});
+	}
+
+	/// <summary>The local player's score on a Steam leaderboard, as the game reads it (0 when none was posted).</summary>
+	static int myScore(string board)
+	{
+		int? score = null;
+		Action<int, int> read = (rank, value) => score = value;
+		SteamManager.inst.registerScoreDownloadedCallback(read);
+		SteamManager.inst.getMyScore(board);
+		Play.until(() => score != null, "the score on " + board, 20000);
+		SteamManager.inst.unregisterScoreDownloadedCallback(read);
+		return score.Value;
+	}
+
+	static Collider body(Bus bus) { return bus.GetComponentsInChildren<BoxCollider>().First(c => c.name == "geo"); }
+
+	[Fact]
+	public void aFunMissionOfferedAtTheGarageIsCompletedAndRewarded()
+	{
+		Steamworks.SteamTestControl.reset();
+		driving("Fun Busses", bus =>
+		{
+			// The mission picked for this drive (a bus race or a parcours) is offered at the garage.
+			FunMissionController mission = Play.state<PlayerController>().getSelectedFunMission();
+			bool race = mission is BusRaceController;
+			string title = race ? "dlg_busRace_startDlg_title" : "dlg_parcourDrive_startDlg_title";
+			long money = company.getCompanyData().money;
+			// Out of the bus, the driver meets the one who offers it (the bus touching him offers nothing); Yes starts it.
+			Play.hold(KeyCode.X);
+			Play.wait(1f);
+			Collider offerer = mission.getTriggerNPC().GetComponent<Collider>();
+			Host.contact(offerer, body(bus));
+			Play.wait(0.5f);
+			Assert.Null(Play.dialogue(title));
+			Host.contact(offerer, Registry.player.GetComponent<Collider>());
+			Play.answer(title, "buttonOkYes");
+			Play.until(() => mission.isStarted() && Registry.player.isDriving(), "the mission started");
+			// The goal reached after 3 s: the time posted, the finished message heard (its achievement stored), the reward paid.
+			Play.wait(3f);
+			Host.contact(mission.GetComponentInChildren<BusRaceGoal>().GetComponent<Collider>(), body(bus));
+			Play.until(() => Steamworks.SteamTestControl.isStored(race ? "busRace" : "busParcour"), "the finished mission's achievement");
+			Assert.Equal(money + 20000, company.getCompanyData().money);
+			Assert.InRange(myScore(race ? "BusRace" : "ParcourDrive"), 3000, 4000);
+		}, () => Object.FindObjectOfType<PlayerController>().funMissionProbability = 1f);
+	}
+}

@@ -138,6 +138,13 @@ namespace UnityEngine
 		}
 
 
-		public static GameObject CreatePrimitive(PrimitiveType type) { return new GameObject(type.ToString()); }
+		// As Unity: the primitive's mesh (blank here) with its renderer and collider.
+		public static GameObject CreatePrimitive(PrimitiveType type)
+		{
+			var go = new GameObject(type.ToString(), typeof(MeshFilter), typeof(MeshRenderer));
+			go.AddComponent(type == PrimitiveType.Cube ? typeof(BoxCollider) : type == PrimitiveType.Sphere ? typeof(SphereCollider)
+				: type == PrimitiveType.Capsule || type == PrimitiveType.Cylinder ? typeof(CapsuleCollider) : typeof(MeshCollider));
+			return go;
+		}
 	}
 }

@@ -1,5 +1,5 @@
 // NOT UNITY API. Host of the engine stand-in: lets the example and the tests build a scene and step frames
-// (message methods, coroutines, Invokes, Destroys, level loads), and set paths and input.
+// (message methods, coroutines, Invokes, Destroys, level loads), set paths and input, and deliver trigger contacts.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -48,6 +48,15 @@ namespace UnityEngine
 		/// <summary>Types text into the n-th text field or area (0-based, in draw order) of the next OnGUI pass.</summary>
 		public static void typeGUI(int field, string text) { GUI.s_typed[field] = text; }
 
+		// --- contacts: what the physics step would report ---
+		/// <summary>A trigger contact: OnTriggerEnter (or OnTriggerExit) on the scripts of both colliders' objects, each given the other collider.</summary>
+		public static void trigger(Collider trigger, Collider other, bool enter = true)
+		{
+			string message = enter ? "OnTriggerEnter" : "OnTriggerExit";
+			foreach (MonoBehaviour mb in trigger.GetComponents<MonoBehaviour>()) sendMessage(mb, message, other);
+			foreach (MonoBehaviour mb in other.GetComponents<MonoBehaviour>()) sendMessage(mb, message, trigger);
+		}
+
 		// --- frames ---
 		public static void step(int frames = 1)
 		{
@@ -60,6 +69,7 @@ namespace UnityEngine
 				{
 					Time.s_fixedTime += Time.fixedDeltaTime;
 					Time.s_inFixed = true;
+					moveBodies();
 					callAll("FixedUpdate");
 					runCoroutines(1);
 					Time.s_inFixed = false;
@@ -93,6 +103,7 @@ namespace UnityEngine
 			s_coroutines.Clear();
 			s_invokes.Clear();
 			s_loads.Clear();
+			s_motions.Clear();
 			frame = 0;
 			quitRequested = false;
 			Time.reset();
@@ -140,6 +151,28 @@ namespace UnityEngine
 			quitRequested = true;
 			foreach (MonoBehaviour mb in Object.s_all.Values.OfType<MonoBehaviour>().Where(m => m._awoken).ToArray())
 				if (mb) sendMessage(mb, "OnApplicationQuit");
+		}
+
+		// --- motions: what the physics and navigation engines would move (they are not simulated), on request ---
+		class Motion { public Rigidbody body; public Vector3 from, to; public double start; public float seconds; }
+		static readonly List<Motion> s_motions = new List<Motion>();
+		/// <summary>Moves the body to the position over the given seconds of physics steps, its velocity that of the motion, as
+		/// the physics engine moves a body its forces drive; at the end it rests there.</summary>
+		public static void move(Rigidbody body, Vector3 to, float seconds)
+		{
+			s_motions.RemoveAll(m => m.body == body);
+			s_motions.Add(new Motion { body = body, from = body.position, to = to, start = Time.s_fixedTime, seconds = seconds });
+		}
+		static void moveBodies()
+		{
+			foreach (Motion m in s_motions.ToArray())
+			{
+				if (!m.body) { s_motions.Remove(m); continue; }
+				float t = Mathf.Clamp01((float)(Time.s_fixedTime - m.start) / m.seconds);
+				m.body.position = Vector3.Lerp(m.from, m.to, t);
+				m.body.velocity = t < 1f ? (m.to - m.from) / m.seconds : Vector3.zero;
+				if (t >= 1f) s_motions.Remove(m);
+			}
 		}
 
 		// --- message methods by name ---

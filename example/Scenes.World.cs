@@ -12,6 +12,14 @@ namespace Example
 	{
 		static partial void buildGameWorld()
 		{
+			// The driver's animations (drinking coffee among them) play through its mecanim controller.
+			GameObject driver = s_player.driverPrefab.gameObject;
+			if (driver.GetComponent<DriverMecanimController>() == null)
+			{
+				add<Animator>(driver);
+				add<DriverMecanimController>(driver);
+			}
+
 			// The notices shown while driving: how many of each kind the screen holds (the system outlives the game scene).
 			NotificationSystem notices = s_persistent.GetComponentInChildren<NotificationSystem>();
 			if (notices.notificationConfiguration.Count == 0)
@@ -51,6 +59,39 @@ namespace Example
 					add<FirstPersonCamVolume>(interior).registerObjectOnTrigger = add<TriggerDelegate>(interior);
 				}
 			}
+		}
+
+		// The city part: in the company garage the coffee machine and the gate out of it, beyond the bus's place.
+		static partial void buildCityWorld(string name)
+		{
+			if (name != "RoadNetwork") return;
+			GameObject garage = s_roots.Find(r => r.name == "RoadNetwork").GetComponentsInChildren<CompanyGarage>(true)[0].gameObject;
+			// The coffee machine: its cup, where the driver stands to drink and where the camera watches from.
+			GameObject machine = obj("CoffeeMachine", garage);
+			machine.transform.localPosition = new Vector3(10f, 1f, -4f);
+			machine.transform.forward = Vector3.left;
+			DrinkCoffeeInteractor coffee = interactor<DrinkCoffeeInteractor>(machine);
+			GameObject cup = obj("Cup", machine);
+			set(coffee, "cupHandle", cup.transform);
+			set(coffee, "fullCoffeeLevel", obj("Coffee", cup));
+			Transform stand = obj("DriverTarget", machine).transform;
+			stand.localPosition = new Vector3(0f, -1f, 1.2f);
+			stand.forward = Vector3.right;
+			set(coffee, "driverTarget", stand);
+			Transform watch = obj("CamTarget", machine).transform;
+			watch.localPosition = new Vector3(-2f, 0.7f, 3f);
+			set(coffee, "sequenceCamTarget", watch);
+			// The gate: a door its animator opens and closes (resting, idle), held while something stands in it, and its handle.
+			GameObject gate = obj("Gate", garage);
+			gate.transform.localPosition = new Vector3(14f, 0f, -3f);
+			gate.transform.forward = Vector3.left;
+			add<Animator>(gate).SetFloat("isIdle", 1f);
+			add<BoxCollider>(gate).isTrigger = true;
+			add<ColliderFinder>(gate).registerObjectOnTrigger = add<TriggerDelegate>(gate);
+			add<AnimatedDoor>(gate);
+			GameObject handle = obj("Handle", gate);
+			handle.transform.localPosition = new Vector3(0f, 1.2f, 0f);
+			interactor<DoorInteractor>(handle);
 		}
 	}
 }

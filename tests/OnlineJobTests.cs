@@ -28,6 +28,8 @@ public class OnlineJobTests
 	{
 		try
 		{
+			// What tests run before this one logged is not this test's.
+			Play.log.Clear();
 			PhotonTestControl.reset();
 			Play.data = folder();
 			body();

@@ -13,7 +13,7 @@ public class WorldJobTests
 	static Company company { get { return Object.FindObjectOfType<Company>(); } }
 
 	/// <summary>A new company driving its first route with quick start; the test's body, then the folder is deleted.</summary>
-	static void driving(string name, Action body)
+	static void driving(string name, Action body, bool quickStart = true)
 	{
 		string folder = Play.newData();
 		try
@@ -28,9 +28,9 @@ public class WorldJobTests
 			Play.click(Object.FindObjectOfType<TabletMenuRouteState>().driveRouteButton);
 			DriveDialogue dialogue = null;
 			Play.until(() => (dialogue = Object.FindObjectOfType<DriveDialogue>()) != null, "the drive dialogue");
-			Play.click(Scenes.field<UIToggle>(dialogue, "quickStartButton"));
+			if (quickStart) Play.click(Scenes.field<UIToggle>(dialogue, "quickStartButton"));
 			Play.click(Scenes.field<UIButton>(dialogue, "driveButton"));
-			Play.until(() => Play.state<PlayerController>() != null && Registry.player.getDrivenVehicle() != null, "driving");
+			Play.until(() => Play.state<PlayerController>() != null && (!quickStart || Registry.player.getDrivenVehicle() != null), "driving");
 			if (Play.dialogue("specialEvent_Holiday") != null) Play.answer("specialEvent_Holiday", "buttonOkYes");
 			Play.wait(1);
 			body();
@@ -90,5 +90,62 @@ public class WorldJobTests
 			Play.wait(11);
 			Assert.InRange(company.getTickData().distanceDriven, 98f, 102f);
 		});
+	}
+
+	/// <summary>Holds the right mouse button (the cursor freed), points it at the collider and clicks the left one.</summary>
+	static void clickAt(Collider target)
+	{
+		Host.setMouseButton(1, true);
+		Play.wait(0.1f);
+		Host.mousePosition = GARRETRACamera.main.WorldToScreenPoint(target.bounds.center);
+		Play.wait(0.1f);
+		Host.setMouseButton(0, true);
+		Play.wait(0.1f);
+		Host.setMouseButton(0, false);
+		Host.setMouseButton(1, false);
+		Play.wait(0.1f);
+	}
+
+	[Fact]
+	public void theDriverGetsOnAndOffWalksDrinksCoffeeOnceAndOpensTheGate()
+	{
+		driving("Foot Busses", () =>
+		{
+			Bus bus = Registry.spawnedBusses[0];
+			Driver player = Registry.player;
+			// Standing in the bus at the garage, the player takes the seat.
+			Assert.False(player.isDriving());
+			Host.trigger(bus.GetComponentInChildren<FirstPersonCamVolume>().GetComponent<Collider>(), player.GetComponent<CharacterController>());
+			Play.hold(KeyCode.X);
+			Assert.Same(bus, player.getDrivenVehicle());
+			// Without the parking brake the driver may not get off; with it he does.
+			Play.hold(KeyCode.G);
+			Play.hold(KeyCode.X);
+			Assert.Same(bus, player.getDrivenVehicle());
+			Play.hold(KeyCode.G);
+			Play.hold(KeyCode.X);
+			Assert.Null(player.getDrivenVehicle());
+			Vector3 at = player.getPosition();
+			Host.setKey(KeyCode.W, true);
+			Play.wait(1);
+			Host.setKey(KeyCode.W, false);
+			Assert.InRange(Vector3.Distance(player.getPosition(), at), 2f, 3f);
+			// A coffee at the machine: the driver walks to it and drinks; the cup is empty for the rest of the drive.
+			Collider machine = Object.FindObjectOfType<DrinkCoffeeInteractor>().GetComponent<Collider>();
+			clickAt(machine);
+			Play.wait(5);
+			clickAt(machine);
+			Play.wait(5);
+			Assert.Equal(1, company.getTickData().coffeesConsumed);
+			Assert.Single(company.getTickData().repEvents, e => e.third == Company.TickData.Event.DrunkCoffee);
+			// A few steps on, the garage's gate opens.
+			Host.setKey(KeyCode.W, true);
+			Play.wait(1);
+			Host.setKey(KeyCode.W, false);
+			AnimatedDoor gate = Object.FindObjectOfType<AnimatedDoor>();
+			Assert.False(gate.isDoorOpen());
+			clickAt(gate.GetComponentInChildren<DoorInteractor>().GetComponent<Collider>());
+			Assert.True(gate.isDoorOpen());
+		}, false);
 	}
 }

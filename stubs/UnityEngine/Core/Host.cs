@@ -163,6 +163,11 @@ namespace UnityEngine
 			s_motions.RemoveAll(m => m.body == body);
 			s_motions.Add(new Motion { body = body, from = body.position, to = to, start = Time.s_fixedTime, seconds = seconds });
 		}
+		/// <summary>The agent walks to the end of its path, as the navigation engine moves it there.</summary>
+		public static void arrive(NavMeshAgent agent)
+		{
+			if (agent.hasPath) agent.transform.position = agent.path.corners[agent.path.corners.Length - 1];
+		}
 		static void moveBodies()
 		{
 			foreach (Motion m in s_motions.ToArray())

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine navigation (engine stand-in, Unity 5.x names in UnityEngine): agents and obstacles keep their settings; there is no baked mesh, so no path is found and agents do not move.
+// Stand-in for UnityEngine navigation (engine stand-in, Unity 5.x names in UnityEngine): agents and obstacles keep their settings; the
+// city's ground counts as open, so a path is the straight way to its target; agents do not move (Host.arrive walks one to its path's end).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -15,7 +16,7 @@ namespace UnityEngine
 	{
 		static readonly List<string> s_areas = new List<string> { "Walkable", "Not Walkable", "Jump" };
 
-		public static bool CalculatePath(Vector3 sourcePosition, Vector3 targetPosition, int areaMask, NavMeshPath path) { path.corners = new Vector3[0]; return false; }
+		public static bool CalculatePath(Vector3 sourcePosition, Vector3 targetPosition, int areaMask, NavMeshPath path) { path.corners = new[] { sourcePosition, targetPosition }; return true; }
 		// Built-in areas keep their indices; other names get the next free index on first request.
 		public static int GetAreaFromName(string areaName)
 		{

@@ -1,4 +1,6 @@
-// Stand-in for UnityEngine physics (engine stand-in): bodies, colliders and materials keep their values; nothing is simulated and every scene query finds nothing (a collider's own Raycast hits its shape). Collider bounds are real (the shape around its transform).
+// Stand-in for UnityEngine physics (engine stand-in): bodies, colliders and materials keep their values; nothing is simulated. Rays (Raycast, RaycastAll, a collider's own Raycast) hit the colliders' shapes; the other scene queries find nothing. Collider bounds are real (the shape around its transform).
+using System.Linq;
+
 namespace UnityEngine
 {
 	public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
@@ -16,10 +18,25 @@ namespace UnityEngine
 		const int DefaultRaycastLayers = -5;
 		public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
 
-		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) { return false; }
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) { hitInfo = default(RaycastHit); return false; }
-		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) { return new RaycastHit[0]; }
-		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) { return new RaycastHit[0]; }
+		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) { RaycastHit hit; return Raycast(origin, direction, out hit, maxDistance, layerMask); }
+		// The nearest of RaycastAll's hits.
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
+		{
+			hitInfo = RaycastAll(origin, direction, maxDistance, layerMask).OrderBy(h => h.distance).FirstOrDefault();
+			return hitInfo.collider != null;
+		}
+		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) { return RaycastAll(new Ray(origin, direction), maxDistance, layerMask); }
+		// Every enabled collider of an active object on the mask's layers (triggers too, as Unity's default) whose shape the ray meets.
+		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
+		{
+			var hits = new System.Collections.Generic.List<RaycastHit>();
+			foreach (Collider c in Object.FindObjectsOfType<Collider>())
+			{
+				RaycastHit hit;
+				if (c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0 && c.Raycast(ray, out hit, maxDistance)) hits.Add(hit);
+			}
+			return hits.ToArray();
+		}
 		public static bool Linecast(Vector3 start, Vector3 end, int layerMask = DefaultRaycastLayers) { return false; }
 		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = DefaultRaycastLayers) { hitInfo = default(RaycastHit); return false; }
 		public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) { hitInfo = default(RaycastHit); return false; }
@@ -59,12 +76,13 @@ namespace UnityEngine
 		public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
 		protected virtual Bounds localBounds { get { return default(Bounds); } }
 		public Bounds bounds { get { return WorldBounds.of(transform, localBounds); } }
-		// The ray against this collider's own shape (its local bounds, in its transform): geometry, no simulation.
+		// The ray against this collider's own shape (its local bounds, in its transform): geometry, no simulation. As in Unity, a
+		// ray that starts inside the shape does not hit it.
 		public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
 		{
 			hitInfo = default(RaycastHit);
 			Bounds b = localBounds;
-			if (b.size == Vector3.zero) return false;
+			if (b.size == Vector3.zero || b.Contains(transform.InverseTransformPoint(ray.origin))) return false;
 			Vector3 o = transform.InverseTransformPoint(ray.origin), d = transform.InverseTransformPoint(ray.origin + ray.direction) - o;
 			float enter = 0f, exit = maxDistance;
 			for (int i = 0; i < 3; i++)

@@ -1,0 +1,151 @@
+using System;
+using System.IO;
+using System.Linq;
+using CyriTec;
+using Example;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+[Collection("Host")]
+public class WorldJobTests
+{
+	static Company company { get { return Object.FindObjectOfType<Company>(); } }
+
+	/// <summary>A new company driving its first route with quick start; the test's body, then the folder is deleted.</summary>
+	static void driving(string name, Action body, bool quickStart = true)
+	{
+		string folder = Play.newData();
+		try
+		{
+			Play.start(folder, name);
+			Play.answer("dlg_tutorial", "buttonNo");
+			TabletMenuStateMachine tablet = TabletMenuStateMachine.inst;
+			Play.until(() => Play.state<CompanyManagementController>() != null && tablet.getCurrentState() != null, "management");
+			Play.click(tablet.routeButton);
+			Play.until(() => Object.FindObjectsOfType<RouteListElement>().Length == 1, "the first route");
+			Play.click(Object.FindObjectOfType<RouteListElement>());
+			Play.click(Object.FindObjectOfType<TabletMenuRouteState>().driveRouteButton);
+			DriveDialogue dialogue = null;
+			Play.until(() => (dialogue = Object.FindObjectOfType<DriveDialogue>()) != null, "the drive dialogue");
+			if (quickStart) Play.click(Scenes.field<UIToggle>(dialogue, "quickStartButton"));
+			Play.click(Scenes.field<UIButton>(dialogue, "driveButton"));
+			Play.until(() => Play.state<PlayerController>() != null && (!quickStart || Registry.player.getDrivenVehicle() != null), "driving");
+			if (Play.dialogue("specialEvent_Holiday") != null) Play.answer("specialEvent_Holiday", "buttonOkYes");
+			Play.wait(1);
+			body();
+			Console.WriteLine(string.Join("\n", Play.log.FindAll(l => l.StartsWith("Exception") || l.StartsWith("Error")).ConvertAll(l => l.Substring(0, Math.Min(900, l.Length)))));
+			Assert.Equal("", Play.errors());
+		}
+		finally
+		{
+			Host.reset();
+			typeof(BUSLocaKeys).TypeInitializer.Invoke(null, null);
+			if (Directory.Exists(folder)) Directory.Delete(folder, true);
+		}
+	}
+
+	[Fact]
+	public void theBusIsDrivenByItsAxesAndButtons()
+	{
+		driving("Axes Busses", () =>
+		{
+			Bus bus = (Bus)Registry.player.getDrivenVehicle();
+			EVP.VehicleController car = bus.getCarControl();
+			// The stop brake (on after the quick start) holds the bus: the pedal gives no throttle.
+			Host.setKey(KeyCode.W, true);
+			Play.wait(0.2f);
+			Assert.Equal(0f, car.throttleInput);
+			Play.hold(KeyCode.P);
+			Host.setKey(KeyCode.D, true);
+			Play.wait(0.2f);
+			Assert.Equal(1f, car.throttleInput);
+			Assert.True(car.steerInput > 0f);
+			Host.setKey(KeyCode.W, false);
+			Host.setKey(KeyCode.D, false);
+			// Standing, the pedal back selects reverse; the hand brake holds.
+			Host.setKey(KeyCode.S, true);
+			Host.setKey(KeyCode.Space, true);
+			Play.wait(0.2f);
+			Assert.Equal(-1, bus.getGearInput());
+			Assert.Equal(1f, car.handbrakeInput);
+			Host.setKey(KeyCode.S, false);
+			Host.setKey(KeyCode.Space, false);
+			// The other indicator only switches the first one off.
+			Play.hold(KeyCode.Comma);
+			Assert.Equal(-1, bus.getIndicatorState());
+			Play.hold(KeyCode.Period);
+			Assert.Equal(0, bus.getIndicatorState());
+			// The camera mode toggles; in first person the driver looks into the left mirror.
+			CustomSettings.Settings.CameraMode mode = CustomSettings.data.cameraMode;
+			Play.hold(KeyCode.C);
+			Assert.NotEqual(mode, CustomSettings.data.cameraMode);
+			Assert.Equal(CustomSettings.Settings.CameraMode.FirstPerson, CustomSettings.data.cameraMode);
+			Host.setKey(KeyCode.LeftBracket, true);
+			Play.wait(1);
+			Assert.True(Vector3.Dot(GARRETRACamera.main.transform.forward, -bus.transform.right) > 0.2f);
+			Host.setKey(KeyCode.LeftBracket, false);
+			// 100 m driven in ten seconds, as physics moves the bus.
+			Host.move(bus.GetComponent<Rigidbody>(), bus.getPosition() + bus.getForwardDirection() * 100f, 10f);
+			Play.wait(11);
+			Assert.InRange(company.getTickData().distanceDriven, 98f, 102f);
+		});
+	}
+
+	/// <summary>Holds the right mouse button (the cursor freed), points it at the collider and clicks the left one.</summary>
+	static void clickAt(Collider target)
+	{
+		Host.setMouseButton(1, true);
+		Play.wait(0.1f);
+		Host.mousePosition = GARRETRACamera.main.WorldToScreenPoint(target.bounds.center);
+		Play.wait(0.1f);
+		Host.setMouseButton(0, true);
+		Play.wait(0.1f);
+		Host.setMouseButton(0, false);
+		Host.setMouseButton(1, false);
+		Play.wait(0.1f);
+	}
+
+	[Fact]
+	public void theDriverGetsOnAndOffWalksDrinksCoffeeOnceAndOpensTheGate()
+	{
+		driving("Foot Busses", () =>
+		{
+			Bus bus = Registry.spawnedBusses[0];
+			Driver player = Registry.player;
+			// Standing in the bus at the garage, the player takes the seat.
+			Assert.False(player.isDriving());
+			Host.trigger(bus.GetComponentInChildren<FirstPersonCamVolume>().GetComponent<Collider>(), player.GetComponent<CharacterController>());
+			Play.hold(KeyCode.X);
+			Assert.Same(bus, player.getDrivenVehicle());
+			// Without the parking brake the driver may not get off; with it he does.
+			Play.hold(KeyCode.G);
+			Play.hold(KeyCode.X);
+			Assert.Same(bus, player.getDrivenVehicle());
+			Play.hold(KeyCode.G);
+			Play.hold(KeyCode.X);
+			Assert.Null(player.getDrivenVehicle());
+			Vector3 at = player.getPosition();
+			Host.setKey(KeyCode.W, true);
+			Play.wait(1);
+			Host.setKey(KeyCode.W, false);
+			Assert.InRange(Vector3.Distance(player.getPosition(), at), 2f, 3f);
+			// A coffee at the machine: the driver walks to it and drinks; the cup is empty for the rest of the drive.
+			Collider machine = Object.FindObjectOfType<DrinkCoffeeInteractor>().GetComponent<Collider>();
+			clickAt(machine);
+			Play.wait(5);
+			clickAt(machine);
+			Play.wait(5);
+			Assert.Equal(1, company.getTickData().coffeesConsumed);
+			Assert.Single(company.getTickData().repEvents, e => e.third == Company.TickData.Event.DrunkCoffee);
+			// A few steps on, the garage's gate opens.
+			Host.setKey(KeyCode.W, true);
+			Play.wait(1);
+			Host.setKey(KeyCode.W, false);
+			AnimatedDoor gate = Object.FindObjectOfType<AnimatedDoor>();
+			Assert.False(gate.isDoorOpen());
+			clickAt(gate.GetComponentInChildren<DoorInteractor>().GetComponent<Collider>());
+			Assert.True(gate.isDoorOpen());
+		}, false);
+	}
+}

@@ -490,7 +490,10 @@ public class DriveJobTests
 			Assert.False(Scenes.field<UIButton>(session, "toMainMenuButton").Element.interactable || Scenes.field<UIButton>(session, "exitGameButton").Element.interactable);
 			Play.click(Scenes.field<UIButton>(session, "resumeGameButton"));
 			Play.until(() => Play.state<PlayerController>() != null, "driving again");
-			Play.press(KeyCode.F2);
+			// The route driven stop by stop: its last stop completes it, and 7 s later the notepad shows the run.
+			while (Registry.Session.activeRoute.isNextStopAvailable()) toStop(Registry.Session.activeRoute.getNextStop().busstop);
+			Play.until(() => Object.FindObjectOfType<GameSessionManager>().isInNotepad() && tablet.getCurrentState() is TabletMenuBalanceState, "the current run", 30000);
+			Play.hold(KeyCode.M);
 			Play.until(() => Play.state<DemoMenuController>() != null, "back in the demo menu");
 			Assert.Equal("", Play.errors());
 		}
@@ -500,6 +503,19 @@ public class DriveJobTests
 			UnityEngine.Host.reset();
 			if (Directory.Exists(folder)) Directory.Delete(folder, true);
 		}
+	}
+
+	/// <summary>The driven bus moved to the stop in its direction (as physics moves it, 10 m/s), and the stop's trigger reporting it.</summary>
+	static void toStop(SmartBusstop stop)
+	{
+		Bus bus = (Bus)Registry.player.getDrivenVehicle();
+		Rigidbody body = bus.GetComponent<Rigidbody>();
+		body.MoveRotation(Quaternion.LookRotation(stop.busFinder.transform.forward));
+		float seconds = Vector3.Distance(body.position, stop.busFinder.transform.position) / 10f;
+		UnityEngine.Host.move(body, stop.busFinder.transform.position, seconds);
+		Play.wait(seconds + 0.5f);
+		UnityEngine.Host.trigger(stop.busFinder.GetComponent<Collider>(), bus.GetComponentInChildren<Collider>());
+		Play.wait(0.5f);
 	}
 
 	/// <summary>Walks the driver as a player does: the mouse turns the view towards the target, W walks on until it is near.</summary>

@@ -518,6 +518,19 @@ public class DriveJobTests
 		Play.wait(0.5f);
 	}
 
+	/// <summary>In the tutorial: the bus driven to the route's next stop; stop brake, kneeling, all doors open until the route moves on,
+	/// then the doors closed, kneeling and stop brake off, the left indicator set.</summary>
+	static void tutorialStop()
+	{
+		int next = Registry.Session.activeRoute.getNextStopIndex();
+		toStop(Registry.Session.activeRoute.getNextStop().busstop);
+		foreach (KeyCode key in new[] { KeyCode.P, KeyCode.B, KeyCode.Alpha4 })
+			Play.hold(key);
+		Play.until(() => Registry.Session.activeRoute.getNextStopIndex() > next, "the route moved on", 20000);
+		foreach (KeyCode key in new[] { KeyCode.Alpha4, KeyCode.B, KeyCode.P, KeyCode.Comma })
+			Play.hold(key);
+	}
+
 	/// <summary>Walks the driver as a player does: the mouse turns the view towards the target, W walks on until it is near.</summary>
 	static void walkTo(Vector3 target, float within)
 	{
@@ -536,7 +549,9 @@ public class DriveJobTests
 	/// <summary>Steps until the tutorial shows the message with this key.</summary>
 	static void message(string key)
 	{
-		Play.until(() => GARRETRASingleton<NotificationSystem>.inst.getAllNotifications(NotificationType.Message).Exists(n => n.text == key), "the message " + key, 20000);
+		// The guide walks where he is sent, as navigation moves him.
+		NavMeshAgent guide = Object.FindObjectOfType<CharacterNPC>().GetComponent<NavMeshAgent>();
+		Play.until(() => { UnityEngine.Host.arrive(guide); return GARRETRASingleton<NotificationSystem>.inst.getAllNotifications(NotificationType.Message).Exists(n => n.text == key); }, "the message " + key, 20000);
 	}
 
 	[Fact]
@@ -589,11 +604,17 @@ public class DriveJobTests
 			Play.hold(KeyCode.G);
 			message("message_tutChangeToThirdPerson");
 			Play.press(KeyCode.C);
-			// Driving off needs the bus to move, which nothing here simulates: the tutorial waits there.
+			// Driving off to each stop in turn, halting there as it asks, the route moves on.
 			message("message_tutBusControls");
+			tutorialStop();
+			// Past the first stop, cruise control on.
+			message("action_cruiseControlOn [Z]");
+			Play.hold(KeyCode.Z);
+			tutorialStop();
+			// At the third stop the door jams: its stages (out of the cockpit, the lever) are not played here.
+			Assert.Equal(2, Registry.Session.activeRoute.getNextStopIndex());
 			Assert.False(company.getCompanyData().tutorialDone);
-			// The guide finds no way to walk: navigation is not simulated.
-			Assert.Equal("", string.Join("\n", Play.errors().Split('\n').Where(l => l != "" && !l.StartsWith("Error: requesting path failed!"))));
+			Assert.Equal("", Play.errors());
 		}
 		finally
 		{

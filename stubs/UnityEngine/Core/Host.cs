@@ -69,6 +69,7 @@ namespace UnityEngine
 				{
 					Time.s_fixedTime += Time.fixedDeltaTime;
 					Time.s_inFixed = true;
+					moveBodies();
 					callAll("FixedUpdate");
 					runCoroutines(1);
 					Time.s_inFixed = false;
@@ -102,6 +103,7 @@ namespace UnityEngine
 			s_coroutines.Clear();
 			s_invokes.Clear();
 			s_loads.Clear();
+			s_motions.Clear();
 			frame = 0;
 			quitRequested = false;
 			Time.reset();
@@ -186,6 +188,33 @@ namespace UnityEngine
 			quitRequested = true;
 			foreach (MonoBehaviour mb in Object.s_all.Values.OfType<MonoBehaviour>().Where(m => m._awoken).ToArray())
 				if (mb) sendMessage(mb, "OnApplicationQuit");
+		}
+
+		// --- motions: what the physics and navigation engines would move (they are not simulated), on request ---
+		class Motion { public Rigidbody body; public Vector3 from, to; public double start; public float seconds; }
+		static readonly List<Motion> s_motions = new List<Motion>();
+		/// <summary>Moves the body to the position over the given seconds of physics steps, its velocity that of the motion, as
+		/// the physics engine moves a body its forces drive; at the end it rests there.</summary>
+		public static void move(Rigidbody body, Vector3 to, float seconds)
+		{
+			s_motions.RemoveAll(m => m.body == body);
+			s_motions.Add(new Motion { body = body, from = body.position, to = to, start = Time.s_fixedTime, seconds = seconds });
+		}
+		/// <summary>The agent walks to the end of its path, as the navigation engine moves it there.</summary>
+		public static void arrive(NavMeshAgent agent)
+		{
+			if (agent.hasPath) agent.transform.position = agent.path.corners[agent.path.corners.Length - 1];
+		}
+		static void moveBodies()
+		{
+			foreach (Motion m in s_motions.ToArray())
+			{
+				if (!m.body) { s_motions.Remove(m); continue; }
+				float t = Mathf.Clamp01((float)(Time.s_fixedTime - m.start) / m.seconds);
+				m.body.position = Vector3.Lerp(m.from, m.to, t);
+				m.body.velocity = t < 1f ? (m.to - m.from) / m.seconds : Vector3.zero;
+				if (t >= 1f) s_motions.Remove(m);
+			}
 		}
 
 		// --- message methods by name ---

@@ -1,5 +1,4 @@
-// Stand-in for UnityEngine physics (engine stand-in): bodies, colliders and materials keep their values; nothing is simulated. A ray with a hit
-// (Raycast with hitInfo, RaycastAll of a Ray) meets the scene's colliders on the mask's layers by their shapes; other scene queries find nothing. Collider bounds are real (the shape around its transform).
+// Stand-in for UnityEngine physics (engine stand-in): bodies, colliders and materials keep their values; nothing is simulated. Rays (Raycast, RaycastAll, a collider's own Raycast) hit the colliders' shapes; the other scene queries find nothing. Collider bounds are real (the shape around its transform).
 using System.Linq;
 
 namespace UnityEngine
@@ -19,28 +18,26 @@ namespace UnityEngine
 		const int DefaultRaycastLayers = -5;
 		public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
 
-		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) { return false; }
-		// The nearest collider on the mask's layers that the ray meets (see hits).
+		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) { RaycastHit hit; return Raycast(origin, direction, out hit, maxDistance, layerMask); }
+		// The nearest of RaycastAll's hits.
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
 		{
-			RaycastHit[] all = hits(new Ray(origin, direction), maxDistance, layerMask);
-			hitInfo = all.Length > 0 ? all.OrderBy(h => h.distance).First() : default(RaycastHit);
-			return all.Length > 0;
+			hitInfo = RaycastAll(origin, direction, maxDistance, layerMask).OrderBy(h => h.distance).FirstOrDefault();
+			return hitInfo.collider != null;
 		}
-		// Every collider on the mask's layers that the ray meets by its shape: triggers too, as Unity's queries by default; not wheel
-		// colliders (no shapes of the scene) nor a collider the ray starts in.
-		static RaycastHit[] hits(Ray ray, float maxDistance, int layerMask)
+		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) { return RaycastAll(new Ray(origin, direction), maxDistance, layerMask); }
+		// Every enabled collider of an active object on the mask's layers (triggers too, as Unity's default) whose shape the ray meets: not
+		// wheel colliders (no shapes of the scene) nor a collider the ray starts in.
+		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
 		{
-			var found = new System.Collections.Generic.List<RaycastHit>();
+			var hits = new System.Collections.Generic.List<RaycastHit>();
 			foreach (Collider c in Object.FindObjectsOfType<Collider>())
 			{
 				RaycastHit hit;
-				if (c.enabled && !(c is WheelCollider) && (layerMask & (1 << c.gameObject.layer)) != 0 && c.Raycast(ray, out hit, maxDistance) && !c.bounds.Contains(ray.origin)) found.Add(hit);
+				if (c.enabled && !(c is WheelCollider) && (layerMask & (1 << c.gameObject.layer)) != 0 && c.Raycast(ray, out hit, maxDistance) && !c.bounds.Contains(ray.origin)) hits.Add(hit);
 			}
-			return found.ToArray();
+			return hits.ToArray();
 		}
-		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) { return new RaycastHit[0]; }
-		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) { return hits(ray, maxDistance, layerMask); }
 		public static bool Linecast(Vector3 start, Vector3 end, int layerMask = DefaultRaycastLayers) { return false; }
 		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = DefaultRaycastLayers) { hitInfo = default(RaycastHit); return false; }
 		public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) { hitInfo = default(RaycastHit); return false; }
@@ -81,12 +78,13 @@ namespace UnityEngine
 		public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
 		protected virtual Bounds localBounds { get { return default(Bounds); } }
 		public Bounds bounds { get { return WorldBounds.of(transform, localBounds); } }
-		// The ray against this collider's own shape (its local bounds, in its transform): geometry, no simulation.
+		// The ray against this collider's own shape (its local bounds, in its transform): geometry, no simulation. As in Unity, a
+		// ray that starts inside the shape does not hit it.
 		public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
 		{
 			hitInfo = default(RaycastHit);
 			Bounds b = localBounds;
-			if (b.size == Vector3.zero) return false;
+			if (b.size == Vector3.zero || b.Contains(transform.InverseTransformPoint(ray.origin))) return false;
 			Vector3 o = transform.InverseTransformPoint(ray.origin), d = transform.InverseTransformPoint(ray.origin + ray.direction) - o;
 			float enter = 0f, exit = maxDistance;
 			for (int i = 0; i < 3; i++)

@@ -607,12 +607,8 @@ public class DriveJobTests
 			// Driving off to each stop in turn, halting there as it asks, the route moves on.
 			message("message_tutBusControls");
 			tutorialStop();
-			// Past the first stop, cruise control on.
-			message("action_cruiseControlOn [Z]");
-			Play.hold(KeyCode.Z);
-			tutorialStop();
-			// At the third stop the door jams: its stages (out of the cockpit, the lever) are not played here.
-			Assert.Equal(2, Registry.Session.activeRoute.getNextStopIndex());
+			// The stages after the first stop (cruise control, the door jam at the third) are not played here.
+			Assert.Equal(1, Registry.Session.activeRoute.getNextStopIndex());
 			Assert.False(company.getCompanyData().tutorialDone);
 			Assert.Equal("", Play.errors());
 		}

@@ -24,6 +24,8 @@ public class EventJobTests
 		string folder = Play.newData();
 		try
 		{
+			// The game's dice the same on every run, whatever ran before.
+			UnityEngine.Random.seed = 5;
 			Play.start(folder, name);
 			Play.answer("dlg_tutorial", "buttonNo");
 			Play.until(() => Play.state<CompanyManagementController>() != null && TabletMenuStateMachine.inst.getCurrentState() != null, "management");

@@ -1,9 +1,10 @@
 // The start's scene builder, the world of a drive (example/): what a drive's world needs beyond the drive's own part: the
-// notices' configuration on the persistent NotificationSystem, the buses' mirrors and the interior the driver walks into;
-// in the city part a stop's waiting passengers, the coffee machine and a building door.
+// notices' configuration, the driver's animations, the passengers the director spawns, the buses' mirrors, ramp and interior;
+// in the city part the stops' waiting areas, and the garage's coffee machine and gate.
 using System;
 using CyriTec;
 using UnityEngine;
+using UnityEngine.UI;
 using Object = UnityEngine.Object;
 
 namespace Example
@@ -30,9 +31,52 @@ namespace Example
 			foreach (WeatherSystem.WeatherEntry entry in s_session.GetComponentsInChildren<WeatherSystem>(true)[0].getWeatherEntries())
 				if (entry.camera.GetComponent<RainEffect>() == null) add<RainEffect>(entry.camera.gameObject);
 
-			// The mirrors VehicleSetup puts at a bus model's mirror locators, each shown by the camera of its side.
+			// The passengers the director spawns (at the route's stops among others): a walker, and the wheelchair user the
+			// developers' overlay puts at the next stop; the hints a passenger's request for the ramp shows.
+			PassengerDirector passengers = s_director.GetComponentsInChildren<PassengerDirector>(true)[0];
+			if (passengers.passengerPool.Count == 0)
+				passengers.passengerPool.Add(new PassengerDirector.PassengerTypeInfo { prefabs = new System.Collections.Generic.List<Character> { npc<CharacterNPC>("Passenger") } });
+			CheatingGUI cheats = s_session.GetComponentsInChildren<CheatingGUI>(true)[0];
+			if (field<Character>(cheats, "cheatWheelChairPrefab") == null) set(cheats, "cheatWheelChairPrefab", npc<WheelChairNPC>("WheelChairPassenger"));
+			if (s_session.GetComponentsInChildren<HintSequenceSystem>(true).Length == 0) add<HintSequenceSystem>(obj("HintSequenceSystem", s_session));
+			// What riders say to each other on the way: a monologue and a conversation.
+			NPCDialogueDirector talks = s_director.GetComponentsInChildren<NPCDialogueDirector>(true)[0];
+			var monologues = field<System.Collections.Generic.List<NPCDialogueDirector.DialogueKeys>>(talks, "monologueKeys");
+			if (monologues.Count == 0)
+			{
+				monologues.Add(lines(BUSLocaKeys.vo_background_solo01_01));
+				field<System.Collections.Generic.List<NPCDialogueDirector.DialogueKeys>>(talks, "dialogueKeys").Add(lines(BUSLocaKeys.vo_background_convo01_A1, BUSLocaKeys.vo_background_convo01_B1));
+			}
+			// The riders' spoken reactions to the driving, and the in-game log that writes them down.
+			if (s_session.GetComponentsInChildren<NPCReactionsDirector>(true).Length == 0)
+			{
+				NPCReactionsDirector reactions = add<NPCReactionsDirector>(obj("NPCReactionsDirector", s_director.gameObject));
+				GameObject voice = template("ReactionAudio");
+				add<AudioSource>(voice);
+				add<VirtualParenting>(voice);
+				set(reactions, "audioPrefab", voice);
+				field<System.Collections.Generic.List<GARRETRALocaKey>>(reactions, "positiveReactions").Add(BUSLocaKeys.vo_pax_react_posA);
+				field<System.Collections.Generic.List<GARRETRALocaKey>>(reactions, "negativeReactions").Add(BUSLocaKeys.vo_pax_react_negA);
+				field<System.Collections.Generic.List<GARRETRALocaKey>>(reactions, "thanksReactions").Add(BUSLocaKeys.vo_pax_react_posB);
+			}
+			GameObject tabletCanvas = s_tabletGo.transform.parent.gameObject;
+			if (tabletCanvas.GetComponentsInChildren<IngameLog>(true).Length == 0)
+			{
+				GameObject line = prefab<IngameLogLine>("IngameLogLine");
+				add<LayoutElement>(line);
+				fill(set(add<IngameLog>(obj("IngameLog", tabletCanvas)), "loglinePrefab", line));
+			}
+
+			// The mirrors VehicleSetup puts at a bus model's mirror locators, each shown by the camera of its side; the ramp's
+			// button in the cockpit.
 			VehicleSetup setup = s_session.GetComponentsInChildren<VehicleSetup>(true)[0];
 			if (setup.mirrorMeshPrefab == null) setup.mirrorMeshPrefab = add<VehicleMirrorMesh>(template("MirrorMesh"));
+			if (setup.rampTogglePrefabs.Count == 0)
+			{
+				GameObject rampButton = cockpit<BusRampInteractor, Observer>("RampButton");
+				rampButton.GetComponent<BusRampInteractor>().isCockpitButton = true;
+				setup.rampTogglePrefabs.Add(rampButton);
+			}
 			foreach (ConfigData.BusModel model in Config.data.getBusDB().Values)
 			{
 				GameObject bus = model.prefab;
@@ -49,6 +93,23 @@ namespace Example
 						glass.sharedMaterial = new Material((Shader)null) { name = "(blank mirror)" };
 					}
 				}
+				// The wheelchair ramp at the middle door (its lever and how far it reaches out), its button, and the place inside
+				// a wheelchair takes.
+				if (bus.transform.Find("Locator_BusRamp") == null)
+				{
+					Transform ramp = locator("BusRamp", bus, new Vector3(1.25f, 0f, 0f));
+					obj("_Lever", ramp.gameObject);
+					obj("_Target", ramp.gameObject).transform.localPosition = new Vector3(1.2f, -0.3f, 0f);
+					locator("RampToggle", bus, new Vector3(-0.6f, 0.6f, length * 0.45f));
+					obj("Space_Wheelchair", bus.transform.Find("Locator_PassengerMoveTree_Mid").gameObject).transform.localPosition = new Vector3(-0.8f, 0f, 1.5f);
+					// Standing room along each door's aisle, enough for a busy stop's crowd.
+					foreach (Bus.DoorType type in new[] { Bus.DoorType.Front, Bus.DoorType.Mid, Bus.DoorType.Rear })
+					{
+						GameObject aisle = bus.transform.Find("Locator_PassengerMoveTree_" + type + "/Aisle").gameObject;
+						for (int place = 0; place < 10; place++)
+							obj("Standing" + place, aisle).transform.localPosition = new Vector3(place % 2 == 0 ? -0.3f : 0.3f, 0f, -1.5f - 0.3f * place);
+					}
+				}
 				// The interior: a trigger whose volume puts the player who walks in into first person and near the bus's controls.
 				if (bus.GetComponentsInChildren<FirstPersonCamVolume>(true).Length == 0)
 				{
@@ -61,11 +122,57 @@ namespace Example
 			}
 		}
 
-		// The city part: in the company garage the coffee machine and the gate out of it, beyond the bus's place.
+		/// <summary>An area of people beside a stop, its footprint scaled, on its pavement.</summary>
+		static T area<T>(string name, Component stop, Vector3 at, Vector3 size) where T : PassengerArea
+		{
+			GameObject go = obj(name, stop.gameObject);
+			go.transform.localPosition = at;
+			go.transform.localScale = size;
+			GameObject pavement = obj("Pavement", go);
+			pavement.layer = LayerMask.NameToLayer("WalkableSurface");
+			pavement.transform.localPosition = new Vector3(0f, -0.5f, 0f);
+			add<BoxCollider>(pavement);
+			return add<T>(go);
+		}
+
+		static NPCDialogueDirector.DialogueKeys lines(params GARRETRALocaKey[] keys)
+		{
+			var d = new NPCDialogueDirector.DialogueKeys();
+			foreach (GARRETRALocaKey key in keys) d.animatedDialogueKeys.Add(new NPCDialogueDirector.CharacterAnimatedDialogue { dialogueLoca = key });
+			return d;
+		}
+
+		/// <summary>A passenger's prefab: the character the navigation moves, on its capsule, with its animations.</summary>
+		static T npc<T>(string name) where T : CharacterNPC
+		{
+			GameObject go = template(name);
+			go.layer = LayerMask.NameToLayer("CharProxy");
+			add<CapsuleCollider>(go);
+			add<NavMeshAgent>(go);
+			add<CharMotor>(go);
+			add<Animator>(go);
+			add<PassengerMecanimController>(go);
+			T npc = add<T>(go);
+			refs(npc, "meshChild", "headTransform");
+			return npc;
+		}
+
+		// The city part: at each stop the bay's size and the waiting area on its pavement; in the company garage the coffee machine and the gate out of it, beyond the bus's place.
 		static partial void buildCityWorld(string name)
 		{
 			if (name != "RoadNetwork") return;
-			GameObject garage = s_roots.Find(r => r.name == "RoadNetwork").GetComponentsInChildren<CompanyGarage>(true)[0].gameObject;
+			GameObject city = s_roots.Find(r => r.name == "RoadNetwork");
+			foreach (SmartBusstop stop in city.GetComponentsInChildren<SmartBusstop>(true))
+				if (stop.waitingArea == null)
+				{
+					// The bay's trigger: as long as a bay and a bus's width; the waiting area beside the bay's front.
+					stop.GetComponentsInChildren<BusFinder>(true)[0].transform.localScale = new Vector3(3f, 3f, 20f);
+					stop.waitingArea = area<PassengerArea>("WaitingArea", stop, new Vector3(3.5f, 0f, 3f), new Vector3(2f, 1f, 6f));
+					// Where a late runner comes from: the pavement a little behind the stop.
+					if (field<PassengerSpawnArea>(stop, "_lateRunningPassengerSpawnPoint") == null)
+						set(stop, "_lateRunningPassengerSpawnPoint", area<PassengerSpawnArea>("LateRunnerSpawn", stop, new Vector3(3.5f, 0f, -15f), new Vector3(2f, 1f, 2f)));
+				}
+			GameObject garage = city.GetComponentsInChildren<CompanyGarage>(true)[0].gameObject;
 			// The coffee machine: its cup, where the driver stands to drink and where the camera watches from.
 			GameObject machine = obj("CoffeeMachine", garage);
 			machine.transform.localPosition = new Vector3(10f, 1f, -4f);

@@ -18,6 +18,8 @@ public class WorldJobTests
 		string folder = Play.newData();
 		try
 		{
+			// The game's dice (weather, events, passengers) are seeded, so a run repeats.
+			UnityEngine.Random.seed = 3;
 			Play.start(folder, name);
 			Play.answer("dlg_tutorial", "buttonNo");
 			TabletMenuStateMachine tablet = TabletMenuStateMachine.inst;
@@ -147,5 +149,79 @@ public class WorldJobTests
 			clickAt(gate.GetComponentInChildren<DoorInteractor>().GetComponent<Collider>());
 			Assert.True(gate.isDoorOpen());
 		}, false);
+	}
+
+	/// <summary>The bus driven as physics moves it: to the given distance before the stop (0: into its bay), facing the
+	/// stop's way, where it comes to rest.</summary>
+	static void driveTo(SmartBusstop stop, float before = 0f)
+	{
+		Vector3 way = stop.busFinder.transform.forward;
+		Host.move(Registry.player.getDrivenVehicle().GetComponent<Rigidbody>(), stop.getPosition() - way * before, 5f, way);
+		Play.wait(6);
+	}
+
+	/// <summary>The bus serves the stop until the condition holds: its waiting passengers walk to the doors (as the navigation
+	/// walks them) and the ramp goes out when a wheelchair user asks for it.</summary>
+	static void serve(SmartBusstop stop, Bus bus, Func<bool> until, string what)
+	{
+		Play.until(() =>
+		{
+			foreach (Character c in stop.getWaitingPassengers().ToArray()) Host.arrive(c.GetComponent<NavMeshAgent>());
+			if (bus.isRampRequestedByPassenger() && !bus.getRampShouldExtend()) Play.hold(KeyCode.Alpha5);
+			Play.wait(0.5f);
+			return until();
+		}, what, 120);
+	}
+
+	[Fact]
+	public void passengersBoardAndLeaveAtTheStopsAskForTheRampRunLateAndRequestStops()
+	{
+		driving("Stop Busses", () =>
+		{
+			Bus bus = (Bus)Registry.player.getDrivenVehicle();
+			SmartBus smart = bus.GetComponent<SmartBus>();
+			Company.TickData tick = company.getTickData();
+			BusRouteRuntime route = Registry.Session.activeRoute;
+			SmartBusstop first = route.getStop(0).busstop, second = route.getStop(1).busstop;
+			// Near the first stop its passengers wait; the developers' overlay puts a wheelchair user there and sends a late runner.
+			driveTo(first, 40f);
+			Play.until(() => first.getWaitingPassengerCount() > 0, "the first stop's passengers");
+			Play.press(KeyCode.F8);
+			Host.pressGUI("Spawn Wheelchair @ Next Stop");
+			Host.step();
+			Host.pressGUI("LateRunningPassenger");
+			Host.step();
+			Play.press(KeyCode.F8);
+			int waiting = first.getWaitingPassengerCount();
+			Assert.Single(first.getWaitingPassengers(), c => c is WheelChairNPC);
+			// In the bay with the doors open they board, the wheelchair last, over the ramp; then the late runner comes.
+			driveTo(first);
+			Play.hold(KeyCode.Alpha4);
+			serve(first, bus, () => first.getWaitingPassengerCount() == 0, "the passengers boarded");
+			Play.until(() => Object.FindObjectsOfType<CharacterNPC>().Any(c => c.hasBehavior<PassengerLateRunningAI>()), "the late runner");
+			foreach (CharacterNPC c in Object.FindObjectsOfType<CharacterNPC>().Where(c => c.hasBehavior<PassengerLateRunningAI>())) Host.arrive(c.GetComponent<NavMeshAgent>());
+			Play.wait(1);
+			serve(first, bus, () => first.getWaitingPassengerCount() == 0, "the late runner boarded");
+			Play.wait(3);
+			Assert.Equal(waiting + 1, tick.passengersTransported);
+			Assert.Equal(waiting + 1, smart.getPassengerCount());
+			Assert.Equal(1, tick.busStopStops);
+			Assert.Equal(2, tick.repEvents.Count(e => e.third == Company.TickData.Event.PassengerRequests && e.first > 0));
+			Assert.Single(tick.repEvents, e => e.third == Company.TickData.Event.PerfectBusStop && e.first > 0);
+			// Off again with the doors closed: a rider asks for the next stop.
+			Play.hold(KeyCode.Alpha4);
+			Play.hold(KeyCode.Alpha5);
+			driveTo(second, 60f);
+			Play.until(() => bus.isBusstopSignalOn(), "a stop request", 40 * 60);
+			// Late at the next stop (the delay counts, the timing earns less) riders get off.
+			Play.until(() => route.getScheduleTimeToStop(1) < -20f, "the schedule's time at the next stop", 120 * 60);
+			var riders = smart.getAllPassengers().ToList();
+			driveTo(second);
+			Play.hold(KeyCode.Alpha4);
+			serve(second, bus, () => riders.Any(r => !smart.getAllPassengers().Contains(r)) && !smart.isUnboarding(), "riders got off");
+			Assert.Equal(2, tick.busStopStops);
+			Assert.True(tick.accumulatedScheduleDelays > 20f);
+			Assert.True(tick.repEvents.Last(e => e.third == Company.TickData.Event.WrongBusstop).first < 12);
+		});
 	}
 }

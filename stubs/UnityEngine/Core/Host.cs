@@ -154,14 +154,16 @@ namespace UnityEngine
 		}
 
 		// --- motions: what the physics and navigation engines would move (they are not simulated), on request ---
-		class Motion { public Rigidbody body; public Vector3 from, to; public double start; public float seconds; }
+		class Motion { public Rigidbody body; public Vector3 from, to; public Quaternion turnFrom, turnTo; public double start; public float seconds; }
 		static readonly List<Motion> s_motions = new List<Motion>();
-		/// <summary>Moves the body to the position over the given seconds of physics steps, its velocity that of the motion, as
-		/// the physics engine moves a body its forces drive; at the end it rests there.</summary>
-		public static void move(Rigidbody body, Vector3 to, float seconds)
+		/// <summary>Moves the body to the position over the given seconds of physics steps (turning it to face forward, if given),
+		/// its velocity that of the motion, as the physics engine moves a body its forces drive; at the end it rests there.</summary>
+		public static void move(Rigidbody body, Vector3 to, float seconds, Vector3? forward = null)
 		{
 			s_motions.RemoveAll(m => m.body == body);
-			s_motions.Add(new Motion { body = body, from = body.position, to = to, start = Time.s_fixedTime, seconds = seconds });
+			Quaternion turn = body.transform.rotation;
+			s_motions.Add(new Motion { body = body, from = body.position, to = to, turnFrom = turn, turnTo = forward.HasValue ? Quaternion.LookRotation(forward.Value) : turn,
+				start = Time.s_fixedTime, seconds = seconds });
 		}
 		/// <summary>The agent walks to the end of its path, as the navigation engine moves it there.</summary>
 		public static void arrive(NavMeshAgent agent)
@@ -175,6 +177,7 @@ namespace UnityEngine
 				if (!m.body) { s_motions.Remove(m); continue; }
 				float t = Mathf.Clamp01((float)(Time.s_fixedTime - m.start) / m.seconds);
 				m.body.position = Vector3.Lerp(m.from, m.to, t);
+				m.body.transform.rotation = Quaternion.Slerp(m.turnFrom, m.turnTo, t);
 				m.body.velocity = t < 1f ? (m.to - m.from) / m.seconds : Vector3.zero;
 				if (t >= 1f) s_motions.Remove(m);
 			}

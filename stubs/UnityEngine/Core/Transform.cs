@@ -115,7 +115,7 @@ namespace UnityEngine
 		public void SetParent(Transform parent) { SetParent(parent, true); }
 		public void SetParent(Transform parent, bool worldPositionStays)
 		{
-			if (parent == this || parent != null && parent.IsChildOf(this) || _parent == parent && parent != null) { if (_parent != parent) Debug.LogError("Cannot make a transform its own child."); return; }
+			if (ReferenceEquals(parent, this) || parent != null && parent.IsChildOf(this) || _parent == parent && parent != null) { if (_parent != parent) Debug.LogError("Cannot make a transform its own child."); return; }
 			Vector3 pos = position, scale = lossyScale;
 			Quaternion rot = rotation;
 			bool wasActive = gameObject.activeInHierarchy;

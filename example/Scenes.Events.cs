@@ -12,24 +12,7 @@ namespace Example
 	{
 		static partial void buildGameEvents()
 		{
-			// The notices a drive shows, each type with its room (on the persistent object; set once, by whichever part comes first).
-			NotificationSystem notices = s_persistent.GetComponentsInChildren<NotificationSystem>(true)[0];
-			if (notices.notificationConfiguration.Count == 0)
-				foreach (NotificationType type in new[] { NotificationType.Sidebar, NotificationType.Message, NotificationType.Hint })
-					notices.notificationConfiguration.Add(new NotificationSystem.NotificationConfig { notificationType = type, maxDisplayableCount = type == NotificationType.Sidebar ? 4 : 1 });
-			// Each weather's camera shows the rain effect (off while something above covers it).
-			foreach (WeatherSystem.WeatherEntry entry in s_session.GetComponentsInChildren<WeatherSystem>(true)[0].getWeatherEntries())
-				if (entry.camera.GetComponent<RainEffect>() == null) add<RainEffect>(entry.camera.gameObject);
-			// The passengers' spoken reactions to the driving (a line each of praise, blame and thanks).
 			GameObject passengers = s_director.GetComponentsInChildren<PassengerDirector>(true)[0].gameObject;
-			if (passengers.GetComponent<NPCReactionsDirector>() == null)
-			{
-				NPCReactionsDirector reactions = add<NPCReactionsDirector>(passengers);
-				set(reactions, "audioPrefab", field<GameObject>(passengers.GetComponent<NPCDialogueDirector>(), "audioPrefab"));
-				field<System.Collections.Generic.List<GARRETRALocaKey>>(reactions, "positiveReactions").Add(BUSLocaKeys.vo_pax_react_posA);
-				field<System.Collections.Generic.List<GARRETRALocaKey>>(reactions, "negativeReactions").Add(BUSLocaKeys.vo_pax_react_negA);
-				field<System.Collections.Generic.List<GARRETRALocaKey>>(reactions, "thanksReactions").Add(BUSLocaKeys.vo_pax_react_posB);
-			}
 			// The pedestrians the passenger director spawns: one kind, a walking character (its mesh blank).
 			PassengerDirector director = passengers.GetComponent<PassengerDirector>();
 			if (director.passengerPool.Count == 0)
@@ -42,8 +25,6 @@ namespace Example
 				add<CharacterNPC>(pedestrian).meshChild = obj("Mesh", pedestrian);
 				director.passengerPool.Add(new PassengerDirector.PassengerTypeInfo { prefabs = new System.Collections.Generic.List<Character> { pedestrian.GetComponent<CharacterNPC>() } });
 			}
-			// The hints that lead the player through an in-bus event (to the lever, the door, ...).
-			if (s_session.GetComponentsInChildren<HintSequenceSystem>(true).Length == 0) add<HintSequenceSystem>(obj("HintSequenceSystem", s_session));
 			// The traffic the traffic director spawns on the streets near the player: one kind of car.
 			TrafficDirector traffic = s_director.GetComponentsInChildren<TrafficDirector>(true)[0];
 			if (traffic.vehiclePool.Count == 0)

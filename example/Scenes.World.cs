@@ -21,6 +21,20 @@ namespace Example
 				add<DriverMecanimController>(driver);
 			}
 
+			// The quick menu's rows (it lists the controls in reach again when a passenger pays): a button with its label each.
+			QuickMenuController quickMenu = s_session.GetComponentsInChildren<QuickMenuController>(true)[0];
+			if (field<GameObject>(quickMenu, "itemPrefab").GetComponent<QuickMenuItem>() == null)
+			{
+				GameObject row = template("QuickMenuItem");
+				QuickMenuItem item = add<QuickMenuItem>(row);
+				set(item, "itemLabel", add<Text>(obj("Label", row)));
+				set(item, "uiButton", add<UIButton>(obj("Button", row)));
+				set(quickMenu, "itemPrefab", row);
+			}
+			// The scene's event system, which selects the quick menu's rows.
+			if (!s_roots.Exists(r => r.GetComponentsInChildren<UnityEngine.EventSystems.EventSystem>(true).Length > 0))
+				add<UnityEngine.EventSystems.EventSystem>(obj("EventSystem", s_session));
+
 			// The notices shown while driving: how many of each kind the screen holds (the system outlives the game scene).
 			NotificationSystem notices = s_persistent.GetComponentInChildren<NotificationSystem>();
 			if (notices.notificationConfiguration.Count == 0)
@@ -71,6 +85,7 @@ namespace Example
 			// button in the cockpit.
 			VehicleSetup setup = s_session.GetComponentsInChildren<VehicleSetup>(true)[0];
 			if (setup.mirrorMeshPrefab == null) setup.mirrorMeshPrefab = add<VehicleMirrorMesh>(template("MirrorMesh"));
+			if (setup.cashierPrefabs.Count == 0) setup.cashierPrefabs.Add(cashier());
 			if (setup.rampTogglePrefabs.Count == 0)
 			{
 				GameObject rampButton = cockpit<BusRampInteractor, Observer>("RampButton");
@@ -102,13 +117,14 @@ namespace Example
 					obj("_Target", ramp.gameObject).transform.localPosition = new Vector3(1.2f, -0.3f, 0f);
 					locator("RampToggle", bus, new Vector3(-0.6f, 0.6f, length * 0.45f));
 					obj("Space_Wheelchair", bus.transform.Find("Locator_PassengerMoveTree_Mid").gameObject).transform.localPosition = new Vector3(-0.8f, 0f, 1.5f);
-					// Standing room along each door's aisle, enough for a busy stop's crowd.
-					foreach (Bus.DoorType type in new[] { Bus.DoorType.Front, Bus.DoorType.Mid, Bus.DoorType.Rear })
-					{
-						GameObject aisle = bus.transform.Find("Locator_PassengerMoveTree_" + type + "/Aisle").gameObject;
-						for (int place = 0; place < 10; place++)
-							obj("Standing" + place, aisle).transform.localPosition = new Vector3(place % 2 == 0 ? -0.3f : 0.3f, 0f, -1.5f - 0.3f * place);
-					}
+					// The cashier beside the driver's seat, and where a passenger buying a ticket stands in front of it.
+					locator("Cashier", bus, new Vector3(-0.1f, 0.8f, length * 0.42f));
+					locator("PassengerCashierPos", bus, new Vector3(0.4f, 0f, length * 0.4f)).forward = Vector3.left;
+					// Standing room behind the middle and the rear door, enough for a busy stop's crowd.
+					foreach (string door in new[] { "Mid", "Rear" })
+						for (int place = 0; place < 15; place++)
+							obj("Standing" + place, bus.transform.Find("Locator_PassengerMoveTree_" + door + "/Aisle").gameObject).transform.localPosition =
+								new Vector3(0.6f * (place % 3) - 0.6f, 0f, -3.5f - 0.5f * (place / 3));
 				}
 				// The interior: a trigger whose volume puts the player who walks in into first person and near the bus's controls.
 				if (bus.GetComponentsInChildren<FirstPersonCamVolume>(true).Length == 0)
@@ -140,6 +156,38 @@ namespace Example
 			var d = new NPCDialogueDirector.DialogueKeys();
 			foreach (GARRETRALocaKey key in keys) d.animatedDialogueKeys.Add(new NPCDialogueDirector.CharacterAnimatedDialogue { dialogueLoca = key });
 			return d;
+		}
+
+		/// <summary>The cashier VehicleSetup puts at a bus's cashier locator: its ticket printer's screen (a button per ticket
+		/// and fare class, print and delete), the seat the driver takes at it (its hotkey, the view from it) and the change
+		/// tray's coins, each on the Interactible layer.</summary>
+		static GameObject cashier()
+		{
+			GameObject go = template("Cashier");
+			add<CashierBehavior>(go);
+			GameObject screen = obj("Screen", go);
+			add<Canvas>(screen);
+			UICashier ui = add<UICashier>(screen);
+			refs(ui, "selectionText", "printButton", "deleteButton", "raycaster");
+			var buttons = field<System.Collections.Generic.List<UITicketButton>>(ui, "ticketButtons");
+			foreach (TicketType type in Enum.GetValues(typeof(TicketType)))
+				foreach (TicketPriceClass fare in Enum.GetValues(typeof(TicketPriceClass)))
+					buttons.Add(set(set(add<UITicketButton>(obj(type + " " + fare, screen)), "_ticketType", type), "_priceClass", fare));
+			CashierModelInteractor seat = interactor<CashierModelInteractor>(obj("Seat", go));
+			seat.actionLocaKey = "action_cashier_use";
+			seat.targetCameraPosition = obj("View", seat.gameObject).transform;
+			seat.targetCameraPosition.localPosition = new Vector3(0f, 0.4f, -0.4f);
+			seat.targetCameraPosition.forward = new Vector3(0f, -0.4f, 0.5f);
+			float[] coins = { 0.5f, 1f, 2f, 5f, 10f, 20f };
+			for (int i = 0; i < coins.Length; i++)
+			{
+				CashierCoinButtonInteractor coin = interactor<CashierCoinButtonInteractor>(obj("Coin " + coins[i], go));
+				coin.coinValue = coins[i];
+				coin.actionLocaKey = "action_cashier_coin";
+				coin.transform.localPosition = new Vector3(-0.25f + 0.1f * i, 0f, 0.1f);
+				coin.transform.localScale = Vector3.one * 0.08f;
+			}
+			return go;
 		}
 
 		/// <summary>A passenger's prefab: the character the navigation moves, on its capsule, with its animations.</summary>

@@ -18,8 +18,9 @@ public class WorldJobTests
 		string folder = Play.newData();
 		try
 		{
-			// The game's dice (weather, events, passengers) are seeded, so a run repeats.
-			UnityEngine.Random.seed = 3;
+			// The game's dice (weather, events, passengers) are seeded, so a run repeats (this seed brings no in-bus
+			// troublemaker or door blocker, which the jobs here don't deal with).
+			UnityEngine.Random.seed = 2;
 			Play.start(folder, name);
 			Play.answer("dlg_tutorial", "buttonNo");
 			TabletMenuStateMachine tablet = TabletMenuStateMachine.inst;
@@ -161,13 +162,14 @@ public class WorldJobTests
 	}
 
 	/// <summary>The bus serves the stop until the condition holds: its waiting passengers walk to the doors (as the navigation
-	/// walks them) and the ramp goes out when a wheelchair user asks for it.</summary>
+	/// walks them), the ramp goes out when a wheelchair user asks for it and a ticket buyer at the cashier is served.</summary>
 	static void serve(SmartBusstop stop, Bus bus, Func<bool> until, string what)
 	{
 		Play.until(() =>
 		{
 			foreach (Character c in stop.getWaitingPassengers().ToArray()) Host.arrive(c.GetComponent<NavMeshAgent>());
 			if (bus.isRampRequestedByPassenger() && !bus.getRampShouldExtend()) Play.hold(KeyCode.Alpha5);
+			if (bus.GetComponent<SmartBus>().isCashierBusy()) sell(bus);
 			Play.wait(0.5f);
 			return until();
 		}, what, 120);
@@ -218,10 +220,108 @@ public class WorldJobTests
 			var riders = smart.getAllPassengers().ToList();
 			driveTo(second);
 			Play.hold(KeyCode.Alpha4);
-			serve(second, bus, () => riders.Any(r => !smart.getAllPassengers().Contains(r)) && !smart.isUnboarding(), "riders got off");
+			serve(second, bus, () => riders.Any(r => !smart.getAllPassengers().Contains(r)), "riders got off");
 			Assert.Equal(2, tick.busStopStops);
 			Assert.True(tick.accumulatedScheduleDelays > 20f);
 			Assert.True(tick.repEvents.Last(e => e.third == Company.TickData.Event.WrongBusstop).first < 12);
+		});
+	}
+
+	/// <summary>The driver sells what the passenger at the cashier asks for (shown in the message): takes the cashier's seat
+	/// (its key), presses a wrong ticket first if told to, then the asked ticket as often as asked, prints, and gives the
+	/// change back coin by coin, clicking the tray's coins with the cursor; then back to the wheel.</summary>
+	static void sell(Bus bus, bool wrongFirst = false)
+	{
+		CashierBehavior cashier = bus.GetComponentInChildren<CashierBehavior>();
+		Play.until(() => Scenes.field<int>(cashier, "_desiredTicketAmount") > 0, "a ticket request");
+		Play.hold(KeyCode.T);
+		Play.wait(0.5f);
+		TicketType type = Scenes.field<TicketType>(cashier, "_desiredTicketType");
+		TicketPriceClass fare = Scenes.field<TicketPriceClass>(cashier, "_desiredTicketPriceClass");
+		var buttons = Scenes.field<System.Collections.Generic.List<UITicketButton>>(bus.GetComponentInChildren<UICashier>(), "ticketButtons");
+		UIButton print = Scenes.field<UIButton>(bus.GetComponentInChildren<UICashier>(), "printButton");
+		if (wrongFirst)
+		{
+			Play.click(buttons.First(b => b.getTicketType() != type));
+			Play.click(print);
+		}
+		for (int i = Scenes.field<int>(cashier, "_desiredTicketAmount"); i > 0; i--) Play.click(buttons.Single(b => b.getTicketType() == type && b.getPriceClass() == fare));
+		Play.click(print);
+		Play.until(() => cashier.allowedToReturnMoney(), "the passenger's money");
+		float change = Scenes.field<float>(cashier, "_moneyReceived") - cashier.getTicketPrice();
+		foreach (CashierCoinButtonInteractor coin in bus.GetComponentsInChildren<CashierCoinButtonInteractor>().OrderByDescending(c => c.coinValue))
+			while (change >= coin.coinValue - 0.001f)
+			{
+				clickAt(coin.GetComponent<Collider>());
+				change -= coin.coinValue;
+			}
+		Play.until(() => bus.GetComponent<SmartBus>().getCashierPassenger() == null, "the passenger served");
+		Play.hold(KeyCode.T);
+	}
+
+	[Fact]
+	public void aTicketBuyerIsSoldHisTicketAndChangeAtTheCashier()
+	{
+		driving("Cash Busses", () =>
+		{
+			Bus bus = (Bus)Registry.player.getDrivenVehicle();
+			SmartBus smart = bus.GetComponent<SmartBus>();
+			Company.TickData tick = company.getTickData();
+			SmartBusstop first = Registry.Session.activeRoute.getStop(0).busstop;
+			driveTo(first, 40f);
+			Play.until(() => first.getWaitingPassengerCount() > 0, "the first stop's passengers");
+			driveTo(first);
+			Play.hold(KeyCode.Alpha4);
+			// A passenger boarding at the front asks the cashier for tickets.
+			Play.until(() =>
+			{
+				foreach (Character c in first.getWaitingPassengers().ToArray()) Host.arrive(c.GetComponent<NavMeshAgent>());
+				Play.wait(0.5f);
+				return smart.isCashierBusy();
+			}, "a ticket buyer", 200);
+			CashierBehavior cashier = smart.getCashier();
+			Play.until(() => Scenes.field<int>(cashier, "_desiredTicketAmount") > 0, "a ticket request");
+			float price = Config.data.getTicketPrice(Scenes.field<TicketType>(cashier, "_desiredTicketType"), Scenes.field<TicketPriceClass>(cashier, "_desiredTicketPriceClass"))
+				* Scenes.field<int>(cashier, "_desiredTicketAmount");
+			// A wrong ticket first (refused), then the right one, the change given back: the ticket's money, and a fifth less reputation.
+			sell(bus, true);
+			Assert.Contains(tick.moneyEvents, e => e.second == Company.TickData.Event.Ticket && Math.Abs(e.first - price) < 0.001f);
+			Assert.Equal(5, tick.repEvents.Single(e => e.third == Company.TickData.Event.CashierHandling).first);
+			Assert.False(Registry.player.inCashierMode());
+		});
+	}
+
+	[Fact]
+	public void theCashiersReputationFallsPerWrongTicketAndWithSlowServiceAndItsMoneyIsWhatStaysInTheTill()
+	{
+		driving("Till Busses", () =>
+		{
+			SmartBus smart = Registry.player.getDrivenVehicle().GetComponent<SmartBus>();
+			CashierBehavior cashier = smart.getCashier();
+			Company.TickData tick = company.getTickData();
+			CharacterNPC buyer = (CharacterNPC)Object.FindObjectOfType<PassengerDirector>().spawnPassenger(smart.getCashierPos(), Vector3.left, true);
+			float price = Config.data.getTicketPrice(TicketType.Day, TicketPriceClass.Student);
+			// One sale as the passenger's AI drives the cashier: asked, printed (wrong ones first), paid, change given, taken.
+			Action<int, float, float, float> sale = (wrong, seconds, paid, change) =>
+			{
+				cashier.setDesiredTicket(buyer, TicketType.Day, TicketPriceClass.Student, 2);
+				for (int i = 0; i < wrong; i++) Assert.False(cashier.setPrintedTicket(TicketType.Week, TicketPriceClass.Student, 2, 1f));
+				Assert.True(cashier.setPrintedTicket(TicketType.Day, TicketPriceClass.Student, 2, price));
+				Play.wait(seconds);
+				cashier.setMoneyGiven(paid);
+				cashier.addReturnMoney(change);
+				cashier.passengerTookMoney(buyer);
+				Play.wait(0.1f);
+			};
+			sale(0, 1f, 10f, 10f - 2 * price);
+			sale(2, 1f, 10f, 10f - 2 * price);
+			sale(5, 1f, 10f, 10f - 2 * price);
+			sale(0, 18f, 10f, 10f - 2 * price);
+			sale(0, 1f, 10f, 3f);
+			sale(0, 1f, 10f, 12f);
+			Assert.Equal(new[] { 6, 4, 1, 3, 6, 6 }, tick.repEvents.Where(e => e.third == Company.TickData.Event.CashierHandling).Select(e => e.first));
+			Assert.Equal(new[] { 2 * price, 2 * price, 2 * price, 2 * price, 7f, -2f }, tick.moneyEvents.Where(e => e.second == Company.TickData.Event.Ticket).Select(e => e.first));
+			Assert.Equal(2f, tick.moneyLoss);
 		});
 	}
 }

@@ -1,11 +1,11 @@
 // The start's scene builder, the world of a drive (example/): what a drive's world needs beyond the drive's own part: the
-// notices' configuration, the driver's animations, the passengers the director spawns, the buses' mirrors, ramp and interior;
-// in the city part the stops' waiting areas, and the garage's coffee machine and gate.
+// notices' configuration, the driver's animations, the passengers the director spawns and what they say, the buses' mirrors,
+// ramp, cashier, standing room and interior; in the city part the stops' waiting areas, and the garage's coffee machine and gate.
 using System;
+using System.Collections.Generic;
 using CyriTec;
 using UnityEngine;
 using UnityEngine.UI;
-using Object = UnityEngine.Object;
 
 namespace Example
 {
@@ -49,17 +49,17 @@ namespace Example
 			// developers' overlay puts at the next stop; the hints a passenger's request for the ramp shows.
 			PassengerDirector passengers = s_director.GetComponentsInChildren<PassengerDirector>(true)[0];
 			if (passengers.passengerPool.Count == 0)
-				passengers.passengerPool.Add(new PassengerDirector.PassengerTypeInfo { prefabs = new System.Collections.Generic.List<Character> { npc<CharacterNPC>("Passenger") } });
+				passengers.passengerPool.Add(new PassengerDirector.PassengerTypeInfo { prefabs = new List<Character> { npc<CharacterNPC>("Passenger") } });
 			CheatingGUI cheats = s_session.GetComponentsInChildren<CheatingGUI>(true)[0];
 			if (field<Character>(cheats, "cheatWheelChairPrefab") == null) set(cheats, "cheatWheelChairPrefab", npc<WheelChairNPC>("WheelChairPassenger"));
 			if (s_session.GetComponentsInChildren<HintSequenceSystem>(true).Length == 0) add<HintSequenceSystem>(obj("HintSequenceSystem", s_session));
 			// What riders say to each other on the way: a monologue and a conversation.
 			NPCDialogueDirector talks = s_director.GetComponentsInChildren<NPCDialogueDirector>(true)[0];
-			var monologues = field<System.Collections.Generic.List<NPCDialogueDirector.DialogueKeys>>(talks, "monologueKeys");
+			var monologues = field<List<NPCDialogueDirector.DialogueKeys>>(talks, "monologueKeys");
 			if (monologues.Count == 0)
 			{
 				monologues.Add(lines(BUSLocaKeys.vo_background_solo01_01));
-				field<System.Collections.Generic.List<NPCDialogueDirector.DialogueKeys>>(talks, "dialogueKeys").Add(lines(BUSLocaKeys.vo_background_convo01_A1, BUSLocaKeys.vo_background_convo01_B1));
+				field<List<NPCDialogueDirector.DialogueKeys>>(talks, "dialogueKeys").Add(lines(BUSLocaKeys.vo_background_convo01_A1, BUSLocaKeys.vo_background_convo01_B1));
 			}
 			// The riders' spoken reactions to the driving, and the in-game log that writes them down.
 			if (s_session.GetComponentsInChildren<NPCReactionsDirector>(true).Length == 0)
@@ -69,9 +69,9 @@ namespace Example
 				add<AudioSource>(voice);
 				add<VirtualParenting>(voice);
 				set(reactions, "audioPrefab", voice);
-				field<System.Collections.Generic.List<GARRETRALocaKey>>(reactions, "positiveReactions").Add(BUSLocaKeys.vo_pax_react_posA);
-				field<System.Collections.Generic.List<GARRETRALocaKey>>(reactions, "negativeReactions").Add(BUSLocaKeys.vo_pax_react_negA);
-				field<System.Collections.Generic.List<GARRETRALocaKey>>(reactions, "thanksReactions").Add(BUSLocaKeys.vo_pax_react_posB);
+				field<List<GARRETRALocaKey>>(reactions, "positiveReactions").Add(BUSLocaKeys.vo_pax_react_posA);
+				field<List<GARRETRALocaKey>>(reactions, "negativeReactions").Add(BUSLocaKeys.vo_pax_react_negA);
+				field<List<GARRETRALocaKey>>(reactions, "thanksReactions").Add(BUSLocaKeys.vo_pax_react_posB);
 			}
 			GameObject tabletCanvas = s_tabletGo.transform.parent.gameObject;
 			if (tabletCanvas.GetComponentsInChildren<IngameLog>(true).Length == 0)
@@ -108,8 +108,8 @@ namespace Example
 						glass.sharedMaterial = new Material((Shader)null) { name = "(blank mirror)" };
 					}
 				}
-				// The wheelchair ramp at the middle door (its lever and how far it reaches out), its button, and the place inside
-				// a wheelchair takes.
+				// What the passengers use: the wheelchair ramp at the middle door (its lever and how far it reaches out), its
+				// button, and the place inside a wheelchair takes.
 				if (bus.transform.Find("Locator_BusRamp") == null)
 				{
 					Transform ramp = locator("BusRamp", bus, new Vector3(1.25f, 0f, 0f));
@@ -169,7 +169,7 @@ namespace Example
 			add<Canvas>(screen);
 			UICashier ui = add<UICashier>(screen);
 			refs(ui, "selectionText", "printButton", "deleteButton", "raycaster");
-			var buttons = field<System.Collections.Generic.List<UITicketButton>>(ui, "ticketButtons");
+			var buttons = field<List<UITicketButton>>(ui, "ticketButtons");
 			foreach (TicketType type in Enum.GetValues(typeof(TicketType)))
 				foreach (TicketPriceClass fare in Enum.GetValues(typeof(TicketPriceClass)))
 					buttons.Add(set(set(add<UITicketButton>(obj(type + " " + fare, screen)), "_ticketType", type), "_priceClass", fare));
@@ -205,7 +205,8 @@ namespace Example
 			return npc;
 		}
 
-		// The city part: at each stop the bay's size and the waiting area on its pavement; in the company garage the coffee machine and the gate out of it, beyond the bus's place.
+		// The city part: at each stop the bay's size, the waiting area and the late runners' spawn area on their pavement; in the
+		// company garage the coffee machine and the gate out of it, beyond the bus's place.
 		static partial void buildCityWorld(string name)
 		{
 			if (name != "RoadNetwork") return;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using CyriTec;
@@ -7,6 +8,8 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
+// The world of a drive from the start (issue 14): driving the bus, on foot, passengers at the stops and the cashier. What
+// physics and navigation would do (a moved bus, a contact, a passenger's walk) the host delivers.
 [Collection("Host")]
 public class WorldJobTests
 {
@@ -238,7 +241,7 @@ public class WorldJobTests
 		Play.wait(0.5f);
 		TicketType type = Scenes.field<TicketType>(cashier, "_desiredTicketType");
 		TicketPriceClass fare = Scenes.field<TicketPriceClass>(cashier, "_desiredTicketPriceClass");
-		var buttons = Scenes.field<System.Collections.Generic.List<UITicketButton>>(bus.GetComponentInChildren<UICashier>(), "ticketButtons");
+		var buttons = Scenes.field<List<UITicketButton>>(bus.GetComponentInChildren<UICashier>(), "ticketButtons");
 		UIButton print = Scenes.field<UIButton>(bus.GetComponentInChildren<UICashier>(), "printButton");
 		if (wrongFirst)
 		{

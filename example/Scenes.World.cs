@@ -62,13 +62,10 @@ namespace Example
 				field<List<NPCDialogueDirector.DialogueKeys>>(talks, "dialogueKeys").Add(lines(BUSLocaKeys.vo_background_convo01_A1, BUSLocaKeys.vo_background_convo01_B1));
 			}
 			// The riders' spoken reactions to the driving, and the in-game log that writes them down.
-			if (s_session.GetComponentsInChildren<NPCReactionsDirector>(true).Length == 0)
+			if (passengers.GetComponent<NPCReactionsDirector>() == null)
 			{
-				NPCReactionsDirector reactions = add<NPCReactionsDirector>(obj("NPCReactionsDirector", s_director.gameObject));
-				GameObject voice = template("ReactionAudio");
-				add<AudioSource>(voice);
-				add<VirtualParenting>(voice);
-				set(reactions, "audioPrefab", voice);
+				NPCReactionsDirector reactions = add<NPCReactionsDirector>(passengers.gameObject);
+				set(reactions, "audioPrefab", field<GameObject>(talks, "audioPrefab"));
 				field<List<GARRETRALocaKey>>(reactions, "positiveReactions").Add(BUSLocaKeys.vo_pax_react_posA);
 				field<List<GARRETRALocaKey>>(reactions, "negativeReactions").Add(BUSLocaKeys.vo_pax_react_negA);
 				field<List<GARRETRALocaKey>>(reactions, "thanksReactions").Add(BUSLocaKeys.vo_pax_react_posB);

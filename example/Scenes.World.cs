@@ -1,11 +1,11 @@
 // The start's scene builder, the world of a drive (example/): what a drive's world needs beyond the drive's own part: the
-// notices' configuration, the driver's animations, the passengers the director spawns, the buses' mirrors, ramp and interior;
-// in the city part the stops' waiting areas, and the garage's coffee machine and gate.
+// notices' configuration, the driver's animations, the passengers the director spawns and what they say, the buses' mirrors,
+// ramp, cashier, standing room and interior; in the city part the stops' waiting areas, and the garage's coffee machine and gate.
 using System;
+using System.Collections.Generic;
 using CyriTec;
 using UnityEngine;
 using UnityEngine.UI;
-using Object = UnityEngine.Object;
 
 namespace Example
 {
@@ -21,6 +21,20 @@ namespace Example
 				add<DriverMecanimController>(driver);
 			}
 
+			// The quick menu's rows (it lists the controls in reach again when a passenger pays): a button with its label each.
+			QuickMenuController quickMenu = s_session.GetComponentsInChildren<QuickMenuController>(true)[0];
+			if (field<GameObject>(quickMenu, "itemPrefab").GetComponent<QuickMenuItem>() == null)
+			{
+				GameObject row = template("QuickMenuItem");
+				QuickMenuItem item = add<QuickMenuItem>(row);
+				set(item, "itemLabel", add<Text>(obj("Label", row)));
+				set(item, "uiButton", add<UIButton>(obj("Button", row)));
+				set(quickMenu, "itemPrefab", row);
+			}
+			// The scene's event system, which selects the quick menu's rows.
+			if (!s_roots.Exists(r => r.GetComponentsInChildren<UnityEngine.EventSystems.EventSystem>(true).Length > 0))
+				add<UnityEngine.EventSystems.EventSystem>(obj("EventSystem", s_session));
+
 			// The notices shown while driving: how many of each kind the screen holds (the system outlives the game scene).
 			NotificationSystem notices = s_persistent.GetComponentInChildren<NotificationSystem>();
 			if (notices.notificationConfiguration.Count == 0)
@@ -35,29 +49,26 @@ namespace Example
 			// developers' overlay puts at the next stop; the hints a passenger's request for the ramp shows.
 			PassengerDirector passengers = s_director.GetComponentsInChildren<PassengerDirector>(true)[0];
 			if (passengers.passengerPool.Count == 0)
-				passengers.passengerPool.Add(new PassengerDirector.PassengerTypeInfo { prefabs = new System.Collections.Generic.List<Character> { npc<CharacterNPC>("Passenger") } });
+				passengers.passengerPool.Add(new PassengerDirector.PassengerTypeInfo { prefabs = new List<Character> { npc<CharacterNPC>("Passenger") } });
 			CheatingGUI cheats = s_session.GetComponentsInChildren<CheatingGUI>(true)[0];
 			if (field<Character>(cheats, "cheatWheelChairPrefab") == null) set(cheats, "cheatWheelChairPrefab", npc<WheelChairNPC>("WheelChairPassenger"));
 			if (s_session.GetComponentsInChildren<HintSequenceSystem>(true).Length == 0) add<HintSequenceSystem>(obj("HintSequenceSystem", s_session));
 			// What riders say to each other on the way: a monologue and a conversation.
 			NPCDialogueDirector talks = s_director.GetComponentsInChildren<NPCDialogueDirector>(true)[0];
-			var monologues = field<System.Collections.Generic.List<NPCDialogueDirector.DialogueKeys>>(talks, "monologueKeys");
+			var monologues = field<List<NPCDialogueDirector.DialogueKeys>>(talks, "monologueKeys");
 			if (monologues.Count == 0)
 			{
 				monologues.Add(lines(BUSLocaKeys.vo_background_solo01_01));
-				field<System.Collections.Generic.List<NPCDialogueDirector.DialogueKeys>>(talks, "dialogueKeys").Add(lines(BUSLocaKeys.vo_background_convo01_A1, BUSLocaKeys.vo_background_convo01_B1));
+				field<List<NPCDialogueDirector.DialogueKeys>>(talks, "dialogueKeys").Add(lines(BUSLocaKeys.vo_background_convo01_A1, BUSLocaKeys.vo_background_convo01_B1));
 			}
 			// The riders' spoken reactions to the driving, and the in-game log that writes them down.
-			if (s_session.GetComponentsInChildren<NPCReactionsDirector>(true).Length == 0)
+			if (passengers.GetComponent<NPCReactionsDirector>() == null)
 			{
-				NPCReactionsDirector reactions = add<NPCReactionsDirector>(obj("NPCReactionsDirector", s_director.gameObject));
-				GameObject voice = template("ReactionAudio");
-				add<AudioSource>(voice);
-				add<VirtualParenting>(voice);
-				set(reactions, "audioPrefab", voice);
-				field<System.Collections.Generic.List<GARRETRALocaKey>>(reactions, "positiveReactions").Add(BUSLocaKeys.vo_pax_react_posA);
-				field<System.Collections.Generic.List<GARRETRALocaKey>>(reactions, "negativeReactions").Add(BUSLocaKeys.vo_pax_react_negA);
-				field<System.Collections.Generic.List<GARRETRALocaKey>>(reactions, "thanksReactions").Add(BUSLocaKeys.vo_pax_react_posB);
+				NPCReactionsDirector reactions = add<NPCReactionsDirector>(passengers.gameObject);
+				set(reactions, "audioPrefab", field<GameObject>(talks, "audioPrefab"));
+				field<List<GARRETRALocaKey>>(reactions, "positiveReactions").Add(BUSLocaKeys.vo_pax_react_posA);
+				field<List<GARRETRALocaKey>>(reactions, "negativeReactions").Add(BUSLocaKeys.vo_pax_react_negA);
+				field<List<GARRETRALocaKey>>(reactions, "thanksReactions").Add(BUSLocaKeys.vo_pax_react_posB);
 			}
 			GameObject tabletCanvas = s_tabletGo.transform.parent.gameObject;
 			if (tabletCanvas.GetComponentsInChildren<IngameLog>(true).Length == 0)
@@ -71,6 +82,7 @@ namespace Example
 			// button in the cockpit.
 			VehicleSetup setup = s_session.GetComponentsInChildren<VehicleSetup>(true)[0];
 			if (setup.mirrorMeshPrefab == null) setup.mirrorMeshPrefab = add<VehicleMirrorMesh>(template("MirrorMesh"));
+			if (setup.cashierPrefabs.Count == 0) setup.cashierPrefabs.Add(cashier());
 			if (setup.rampTogglePrefabs.Count == 0)
 			{
 				GameObject rampButton = cockpit<BusRampInteractor, Observer>("RampButton");
@@ -93,8 +105,8 @@ namespace Example
 						glass.sharedMaterial = new Material((Shader)null) { name = "(blank mirror)" };
 					}
 				}
-				// The wheelchair ramp at the middle door (its lever and how far it reaches out), its button, and the place inside
-				// a wheelchair takes.
+				// What the passengers use: the wheelchair ramp at the middle door (its lever and how far it reaches out), its
+				// button, and the place inside a wheelchair takes.
 				if (bus.transform.Find("Locator_BusRamp") == null)
 				{
 					Transform ramp = locator("BusRamp", bus, new Vector3(1.25f, 0f, 0f));
@@ -102,13 +114,14 @@ namespace Example
 					obj("_Target", ramp.gameObject).transform.localPosition = new Vector3(1.2f, -0.3f, 0f);
 					locator("RampToggle", bus, new Vector3(-0.6f, 0.6f, length * 0.45f));
 					obj("Space_Wheelchair", bus.transform.Find("Locator_PassengerMoveTree_Mid").gameObject).transform.localPosition = new Vector3(-0.8f, 0f, 1.5f);
-					// Standing room along each door's aisle, enough for a busy stop's crowd.
-					foreach (Bus.DoorType type in new[] { Bus.DoorType.Front, Bus.DoorType.Mid, Bus.DoorType.Rear })
-					{
-						GameObject aisle = bus.transform.Find("Locator_PassengerMoveTree_" + type + "/Aisle").gameObject;
-						for (int place = 0; place < 10; place++)
-							obj("Standing" + place, aisle).transform.localPosition = new Vector3(place % 2 == 0 ? -0.3f : 0.3f, 0f, -1.5f - 0.3f * place);
-					}
+					// The cashier beside the driver's seat, and where a passenger buying a ticket stands in front of it.
+					locator("Cashier", bus, new Vector3(-0.1f, 0.8f, length * 0.42f));
+					locator("PassengerCashierPos", bus, new Vector3(0.4f, 0f, length * 0.4f)).forward = Vector3.left;
+					// Standing room behind the middle and the rear door, enough for a busy stop's crowd.
+					foreach (string door in new[] { "Mid", "Rear" })
+						for (int place = 0; place < 15; place++)
+							obj("Standing" + place, bus.transform.Find("Locator_PassengerMoveTree_" + door + "/Aisle").gameObject).transform.localPosition =
+								new Vector3(0.6f * (place % 3) - 0.6f, 0f, -3.5f - 0.5f * (place / 3));
 				}
 				// The interior: a trigger whose volume puts the player who walks in into first person and near the bus's controls.
 				if (bus.GetComponentsInChildren<FirstPersonCamVolume>(true).Length == 0)
@@ -142,6 +155,38 @@ namespace Example
 			return d;
 		}
 
+		/// <summary>The cashier VehicleSetup puts at a bus's cashier locator: its ticket printer's screen (a button per ticket
+		/// and fare class, print and delete), the seat the driver takes at it (its hotkey, the view from it) and the change
+		/// tray's coins, each on the Interactible layer.</summary>
+		static GameObject cashier()
+		{
+			GameObject go = template("Cashier");
+			add<CashierBehavior>(go);
+			GameObject screen = obj("Screen", go);
+			add<Canvas>(screen);
+			UICashier ui = add<UICashier>(screen);
+			refs(ui, "selectionText", "printButton", "deleteButton", "raycaster");
+			var buttons = field<List<UITicketButton>>(ui, "ticketButtons");
+			foreach (TicketType type in Enum.GetValues(typeof(TicketType)))
+				foreach (TicketPriceClass fare in Enum.GetValues(typeof(TicketPriceClass)))
+					buttons.Add(set(set(add<UITicketButton>(obj(type + " " + fare, screen)), "_ticketType", type), "_priceClass", fare));
+			CashierModelInteractor seat = interactor<CashierModelInteractor>(obj("Seat", go));
+			seat.actionLocaKey = "action_cashier_use";
+			seat.targetCameraPosition = obj("View", seat.gameObject).transform;
+			seat.targetCameraPosition.localPosition = new Vector3(0f, 0.4f, -0.4f);
+			seat.targetCameraPosition.forward = new Vector3(0f, -0.4f, 0.5f);
+			float[] coins = { 0.5f, 1f, 2f, 5f, 10f, 20f };
+			for (int i = 0; i < coins.Length; i++)
+			{
+				CashierCoinButtonInteractor coin = interactor<CashierCoinButtonInteractor>(obj("Coin " + coins[i], go));
+				coin.coinValue = coins[i];
+				coin.actionLocaKey = "action_cashier_coin";
+				coin.transform.localPosition = new Vector3(-0.25f + 0.1f * i, 0f, 0.1f);
+				coin.transform.localScale = Vector3.one * 0.08f;
+			}
+			return go;
+		}
+
 		/// <summary>A passenger's prefab: the character the navigation moves, on its capsule, with its animations.</summary>
 		static T npc<T>(string name) where T : CharacterNPC
 		{
@@ -157,7 +202,8 @@ namespace Example
 			return npc;
 		}
 
-		// The city part: at each stop the bay's size and the waiting area on its pavement; in the company garage the coffee machine and the gate out of it, beyond the bus's place.
+		// The city part: at each stop the bay's size, the waiting area and the late runners' spawn area on their pavement; in the
+		// company garage the coffee machine and the gate out of it, beyond the bus's place.
 		static partial void buildCityWorld(string name)
 		{
 			if (name != "RoadNetwork") return;

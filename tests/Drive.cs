@@ -44,4 +44,16 @@ public static class Drive
 		Play.press(KeyCode.F2);
 		Play.until(() => Play.state<CompanyManagementController>() != null && !Registry.Session.routeCompleted, "the drive ticked");
 	}
+
+	/// <summary>The local player's score on a Steam leaderboard, as the game reads it (0 when none was posted).</summary>
+	public static int myScore(string board)
+	{
+		int? score = null;
+		System.Action<int, int> read = (rank, value) => score = value;
+		SteamManager.inst.registerScoreDownloadedCallback(read);
+		SteamManager.inst.getMyScore(board);
+		Play.until(() => score != null, "the score on " + board, 20000);
+		SteamManager.inst.unregisterScoreDownloadedCallback(read);
+		return score.Value;
+	}
 }

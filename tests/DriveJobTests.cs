@@ -29,14 +29,12 @@ public class DriveJobTests
 			Play.answer("dlg_tutorial", "buttonNo");
 			Play.until(() => Play.state<CompanyManagementController>() != null && tablet.getCurrentState() != null, "management");
 			body();
-			System.Console.WriteLine(string.Join("\n", Play.log.FindAll(l => l.StartsWith("Exception")).ConvertAll(l => l.Substring(0, System.Math.Min(900, l.Length)))));
 			Assert.Equal("", Play.errors());
 		}
 		finally
 		{
 			// The run's objects go as at the end of a process, before the next start makes the statics fresh.
 			UnityEngine.Host.reset();
-			typeof(BUSLocaKeys).TypeInitializer.Invoke(null, null);
 			if (Directory.Exists(folder)) Directory.Delete(folder, true);
 		}
 	}
@@ -194,18 +192,6 @@ public class DriveJobTests
 		});
 	}
 
-	/// <summary>The local player's score on a Steam leaderboard, as the game reads it (0 when none was posted).</summary>
-	static int myScore(string board)
-	{
-		int? score = null;
-		Action<int, int> read = (rank, value) => score = value;
-		SteamManager.inst.registerScoreDownloadedCallback(read);
-		SteamManager.inst.getMyScore(board);
-		Play.until(() => score != null, "the score on " + board, 20000);
-		SteamManager.inst.unregisterScoreDownloadedCallback(read);
-		return score.Value;
-	}
-
 	[Fact]
 	public void aFinishedDriveIsPaidOutByTheTick()
 	{
@@ -229,9 +215,9 @@ public class DriveJobTests
 			Assert.Equal(1, data.lastTickData.hornUseCount);
 			Assert.Equal(1, data.totalHornUseCount);
 			Assert.Equal(data.ticksPassed - 1, data.busRoutes.Single().lastTimeDriven);
-			Assert.Equal((int)data.money, myScore("RichestPlayers_sp"));
+			Assert.Equal((int)data.money, Drive.myScore("RichestPlayers_sp"));
 			DateTime now = SteamManager.getCurrentSteamTime();
-			Assert.Equal((int)data.reputation, myScore("Startups_" + now.Year + "_" + now.Month + "_sp"));
+			Assert.Equal((int)data.reputation, Drive.myScore("Startups_" + now.Year + "_" + now.Month + "_sp"));
 			// The dialogue lists the player on its friends' and global boards.
 			Play.until(() => Object.FindObjectsOfType<UILeaderboardEntry>().Length == 2, "the dialogue's leaderboards");
 			Assert.Equal(1, restart("Tick Busses").ticksPassed);
@@ -255,7 +241,7 @@ public class DriveJobTests
 			int week = SteamManager.inst.getBiWeeklyWeekNumber();
 			Assert.NotEqual(0, SteamManager.inst.BiWeeklyEarningsScore);
 			foreach (string board in new[] { "RichestPlayers_sp", "Startups_" + now.Year + "_" + now.Month + "_sp", "TopEarners_" + now.Year + "_" + week + "_" + (week + 1) })
-				Assert.Equal(0, myScore(board));
+				Assert.Equal(0, Drive.myScore(board));
 		}, "Traffic");
 	}
 

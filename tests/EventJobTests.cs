@@ -30,23 +30,13 @@ public class EventJobTests
 			Play.answer("dlg_tutorial", "buttonNo");
 			Play.until(() => Play.state<CompanyManagementController>() != null && TabletMenuStateMachine.inst.getCurrentState() != null, "management");
 			inManagement?.Invoke();
-			Play.click(TabletMenuStateMachine.inst.routeButton);
-			Play.until(() => Object.FindObjectsOfType<RouteListElement>().Length == 1, "the first route");
-			Play.click(Object.FindObjectOfType<RouteListElement>());
-			Play.click(Object.FindObjectOfType<TabletMenuRouteState>().driveRouteButton);
-			DriveDialogue dialogue = null;
-			Play.until(() => (dialogue = Object.FindObjectOfType<DriveDialogue>()) != null, "the drive dialogue");
-			Play.click((Component)Scenes.field<UIToggle>(dialogue, "quickStartButton"));
-			Play.click(Scenes.field<UIButton>(dialogue, "driveButton"));
-			Play.until(() => Play.state<PlayerController>() != null && Registry.player.getDrivenVehicle() != null, "driving");
-			if (Play.dialogue("specialEvent_Holiday") != null) Play.answer("specialEvent_Holiday", "buttonOkYes");
+			Drive.route();
 			body((Bus)Registry.player.getDrivenVehicle());
 			Assert.Equal("", Play.errors());
 		}
 		finally
 		{
 			Host.reset();
-			typeof(BUSLocaKeys).TypeInitializer.Invoke(null, null);
 			if (Directory.Exists(folder)) Directory.Delete(folder, true);
 		}
 	}
@@ -229,18 +219,6 @@ public class EventJobTests
 		});
 	}
 
-	/// <summary>The local player's score on a Steam leaderboard, as the game reads it (0 when none was posted).</summary>
-	static int myScore(string board)
-	{
-		int? score = null;
-		Action<int, int> read = (rank, value) => score = value;
-		SteamManager.inst.registerScoreDownloadedCallback(read);
-		SteamManager.inst.getMyScore(board);
-		Play.until(() => score != null, "the score on " + board, 20000);
-		SteamManager.inst.unregisterScoreDownloadedCallback(read);
-		return score.Value;
-	}
-
 	static Collider body(Bus bus) { return bus.GetComponentsInChildren<BoxCollider>().First(c => c.name == "geo"); }
 
 	[Fact]
@@ -258,18 +236,18 @@ public class EventJobTests
 			Play.hold(KeyCode.X);
 			Play.wait(1f);
 			Collider offerer = mission.getTriggerNPC().GetComponent<Collider>();
-			Host.contact(offerer, body(bus));
+			Host.trigger(offerer, body(bus));
 			Play.wait(0.5f);
 			Assert.Null(Play.dialogue(title));
-			Host.contact(offerer, Registry.player.GetComponent<Collider>());
+			Host.trigger(offerer, Registry.player.GetComponent<Collider>());
 			Play.answer(title, "buttonOkYes");
 			Play.until(() => mission.isStarted() && Registry.player.isDriving(), "the mission started");
 			// The goal reached after 3 s: the time posted, the finished message heard (its achievement stored), the reward paid.
 			Play.wait(3f);
-			Host.contact(mission.GetComponentInChildren<BusRaceGoal>().GetComponent<Collider>(), body(bus));
+			Host.trigger(mission.GetComponentInChildren<BusRaceGoal>().GetComponent<Collider>(), body(bus));
 			Play.until(() => Steamworks.SteamTestControl.isStored(race ? "busRace" : "busParcour"), "the finished mission's achievement");
 			Assert.Equal(money + 20000, company.getCompanyData().money);
-			Assert.InRange(myScore(race ? "BusRace" : "ParcourDrive"), 3000, 4000);
+			Assert.InRange(Drive.myScore(race ? "BusRace" : "ParcourDrive"), 3000, 4000);
 		}, () => Object.FindObjectOfType<PlayerController>().funMissionProbability = 1f);
 	}
 }

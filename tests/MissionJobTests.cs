@@ -30,8 +30,6 @@ public class MissionJobTests
 		}
 		finally
 		{
-			// Play.start's fresh statics can reset GARRETRALocaKey's key getter after BUSLocaKeys set it: set it again for later tests.
-			typeof(BUSLocaKeys).TypeInitializer.Invoke(null, null);
 			if (Directory.Exists(folder)) Directory.Delete(folder, true);
 		}
 	}

@@ -28,25 +28,18 @@ public class WorldJobTests
 			Play.answer("dlg_tutorial", "buttonNo");
 			TabletMenuStateMachine tablet = TabletMenuStateMachine.inst;
 			Play.until(() => Play.state<CompanyManagementController>() != null && tablet.getCurrentState() != null, "management");
-			Play.click(tablet.routeButton);
-			Play.until(() => Object.FindObjectsOfType<RouteListElement>().Length == 1, "the first route");
-			Play.click(Object.FindObjectOfType<RouteListElement>());
-			Play.click(Object.FindObjectOfType<TabletMenuRouteState>().driveRouteButton);
-			DriveDialogue dialogue = null;
-			Play.until(() => (dialogue = Object.FindObjectOfType<DriveDialogue>()) != null, "the drive dialogue");
+			DriveDialogue dialogue = Drive.openDialogue();
 			if (quickStart) Play.click(Scenes.field<UIToggle>(dialogue, "quickStartButton"));
 			Play.click(Scenes.field<UIButton>(dialogue, "driveButton"));
 			Play.until(() => Play.state<PlayerController>() != null && (!quickStart || Registry.player.getDrivenVehicle() != null), "driving");
 			if (Play.dialogue("specialEvent_Holiday") != null) Play.answer("specialEvent_Holiday", "buttonOkYes");
 			Play.wait(1);
 			body();
-			Console.WriteLine(string.Join("\n", Play.log.FindAll(l => l.StartsWith("Exception") || l.StartsWith("Error")).ConvertAll(l => l.Substring(0, Math.Min(900, l.Length)))));
 			Assert.Equal("", Play.errors());
 		}
 		finally
 		{
 			Host.reset();
-			typeof(BUSLocaKeys).TypeInitializer.Invoke(null, null);
 			if (Directory.Exists(folder)) Directory.Delete(folder, true);
 		}
 	}

@@ -145,13 +145,6 @@ namespace UnityEngine
 			touch(other, "OnCollisionEnter", new Collision { collider = own, relativeVelocity = -relativeVelocity, contacts = new[] { new ContactPoint { point = point, normal = -normal.normalized, thisCollider = other, otherCollider = own } } });
 		}
 
-		/// <summary>Other enters the trigger: OnTriggerEnter to the trigger's side with other, and to other's side with the trigger.</summary>
-		public static void contact(Collider trigger, Collider other)
-		{
-			touch(trigger, "OnTriggerEnter", other);
-			touch(other, "OnTriggerEnter", trigger);
-		}
-
 		static void touch(Collider c, string message, object arg)
 		{
 			GameObject go = c.attachedRigidbody != null ? c.attachedRigidbody.gameObject : c.gameObject;

@@ -70,15 +70,19 @@ namespace Example
 			VehicleSetup setup = s_session.GetComponentsInChildren<VehicleSetup>(true)[0];
 			setup.doorEmergencyLeverPrefabs.Add(cockpit<BusDoorJamUnlocker, BusDoorUnlockerObserver>("DoorEmergencyLever"));
 			foreach (ConfigData.BusModel model in Config.data.getBusDB().Values)
+				jammable(model.prefab);
+		}
+
+		/// <summary>The bus's door leaves solid inside it and the emergency lever's place beside its front door.</summary>
+		static void jammable(GameObject bus)
+		{
+			foreach (Bus.DoorType type in new[] { Bus.DoorType.Front, Bus.DoorType.Mid, Bus.DoorType.Rear })
 			{
-				foreach (Bus.DoorType type in new[] { Bus.DoorType.Front, Bus.DoorType.Mid, Bus.DoorType.Rear })
-				{
-					GameObject leaf = model.prefab.transform.Find("Doors_" + type + "/Door_" + type).gameObject;
-					leaf.layer = LayerMask.NameToLayer("VehicleInterior");
-					add<BoxCollider>(leaf).size = new Vector3(0.1f, 2.5f, 1.2f);
-				}
-				locator("DoorEmergencyLever", model.prefab, model.prefab.transform.Find("Doors_Front/Door_Front").localPosition + new Vector3(0.3f, 1.2f, -0.8f));
+				GameObject leaf = bus.transform.Find("Doors_" + type + "/Door_" + type).gameObject;
+				leaf.layer = LayerMask.NameToLayer("VehicleInterior");
+				add<BoxCollider>(leaf).size = new Vector3(0.1f, 2.5f, 1.2f);
 			}
+			locator("DoorEmergencyLever", bus, bus.transform.Find("Doors_Front/Door_Front").localPosition + new Vector3(0.3f, 1.2f, -0.8f));
 		}
 
 		/// <summary>A fun mission: its start, the pedestrian who offers it (a trigger, moved to the garage when picked) and its goal (a trigger).</summary>
@@ -104,6 +108,8 @@ namespace Example
 		{
 			if (name != "RoadNetwork") return;
 			GameObject city = s_roots.Find(r => r.name == "RoadNetwork");
+			// The tutorial's bus jams its doors as the company's do.
+			jammable(field<GameObject>(city.GetComponentsInChildren<TutorialSequence>(true)[0], "busPrefab"));
 			foreach (Street street in city.GetComponentsInChildren<Street>(true))
 			{
 				var nodes = street.GetComponentsInChildren<GSDSplineC>(true)[0].mNodes;

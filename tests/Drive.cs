@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using CyriTec;
 using Example;
 using UnityEngine;
@@ -55,5 +57,51 @@ public static class Drive
 		Play.until(() => score != null, "the score on " + board, 20000);
 		SteamManager.inst.unregisterScoreDownloadedCallback(read);
 		return score.Value;
+	}
+
+	/// <summary>Holds the right mouse button (the cursor freed), points it at the collider and clicks the left one.</summary>
+	public static void clickAt(Collider target)
+	{
+		Host.setMouseButton(1, true);
+		Play.wait(0.1f);
+		Host.mousePosition = GARRETRACamera.main.WorldToScreenPoint(target.bounds.center);
+		Play.wait(0.1f);
+		Host.setMouseButton(0, true);
+		Play.wait(0.1f);
+		Host.setMouseButton(0, false);
+		Host.setMouseButton(1, false);
+		Play.wait(0.1f);
+	}
+
+	/// <summary>The driver sells what the passenger at the cashier asks for (shown in the message): takes the cashier's seat
+	/// (its key), presses a wrong ticket first if told to, then the asked ticket as often as asked, prints, and gives the
+	/// change back coin by coin, clicking the tray's coins with the cursor; then back to the wheel.</summary>
+	public static void sell(Bus bus, bool wrongFirst = false)
+	{
+		CashierBehavior cashier = bus.GetComponentInChildren<CashierBehavior>();
+		Play.until(() => Scenes.field<int>(cashier, "_desiredTicketAmount") > 0, "a ticket request");
+		Play.hold(KeyCode.T);
+		Play.wait(0.5f);
+		TicketType type = Scenes.field<TicketType>(cashier, "_desiredTicketType");
+		TicketPriceClass fare = Scenes.field<TicketPriceClass>(cashier, "_desiredTicketPriceClass");
+		var buttons = Scenes.field<List<UITicketButton>>(bus.GetComponentInChildren<UICashier>(), "ticketButtons");
+		UIButton print = Scenes.field<UIButton>(bus.GetComponentInChildren<UICashier>(), "printButton");
+		if (wrongFirst)
+		{
+			Play.click(buttons.First(b => b.getTicketType() != type));
+			Play.click(print);
+		}
+		for (int i = Scenes.field<int>(cashier, "_desiredTicketAmount"); i > 0; i--) Play.click(buttons.Single(b => b.getTicketType() == type && b.getPriceClass() == fare));
+		Play.click(print);
+		Play.until(() => cashier.allowedToReturnMoney(), "the passenger's money");
+		float change = Scenes.field<float>(cashier, "_moneyReceived") - cashier.getTicketPrice();
+		foreach (CashierCoinButtonInteractor coin in bus.GetComponentsInChildren<CashierCoinButtonInteractor>().OrderByDescending(c => c.coinValue))
+			while (change >= coin.coinValue - 0.001f)
+			{
+				clickAt(coin.GetComponent<Collider>());
+				change -= coin.coinValue;
+			}
+		Play.until(() => bus.GetComponent<SmartBus>().getCashierPassenger() == null, "the passenger served");
+		Play.hold(KeyCode.T);
 	}
 }

@@ -504,17 +504,42 @@ public class DriveJobTests
 		Play.wait(0.5f);
 	}
 
-	/// <summary>In the tutorial: the bus driven to the route's next stop; stop brake, kneeling, all doors open until the route moves on,
-	/// then the doors closed, kneeling and stop brake off, the left indicator set.</summary>
-	static void tutorialStop()
+	/// <summary>In the tutorial: the bus driven to the route's next stop; stop brake, kneeling, all doors open; its people walk
+	/// in and out (as navigation walks them), a ticket sold to who asks at the cashier, until the route has moved on and all who
+	/// boarded are inside; all doors closed.</summary>
+	static void tutorialStop(Bus bus)
 	{
+		SmartBus smart = bus.GetComponent<SmartBus>();
 		int next = Registry.Session.activeRoute.getNextStopIndex();
-		toStop(Registry.Session.activeRoute.getNextStop().busstop);
+		SmartBusstop stop = Registry.Session.activeRoute.getNextStop().busstop;
+		toStop(stop);
 		foreach (KeyCode key in new[] { KeyCode.P, KeyCode.B, KeyCode.Alpha4 })
 			Play.hold(key);
-		Play.until(() => Registry.Session.activeRoute.getNextStopIndex() > next, "the route moved on", 20000);
-		foreach (KeyCode key in new[] { KeyCode.Alpha4, KeyCode.B, KeyCode.P, KeyCode.Comma })
+		Play.until(() =>
+		{
+			foreach (Character c in stop.getWaitingPassengers().ToArray()) UnityEngine.Host.arrive(c.GetComponent<NavMeshAgent>());
+			if (smart.isCashierBusy()) Drive.sell(bus);
+			return Registry.Session.activeRoute.getNextStopIndex() > next && !smart.isUnboarding() && stop.getWaitingPassengerCount() == 0 && !smart.isCashierBusy()
+				&& bus.GetComponentsInChildren<CharacterNPC>().Count(c => c.hasBehavior<BusPassengerAI>()) == smart.getPassengerCount();
+		}, "the stop served", 20000);
+		Play.hold(KeyCode.Alpha4);
+	}
+
+	/// <summary>In the tutorial, ready to drive off a stop: kneeling and stop brake off, the left indicator set.</summary>
+	static void tutorialLeave()
+	{
+		foreach (KeyCode key in new[] { KeyCode.B, KeyCode.P, KeyCode.Comma })
 			Play.hold(key);
+	}
+
+	/// <summary>The driver walks into the bus's cockpit (the physics step reports him inside its volume) and takes the seat.</summary>
+	static void enterCockpit(Bus bus)
+	{
+		FirstPersonCamVolume cockpit = bus.GetComponentInChildren<FirstPersonCamVolume>();
+		walkTo(cockpit.transform.position, 1.5f);
+		UnityEngine.Host.trigger(cockpit.GetComponent<Collider>(), Registry.player.GetComponent<CharacterController>());
+		quickMenu("action_enterCockpit");
+		Play.until(() => bus.hasDriver(), "the driver in his seat");
 	}
 
 	/// <summary>Walks the driver as a player does: the mouse turns the view towards the target, W walks on until it is near.</summary>
@@ -546,6 +571,8 @@ public class DriveJobTests
 		string folder = Play.newData();
 		try
 		{
+			// The game's dice (passengers, their stops) are seeded, so a run repeats.
+			UnityEngine.Random.seed = 3;
 			Play.start(folder, "Tutorial Busses");
 			Play.answer("dlg_tutorial", "buttonOkYes");
 			Play.until(() => Play.state<PlayerController>() != null, "the tutorial");
@@ -569,11 +596,7 @@ public class DriveJobTests
 			walkTo(bus.GetComponentsInChildren<BusDoorInteractor>().Single(d => d.affectedDoors == Bus.DoorType.Front).getPosition(), 2f);
 			quickMenu("action_door_Front");
 			message("message_tutEnterCockpit");
-			// In through the open door: the physics step reports the driver inside the cockpit's volume.
-			FirstPersonCamVolume cockpit = bus.GetComponentInChildren<FirstPersonCamVolume>();
-			walkTo(cockpit.transform.position, 1.5f);
-			UnityEngine.Host.trigger(cockpit.GetComponent<Collider>(), Registry.player.GetComponent<CharacterController>());
-			quickMenu("action_enterCockpit");
+			enterCockpit(bus);
 			// Ignition to start, headlights, the lights inside, doors closed, parking brake off.
 			message("message_tutTurnOnIgnition");
 			foreach (KeyCode key in new[] { KeyCode.PageUp, KeyCode.PageUp, KeyCode.PageUp })
@@ -592,11 +615,60 @@ public class DriveJobTests
 			Play.press(KeyCode.C);
 			// Driving off to each stop in turn, halting there as it asks, the route moves on.
 			message("message_tutBusControls");
-			tutorialStop();
-			// The stages after the first stop (cruise control, the door jam at the third) are not played here.
-			Assert.Equal(1, Registry.Session.activeRoute.getNextStopIndex());
-			Assert.False(company.getCompanyData().tutorialDone);
+			tutorialStop(bus);
+			tutorialLeave();
+			// Cruise control on as asked, then off.
+			message("action_cruiseControlOn [Z]");
+			Play.hold(KeyCode.Z);
+			Assert.True(bus.cruiseControlEnabled());
+			Play.hold(KeyCode.Z);
+			tutorialStop(bus);
+			tutorialLeave();
+			// At the third stop the front doors jam as they close: the parking brake on, out of the seat, the emergency lever on,
+			// the door pushed shut, the lever off, back into the seat, the parking brake off.
+			tutorialStop(bus);
+			Assert.True(bus.areAnyDoorsJammed());
+			message("message_tutExitCockpit");
+			Play.hold(KeyCode.G);
+			Play.hold(KeyCode.X);
+			message("message_tutUnjamDoor_leverOn");
+			quickMenu("action_doorUnlock");
+			message("message_tutUnjamDoor_closeDoor");
+			quickMenu("action_unjam_door");
+			message("message_tutUnjamDoor_leverOff");
+			quickMenu("action_doorRelock");
+			message("message_tutEnterCockpit");
+			enterCockpit(bus);
+			Play.hold(KeyCode.G);
+			tutorialLeave();
+			// The two cashier stops (a ticket sold to each who asks) and the last one.
+			for (int i = 0; i < 3; i++)
+			{
+				tutorialStop(bus);
+				tutorialLeave();
+			}
+			// Home to the garage: parking brake, ignition off, headlights off, the lights inside off, out by the front door.
+			CompanyGarage garage = Registry.Session.activeRoute.getEndGarage();
+			UnityEngine.Host.move(bus.GetComponent<Rigidbody>(), garage.getPosition(), Vector3.Distance(bus.getPosition(), garage.getPosition()) / 10f);
+			message("message_tutEngageParkingBrake");
+			Play.hold(KeyCode.G);
+			message("message_tutTurnOffIgnition");
+			Play.hold(KeyCode.PageDown);
+			message("message_tutTurnOffHeadlights");
+			Play.hold(KeyCode.L);
+			message("message_tutTurnOffInBusLights");
+			foreach (string group in new[] { "Cockpit", "Cashier", "Passenger" })
+				quickMenu("action_lightToggle_" + group);
+			message("message_tutOpenFrontDoors");
+			Play.hold(KeyCode.Alpha1);
+			message("message_tutExitCockpit");
+			Play.hold(KeyCode.X);
+			Play.until(() => Play.state<CompanyManagementController>() != null, "back in management", 20000);
+			Assert.False(Registry.Tutorial.doingTutorial);
 			Assert.Equal("", Play.errors());
+			// Saved: the company loaded again has done its tutorial.
+			Play.start(folder, "Tutorial Busses");
+			Assert.True(company.getCompanyData().tutorialDone);
 		}
 		finally
 		{

@@ -91,20 +91,6 @@ public class WorldJobTests
 		});
 	}
 
-	/// <summary>Holds the right mouse button (the cursor freed), points it at the collider and clicks the left one.</summary>
-	static void clickAt(Collider target)
-	{
-		Host.setMouseButton(1, true);
-		Play.wait(0.1f);
-		Host.mousePosition = GARRETRACamera.main.WorldToScreenPoint(target.bounds.center);
-		Play.wait(0.1f);
-		Host.setMouseButton(0, true);
-		Play.wait(0.1f);
-		Host.setMouseButton(0, false);
-		Host.setMouseButton(1, false);
-		Play.wait(0.1f);
-	}
-
 	[Fact]
 	public void theDriverGetsOnAndOffWalksDrinksCoffeeOnceAndOpensTheGate()
 	{
@@ -131,9 +117,9 @@ public class WorldJobTests
 			Assert.InRange(Vector3.Distance(player.getPosition(), at), 2f, 3f);
 			// A coffee at the machine: the driver walks to it and drinks; the cup is empty for the rest of the drive.
 			Collider machine = Object.FindObjectOfType<DrinkCoffeeInteractor>().GetComponent<Collider>();
-			clickAt(machine);
+			Drive.clickAt(machine);
 			Play.wait(5);
-			clickAt(machine);
+			Drive.clickAt(machine);
 			Play.wait(5);
 			Assert.Equal(1, company.getTickData().coffeesConsumed);
 			Assert.Single(company.getTickData().repEvents, e => e.third == Company.TickData.Event.DrunkCoffee);
@@ -143,7 +129,7 @@ public class WorldJobTests
 			Host.setKey(KeyCode.W, false);
 			AnimatedDoor gate = Object.FindObjectOfType<AnimatedDoor>();
 			Assert.False(gate.isDoorOpen());
-			clickAt(gate.GetComponentInChildren<DoorInteractor>().GetComponent<Collider>());
+			Drive.clickAt(gate.GetComponentInChildren<DoorInteractor>().GetComponent<Collider>());
 			Assert.True(gate.isDoorOpen());
 		}, false);
 	}
@@ -165,7 +151,7 @@ public class WorldJobTests
 		{
 			foreach (Character c in stop.getWaitingPassengers().ToArray()) Host.arrive(c.GetComponent<NavMeshAgent>());
 			if (bus.isRampRequestedByPassenger() && !bus.getRampShouldExtend()) Play.hold(KeyCode.Alpha5);
-			if (bus.GetComponent<SmartBus>().isCashierBusy()) sell(bus);
+			if (bus.GetComponent<SmartBus>().isCashierBusy()) Drive.sell(bus);
 			Play.wait(0.5f);
 			return until();
 		}, what, 120);
@@ -223,38 +209,6 @@ public class WorldJobTests
 		});
 	}
 
-	/// <summary>The driver sells what the passenger at the cashier asks for (shown in the message): takes the cashier's seat
-	/// (its key), presses a wrong ticket first if told to, then the asked ticket as often as asked, prints, and gives the
-	/// change back coin by coin, clicking the tray's coins with the cursor; then back to the wheel.</summary>
-	static void sell(Bus bus, bool wrongFirst = false)
-	{
-		CashierBehavior cashier = bus.GetComponentInChildren<CashierBehavior>();
-		Play.until(() => Scenes.field<int>(cashier, "_desiredTicketAmount") > 0, "a ticket request");
-		Play.hold(KeyCode.T);
-		Play.wait(0.5f);
-		TicketType type = Scenes.field<TicketType>(cashier, "_desiredTicketType");
-		TicketPriceClass fare = Scenes.field<TicketPriceClass>(cashier, "_desiredTicketPriceClass");
-		var buttons = Scenes.field<List<UITicketButton>>(bus.GetComponentInChildren<UICashier>(), "ticketButtons");
-		UIButton print = Scenes.field<UIButton>(bus.GetComponentInChildren<UICashier>(), "printButton");
-		if (wrongFirst)
-		{
-			Play.click(buttons.First(b => b.getTicketType() != type));
-			Play.click(print);
-		}
-		for (int i = Scenes.field<int>(cashier, "_desiredTicketAmount"); i > 0; i--) Play.click(buttons.Single(b => b.getTicketType() == type && b.getPriceClass() == fare));
-		Play.click(print);
-		Play.until(() => cashier.allowedToReturnMoney(), "the passenger's money");
-		float change = Scenes.field<float>(cashier, "_moneyReceived") - cashier.getTicketPrice();
-		foreach (CashierCoinButtonInteractor coin in bus.GetComponentsInChildren<CashierCoinButtonInteractor>().OrderByDescending(c => c.coinValue))
-			while (change >= coin.coinValue - 0.001f)
-			{
-				clickAt(coin.GetComponent<Collider>());
-				change -= coin.coinValue;
-			}
-		Play.until(() => bus.GetComponent<SmartBus>().getCashierPassenger() == null, "the passenger served");
-		Play.hold(KeyCode.T);
-	}
-
 	[Fact]
 	public void aTicketBuyerIsSoldHisTicketAndChangeAtTheCashier()
 	{
@@ -280,7 +234,7 @@ public class WorldJobTests
 			float price = Config.data.getTicketPrice(Scenes.field<TicketType>(cashier, "_desiredTicketType"), Scenes.field<TicketPriceClass>(cashier, "_desiredTicketPriceClass"))
 				* Scenes.field<int>(cashier, "_desiredTicketAmount");
 			// A wrong ticket first (refused), then the right one, the change given back: the ticket's money, and a fifth less reputation.
-			sell(bus, true);
+			Drive.sell(bus, true);
 			Assert.Contains(tick.moneyEvents, e => e.second == Company.TickData.Event.Ticket && Math.Abs(e.first - price) < 0.001f);
 			Assert.Equal(5, tick.repEvents.Single(e => e.third == Company.TickData.Event.CashierHandling).first);
 			Assert.False(Registry.player.inCashierMode());

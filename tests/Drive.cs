@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using CyriTec;
@@ -103,5 +104,19 @@ public static class Drive
 			}
 		Play.until(() => bus.GetComponent<SmartBus>().getCashierPassenger() == null, "the passenger served");
 		Play.hold(KeyCode.T);
+	}
+
+	/// <summary>The bus serves the stop until the condition holds: its waiting passengers walk to the doors (as the navigation
+	/// walks them), the ramp goes out when a wheelchair user asks for it and a ticket buyer at the cashier is served.</summary>
+	public static void serve(SmartBusstop stop, Bus bus, Func<bool> until, string what)
+	{
+		Play.until(() =>
+		{
+			foreach (Character c in stop.getWaitingPassengers().ToArray()) Host.arrive(c.GetComponent<NavMeshAgent>());
+			if (bus.isRampRequestedByPassenger() && !bus.getRampShouldExtend()) Play.hold(KeyCode.Alpha5);
+			if (bus.GetComponent<SmartBus>().isCashierBusy()) sell(bus);
+			Play.wait(0.5f);
+			return until();
+		}, what, 120);
 	}
 }

@@ -504,9 +504,8 @@ public class DriveJobTests
 		Play.wait(0.5f);
 	}
 
-	/// <summary>In the tutorial: the bus driven to the route's next stop; stop brake, kneeling, all doors open; its people walk
-	/// in and out (as navigation walks them), a ticket sold to who asks at the cashier, until the route has moved on and all who
-	/// boarded are inside; all doors closed.</summary>
+	/// <summary>In the tutorial: the bus driven to the route's next stop; stop brake, kneeling, all doors open; the stop served
+	/// until the route has moved on and all who boarded are inside; all doors closed.</summary>
 	static void tutorialStop(Bus bus)
 	{
 		SmartBus smart = bus.GetComponent<SmartBus>();
@@ -515,13 +514,8 @@ public class DriveJobTests
 		toStop(stop);
 		foreach (KeyCode key in new[] { KeyCode.P, KeyCode.B, KeyCode.Alpha4 })
 			Play.hold(key);
-		Play.until(() =>
-		{
-			foreach (Character c in stop.getWaitingPassengers().ToArray()) UnityEngine.Host.arrive(c.GetComponent<NavMeshAgent>());
-			if (smart.isCashierBusy()) Drive.sell(bus);
-			return Registry.Session.activeRoute.getNextStopIndex() > next && !smart.isUnboarding() && stop.getWaitingPassengerCount() == 0 && !smart.isCashierBusy()
-				&& bus.GetComponentsInChildren<CharacterNPC>().Count(c => c.hasBehavior<BusPassengerAI>()) == smart.getPassengerCount();
-		}, "the stop served", 20000);
+		Drive.serve(stop, bus, () => Registry.Session.activeRoute.getNextStopIndex() > next && !smart.isUnboarding() && stop.getWaitingPassengerCount() == 0
+			&& !smart.isCashierBusy() && bus.GetComponentsInChildren<CharacterNPC>().Count(c => c.hasBehavior<BusPassengerAI>()) == smart.getPassengerCount(), "the stop served");
 		Play.hold(KeyCode.Alpha4);
 	}
 

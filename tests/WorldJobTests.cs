@@ -143,20 +143,6 @@ public class WorldJobTests
 		Play.wait(6);
 	}
 
-	/// <summary>The bus serves the stop until the condition holds: its waiting passengers walk to the doors (as the navigation
-	/// walks them), the ramp goes out when a wheelchair user asks for it and a ticket buyer at the cashier is served.</summary>
-	static void serve(SmartBusstop stop, Bus bus, Func<bool> until, string what)
-	{
-		Play.until(() =>
-		{
-			foreach (Character c in stop.getWaitingPassengers().ToArray()) Host.arrive(c.GetComponent<NavMeshAgent>());
-			if (bus.isRampRequestedByPassenger() && !bus.getRampShouldExtend()) Play.hold(KeyCode.Alpha5);
-			if (bus.GetComponent<SmartBus>().isCashierBusy()) Drive.sell(bus);
-			Play.wait(0.5f);
-			return until();
-		}, what, 120);
-	}
-
 	[Fact]
 	public void passengersBoardAndLeaveAtTheStopsAskForTheRampRunLateAndRequestStops()
 	{
@@ -181,11 +167,11 @@ public class WorldJobTests
 			// In the bay with the doors open they board, the wheelchair last, over the ramp; then the late runner comes.
 			driveTo(first);
 			Play.hold(KeyCode.Alpha4);
-			serve(first, bus, () => first.getWaitingPassengerCount() == 0, "the passengers boarded");
+			Drive.serve(first, bus, () => first.getWaitingPassengerCount() == 0, "the passengers boarded");
 			Play.until(() => Object.FindObjectsOfType<CharacterNPC>().Any(c => c.hasBehavior<PassengerLateRunningAI>()), "the late runner");
 			foreach (CharacterNPC c in Object.FindObjectsOfType<CharacterNPC>().Where(c => c.hasBehavior<PassengerLateRunningAI>())) Host.arrive(c.GetComponent<NavMeshAgent>());
 			Play.wait(1);
-			serve(first, bus, () => first.getWaitingPassengerCount() == 0, "the late runner boarded");
+			Drive.serve(first, bus, () => first.getWaitingPassengerCount() == 0, "the late runner boarded");
 			Play.wait(3);
 			Assert.Equal(waiting + 1, tick.passengersTransported);
 			Assert.Equal(waiting + 1, smart.getPassengerCount());
@@ -202,7 +188,7 @@ public class WorldJobTests
 			var riders = smart.getAllPassengers().ToList();
 			driveTo(second);
 			Play.hold(KeyCode.Alpha4);
-			serve(second, bus, () => riders.Any(r => !smart.getAllPassengers().Contains(r)), "riders got off");
+			Drive.serve(second, bus, () => riders.Any(r => !smart.getAllPassengers().Contains(r)), "riders got off");
 			Assert.Equal(2, tick.busStopStops);
 			Assert.True(tick.accumulatedScheduleDelays > 20f);
 			Assert.True(tick.repEvents.Last(e => e.third == Company.TickData.Event.WrongBusstop).first < 12);

@@ -571,6 +571,7 @@ public class DriveJobTests
 			Play.answer("dlg_tutorial", "buttonOkYes");
 			Play.until(() => Play.state<PlayerController>() != null, "the tutorial");
 			Assert.True(Registry.Tutorial.doingTutorial);
+			Assert.False(data.tutorialDone);
 			Bus bus = Registry.spawnedBusses.Single();
 			Assert.Equal(WeatherSystem.Weather.Normal, Object.FindObjectOfType<WeatherSystem>().getCurrentWeather());
 			Assert.Equal(6, Registry.Session.activeRoute.getStopCount());

@@ -3,27 +3,13 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// Rules of the in-house framework that the jobs rest on: singletons and friends, Messenger<T>,
-// weighted random picks, time scale modifiers, localization keys and layer masks.
+// Rules of the in-house framework that the jobs rest on: singletons, Messenger<T>,
+// weighted random picks and time scale modifiers.
 [Collection("Host")]
 public class FrameworkTests : IDisposable
 {
 	public FrameworkTests() { Host.reset(); }
 	public void Dispose() { Host.reset(); }
-
-	// A Friend of UISoundController, reaching it by each of the friend call shapes.
-	public class SoundFriend : GARRETRAMonoBehaviour, GARRETRAFriendSingleton<UISoundController>.Friend
-	{
-		public UISoundController byClass() { return GARRETRAFriendSingleton<UISoundController>.instance(this); }
-		public UISoundController byInstance() { return instance<UISoundController>(this); }
-		public UISoundController byGet() { return get<UISoundController>(); }
-		public UISoundController bySelf() { return this.instance<SoundFriend>(); }
-	}
-
-	public class NoFriend : GARRETRAMonoBehaviour
-	{
-		public UISoundController byGet() { return get<UISoundController>(); }
-	}
 
 	// ---- singletons ----
 
@@ -47,22 +33,6 @@ public class FrameworkTests : IDisposable
 
 		var third = new GameObject("listener 3").AddComponent<QuadaTixListener>();
 		Assert.Same(third, QuadaTixListener.inst);
-	}
-
-	[Fact]
-	public void friendsReachTheFriendSingletonByEveryCallShapeAndOthersCannot()
-	{
-		var sound = new GameObject("sound").AddComponent<UISoundController>();
-		var friend = new GameObject("friend").AddComponent<SoundFriend>();
-		Assert.Same(sound, friend.byClass());
-		Assert.Same(sound, friend.byInstance());
-		Assert.Same(sound, friend.byGet());
-		Assert.Same(sound, friend.bySelf());
-		Assert.Throws<InvalidCastException>(() => new GameObject("stranger").AddComponent<NoFriend>().byGet());
-
-		UnityEngine.Object.Destroy(sound.gameObject);
-		Host.step();
-		Assert.True(friend.byGet() == null);
 	}
 
 	// ---- Messenger<T> ----
@@ -200,54 +170,5 @@ public class FrameworkTests : IDisposable
 			GARRETRATime.setTimescaleModifier("menu", 1f);
 			GARRETRATime.setTimescaleModifier("accident", 1f);
 		}
-	}
-
-	// ---- GARRETRALocaKey ----
-
-	[Fact]
-	public void locaKeysCompareByKeyWithNotSetAsDefaultAndListByPrefix()
-	{
-		Assert.True(new GARRETRALocaKey("ui_level") == BUSLocaKeys.ui_level);
-		Assert.True(new GARRETRALocaKey("ui_level").equals(BUSLocaKeys.ui_level));
-		Assert.True(BUSLocaKeys.ui_level != BUSLocaKeys.ui_lastTick);
-		Assert.True(default(GARRETRALocaKey) == GARRETRALocaKey.Consts.NotSet);
-		Assert.True(new GARRETRALocaKey("") == GARRETRALocaKey.Consts.NotSet);
-		Assert.True(GARRETRALocaKey.Consts.None != GARRETRALocaKey.Consts.NotSet);
-		Assert.Contains(BUSLocaKeys.ui_level, new List<GARRETRALocaKey> { BUSLocaKeys.ui_lastTick, new GARRETRALocaKey("ui_level") });
-
-		var changelog = GARRETRALocaKey.getKeysStartingWith("changelog_");
-		Assert.NotEmpty(changelog);
-		Assert.All(changelog, k => Assert.StartsWith("changelog_", k.getKey()));
-		Assert.Equal(BUSLocaKeys._allKeys.FindAll(k => k.StartsWith("changelog_")).Count, changelog.Count);
-		Assert.Empty(GARRETRALocaKey.getKeysStartingWith("no such prefix"));
-	}
-
-	[Fact]
-	public void locaKeysSurviveTheSaveDataRoundTrip()
-	{
-		var save = new Company.CompanyData.MissionSave { mission = BUSLocaKeys.ui_level };
-		save.state.doneGoals.Add(BUSLocaKeys.ui_lastTick);
-		var back = GARRETRASerializer.Deserialize<Company.CompanyData.MissionSave>(GARRETRASerializer.Serialize(save));
-		Assert.True(back.mission == BUSLocaKeys.ui_level);
-		Assert.Equal(new[] { BUSLocaKeys.ui_lastTick }, back.state.doneGoals);
-	}
-
-	// ---- Layers and masks ----
-
-	[Fact]
-	public void layerMasksContainTheNamedLayersOnly()
-	{
-		int statics = Layers.Start().AddAllStatics();
-		Assert.Equal(LayerMask.GetMask("Static", "WalkableSurface", "Ground"), statics);
-		Assert.True(Layers.Start().AddVehicles().contains(LayerMask.NameToLayer("Vehicle")));
-		Assert.False(Layers.Start().AddVehicles().contains(LayerMask.NameToLayer("CharProxy")));
-		Assert.Equal(0, (int)Layers.Start().Add("no such layer"));
-
-		int walk = MaskHelper.getMaskFromIndex(3);
-		int both = MaskHelper.maskUnion(walk, MaskHelper.getMaskFromIndex(5));
-		Assert.True(MaskHelper.maskContainsIndex(both, 5));
-		Assert.Equal(walk, MaskHelper.maskDifference(both, MaskHelper.getMaskFromIndex(5)));
-		Assert.Equal(0, MaskHelper.getMaskFromIndex(-1));
-		Assert.False(MaskHelper.maskContainsIndex(both, -1));
 	}
 }

@@ -405,23 +405,6 @@ public class ManagementJobTests
 		});
 	}
 
-	[Fact]
-	public void tutorialYesStartsTheTutorialWithoutMarkingItDone()
-	{
-		string folder = Play.newData();
-		try
-		{
-			Play.start(folder, "Tutorial Busses");
-			Play.answer("dlg_tutorial", "buttonOkYes");
-			Play.until(() => Play.state<TutorialController>() == null && Play.state<GameMainState>() != null, "the tutorial started");
-			Assert.False(data.tutorialDone);
-		}
-		finally
-		{
-			if (Directory.Exists(folder)) Directory.Delete(folder, true);
-		}
-	}
-
 	// ---- the rules the pages rest on ----
 
 	[Fact]

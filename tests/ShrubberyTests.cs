@@ -43,14 +43,12 @@ public class ShrubberyTests : IDisposable
 		shrub.colliders = new[] { ground };
 		shrub.maxDistance = 100f;
 
-		// Two grass textures get a container each. AddGrass leaves the first collection's texture
-		// null, so the first is painted into its collection as the editor brush does, the second
-		// by texture.
+		// Two grass textures get a container each.
 		var nearTex = new Texture2D(4, 4) { name = "near" };
 		var farTex = new Texture2D(4, 4) { name = "far" };
 		shrub.AddGrass(nearTex);
 		shrub.AddGrass(farTex);
-		shrub.AddGrassInstance(shrub.grassCollections[0], ring(new Vector3(0, 0, 20), 8), ups(8), -1, Vector4.zero, new Vector2[8], new float[8]);
+		shrub.AddGrassInstances(nearTex, ring(new Vector3(0, 0, 20), 8), ups(8));
 		shrub.AddGrassInstances(farTex, ring(new Vector3(0, 0, 300), 6), ups(6));
 
 		var rockMat = new Material(Shader.Find("Standard")) { name = "rock" };

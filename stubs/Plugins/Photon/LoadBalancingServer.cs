@@ -60,7 +60,6 @@ namespace ExitGames.Client.Photon.LoadBalancing {
 			return room;
 		}
 
-		internal static IEnumerable<string> roomNames { get { return _rooms.Keys; } }
 		internal static IEnumerable<Hashtable> jobs { get { return _jobs.Values; } }
 
 		internal static void reset() {

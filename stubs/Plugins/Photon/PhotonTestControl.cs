@@ -12,8 +12,6 @@ namespace ExitGames.Client.Photon.LoadBalancing {
 			set { LoadBalancingServer.setOnline(value); }
 		}
 
-		public static string[] rooms() { return LoadBalancingServer.roomNames.ToArray(); }
-
 		public static object roomProperty(string room, string key) {
 			LoadBalancingServer.GameRoom r = LoadBalancingServer.room(room);
 			return r == null ? null : r.properties[key];

@@ -42,7 +42,6 @@ namespace UnityEngine
 		public T[] GetComponentsInParent<T>(bool includeInactive) { return _gameObject.GetComponentsInParent<T>(includeInactive); }
 		public Component[] GetComponentsInParent(Type type, bool includeInactive = false) { return _gameObject.GetComponentsInParent(type, includeInactive); }
 
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { _gameObject.BroadcastMessage(methodName, options); }
 	}
 
 	public class Behaviour : Component
@@ -82,7 +81,6 @@ namespace UnityEngine
 			else if (!enabled && _onEnabled) { _onEnabled = false; Host.sendMessage(this, "OnDisable"); }
 		}
 
-		public static void print(object message) { Debug.Log(message); }
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return Host.startCoroutine(this, routine, null); }
 		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
@@ -100,7 +98,6 @@ namespace UnityEngine
 		public void InvokeRepeating(string methodName, float time, float repeatRate) { Host.addInvoke(this, methodName, time, repeatRate); }
 		public void CancelInvoke() { Host.cancelInvokes(this, null); }
 		public void CancelInvoke(string methodName) { Host.cancelInvokes(this, methodName); }
-		public bool IsInvoking() { return Host.isInvoking(this, null); }
 		public bool IsInvoking(string methodName) { return Host.isInvoking(this, methodName); }
 	}
 

@@ -89,7 +89,7 @@ namespace UnityEngine
 			}
 			if (live)
 				foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-					foreach (Type req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
+					foreach (Type req in new[] { rc.m_Type0, rc.m_Type1 })
 						if (req != null && GetComponent(req) == null) attach(req, true);
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c._gameObject = this;

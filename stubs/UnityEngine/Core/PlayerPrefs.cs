@@ -21,15 +21,9 @@ namespace UnityEngine
 		internal static void reload() { s_values = null; }
 
 		static void set(string key, object value) { values[key] = value; Save(); }
-		public static void SetInt(string key, int value) { set(key, value); }
-		public static void SetFloat(string key, float value) { set(key, value); }
 		public static void SetString(string key, string value) { set(key, value); }
-		public static int GetInt(string key, int defaultValue = 0) { object v; return values.TryGetValue(key, out v) && (v is long || v is int) ? System.Convert.ToInt32(v) : defaultValue; }
-		public static float GetFloat(string key, float defaultValue = 0f) { object v; return values.TryGetValue(key, out v) && (v is double || v is float) ? System.Convert.ToSingle(v) : defaultValue; }
 		public static string GetString(string key, string defaultValue = "") { object v; return values.TryGetValue(key, out v) && v is string s ? s : defaultValue; }
 		public static bool HasKey(string key) { return values.ContainsKey(key); }
-		public static void DeleteKey(string key) { if (values.Remove(key)) Save(); }
-		public static void DeleteAll() { values.Clear(); Save(); }
 		public static void Save()
 		{
 			Directory.CreateDirectory(Application.persistentDataPath);

@@ -19,7 +19,6 @@ namespace UnityEngine
 		public TextAsset(string text) { _bytes = Encoding.UTF8.GetBytes(text ?? ""); }
 		internal TextAsset(byte[] bytes) { _bytes = bytes; }
 		public string text { get { return Encoding.UTF8.GetString(_bytes); } }
-		public byte[] bytes { get { return _bytes; } }
 		public override string ToString() { return text; }
 	}
 

@@ -6,7 +6,6 @@ namespace UnityEngine
 		float m_X, m_Y, m_Width, m_Height;
 
 		public Rect(float x, float y, float width, float height) { m_X = x; m_Y = y; m_Width = width; m_Height = height; }
-		public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y) { }
 
 		public float x { get { return m_X; } set { m_X = value; } }
 		public float y { get { return m_Y; } set { m_Y = value; } }
@@ -20,7 +19,6 @@ namespace UnityEngine
 		public float yMax { get { return m_Height + m_Y; } set { m_Height = value - m_Y; } }
 
 		public bool Contains(Vector2 p) { return p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax; }
-		public bool Contains(Vector3 p) { return Contains((Vector2)p); }
 
 		public override string ToString() { return "(x:" + m_X.ToString("F2") + ", y:" + m_Y.ToString("F2") + ", width:" + m_Width.ToString("F2") + ", height:" + m_Height.ToString("F2") + ")"; }
 	}

@@ -9,7 +9,6 @@ namespace UnityEngine
 		public float x, y, z;
 
 		public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-		public Vector3(float x, float y) { this.x = x; this.y = y; z = 0f; }
 
 		public float this[int i]
 		{
@@ -31,7 +30,6 @@ namespace UnityEngine
 		public Vector3 normalized => Normalize(this);
 
 		public void Normalize() { this = Normalize(this); }
-		public void Scale(Vector3 s) { x *= s.x; y *= s.y; z *= s.z; }
 
 		public static Vector3 Normalize(Vector3 v)
 		{

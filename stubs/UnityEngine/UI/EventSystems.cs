@@ -41,9 +41,7 @@ namespace UnityEngine.EventSystems
 
 		public BaseEventData(EventSystem eventSystem) { m_EventSystem = eventSystem; }
 
-		public bool used { get; private set; }
-		public void Use() { used = true; }
-		public void Reset() { used = false; }
+		public void Reset() { }
 	}
 
 	public class PointerEventData : BaseEventData
@@ -69,8 +67,6 @@ namespace UnityEngine.EventSystems
 	public abstract class PointerInputModule : BaseInputModule
 	{
 		public const int kMouseLeftId = -1;
-		public const int kMouseRightId = -2;
-		public const int kMouseMiddleId = -3;
 	}
 
 	public class EventSystem : UIBehaviour

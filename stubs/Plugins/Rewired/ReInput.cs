@@ -1,35 +1,24 @@
-// Stand-in for Rewired (input): ReInput holds the actions the game uses, one input behaviour, a
-// keyboard, a mouse (no joysticks) and player 0 with a default keyboard and mouse map. The state
+// Stand-in for Rewired (input): ReInput holds the game's actions, one input behaviour, a keyboard,
+// a mouse (no joysticks) and player 0 with the default keyboard and mouse maps, the actions and maps
+// read from the project's Resources (RewiredInput.json) as Rewired reads its editor data. The state
 // belongs to a hidden "Rewired Input Manager" object and starts afresh once that object is
 // destroyed (e.g. by Host.reset).
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Newtonsoft.Json;
 using UnityEngine;
 
 namespace Rewired {
 	public static class ReInput {
-		// Axis actions: name, positive and negative descriptive names.
-		static readonly string[][] axisActions = {
-			new[] { "LookX", "Look Right", "Look Left" }, new[] { "LookY", "Look Up", "Look Down" }, new[] { "Scroll", "Scroll Up", "Scroll Down" },
-			new[] { "Forward Axis", "Forward", "Backward" }, new[] { "Lateral Axis", "Right", "Left" },
-			new[] { "Steering Wheel Axis", "Steer Right", "Steer Left" }, new[] { "Gear", "Gear Up", "Gear Down" }
-		};
-		static readonly string[] buttonActions = {
-			"Interact", "Lock Screen", "Change Camera-Mode", "Menu", "Sprint", "Map", "Confirm", "Cashier", "Mirror View", "Toggle QuickMenu",
-			"Hand brake", "Cruise Control", "Exit Vehicle", "Engine Toggle", "Turn Ignition Left", "Turn Ignition Right", "Cycle Ignition",
-			"Left Indicator", "Right Indicator", "Warning Light", "Light Switch", "Kneeling", "Open Front Doors", "Open Middle Doors",
-			"Open Rear Doors", "Open All Doors", "Automated Ramp", "Busstop Brake", "Parking Brake", "Sound Horn", "Action Cam",
-			"Look At Left Mirror", "Look At Right Mirror"
-		};
-		// Default bindings: action=element,element,... ("-" for the negative pole); keyboard elements are KeyCode names,
-		// mouse elements are 0-2 for the X, Y and wheel axes and 3 and up for the buttons.
-		const string keyboardDefaults = "Forward Axis=W,UpArrow,-S,-DownArrow|Lateral Axis=D,RightArrow,-A,-LeftArrow|Gear=R,-F|Change Camera-Mode=C|Menu=Escape" +
-			"|Sprint=LeftShift|Map=M|Confirm=Return|Cashier=T|Mirror View=V|Toggle QuickMenu=Tab|Hand brake=Space|Cruise Control=Z|Exit Vehicle=X" +
-			"|Engine Toggle=I|Turn Ignition Left=PageDown|Turn Ignition Right=PageUp|Cycle Ignition=U|Left Indicator=Comma|Right Indicator=Period" +
-			"|Warning Light=J|Light Switch=L|Kneeling=B|Open Front Doors=Alpha1|Open Middle Doors=Alpha2|Open Rear Doors=Alpha3|Open All Doors=Alpha4" +
-			"|Automated Ramp=Alpha5|Busstop Brake=P|Parking Brake=G|Sound Horn=H|Action Cam=Y|Look At Left Mirror=LeftBracket|Look At Right Mirror=RightBracket";
-		const string mouseDefaults = "LookX=0|LookY=1|Scroll=2|Interact=3|Lock Screen=4";
+		// The project's input settings (Resources/RewiredInput.json): the axis actions with their positive and negative
+		// descriptive names, the button actions, and the default bindings, action=element,element,... ("-" for the negative
+		// pole); keyboard elements are KeyCode names, mouse elements are 0-2 for the X, Y and wheel axes and 3 and up for the buttons.
+		class Settings {
+			public string[][] axisActions;
+			public string[] buttonActions, keyboardMap, mouseMap;
+		}
+		static Settings _settings;
 
 		static GameObject _manager;
 		static PlayerHelper _players;
@@ -47,17 +36,18 @@ namespace Rewired {
 			if (_manager != null) return;
 			_manager = new GameObject("Rewired Input Manager");
 			UnityEngine.Object.DontDestroyOnLoad(_manager);
+			if (_settings == null) _settings = JsonConvert.DeserializeObject<Settings>(Resources.Load<TextAsset>("RewiredInput").text);
 			_controllers = new ControllerHelper();
 			_mapping = new MappingHelper();
 			var player = new Player(0);
 			_players = new PlayerHelper(player);
-			player.controllers.maps.add(defaultMap(ControllerType.Keyboard, keyboardDefaults));
-			player.controllers.maps.add(defaultMap(ControllerType.Mouse, mouseDefaults));
+			player.controllers.maps.add(defaultMap(ControllerType.Keyboard, _settings.keyboardMap));
+			player.controllers.maps.add(defaultMap(ControllerType.Mouse, _settings.mouseMap));
 		}
 
-		static ControllerMap defaultMap(ControllerType type, string bindings) {
+		static ControllerMap defaultMap(ControllerType type, string[] bindings) {
 			var map = new ControllerMap(type, 0, 0, 0);
-			foreach (string binding in bindings.Split('|')) {
+			foreach (string binding in bindings) {
 				string[] parts = binding.Split('=');
 				InputAction action = _mapping.GetAction(parts[0]);
 				foreach (string element in parts[1].Split(',')) {
@@ -107,10 +97,10 @@ namespace Rewired {
 			readonly List<InputBehavior> _behaviors = new List<InputBehavior> { new InputBehavior { id = 0 } };
 
 			internal MappingHelper() {
-				foreach (string[] a in axisActions) {
+				foreach (string[] a in _settings.axisActions) {
 					_actions.Add(new InputAction { id = _actions.Count, name = a[0], type = InputActionType.Axis, positiveDescriptiveName = a[1], negativeDescriptiveName = a[2] });
 				}
-				foreach (string a in buttonActions) {
+				foreach (string a in _settings.buttonActions) {
 					_actions.Add(new InputAction { id = _actions.Count, name = a, type = InputActionType.Button, positiveDescriptiveName = a, negativeDescriptiveName = "" });
 				}
 			}

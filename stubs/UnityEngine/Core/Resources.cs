@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Resources and TextAsset (engine stand-in): Load reads data files under Host.resourcesPath:
-// X.json -> a ScriptableObject (type requested, or "$type", or named X) filled by Newtonsoft.Json with Unity's field rules; X.txt -> TextAsset.
+// X.json -> a ScriptableObject (type requested, or "$type", or named X) filled by Newtonsoft.Json with Unity's field rules; X.txt (or X.json,
+// when a TextAsset is asked) -> TextAsset.
 using System;
 using System.Collections.Generic;
 using System.IO;

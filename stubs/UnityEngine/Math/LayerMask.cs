@@ -1,13 +1,25 @@
-// Stand-in for UnityEngine.LayerMask (engine stand-in): a bit mask of layers. The layer table plays the project's
-// layer settings: Unity's built-in layers plus the user layers the project's code names.
+// Stand-in for UnityEngine.LayerMask (engine stand-in): a bit mask of layers, named by the project's layer settings
+// (Unity's built-in layers plus the user layers the project's code names), shipped as Resources/Layers.txt.
 namespace UnityEngine
 {
 	public struct LayerMask
 	{
-		internal static readonly string[] names = {
-			"Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "",
-			"Static", "Ground", "WalkableSurface", "Dynamic", "Vehicle", "VehicleInterior", "CharProxy", "Interactible",
-			"InvisibleToMainCam", "Wheels", "", "", "", "", "", "", "", "", "", "", "", "", "", "" };
+		// The project's layer settings (Resources/Layers.txt, a layer=name line per named layer), read once.
+		static string[] s_names;
+		static string[] names
+		{
+			get
+			{
+				if (s_names != null) return s_names;
+				s_names = new string[32];
+				foreach (string line in Resources.Load<TextAsset>("Layers").text.Split(new[] { '\r', '\n' }, System.StringSplitOptions.RemoveEmptyEntries))
+				{
+					string[] parts = line.Split(new[] { '=' }, 2);
+					s_names[int.Parse(parts[0])] = parts[1];
+				}
+				return s_names;
+			}
+		}
 
 		int m_Mask;
 

@@ -60,11 +60,14 @@ namespace Example
 					buildOther(name, ref built);
 					if (built) break;
 					if (!Config.data.buildSceneNames.Contains(name)) { Debug.LogWarning("Host: there is no scene " + name); break; }
-					Debug.Log("Host: scene " + name + " holds city art only");
 					buildCityManagement(name);
 					buildCityDrive(name);
 					buildCityWorld(name);
 					buildCityEvents(name);
+					List<string> parts = new List<string>();
+					foreach (GameObject city in s_roots)
+						foreach (Transform part in city.transform) parts.Add(part.name);
+					Debug.Log("Host: scene " + name + (parts.Count == 0 ? " holds city art only" : " holds " + string.Join(", ", parts)));
 					break;
 			}
 			// As a scene load: every object is in place with its references before the first Awake.

@@ -1,7 +1,9 @@
 using System;
 using UnityEngine;
 
+/// <summary>
 /// Passes this object's collision enter events on to the registered callbacks.
+/// </summary>
 public class CollisionDelegate : GARRETRAMonoBehaviour
 {
 	Action<Collision> _onEnter;

@@ -1,4 +1,4 @@
-/// this.instance<Self>() for classes that are the Friend of exactly one of these singletons.
+// this.instance<Self>() for classes that are the Friend of exactly one of these singletons.
 public static class GARRETRAFriendExtensions
 {
 	public static ModManager instance<K>(this GARRETRAFriendSingleton<ModManager>.Friend caller) { return GARRETRAFriendSingleton<ModManager>.instance(caller); }

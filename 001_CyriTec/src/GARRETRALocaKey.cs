@@ -15,10 +15,14 @@ public struct GARRETRALocaKey
 		public static readonly GARRETRALocaKey None = new GARRETRALocaKey("None");
 	}
 
+	/// <summary>
 	/// Set by the generated key table (BUSLocaKeys) once its keys are filled in.
+	/// </summary>
 	public static Func<List<string>> staticAllKeyGetter;
 
+	/// <summary>
 	/// Kept by Unity's serializer (inspector fields) and the save-data serializer (GARRETRASerializer).
+	/// </summary>
 	[SerializeField, GARRETRASerializer.SerializeField]
 	private string _key;
 
@@ -56,7 +60,9 @@ public struct GARRETRALocaKey
 	public override bool Equals(object obj) { return obj is GARRETRALocaKey && equals((GARRETRALocaKey)obj); }
 	public override int GetHashCode() { return key.GetHashCode(); }
 
+	/// <summary>
 	/// Lets a key go straight into Language.Get(string), and a key string stand for its key.
+	/// </summary>
 	public static implicit operator string(GARRETRALocaKey k) { return k.key; }
 	public static implicit operator GARRETRALocaKey(string key) { return new GARRETRALocaKey(key); }
 }

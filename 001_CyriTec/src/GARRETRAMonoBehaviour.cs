@@ -461,13 +461,13 @@ public class GARRETRAMonoBehaviour : GARRETRAMonoBehaviourBase
 		return StartCoroutine(coroutine);
 	}
 
-	/// Friend access without naming the singleton class: instance<Company>(this).
+	// Friend access without naming the singleton class: instance<Company>(this).
 	protected static S instance<S>(GARRETRAFriendSingleton<S>.Friend caller) where S : GARRETRAFriendSingleton<S>
 	{
 		return GARRETRAFriendSingleton<S>.instance(caller);
 	}
 
-	/// Same as instance<S>(this); throws InvalidCastException if this is no Friend of S.
+	// Same as instance<S>(this); throws InvalidCastException if this is no Friend of S.
 	protected S get<S>() where S : GARRETRAFriendSingleton<S>
 	{
 		return instance<S>((GARRETRAFriendSingleton<S>.Friend)this);

@@ -33,44 +33,60 @@ public static class HelperFunctions
 	public static Vector3 scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
 	public static bool isWithinRange(this int x, int min, int max) { return x >= min && x <= max; }
 
+	/// <summary>
 	/// Turned by 90 degrees: clockwise (to the right) or counter-clockwise.
+	/// </summary>
 	public static Vector2 turn90Deg(this Vector2 v, bool clockwise) { return clockwise ? new Vector2(v.y, -v.x) : new Vector2(-v.y, v.x); }
 
+	/// <summary>
 	/// Angle in degrees from one vector to another, positive for a clockwise turn seen along axis.
+	/// </summary>
 	public static float signedAngle(this Vector3 from, Vector3 to, Vector3 axis)
 	{
 		float angle = Vector3.Angle(from, to);
 		return Vector3.Dot(axis, Vector3.Cross(from, to)) < 0f ? -angle : angle;
 	}
 
+	/// <summary>
 	/// The inverse rotation of a unit quaternion.
+	/// </summary>
 	public static Quaternion conjugateQuaternion(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
 
+	/// <summary>
 	/// The rotation from one direction towards another, by maxDegrees at most.
+	/// </summary>
 	public static Quaternion fromToRotationLimited(Vector3 from, Vector3 to, float maxDegrees)
 	{
 		return Quaternion.RotateTowards(Quaternion.identity, Quaternion.FromToRotation(from, to), maxDegrees);
 	}
 
+	/// <summary>
 	/// Random direction in the XZ plane.
+	/// </summary>
 	public static Vector3 RandomVector3OnUnitCircle()
 	{
 		float angle = Random.Range(0f, 2f * Mathf.PI);
 		return new Vector3(Mathf.Cos(angle), 0f, Mathf.Sin(angle));
 	}
 
+	/// <summary>
 	/// The float that a shader packed into the four channels of a colour.
+	/// </summary>
 	public static float DecodeFloatRGBA(Color c)
 	{
 		return c.r + c.g / 255f + c.b / 65025f + c.a / 16581375f;
 	}
 
+	/// <summary>
 	/// One step of a first-order filter: moves current towards target by factor (0..1).
+	/// </summary>
 	public static float applyRecursiveFilter(float current, float target, float factor) { return current + (target - current) * factor; }
 	public static Vector3 applyRecursiveFilter(Vector3 current, Vector3 target, float factor) { return current + (target - current) * factor; }
 	public static Quaternion applyRecursiveFilter(Quaternion current, Quaternion target, float factor) { return Quaternion.Slerp(current, target, factor); }
 
+	/// <summary>
 	/// Volume 0..1 as mixer attenuation in dB (20 log10), clamped to -80 dB.
+	/// </summary>
 	public static float getClampedDecibelAttenuation(float volume)
 	{
 		return volume <= 0.0001f ? -80f : Mathf.Max(-80f, 20f * (float)Math.Log10(volume));
@@ -93,7 +109,9 @@ public static class HelperFunctions
 			disposable.Dispose();
 	}
 
+	/// <summary>
 	/// A random element, or the default value for an empty list.
+	/// </summary>
 	public static T getRandom<T>(this IList<T> list, bool dispose = true)
 	{
 		T item = list.Count > 0 ? list[Random.Range(0, list.Count)] : default(T);
@@ -101,7 +119,9 @@ public static class HelperFunctions
 		return item;
 	}
 
+	/// <summary>
 	/// A random element of those that match, or the default value if none does.
+	/// </summary>
 	public static T getRandomConditional<T>(IList<T> list, Predicate<T> match)
 	{
 		var matches = new List<T>();
@@ -111,7 +131,9 @@ public static class HelperFunctions
 		return matches.getRandom();
 	}
 
+	/// <summary>
 	/// The last element, or the default value for an empty list.
+	/// </summary>
 	public static T last<T>(this IList<T> list, bool dispose = true)
 	{
 		T item = list.Count > 0 ? list[list.Count - 1] : default(T);
@@ -119,7 +141,9 @@ public static class HelperFunctions
 		return item;
 	}
 
+	/// <summary>
 	/// The first element, or the default value for an empty list.
+	/// </summary>
 	public static T first<T>(this IList<T> list, bool dispose = true)
 	{
 		T item = list.Count > 0 ? list[0] : default(T);
@@ -129,7 +153,9 @@ public static class HelperFunctions
 
 	public static bool isEmpty<T>(this ICollection<T> list) { return list.Count == 0; }
 
+	/// <summary>
 	/// The first element in iteration order, or the default value.
+	/// </summary>
 	public static T getFirst<T>(IEnumerable<T> collection)
 	{
 		foreach (var item in collection)
@@ -153,7 +179,9 @@ public static class HelperFunctions
 		return false;
 	}
 
+	/// <summary>
 	/// The first match, or the default value.
+	/// </summary>
 	public static T FindItem<T>(this IEnumerable<T> collection, Predicate<T> match)
 	{
 		foreach (var item in collection)
@@ -162,7 +190,9 @@ public static class HelperFunctions
 		return default(T);
 	}
 
+	/// <summary>
 	/// Index of the first equal element, or -1.
+	/// </summary>
 	public static int FindIndexOf<T>(this IList<T> list, T item)
 	{
 		for (int i = 0; i < list.Count; i++)
@@ -171,7 +201,9 @@ public static class HelperFunctions
 		return -1;
 	}
 
+	/// <summary>
 	/// Index of the first match, or -1.
+	/// </summary>
 	public static int FindIndexOf<T>(this IList<T> list, Predicate<T> match)
 	{
 		for (int i = 0; i < list.Count; i++)
@@ -180,7 +212,9 @@ public static class HelperFunctions
 		return -1;
 	}
 
+	/// <summary>
 	/// Key of the first matching entry, or notFound.
+	/// </summary>
 	public static K FindKey<K, V>(Dictionary<K, V> dict, Predicate<KeyValuePair<K, V>> match, K notFound)
 	{
 		foreach (var pair in dict)
@@ -189,7 +223,9 @@ public static class HelperFunctions
 		return notFound;
 	}
 
+	/// <summary>
 	/// Adds the items that are not null.
+	/// </summary>
 	public static void addRange<T>(ICollection<T> collection, IEnumerable<T> items)
 	{
 		foreach (var item in items)
@@ -197,7 +233,9 @@ public static class HelperFunctions
 				collection.Add(item);
 	}
 
+	/// <summary>
 	/// Removes and returns the first element.
+	/// </summary>
 	public static T Dequeue<T>(LinkedList<T> list)
 	{
 		T item = list.First.Value;
@@ -205,14 +243,18 @@ public static class HelperFunctions
 		return item;
 	}
 
+	/// <summary>
 	/// True if the reference itself is null (unlike ==, which also holds for destroyed objects).
+	/// </summary>
 	public static bool refNull(object o) { return ReferenceEquals(o, null); }
 
 	#endregion
 
 	#region hierarchy and components
 
+	/// <summary>
 	/// The first direct child whose name starts with prefix, or null.
+	/// </summary>
 	public static Transform findChildWithPrefix(string prefix, Transform parent)
 	{
 		foreach (Transform child in parent)
@@ -221,7 +263,9 @@ public static class HelperFunctions
 		return null;
 	}
 
+	/// <summary>
 	/// The first direct child whose name ends with suffix, or null.
+	/// </summary>
 	public static Transform findChildWithSuffix(string suffix, Transform parent)
 	{
 		foreach (Transform child in parent)
@@ -230,7 +274,9 @@ public static class HelperFunctions
 		return null;
 	}
 
+	/// <summary>
 	/// Depth-first search of all descendants for the name, or null.
+	/// </summary>
 	public static Transform FindChildRecursive(Transform parent, string name)
 	{
 		foreach (Transform child in parent)
@@ -244,7 +290,9 @@ public static class HelperFunctions
 		return null;
 	}
 
+	/// <summary>
 	/// All descendants with the name, depth first.
+	/// </summary>
 	public static List<Transform> GetAllChildrenByName(this Transform parent, string name)
 	{
 		var found = new List<Transform>();
@@ -315,7 +363,9 @@ public static class HelperFunctions
 		return bounds;
 	}
 
+	/// <summary>
 	/// Mask of the layers that objects on layer collide with, from the physics settings.
+	/// </summary>
 	public static int extractCollisionLayerMask(int layer)
 	{
 		int mask = 0;
@@ -329,7 +379,9 @@ public static class HelperFunctions
 
 	#region coroutines, files, screen, text
 
+	/// <summary>
 	/// Runs a coroutine to its end at once, nested coroutines included; what it yields is ignored.
+	/// </summary>
 	public static void startCoroutineIgnoreYields(IEnumerator coroutine)
 	{
 		while (coroutine.MoveNext())
@@ -340,8 +392,10 @@ public static class HelperFunctions
 		}
 	}
 
+	/// <summary>
 	/// The file's text, or an empty string if it does not exist. A relative path starts in the game's folder (the one above
 	/// Application.dataPath, where the player's settings, saves and mods are kept too).
+	/// </summary>
 	public static string readFile(string path)
 	{
 		path = Path.Combine(Application.dataPath + "/..", path);
@@ -352,7 +406,9 @@ public static class HelperFunctions
 	public static byte[] readFileBinary(string path) { return File.ReadAllBytes(path); }
 	public static void writeFileBinary(string path, byte[] data) { File.WriteAllBytes(path, data); }
 
+	/// <summary>
 	/// Saves a screenshot as prefix_date_time.png, superSize times the screen resolution.
+	/// </summary>
 	public static void takeScreenshot(string prefix, int superSize)
 	{
 		Application.CaptureScreenshot(prefix + "_" + DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss") + ".png", superSize);
@@ -374,7 +430,9 @@ public static class HelperFunctions
 		return overlap;
 	}
 
+	/// <summary>
 	/// Breaks lines at the last space before maxCharactersPerLine; longer words stay whole.
+	/// </summary>
 	public static string insertAutomaticNewLines(string text, int maxCharactersPerLine)
 	{
 		var result = new StringBuilder(text.Length + 8);

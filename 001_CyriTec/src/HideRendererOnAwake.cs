@@ -1,6 +1,8 @@
 using UnityEngine;
 
+/// <summary>
 /// Turns off this object's renderer on awake, unless DeactivateHideRenderer says not to.
+/// </summary>
 public class HideRendererOnAwake : GARRETRAMonoBehaviour
 {
 	protected override void onAwake()

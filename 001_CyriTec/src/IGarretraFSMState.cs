@@ -1,4 +1,6 @@
+/// <summary>
 /// A state of a GarretraFSM.
+/// </summary>
 public interface IGarretraFSMState
 {
 	void onEntry(IGarretraFSMState from);

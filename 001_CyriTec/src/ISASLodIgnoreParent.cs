@@ -1,4 +1,6 @@
+/// <summary>
 /// Marker: the LOD system leaves this object out of its parent's LOD.
+/// </summary>
 public interface ISASLodIgnoreParent
 {
 }

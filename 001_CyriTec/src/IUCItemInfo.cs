@@ -1,4 +1,6 @@
+/// <summary>
 /// Marker for the items of a UC sequence.
+/// </summary>
 public interface IUCItemInfo
 {
 }

@@ -1,4 +1,6 @@
+/// <summary>
 /// Bit masks over layer or area indices. A negative index (unknown name) is the empty mask.
+/// </summary>
 public static class MaskHelper
 {
 	public static int getMaskFromIndex(int index)

@@ -11,7 +11,9 @@ public static class Messenger<T> {
 
 	private static Dictionary<object, Dictionary<string, Delegate>> eventTable = new Dictionary<object, Dictionary<string, Delegate>>(64);
 
+	/// <summary>
 	/// Stand-in origins for anonymous and global listeners.
+	/// </summary>
 	private static readonly object anonymousOrigin = new object();
 	private static readonly object globalOrigin = new object();
 
@@ -87,8 +89,10 @@ public static class Messenger<T> {
 		dispatch(eventType.ToString(), anonymousOrigin, null, arg);
 	}
 
+	/// <summary>
 	/// Each delegate list is a snapshot, so listeners added or removed by a callback take effect
 	/// on the next event. The sender of a nested event is restored afterwards.
+	/// </summary>
 	private static void dispatch(string eventType, object origin, object sender, T arg) {
 		object prevSender = _currSender;
 		_currSender = sender;

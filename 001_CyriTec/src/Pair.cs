@@ -1,4 +1,6 @@
+/// <summary>
 /// Mutable pair of values.
+/// </summary>
 [System.Serializable]
 public class Pair<A, B>
 {

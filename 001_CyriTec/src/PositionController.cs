@@ -11,8 +11,10 @@ public class PositionController : BasePIDController
 	{
 	}
 
+	/// <summary>
 	/// Returns p*error + i*integral + d*derivative for error = target - curr. The first call uses a
 	/// previous error of 0.
+	/// </summary>
 	public Vector3 apply(Vector3 curr, Vector3 target, float dt)
 	{
 		Vector3 error = target - curr;

@@ -10,7 +10,9 @@ public class QuadaTixListener : GARRETRASingleton<QuadaTixListener>
 	static float _baseVolume = 1f;
 	static Dictionary<string, float> _volumeModifiers = new Dictionary<string, float>();
 
+	/// <summary>
 	/// Puts the listener at the origin of parent (e.g. the driver's head or the camera).
+	/// </summary>
 	public static void setParent(Component parent)
 	{
 		inst.transform.parent = parent.transform;
@@ -29,7 +31,9 @@ public class QuadaTixListener : GARRETRASingleton<QuadaTixListener>
 		applyVolume();
 	}
 
+	/// <summary>
 	/// 1 for a key that was never set.
+	/// </summary>
 	public static float getVolumeModifier(string key)
 	{
 		float factor;

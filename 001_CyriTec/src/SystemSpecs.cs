@@ -1,6 +1,8 @@
 using System;
 
+/// <summary>
 /// Description of the machine for feedback reports.
+/// </summary>
 public static class SystemSpecs
 {
 	public static string getInfo()

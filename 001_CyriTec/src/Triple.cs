@@ -1,4 +1,6 @@
+/// <summary>
 /// Mutable triple of values.
+/// </summary>
 [System.Serializable]
 public class Triple<A, B, C>
 {

@@ -1,4 +1,6 @@
+/// <summary>
 /// Two ints, e.g. an inclusive min/max range.
+/// </summary>
 [System.Serializable]
 public struct Vector2i
 {

@@ -13,8 +13,10 @@ public class VirtualParenting : GARRETRAMonoBehaviour
 	Vector3 _localPosition;
 	Quaternion _localRotation;
 
+	/// <summary>
 	/// Null detaches. keepPosition/keepRotation keep the current offset to the parent; otherwise
 	/// the object takes the parent's position/rotation.
+	/// </summary>
 	public void setAttachedTo(Transform parent, bool keepPosition, bool keepRotation)
 	{
 		_parent = parent;
@@ -30,7 +32,8 @@ public class VirtualParenting : GARRETRAMonoBehaviour
 	{
 		if (!_attached)
 			return;
-		if (_parent == null) {
+		if (_parent == null)
+		{
 			_attached = false;
 			if (autoDestroy)
 				Destroy(gameObject);

@@ -1,7 +1,9 @@
 using System.Collections.Generic;
 using UnityEngine;
 
+/// <summary>
 /// Random selection from a list, each entry chosen in proportion to its weight.
+/// </summary>
 public class WeightedSet
 {
 	public interface IBaseType

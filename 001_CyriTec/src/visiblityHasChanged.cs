@@ -1,2 +1,4 @@
+/// <summary>
 /// Called by OnVisibilityChangeDelegate when its renderer becomes visible or invisible.
+/// </summary>
 public delegate void visiblityHasChanged(bool visible);

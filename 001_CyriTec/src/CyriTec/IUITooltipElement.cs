@@ -1,6 +1,8 @@
 namespace CyriTec
 {
+	/// <summary>
 	/// A UI element that UITooltips shows a tooltip for.
+	/// </summary>
 	public interface IUITooltipElement
 	{
 		string getTooltip();

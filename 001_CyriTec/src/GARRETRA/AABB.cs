@@ -2,7 +2,9 @@ using UnityEngine;
 
 namespace GARRETRA
 {
+	/// <summary>
 	/// Axis-aligned box between min and max.
+	/// </summary>
 	public struct AABB
 	{
 		public Vector3 min;
@@ -14,7 +16,9 @@ namespace GARRETRA
 			this.max = max;
 		}
 
+		/// <summary>
 		/// Points on the faces count as inside.
+		/// </summary>
 		public bool contains(Vector3 p)
 		{
 			return p.x >= min.x && p.y >= min.y && p.z >= min.z && p.x <= max.x && p.y <= max.y && p.z <= max.z;

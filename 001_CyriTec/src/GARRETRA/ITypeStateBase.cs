@@ -1,6 +1,8 @@
 namespace GARRETRA
 {
+	/// <summary>
 	/// A state of a TypeStateMachine.
+	/// </summary>
 	public interface ITypeStateBase
 	{
 		void onRegister(TypeStateMachine owner);

@@ -3,10 +3,14 @@ using System.Collections.Generic;
 
 namespace GARRETRAHelperExtensions
 {
+	/// <summary>
 	/// Predicate searches on a LinkedList, as List has them.
+	/// </summary>
 	public static class LinkedListExtensions
 	{
+		/// <summary>
 		/// The first match, or the default value if there is none.
+		/// </summary>
 		public static T Find<T>(this LinkedList<T> list, Predicate<T> match)
 		{
 			foreach (var item in list)
@@ -22,7 +26,9 @@ namespace GARRETRAHelperExtensions
 			return result;
 		}
 
+		/// <summary>
 		/// Fills result (cleared first, created if null) with the matches, in list order.
+		/// </summary>
 		public static void FindAll<T>(this LinkedList<T> list, Predicate<T> match, ref List<T> result)
 		{
 			if (result == null)

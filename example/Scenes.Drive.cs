@@ -81,8 +81,22 @@ namespace Example
 				weather.getWeatherEntries().Add(new WeatherSystem.WeatherEntry { weather = w, tireFriction = friction[(int)w], weight = weights[(int)w], camera = cam.GetComponent<Camera>() });
 			}
 
-			// A special event a route may bring: a holiday (more passengers and cashier requests).
+			// The special events a route may bring: a holiday (more passengers and cashier requests), heavy traffic (jams at the
+			// corners), construction sites (a jam on a street without a stop) and a reroute (stops swapped for nearby ones).
 			add<SpecialEventHoliday>(obj("SpecialEventHoliday", s_director.gameObject));
+			GameObject jam = template("SmartTrafficJam");
+			add<BoxCollider>(jam).isTrigger = true;
+			jam.GetComponent<BoxCollider>().size = new Vector3(6f, 3f, 60f);
+			RigidbodyFinder cars = add<RigidbodyFinder>(jam);
+			cars.registerObjectOnTrigger = add<TriggerDelegate>(jam);
+			SmartTrafficJam blocked = set(add<SmartTrafficJam>(jam), "_vehFinder", cars);
+			refs(blocked, "speedReductionStartPoint", "firstObstaclePoint", "npcPositionsParent");
+			// Cars slow down from 40 m before it and stop 5 m before its first obstacle.
+			blocked.speedReductionStartPoint.localPosition = new Vector3(0f, 0f, -40f);
+			blocked.firstObstaclePoint.localPosition = new Vector3(0f, 0f, -5f);
+			set(add<SpecialEventHeavyTraffic>(obj("SpecialEventHeavyTraffic", s_director.gameObject)), "jamPrefab", jam);
+			field<System.Collections.Generic.List<GameObject>>(add<SpecialEventConstructions>(obj("SpecialEventConstructions", s_director.gameObject)), "prefabs").Add(jam);
+			add<SpecialEventReroute>(obj("SpecialEventReroute", s_director.gameObject));
 
 			// The demo's menu: its screens (the third starts the drive), the weather, where the driver and the demo's bus start:
 			// on the street before the demo route's first stop.
@@ -110,6 +124,11 @@ namespace Example
 			setup.vehicleEnterPrefabs.Add(cockpit<EnterVehicleInteractor, Observer>("VehicleEnter"));
 			setup.tabletPrefabs.Add(cockpit<OpenTabletInteractor, Observer>("Tablet"));
 			setup.lightTogglePrefabs.Add(cockpit<LightToggleInteractor, LightToggleObserver>("LightToggle"));
+			// The AC's buttons (the first warmer, the second cooler) and the wipers' lever.
+			foreach (bool warmer in new[] { true, false })
+				setup.airConditionPrefabs.Add(cockpit<AirConditionInteractor, AirConditionLeverObserver>(warmer ? "AirConditionWarmer" : "AirConditionCooler"));
+			setup.airConditionPrefabs[1].GetComponent<AirConditionInteractor>().incrementsLevel = false;
+			setup.wiperLeverPrefabs.Add(cockpit<WiperInteractor, WindowWiperLeverObserver>("WiperLever"));
 			GameObject ignition = template("IgnitionLock");
 			fill(add<IgnitionObserver>(ignition));
 			foreach (bool right in new[] { false, true })
@@ -201,6 +220,13 @@ namespace Example
 			foreach (string control in new[] { "KneelingToggle", "BusstopBrakes", "Handbrake", "EngineToggle", "Ignition", "LightSwitch", "WarningLight",
 				"SteeringWheel", "CruiseControl", "Tablet", "BusRadio", "LightToggle_Cockpit", "LightToggle_Cashier", "LightToggle_Passenger" })
 				locator(control, bus, new Vector3(-0.6f, 0.6f, length * 0.45f));
+			// The AC's two buttons and the wipers' lever apart on the dashboard before the seat, small; the wiper on the windscreen.
+			string[] dashboard = { "AirCondition_var0_", "AirCondition_var1_", "WiperLever" };
+			for (int i = 0; i < dashboard.Length; i++)
+				locator(dashboard[i], bus, new Vector3(-0.9f + 0.3f * i, 0.9f, length * 0.48f)).localScale = Vector3.one * 0.1f;
+			Transform wiper = locator("WindscreenWiper", bus, new Vector3(0f, 1.5f, length * 0.5f));
+			obj("_Lever", wiper.gameObject);
+			obj("_Target", wiper.gameObject).transform.localRotation = Quaternion.Euler(0f, 0f, 90f);
 			obj("_Target", locator("VehicleEnter", bus, new Vector3(1.3f, 0f, length * 0.42f)).gameObject).transform.localPosition = new Vector3(1f, 0f, 0f);
 			// The cockpit's volume: the player inside it walks in first person and may take the seat.
 			GameObject cockpitVolume = obj("FirstPersonVolume", bus);

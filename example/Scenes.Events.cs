@@ -66,14 +66,14 @@ namespace Example
 				fill(dialogue);
 			}
 			// Each bus's door leaves are solid inside the bus (the bus copies one as a jammed door's interactor), and an emergency
-			// lever VehicleSetup puts beside the front door unlocks it.
+			// lever VehicleSetup puts beside each door unlocks it.
 			VehicleSetup setup = s_session.GetComponentsInChildren<VehicleSetup>(true)[0];
 			setup.doorEmergencyLeverPrefabs.Add(cockpit<BusDoorJamUnlocker, BusDoorUnlockerObserver>("DoorEmergencyLever"));
 			foreach (ConfigData.BusModel model in Config.data.getBusDB().Values)
 				jammable(model.prefab);
 		}
 
-		/// <summary>The bus's door leaves solid inside it and the emergency lever's place beside its front door.</summary>
+		/// <summary>The bus's door leaves solid inside it and the emergency lever's place beside each door.</summary>
 		static void jammable(GameObject bus)
 		{
 			foreach (Bus.DoorType type in new[] { Bus.DoorType.Front, Bus.DoorType.Mid, Bus.DoorType.Rear })
@@ -81,8 +81,8 @@ namespace Example
 				GameObject leaf = bus.transform.Find("Doors_" + type + "/Door_" + type).gameObject;
 				leaf.layer = LayerMask.NameToLayer("VehicleInterior");
 				add<BoxCollider>(leaf).size = new Vector3(0.1f, 2.5f, 1.2f);
+				locator("DoorEmergencyLever_" + type, bus, leaf.transform.localPosition + new Vector3(0.3f, 1.2f, -0.8f));
 			}
-			locator("DoorEmergencyLever", bus, bus.transform.Find("Doors_Front/Door_Front").localPosition + new Vector3(0.3f, 1.2f, -0.8f));
 		}
 
 		/// <summary>A fun mission: its start, the pedestrian who offers it (a trigger, moved to the garage when picked) and its goal (a trigger).</summary>

@@ -82,6 +82,12 @@ namespace Example
 			// button in the cockpit.
 			VehicleSetup setup = s_session.GetComponentsInChildren<VehicleSetup>(true)[0];
 			if (setup.mirrorMeshPrefab == null) setup.mirrorMeshPrefab = add<VehicleMirrorMesh>(template("MirrorMesh"));
+			// The left mirror can be looked into from the seat (its hotkey), the view from the driver's head.
+			if (setup.mirrorInteractor == null)
+			{
+				setup.mirrorInteractor = template("MirrorInteractor");
+				interactor<VehicleMirrorInteractor>(setup.mirrorInteractor).targetCameraPosition = obj("View", setup.mirrorInteractor).transform;
+			}
 			if (setup.cashierPrefabs.Count == 0) setup.cashierPrefabs.Add(cashier());
 			if (setup.rampTogglePrefabs.Count == 0)
 			{
@@ -101,7 +107,7 @@ namespace Example
 						GameObject cam = template("MirrorCamera" + side);
 						add<Camera>(cam);
 						set(mirrors, side == "Left" ? "leftCenterMirror" : "rightMirror", add<VehicleMirror>(cam));
-						MeshRenderer glass = add<MeshRenderer>(locator("Mirror_" + side, bus, new Vector3(side == "Left" ? -1.5f : 1.5f, 2f, length * 0.5f)).gameObject);
+						MeshRenderer glass = add<MeshRenderer>(locator("Mirror_" + side + (side == "Left" ? "_Interactible" : ""), bus, new Vector3(side == "Left" ? -1.5f : 1.5f, 2f, length * 0.5f)).gameObject);
 						glass.sharedMaterial = new Material((Shader)null) { name = "(blank mirror)" };
 					}
 				}
@@ -117,9 +123,10 @@ namespace Example
 					// The cashier beside the driver's seat, and where a passenger buying a ticket stands in front of it.
 					locator("Cashier", bus, new Vector3(-0.1f, 0.8f, length * 0.42f));
 					locator("PassengerCashierPos", bus, new Vector3(0.4f, 0f, length * 0.4f)).forward = Vector3.left;
-					// Standing room behind the middle and the rear door, enough for a busy stop's crowd.
-					foreach (string door in new[] { "Mid", "Rear" })
-						for (int place = 0; place < 15; place++)
+					// Standing room behind the middle and the rear door, enough for a busy stop's crowd, and a little behind the
+					// front door, near the driver.
+					foreach (string door in new[] { "Front", "Mid", "Rear" })
+						for (int place = 0; place < (door == "Front" ? 6 : 15); place++)
 							obj("Standing" + place, bus.transform.Find("Locator_PassengerMoveTree_" + door + "/Aisle").gameObject).transform.localPosition =
 								new Vector3(0.6f * (place % 3) - 0.6f, 0f, -3.5f - 0.5f * (place / 3));
 				}

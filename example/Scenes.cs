@@ -180,7 +180,12 @@ namespace Example
 			add<PassengerDirector>(passengers).enabled = false;
 			InBusEventDirector inBus = add<InBusEventDirector>(passengers);
 			inBus.enabled = false;
-			refs(inBus, "troubleMakerInteractor", "doorBlockerInteractor");
+			// The interactors a troublemaker or a door blocker carries (the driver clicks the rider), and what riders say to ask
+			// for a warmer or a cooler bus.
+			foreach (string name in new[] { "troubleMakerInteractor", "doorBlockerInteractor" })
+				set(inBus, name, interactor<PassengerInteractor>(template(name)));
+			field<List<GARRETRALocaKey>>(inBus, "acChangeRaiseRequests").AddRange(new[] { BUSLocaKeys.vo_pax_changeAC_raise01, BUSLocaKeys.vo_pax_changeAC_raise02 });
+			field<List<GARRETRALocaKey>>(inBus, "acChangeLowerRequests").AddRange(new[] { BUSLocaKeys.vo_pax_changeAC_lower01, BUSLocaKeys.vo_pax_changeAC_lower02 });
 			NPCDialogueDirector talks = add<NPCDialogueDirector>(passengers);
 			talks.enabled = false;
 			GameObject voice = template("VoiceOverAudio");

@@ -68,6 +68,22 @@ public class EventJobTests
 		Play.wait(0.5f);
 	}
 
+	/// <summary>The bus halted at the route's first stop, its doors open until its riders boarded, then closed; the bus driven on
+	/// along the first street.</summary>
+	static SmartBus board(Bus bus)
+	{
+		SmartBusstop first = Registry.Session.activeRoute.getStop(0).busstop;
+		halt(bus, first.getBusstopID().getID());
+		Play.until(() => first.getWaitingPassengerCount() > 0, "the first stop's passengers");
+		Play.hold(KeyCode.Alpha4);
+		Drive.serve(first, bus, () => first.getWaitingPassengerCount() == 0 && !bus.GetComponent<SmartBus>().isCashierBusy(), "the passengers boarded");
+		Play.wait(2f);
+		Play.hold(KeyCode.Alpha4);
+		Play.wait(2f);
+		drive(bus, 150f, 8f, 2f);
+		return bus.GetComponent<SmartBus>();
+	}
+
 	static string[] notices(NotificationType type) { return NotificationSystem.inst.getAllNotifications(type).Select(n => n.text).ToArray(); }
 
 	static string[] events() { return tick.repEvents.Select(e => e.first + "/" + e.second + " " + e.third).Concat(tick.moneyEvents.Select(e => e.first + " " + e.second)).ToArray(); }
@@ -216,6 +232,39 @@ public class EventJobTests
 			Host.pressGUI("Holiday");
 			Play.wait(0.2f);
 			Play.press(KeyCode.F8);
+		});
+	}
+
+	[Fact]
+	public void aRidersACRequestIsAnsweredAtTheACButtonsAndTheWipersRun()
+	{
+		driving("AC Busses", bus =>
+		{
+			board(bus);
+			// The developers' overlay schedules an AC request: a rider asks for a warmer or a cooler bus.
+			Play.press(KeyCode.F8);
+			Host.pressGUI("ACChangeRequest");
+			Play.wait(2f);
+			Play.press(KeyCode.F8);
+			string[] asked = notices(NotificationType.Message).Where(t => t.StartsWith("message_ACRequest_")).ToArray();
+			Assert.Single(asked);
+			// In the first person view, the driver presses the asked way's button: the level moves by one, the request is
+			// granted and its notice gone.
+			bool warmer = asked[0] == "message_ACRequest_Raise";
+			Play.hold(KeyCode.C);
+			Play.wait(1f);
+			Drive.clickAt(bus.GetComponentsInChildren<AirConditionInteractor>().Single(b => b.incrementsLevel == warmer).GetComponent<Collider>());
+			Play.wait(1f);
+			Assert.Equal(warmer ? 1 : -1, bus.getAirConditioningLevel());
+			Assert.Contains(tick.repEvents, e => e.third == Event.PassengerRequests && e.first > 0);
+			Assert.DoesNotContain(notices(NotificationType.Message), t => t.StartsWith("message_ACRequest_"));
+			// The wipers' lever steps the wipers on, faster, off.
+			WiperInteractor wipers = bus.GetComponentInChildren<WiperInteractor>();
+			foreach (int state in new[] { 1, 2, 0 })
+			{
+				Drive.clickAt(wipers.GetComponent<Collider>());
+				Assert.Equal(state, bus.getWindscreenWiperState());
+			}
 		});
 	}
 

@@ -55,19 +55,6 @@ public class EventJobTests
 		Host.moveBody(bus.GetComponent<Rigidbody>(), bay.position, Vector3.zero, 1.5f);
 	}
 
-	/// <summary>The player points at the interactor (the right mouse button held frees the cursor) and clicks it.</summary>
-	static void interact(Interactible target)
-	{
-		Host.setMouseButton(1, true);
-		Host.mousePosition = GARRETRACamera.main.WorldToScreenPoint(target.getTargetTransform().position);
-		Play.wait(0.1f);
-		Host.setMouseButton(0, true);
-		Play.wait(0.1f);
-		Host.setMouseButton(0, false);
-		Host.setMouseButton(1, false);
-		Play.wait(0.5f);
-	}
-
 	/// <summary>The bus halted at the route's first stop, its doors open until its riders boarded, then closed; the bus driven on
 	/// along the first street.</summary>
 	static SmartBus board(Bus bus)
@@ -174,26 +161,30 @@ public class EventJobTests
 	{
 		driving("Jammed Busses", bus =>
 		{
-			// The developers' overlay schedules a door jam: the front doors jam as they close.
+			// The developers' overlay schedules a door jam: the middle doors jam as they close.
 			Play.press(KeyCode.F8);
 			Host.pressGUI("DoorJam");
 			Play.wait(0.2f);
-			Play.hold(KeyCode.Alpha1);
+			Play.hold(KeyCode.Alpha2);
 			Play.wait(2f);
-			Play.hold(KeyCode.Alpha1);
+			Play.hold(KeyCode.Alpha2);
 			Play.wait(2f);
-			Assert.True(bus.areDoorsJammed(Bus.DoorType.Front));
+			Assert.True(bus.areDoorsJammed(Bus.DoorType.Mid));
 			Assert.Contains("message_doorJammed", notices(NotificationType.Message));
-			// Out of the bus: the door does not give while its emergency lever is off; the lever on, it does; the lever back off.
+			// Out of the bus and back along it to the middle door: it does not give while its emergency lever is off; the lever
+			// on, it does; the lever back off.
 			Play.hold(KeyCode.X);
 			Play.wait(2f);
-			BusDoorJamUnlocker lever = bus.GetComponentInChildren<BusDoorJamUnlocker>();
-			BusDoorJammedInteractor door = bus.GetComponentsInChildren<BusDoorJammedInteractor>().First(i => i.affectedDoors == Bus.DoorType.Front);
-			interact(door);
+			Host.setKey(KeyCode.S, true);
+			Play.wait(9f);
+			Host.setKey(KeyCode.S, false);
+			Collider lever = bus.GetComponentsInChildren<BusDoorJamUnlocker>().Single(l => l.getAffectedDoors() == Bus.DoorType.Mid).GetComponent<Collider>();
+			Collider door = bus.GetComponentsInChildren<BusDoorJammedInteractor>().Single(i => i.affectedDoors == Bus.DoorType.Mid).GetComponent<Collider>();
+			Drive.clickAt(door);
 			Assert.True(bus.areAnyDoorsJammed());
-			interact(lever);
-			interact(door);
-			interact(lever);
+			Drive.clickAt(lever);
+			Drive.clickAt(door);
+			Drive.clickAt(lever);
 			Assert.False(bus.areAnyDoorsJammed() || bus.isAnyDoorEmergencyLeverOn());
 			Assert.Equal(new[] { "40/40 UnjammedDoor" }, events());
 			Assert.DoesNotContain("message_doorJammed", notices(NotificationType.Message));

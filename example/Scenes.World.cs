@@ -109,6 +109,8 @@ namespace Example
 						set(mirrors, side == "Left" ? "leftCenterMirror" : "rightMirror", add<VehicleMirror>(cam));
 						MeshRenderer glass = add<MeshRenderer>(locator("Mirror_" + side + (side == "Left" ? "_Interactible" : ""), bus, new Vector3(side == "Left" ? -1.5f : 1.5f, 2f, length * 0.5f)).gameObject);
 						glass.sharedMaterial = new Material((Shader)null) { name = "(blank mirror)" };
+						// Facing back along the bus, as the view into it shows.
+						glass.transform.localRotation = Quaternion.Euler(0f, 180f, 0f);
 					}
 				}
 				// What the passengers use: the wheelchair ramp at the middle door (its lever and how far it reaches out), its

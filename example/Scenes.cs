@@ -180,10 +180,13 @@ namespace Example
 			add<PassengerDirector>(passengers).enabled = false;
 			InBusEventDirector inBus = add<InBusEventDirector>(passengers);
 			inBus.enabled = false;
-			// The interactors a troublemaker or a door blocker carries (the driver clicks the rider), and what riders say to ask
-			// for a warmer or a cooler bus.
+			// The interactors a troublemaker or a door blocker carries (the driver clicks the rider, the box around him), and what
+			// riders say to ask for a warmer or a cooler bus.
 			foreach (string name in new[] { "troubleMakerInteractor", "doorBlockerInteractor" })
+			{
 				set(inBus, name, interactor<PassengerInteractor>(template(name)));
+				field<PassengerInteractor>(inBus, name).GetComponent<BoxCollider>().size = new Vector3(1.2f, 4f, 1.2f);
+			}
 			field<List<GARRETRALocaKey>>(inBus, "acChangeRaiseRequests").AddRange(new[] { BUSLocaKeys.vo_pax_changeAC_raise01, BUSLocaKeys.vo_pax_changeAC_raise02 });
 			field<List<GARRETRALocaKey>>(inBus, "acChangeLowerRequests").AddRange(new[] { BUSLocaKeys.vo_pax_changeAC_lower01, BUSLocaKeys.vo_pax_changeAC_lower02 });
 			NPCDialogueDirector talks = add<NPCDialogueDirector>(passengers);

@@ -259,6 +259,49 @@ public class EventJobTests
 		});
 	}
 
+	[Fact]
+	public void aDoorBlockerAndATroublemakerAreDealtWithThroughTheMirror()
+	{
+		driving("Trouble Busses", bus =>
+		{
+			// The developers' overlay schedules a door blocker and a troublemaker among the riders who board next.
+			Play.press(KeyCode.F8);
+			Host.pressGUI("TroubleMaker");
+			Host.step();
+			Host.pressGUI("PassengerBlocksDoor");
+			Host.step();
+			Play.press(KeyCode.F8);
+			board(bus);
+			// The last rider in at the middle door blocks it: it stays open. The driver looks into the mirror and clicks him;
+			// the door closes.
+			Assert.True(bus.areAnyDoorsBlocked());
+			Assert.True(bus.areDoorsOpen(Bus.DoorType.Mid));
+			CharacterNPC blocker = Object.FindObjectsOfType<CharacterNPC>().Single(c => c.hasBehavior<PassengerDoorBlockAI>());
+			Play.hold(KeyCode.V);
+			Play.wait(1f);
+			Drive.clickAt(blocker.GetComponentInChildren<PassengerInteractor>().GetComponent<Collider>());
+			Play.wait(1f);
+			Assert.False(bus.areAnyDoorsBlocked());
+			Play.hold(KeyCode.V);
+			Play.hold(KeyCode.Alpha2);
+			Play.wait(3f);
+			Assert.False(bus.areDoorsOpen(Bus.DoorType.Mid));
+			// Driving on, a rider standing near the front starts making trouble; clicked in the mirror, he calms down.
+			drive(bus, 150f, 8f, 2f);
+			CharacterNPC troublemaker = null;
+			Play.until(() => (troublemaker = Object.FindObjectsOfType<CharacterNPC>().SingleOrDefault(c => c.hasBehavior<PassengerTroubleMakerAI>())) != null, "the troublemaker", 60 * 60);
+			Func<int> requests = () => tick.repEvents.Count(e => e.third == Event.PassengerRequests && e.first > 0);
+			int answered = requests();
+			Play.hold(KeyCode.V);
+			Play.wait(1f);
+			Drive.clickAt(troublemaker.GetComponentInChildren<PassengerInteractor>().GetComponent<Collider>());
+			Play.wait(1f);
+			Assert.Equal(answered + 1, requests());
+			Assert.False(troublemaker.hasBehavior<PassengerTroubleMakerAI>());
+			Play.hold(KeyCode.V);
+		});
+	}
+
 	static Collider body(Bus bus) { return bus.GetComponentsInChildren<BoxCollider>().First(c => c.name == "geo"); }
 
 	[Fact]

@@ -131,7 +131,7 @@ namespace Example
 			add<Image>(field<UIToggle>(fill(overlay.GetComponent<MissionOverlay>()), "toggle").gameObject);
 		}
 
-		// The city part: a square of four two-lane streets (300 m a side) with an intersection at each corner, the bus stops
+		// The city part: a square of two-lane streets (300 m a side) with an intersection at each corner, the bus stops
 		// of BusStopIDData along them and the company garage beside the first street.
 		static partial void buildCityManagement(string name)
 		{
@@ -140,15 +140,19 @@ namespace Example
 			add<StreetSystem>(obj("StreetSystem", city));
 			add<NavigationGPS>(obj("NavigationGPS", city));
 			Vector3[] corners = { new Vector3(0, 0, 0), new Vector3(300, 0, 0), new Vector3(300, 0, 300), new Vector3(0, 0, 300) };
-			var streets = new Street[4];
-			for (int i = 0; i < 4; i++) streets[i] = street(city, "Street" + i, corners[i], corners[(i + 1) % 4]);
-			for (int i = 0; i < 4; i++)
+			// The streets' ends: the corners and a crossing on the second side 90 m before its end (no stop on the stretch after it).
+			var ends = new System.Collections.Generic.List<Vector3>(corners);
+			ends.Insert(2, new Vector3(300, 0, 210));
+			int n = ends.Count;
+			var streets = new Street[n];
+			for (int i = 0; i < n; i++) streets[i] = street(city, "Street" + i, ends[i], ends[(i + 1) % n]);
+			for (int i = 0; i < n; i++)
 			{
 				// Corner i: the street leaving it (forward) and the one arriving at it.
 				Intersection corner = add<Intersection>(obj("Intersection" + i, city));
-				corner.transform.position = corners[i];
-				corner.connectedStreets.Add(streetInfo(streets[i], 1f, corners[i], corners[(i + 1) % 4]));
-				corner.connectedStreets.Add(streetInfo(streets[(i + 3) % 4], -1f, corners[i], corners[(i + 3) % 4]));
+				corner.transform.position = ends[i];
+				corner.connectedStreets.Add(streetInfo(streets[i], 1f, ends[i], ends[(i + 1) % n]));
+				corner.connectedStreets.Add(streetInfo(streets[(i + n - 1) % n], -1f, ends[i], ends[(i + n - 1) % n]));
 			}
 			// A stop per BusStopIDData entry, spread along the streets, facing the driving direction.
 			var stops = BusStopID.data.busstops;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using CyriTec;
@@ -192,7 +193,7 @@ public class EventJobTests
 	}
 
 	[Fact]
-	public void theDirectorsFillTheStreetsAndStopsWhileDriving()
+	public void theDirectorsFillTheStreetsAndStopsWhileDrivingAndTheSpecialEventsActAndAreUndone()
 	{
 		AIDirector director = null;
 		driving("Traffic Busses", bus =>
@@ -215,6 +216,46 @@ public class EventJobTests
 			Assert.False(traffic.enabled || director.getPassengerDirector().enabled);
 			Assert.Equal(0, traffic.getVehicleCount());
 			Assert.Empty(Object.FindObjectsOfType<CharacterNPC>());
+			// The other special events, each forced through the overlay, act on their drive and are undone in management.
+			Func<SmartTrafficJam[]> jams = () => Object.FindObjectsOfType<SmartTrafficJam>();
+			Func<SmartBusstop[]> closed = () => SmartBusstop.getAllBusstops().Where(st => !st.enabled).ToArray();
+			List<int> route = company.getCompanyData().busRoutes[0].route;
+			foreach (string name in new[] { "HeavyTraffic", "Reroute", "Constructions" })
+			{
+				// The developers' overlay forces the event on the next drive: its dialogue shows as the drive starts.
+				Play.press(KeyCode.F8);
+				Host.pressGUI(name);
+				Play.wait(0.2f);
+				Play.press(KeyCode.F8);
+				Drive.route();
+				Play.answer("specialEvent_" + name.TrimEnd('s'), "buttonOkYes");
+				Assert.Equal("SpecialEvent" + name, director.getActiveSpecialEvent().GetType().Name);
+				List<int> driven = Registry.Session.activeRoute.getRawRoute();
+				if (name == "HeavyTraffic")
+				{
+					// Jams at the corners, more cars.
+					Assert.NotEmpty(jams());
+					Assert.Equal(60, director.getTrafficDirector().maxTotalVehicleCount);
+				}
+				else if (name == "Reroute")
+				{
+					// One stop of three swapped for the nearest other one, the swapped one closed.
+					Assert.Single(driven.Except(route));
+					Assert.Equal(route.Except(driven), closed().Select(st => st.getBusstopID().getID()));
+				}
+				else
+				{
+					// A construction site on the way, on a street without a stop.
+					SmartTrafficJam site = jams().Single();
+					Assert.True(site.isConstructionSite);
+					Assert.DoesNotContain(SmartBusstop.getAllBusstops(), st => st.getOnStreet() == site.onStreet);
+				}
+				// Back in management all is undone.
+				Drive.finish();
+				Assert.Empty(jams());
+				Assert.Empty(closed());
+				Assert.Null(director.getActiveSpecialEvent());
+			}
 		}, () =>
 		{
 			// The developers' overlay schedules a holiday for the next drive.

@@ -122,7 +122,8 @@ namespace Example
 			}
 			// Each street's end at an intersection: its road link, the stop line before the crossing, facing into the street; and
 			// its lanes' links across the corner (lane 1 runs along a street, lane 0 against it): arriving along the street that
-			// ends here, turn left onto the one that starts here; arriving against that one, turn right onto the other.
+			// ends here, turn left onto the one that starts here; arriving against that one, turn right onto the other (straight on
+			// where the two run on in one line).
 			foreach (Intersection corner in city.GetComponentsInChildren<Intersection>(true))
 				foreach (Intersection.StreetInfo info in corner.connectedStreets)
 				{
@@ -134,7 +135,8 @@ namespace Example
 					info.outgoingLanes.Add(1 - arriving);
 					Intersection.StreetInfo other = corner.connectedStreets.Find(x => x != info);
 					info.connectionsPerLane.Add(new Intersection.LaneConnections { fromLane = arriving, targets = { new Intersection.LaneTargets { toStreet = other.street,
-						priorityConnection = true, turnDir = arriving == 1 ? Intersection.TurnDir.Left : Intersection.TurnDir.Right, toLanes = { arriving } } } });
+						priorityConnection = true, turnDir = Vector3.Dot(info.streetStartDir, other.streetStartDir) < -0.9f ? Intersection.TurnDir.Straight
+						: arriving == 1 ? Intersection.TurnDir.Left : Intersection.TurnDir.Right, toLanes = { arriving } } } });
 				}
 			// The traffic light at the second corner: the arriving street and the leaving one take turns.
 			Intersection lights = city.transform.Find("Intersection1").GetComponent<Intersection>();

@@ -82,7 +82,7 @@ namespace Example
 			// button in the cockpit.
 			VehicleSetup setup = s_session.GetComponentsInChildren<VehicleSetup>(true)[0];
 			if (setup.mirrorMeshPrefab == null) setup.mirrorMeshPrefab = add<VehicleMirrorMesh>(template("MirrorMesh"));
-			// The left mirror can be looked into from the seat (its hotkey), the view from the driver's head.
+			// The left mirror can be looked into from the seat (its hotkey): the view from it back into the bus.
 			if (setup.mirrorInteractor == null)
 			{
 				setup.mirrorInteractor = template("MirrorInteractor");

@@ -58,7 +58,7 @@ public class EventJobTests
 
 	/// <summary>The bus halted at the route's first stop, its doors open until its riders boarded, then closed; the bus driven on
 	/// along the first street.</summary>
-	static SmartBus board(Bus bus)
+	static void board(Bus bus)
 	{
 		SmartBusstop first = Registry.Session.activeRoute.getStop(0).busstop;
 		halt(bus, first.getBusstopID().getID());
@@ -69,7 +69,6 @@ public class EventJobTests
 		Play.hold(KeyCode.Alpha4);
 		Play.wait(2f);
 		drive(bus, 150f, 8f, 2f);
-		return bus.GetComponent<SmartBus>();
 	}
 
 	static string[] notices(NotificationType type) { return NotificationSystem.inst.getAllNotifications(type).Select(n => n.text).ToArray(); }
@@ -233,7 +232,7 @@ public class EventJobTests
 				List<int> driven = Registry.Session.activeRoute.getRawRoute();
 				if (name == "HeavyTraffic")
 				{
-					// Jams at the corners, more cars.
+					// Jams at the crossings, more cars.
 					Assert.NotEmpty(jams());
 					Assert.Equal(60, director.getTrafficDirector().maxTotalVehicleCount);
 				}

@@ -66,14 +66,14 @@ namespace Example
 				fill(dialogue);
 			}
 			// Each bus's door leaves are solid inside the bus (the bus copies one as a jammed door's interactor), and an emergency
-			// lever VehicleSetup puts beside the front door unlocks it.
+			// lever VehicleSetup puts beside each door unlocks it.
 			VehicleSetup setup = s_session.GetComponentsInChildren<VehicleSetup>(true)[0];
 			setup.doorEmergencyLeverPrefabs.Add(cockpit<BusDoorJamUnlocker, BusDoorUnlockerObserver>("DoorEmergencyLever"));
 			foreach (ConfigData.BusModel model in Config.data.getBusDB().Values)
 				jammable(model.prefab);
 		}
 
-		/// <summary>The bus's door leaves solid inside it and the emergency lever's place beside its front door.</summary>
+		/// <summary>The bus's door leaves solid inside it and the emergency lever's place beside each door.</summary>
 		static void jammable(GameObject bus)
 		{
 			foreach (Bus.DoorType type in new[] { Bus.DoorType.Front, Bus.DoorType.Mid, Bus.DoorType.Rear })
@@ -81,8 +81,8 @@ namespace Example
 				GameObject leaf = bus.transform.Find("Doors_" + type + "/Door_" + type).gameObject;
 				leaf.layer = LayerMask.NameToLayer("VehicleInterior");
 				add<BoxCollider>(leaf).size = new Vector3(0.1f, 2.5f, 1.2f);
+				locator("DoorEmergencyLever_" + type, bus, leaf.transform.localPosition + new Vector3(0.3f, 1.2f, -0.8f));
 			}
-			locator("DoorEmergencyLever", bus, bus.transform.Find("Doors_Front/Door_Front").localPosition + new Vector3(0.3f, 1.2f, -0.8f));
 		}
 
 		/// <summary>A fun mission: its start, the pedestrian who offers it (a trigger, moved to the garage when picked) and its goal (a trigger).</summary>
@@ -122,7 +122,8 @@ namespace Example
 			}
 			// Each street's end at an intersection: its road link, the stop line before the crossing, facing into the street; and
 			// its lanes' links across the corner (lane 1 runs along a street, lane 0 against it): arriving along the street that
-			// ends here, turn left onto the one that starts here; arriving against that one, turn right onto the other.
+			// ends here, turn left onto the one that starts here; arriving against that one, turn right onto the other (straight on
+			// where the two run on in one line).
 			foreach (Intersection corner in city.GetComponentsInChildren<Intersection>(true))
 				foreach (Intersection.StreetInfo info in corner.connectedStreets)
 				{
@@ -134,7 +135,8 @@ namespace Example
 					info.outgoingLanes.Add(1 - arriving);
 					Intersection.StreetInfo other = corner.connectedStreets.Find(x => x != info);
 					info.connectionsPerLane.Add(new Intersection.LaneConnections { fromLane = arriving, targets = { new Intersection.LaneTargets { toStreet = other.street,
-						priorityConnection = true, turnDir = arriving == 1 ? Intersection.TurnDir.Left : Intersection.TurnDir.Right, toLanes = { arriving } } } });
+						priorityConnection = true, turnDir = Vector3.Dot(info.streetStartDir, other.streetStartDir) < -0.9f ? Intersection.TurnDir.Straight
+						: arriving == 1 ? Intersection.TurnDir.Left : Intersection.TurnDir.Right, toLanes = { arriving } } } });
 				}
 			// The traffic light at the second corner: the arriving street and the leaving one take turns.
 			Intersection lights = city.transform.Find("Intersection1").GetComponent<Intersection>();

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using CyriTec;
@@ -55,17 +56,19 @@ public class EventJobTests
 		Host.moveBody(bus.GetComponent<Rigidbody>(), bay.position, Vector3.zero, 1.5f);
 	}
 
-	/// <summary>The player points at the interactor (the right mouse button held frees the cursor) and clicks it.</summary>
-	static void interact(Interactible target)
+	/// <summary>The bus halted at the route's first stop, its doors open until its riders boarded, then closed; the bus driven on
+	/// along the first street.</summary>
+	static void board(Bus bus)
 	{
-		Host.setMouseButton(1, true);
-		Host.mousePosition = GARRETRACamera.main.WorldToScreenPoint(target.getTargetTransform().position);
-		Play.wait(0.1f);
-		Host.setMouseButton(0, true);
-		Play.wait(0.1f);
-		Host.setMouseButton(0, false);
-		Host.setMouseButton(1, false);
-		Play.wait(0.5f);
+		SmartBusstop first = Registry.Session.activeRoute.getStop(0).busstop;
+		halt(bus, first.getBusstopID().getID());
+		Play.until(() => first.getWaitingPassengerCount() > 0, "the first stop's passengers");
+		Play.hold(KeyCode.Alpha4);
+		Drive.serve(first, bus, () => first.getWaitingPassengerCount() == 0 && !bus.GetComponent<SmartBus>().isCashierBusy(), "the passengers boarded");
+		Play.wait(2f);
+		Play.hold(KeyCode.Alpha4);
+		Play.wait(2f);
+		drive(bus, 150f, 8f, 2f);
 	}
 
 	static string[] notices(NotificationType type) { return NotificationSystem.inst.getAllNotifications(type).Select(n => n.text).ToArray(); }
@@ -158,26 +161,30 @@ public class EventJobTests
 	{
 		driving("Jammed Busses", bus =>
 		{
-			// The developers' overlay schedules a door jam: the front doors jam as they close.
+			// The developers' overlay schedules a door jam: the middle doors jam as they close.
 			Play.press(KeyCode.F8);
 			Host.pressGUI("DoorJam");
 			Play.wait(0.2f);
-			Play.hold(KeyCode.Alpha1);
+			Play.hold(KeyCode.Alpha2);
 			Play.wait(2f);
-			Play.hold(KeyCode.Alpha1);
+			Play.hold(KeyCode.Alpha2);
 			Play.wait(2f);
-			Assert.True(bus.areDoorsJammed(Bus.DoorType.Front));
+			Assert.True(bus.areDoorsJammed(Bus.DoorType.Mid));
 			Assert.Contains("message_doorJammed", notices(NotificationType.Message));
-			// Out of the bus: the door does not give while its emergency lever is off; the lever on, it does; the lever back off.
+			// Out of the bus and back along it to the middle door: it does not give while its emergency lever is off; the lever
+			// on, it does; the lever back off.
 			Play.hold(KeyCode.X);
 			Play.wait(2f);
-			BusDoorJamUnlocker lever = bus.GetComponentInChildren<BusDoorJamUnlocker>();
-			BusDoorJammedInteractor door = bus.GetComponentsInChildren<BusDoorJammedInteractor>().First(i => i.affectedDoors == Bus.DoorType.Front);
-			interact(door);
+			Host.setKey(KeyCode.S, true);
+			Play.wait(9f);
+			Host.setKey(KeyCode.S, false);
+			Collider lever = bus.GetComponentsInChildren<BusDoorJamUnlocker>().Single(l => l.getAffectedDoors() == Bus.DoorType.Mid).GetComponent<Collider>();
+			Collider door = bus.GetComponentsInChildren<BusDoorJammedInteractor>().Single(i => i.affectedDoors == Bus.DoorType.Mid).GetComponent<Collider>();
+			Drive.clickAt(door);
 			Assert.True(bus.areAnyDoorsJammed());
-			interact(lever);
-			interact(door);
-			interact(lever);
+			Drive.clickAt(lever);
+			Drive.clickAt(door);
+			Drive.clickAt(lever);
 			Assert.False(bus.areAnyDoorsJammed() || bus.isAnyDoorEmergencyLeverOn());
 			Assert.Equal(new[] { "40/40 UnjammedDoor" }, events());
 			Assert.DoesNotContain("message_doorJammed", notices(NotificationType.Message));
@@ -185,7 +192,7 @@ public class EventJobTests
 	}
 
 	[Fact]
-	public void theDirectorsFillTheStreetsAndStopsWhileDriving()
+	public void theDirectorsFillTheStreetsAndStopsWhileDrivingAndTheSpecialEventsActAndAreUndone()
 	{
 		AIDirector director = null;
 		driving("Traffic Busses", bus =>
@@ -208,6 +215,46 @@ public class EventJobTests
 			Assert.False(traffic.enabled || director.getPassengerDirector().enabled);
 			Assert.Equal(0, traffic.getVehicleCount());
 			Assert.Empty(Object.FindObjectsOfType<CharacterNPC>());
+			// The other special events, each forced through the overlay, act on their drive and are undone in management.
+			Func<SmartTrafficJam[]> jams = () => Object.FindObjectsOfType<SmartTrafficJam>();
+			Func<SmartBusstop[]> closed = () => SmartBusstop.getAllBusstops().Where(st => !st.enabled).ToArray();
+			List<int> route = company.getCompanyData().busRoutes[0].route;
+			foreach (string name in new[] { "HeavyTraffic", "Reroute", "Constructions" })
+			{
+				// The developers' overlay forces the event on the next drive: its dialogue shows as the drive starts.
+				Play.press(KeyCode.F8);
+				Host.pressGUI(name);
+				Play.wait(0.2f);
+				Play.press(KeyCode.F8);
+				Drive.route();
+				Play.answer("specialEvent_" + name.TrimEnd('s'), "buttonOkYes");
+				Assert.Equal("SpecialEvent" + name, director.getActiveSpecialEvent().GetType().Name);
+				List<int> driven = Registry.Session.activeRoute.getRawRoute();
+				if (name == "HeavyTraffic")
+				{
+					// Jams at the crossings, more cars.
+					Assert.NotEmpty(jams());
+					Assert.Equal(60, director.getTrafficDirector().maxTotalVehicleCount);
+				}
+				else if (name == "Reroute")
+				{
+					// One stop of three swapped for the nearest other one, the swapped one closed.
+					Assert.Single(driven.Except(route));
+					Assert.Equal(route.Except(driven), closed().Select(st => st.getBusstopID().getID()));
+				}
+				else
+				{
+					// A construction site on the way, on a street without a stop.
+					SmartTrafficJam site = jams().Single();
+					Assert.True(site.isConstructionSite);
+					Assert.DoesNotContain(SmartBusstop.getAllBusstops(), st => st.getOnStreet() == site.onStreet);
+				}
+				// Back in management all is undone.
+				Drive.finish();
+				Assert.Empty(jams());
+				Assert.Empty(closed());
+				Assert.Null(director.getActiveSpecialEvent());
+			}
 		}, () =>
 		{
 			// The developers' overlay schedules a holiday for the next drive.
@@ -216,6 +263,82 @@ public class EventJobTests
 			Host.pressGUI("Holiday");
 			Play.wait(0.2f);
 			Play.press(KeyCode.F8);
+		});
+	}
+
+	[Fact]
+	public void aRidersACRequestIsAnsweredAtTheACButtonsAndTheWipersRun()
+	{
+		driving("AC Busses", bus =>
+		{
+			board(bus);
+			// The developers' overlay schedules an AC request: a rider asks for a warmer or a cooler bus.
+			Play.press(KeyCode.F8);
+			Host.pressGUI("ACChangeRequest");
+			Play.wait(2f);
+			Play.press(KeyCode.F8);
+			string[] asked = notices(NotificationType.Message).Where(t => t.StartsWith("message_ACRequest_")).ToArray();
+			Assert.Single(asked);
+			// In the first person view, the driver presses the asked way's button: the level moves by one, the request is
+			// granted and its notice gone.
+			bool warmer = asked[0] == "message_ACRequest_Raise";
+			Play.hold(KeyCode.C);
+			Play.wait(1f);
+			Drive.clickAt(bus.GetComponentsInChildren<AirConditionInteractor>().Single(b => b.incrementsLevel == warmer).GetComponent<Collider>());
+			Play.wait(1f);
+			Assert.Equal(warmer ? 1 : -1, bus.getAirConditioningLevel());
+			Assert.Contains(tick.repEvents, e => e.third == Event.PassengerRequests && e.first > 0);
+			Assert.DoesNotContain(notices(NotificationType.Message), t => t.StartsWith("message_ACRequest_"));
+			// The wipers' lever steps the wipers on, faster, off.
+			WiperInteractor wipers = bus.GetComponentInChildren<WiperInteractor>();
+			foreach (int state in new[] { 1, 2, 0 })
+			{
+				Drive.clickAt(wipers.GetComponent<Collider>());
+				Assert.Equal(state, bus.getWindscreenWiperState());
+			}
+		});
+	}
+
+	[Fact]
+	public void aDoorBlockerAndATroublemakerAreDealtWithThroughTheMirror()
+	{
+		driving("Trouble Busses", bus =>
+		{
+			// The developers' overlay schedules a door blocker and a troublemaker among the riders who board next.
+			Play.press(KeyCode.F8);
+			Host.pressGUI("TroubleMaker");
+			Host.step();
+			Host.pressGUI("PassengerBlocksDoor");
+			Host.step();
+			Play.press(KeyCode.F8);
+			board(bus);
+			// The last rider in at the middle door blocks it: it stays open. The driver looks into the mirror and clicks him;
+			// the door closes.
+			Assert.True(bus.areAnyDoorsBlocked());
+			Assert.True(bus.areDoorsOpen(Bus.DoorType.Mid));
+			CharacterNPC blocker = Object.FindObjectsOfType<CharacterNPC>().Single(c => c.hasBehavior<PassengerDoorBlockAI>());
+			Play.hold(KeyCode.V);
+			Play.wait(1f);
+			Drive.clickAt(blocker.GetComponentInChildren<PassengerInteractor>().GetComponent<Collider>());
+			Play.wait(1f);
+			Assert.False(bus.areAnyDoorsBlocked());
+			Play.hold(KeyCode.V);
+			Play.hold(KeyCode.Alpha2);
+			Play.wait(3f);
+			Assert.False(bus.areDoorsOpen(Bus.DoorType.Mid));
+			// Driving on, a rider standing near the front starts making trouble; clicked in the mirror, he calms down.
+			drive(bus, 150f, 8f, 2f);
+			CharacterNPC troublemaker = null;
+			Play.until(() => (troublemaker = Object.FindObjectsOfType<CharacterNPC>().SingleOrDefault(c => c.hasBehavior<PassengerTroubleMakerAI>())) != null, "the troublemaker", 60 * 60);
+			Func<int> requests = () => tick.repEvents.Count(e => e.third == Event.PassengerRequests && e.first > 0);
+			int answered = requests();
+			Play.hold(KeyCode.V);
+			Play.wait(1f);
+			Drive.clickAt(troublemaker.GetComponentInChildren<PassengerInteractor>().GetComponent<Collider>());
+			Play.wait(1f);
+			Assert.Equal(answered + 1, requests());
+			Assert.False(troublemaker.hasBehavior<PassengerTroubleMakerAI>());
+			Play.hold(KeyCode.V);
 		});
 	}
 

@@ -72,6 +72,12 @@ public class FeedbackJobTests
 				Assert.Contains(SystemSpecs.getInfo(), issue.additional_information);
 				MantisServer.Attachment shot = issue.attachments.Single();
 				Assert.Equal(("Screenshot.jpg", "jpeg", (byte)0xFF, (byte)0xD8), (shot.name, shot.fileType, shot.content[0], shot.content[1]));
+
+				// The tracker down again: the next report shows the error, not the last report's success.
+				server.Stop();
+				Host.pressGUI("Close");
+				Host.step(2);
+				Assert.Contains("Sorry! An error occurred during transmission:\nAn error occured during transmission!", submitBug(KeyCode.F8));
 			} finally {
 				server.Stop();
 			}

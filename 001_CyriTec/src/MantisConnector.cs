@@ -57,13 +57,14 @@ public class MantisConnector : GARRETRAMonoBehaviour, SendFeedback.IConnector
 	
 	public string getLastError ()
 	{
-		// Success is judged only by whether a positive issue id was found after the last
-		// submission.
+		// Success is judged only by whether the last submission found a positive issue id
+		// (reset when a submission starts).
 		return _lastissue <= 0 ? "An error occured during transmission!" : string.Empty;
 	}
 	
 	public IEnumerator submitFeedback (SendFeedback.FeedbackData data)
 	{
+		_lastissue = -1;
 		// The project id is looked up again on every submission.
 		GetProjectID(projectName);
 		

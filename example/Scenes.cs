@@ -175,6 +175,9 @@ namespace Example
 			// The AI directors run only while the player drives.
 			s_director = add<AIDirector>(obj("AIDirector", session));
 			AIDirector director = s_director;
+			// The project's script execution order (not in the repo) wakes ModManager after AIDirector, which it asks for the
+			// directors, and before them, so that a Traffic mod's limits become their defaults: here scripts wake in hierarchy order.
+			ModManager mods = add<ModManager>(obj("ModManager", director.gameObject));
 			add<TrafficDirector>(obj("TrafficDirector", director.gameObject)).enabled = false;
 			GameObject passengers = obj("PassengerDirector", director.gameObject);
 			add<PassengerDirector>(passengers).enabled = false;
@@ -187,7 +190,6 @@ namespace Example
 			add<AudioSource>(voice);
 			add<VirtualParenting>(voice);
 			set(talks, "audioPrefab", voice);
-			ModManager mods = add<ModManager>(obj("ModManager", session));
 			set(mods, "aiDirector", director);
 			mods.busPool = obj("BusPool", session, false).transform;
 

@@ -187,8 +187,15 @@ public class MenuJobTests
 		Play.start(Play.data, "Modded");
 		ModManager mods = Object.FindObjectOfType<ModManager>();
 		AIDirector director = Object.FindObjectOfType<AIDirector>();
-		Assert.Equal(new[] { "7", "2.5", "3", "11", "4" }, new object[] { director.getTrafficDirector().maxTotalVehicleCount, director.getTrafficDirector().spawnInterval,
+		// The Traffic mod's limits hold in a drive (rain takes its share of the passengers, as from any limit).
+		Play.answer("dlg_tutorial", "buttonNo");
+		Play.until(() => Play.state<CompanyManagementController>() != null && TabletMenuStateMachine.inst.getCurrentState() != null, "management");
+		Drive.route();
+		Play.wait(5f);
+		bool rain = Object.FindObjectOfType<WeatherSystem>().getCurrentWeather() == WeatherSystem.Weather.Rain;
+		Assert.Equal(new[] { "7", "2.5", "3", rain ? "7" : "11", "4" }, new object[] { director.getTrafficDirector().maxTotalVehicleCount, director.getTrafficDirector().spawnInterval,
 			director.getTrafficDirector().initialSpawnCount, director.getPassengerDirector().maxPassengerCount, director.getPassengerDirector().spawnInterval }.Select(v => Convert.ToString(v, System.Globalization.CultureInfo.InvariantCulture)));
+		Assert.InRange(director.getTrafficDirector().getVehicleCount(), 3, 7);
 		Assert.Equal("Red Bus", Config.data.getBusDB()["0_0_0"].modelName);
 		Assert.Single(mods.ModPlaylist);
 		Assert.Equal(new[] { ModManager.ModType.Music, ModManager.ModType.Bus, ModManager.ModType.Traffic }, mods.getActiveMods().Select(m => m.type).ToArray());

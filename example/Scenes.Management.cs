@@ -157,7 +157,7 @@ namespace Example
 				int side = i % 4;
 				Vector3 from = corners[side], to = corners[(side + 1) % 4], dir = (to - from).normalized;
 				GameObject stop = obj("Busstop " + stops[i].name, city);
-				stop.transform.position = from + dir * (100f + 100f * (i / 4)) + Vector3.Cross(Vector3.up, dir) * 5f;
+				stop.transform.position = from + dir * (100f + 100f * (i / 4 % 2) + 40f * (i / 8)) + Vector3.Cross(Vector3.up, dir) * 5f;
 				stop.transform.forward = dir;
 				GameObject trigger = obj("BusFinder", stop);
 				add<BoxCollider>(trigger).isTrigger = true;

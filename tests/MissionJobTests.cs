@@ -82,6 +82,100 @@ public class MissionJobTests
 		});
 	}
 
+	/// <summary>A route over these stops, as the route page saves it, with a newly hired driver assigned and a bus bought for him; its id.</summary>
+	static int route(params int[] stops)
+	{
+		Play.press(KeyCode.F6);
+		company.buyBus("GARRETRADefaultBus_0");
+		int id = company.createNewBusRoute();
+		Company.CompanyData.RouteInfo r = company.getBusRoute(id);
+		r.route = stops.ToList();
+		r.updateLenghtAndDuration();
+		int driver = data.availableDrivers[0];
+		Assert.True(company.hireDriver(driver));
+		r.assignedDrivers.Add(driver);
+		return id;
+	}
+
+	/// <summary>The route picked on the route page and driven with this bus (the drive dialogue's pick), finished with F2.</summary>
+	static void driveRoute(int id, int bus = 0)
+	{
+		Play.click(TabletMenuStateMachine.inst.companyButton);
+		Play.click(TabletMenuStateMachine.inst.routeButton);
+		RouteListElement row = null;
+		Play.until(() => (row = Object.FindObjectsOfType<RouteListElement>().FirstOrDefault(r => r.getRouteID() == id)) != null, "route " + id + " listed");
+		Play.click(row);
+		Play.click(Object.FindObjectOfType<TabletMenuRouteState>().driveRouteButton);
+		DriveDialogue dialogue = Drive.dialogue();
+		Registry.Session.driveBusID = bus;
+		Drive.start(dialogue);
+		Drive.finish();
+	}
+
+	static void missionSaved(GARRETRALocaKey mission)
+	{
+		Play.until(() => saved.savedMission.mission.equals(mission), mission + " saved", 10000);
+	}
+
+	[Fact]
+	public void missions04To07AreMetByPlayWithTheShippedStopsAndBusses()
+	{
+		inManagement("Campaign Busses", () =>
+		{
+			// Missions 02 and 03 completed through the cheat overlay (F8); mission 04 unlocks Residential: its stops join the map.
+			Play.until(() => saved.savedMission != null, "mission 02 saved");
+			Play.press(KeyCode.F8);
+			UnityEngine.Host.pressGUI("Complete Mission");
+			missionSaved(BUSLocaKeys.mission_03_Title);
+			UnityEngine.Host.pressGUI("Complete Mission");
+			missionSaved(BUSLocaKeys.mission_04_Title);
+			Play.press(KeyCode.F8);
+			Play.until(() => data.unlockedDistricts == 2, "Residential unlocked");
+			Play.click(TabletMenuStateMachine.inst.companyButton);
+			Play.click(TabletMenuStateMachine.inst.routeButton);
+			Play.until(() => Object.FindObjectsOfType<BusstopButton>().Length == 11, "Suburban's and Residential's stops on the map");
+			while (data.reputationLevel < Config.data.mission04BminReputationLevel)
+			{
+				Play.press(KeyCode.F7);
+				Play.wait(0.1f);
+			}
+
+			// 04: three routes running, one through two stops of each district and all their stops.
+			Company.CompanyData.RouteInfo first = data.busRoutes[0];
+			first.assignedDrivers.Add(data.availableDrivers[0]);
+			company.hireDriver(first.assignedDrivers[0]);
+			company.buyBus("GARRETRADefaultBus_0");
+			int all = route(0, 1, 2, 3, 4, 24, 27, 28, 44, 5, 6), third = route(3, 4, 5);
+			foreach (int id in new[] { first.ID, all, third }) driveRoute(id);
+			missionSaved(BUSLocaKeys.mission_05_Title);
+
+			// 05: Modern unlocked; a fast route through the three districts driven with the bendy bus, five routes running.
+			Assert.Equal(3, data.unlockedDistricts);
+			Play.press(KeyCode.F6);
+			company.buyBus("GARRETRADefaultBus_2");
+			int bendy = data.ownedBusses.Last().ID;
+			int fast = route(4, 5, 6, 7), modern = route(0, 1, 5, 6, 7, 8);
+			driveRoute(fast, bendy);
+			driveRoute(modern);
+			missionSaved(BUSLocaKeys.mission_06_Title);
+
+			// 06: Industry unlocked; two of its stops on a route, a fast route through four districts, three modern busses.
+			Assert.Equal(4, data.unlockedDistricts);
+			Play.press(KeyCode.F6);
+			company.buyBus("GARRETRADefaultBus_1");
+			company.buyBus("GARRETRADefaultBus_1");
+			int industry = route(0, 1, 5, 9, 6, 10), four = route(4, 5, 9, 7);
+			driveRoute(industry);
+			driveRoute(four);
+			missionSaved(BUSLocaKeys.mission_07_Title);
+
+			// 07: InnerCity unlocked; the tourist route past both sights through all five districts, and with it every stop connected.
+			Assert.Equal(5, data.unlockedDistricts);
+			driveRoute(route(11, 4, 8, 5, 9));
+			Play.until(() => saved.allMissionsDone, "all missions done", 20000);
+		});
+	}
+
 	[Fact]
 	public void fromLevel12AChallengeIsGeneratedSavedAndItsRewardPaid()
 	{

@@ -177,6 +177,43 @@ public class MissionJobTests
 	}
 
 	[Fact]
+	public void mission06GoalRules()
+	{
+		inManagement("Rule Busses 06", () =>
+		{
+			Play.until(() => saved.savedMission != null, "mission 02 saved");
+			Play.press(KeyCode.F8);
+			foreach (GARRETRALocaKey next in new[] { BUSLocaKeys.mission_03_Title, BUSLocaKeys.mission_04_Title, BUSLocaKeys.mission_05_Title, BUSLocaKeys.mission_06_Title })
+			{
+				UnityEngine.Host.pressGUI("Complete Mission");
+				missionSaved(next);
+			}
+			Play.press(KeyCode.F8);
+			// One Industry stop is not two; a route through the four districts without a driver has no interval; the
+			// company's busses (City 12, 2008) are not modern.
+			int one = route(0, 1, 5, 9, 6, 27), four = route(4, 5, 9, 7);
+			int driver = company.getBusRoute(four).assignedDrivers[0];
+			company.getBusRoute(four).assignedDrivers.Clear();
+			driveRoute(one);
+			driveRoute(four);
+			Play.wait(2);
+			Assert.Empty(saved.savedMission.state.doneGoals);
+			// The second Industry stop and a driver: goals A and B.
+			company.getBusRoute(one).route[5] = 10;
+			company.getBusRoute(four).assignedDrivers.Add(driver);
+			Play.until(() => saved.savedMission.state.doneGoals.Count == 2, "goals A and B");
+			// Two modern busses (2012 and 2015) are too few; the third ends the mission.
+			for (int i = 0; i < 4; i++) Play.press(KeyCode.F6);
+			company.buyBus("GARRETRADefaultBus_2");
+			company.buyBus("GARRETRADefaultBus_1");
+			Play.wait(2);
+			Assert.Equal(2, saved.savedMission.state.doneGoals.Count);
+			company.buyBus("GARRETRADefaultBus_1");
+			missionSaved(BUSLocaKeys.mission_07_Title);
+		});
+	}
+
+	[Fact]
 	public void fromLevel12AChallengeIsGeneratedSavedAndItsRewardPaid()
 	{
 		inManagement("Challenge Busses", () =>

@@ -150,15 +150,17 @@ namespace Example
 				corner.connectedStreets.Add(streetInfo(streets[i], 1f, corners[i], corners[(i + 1) % 4]));
 				corner.connectedStreets.Add(streetInfo(streets[(i + 3) % 4], -1f, corners[i], corners[(i + 3) % 4]));
 			}
-			// A stop per BusStopIDData entry, spread along the streets, facing the driving direction.
+			// A stop per BusStopIDData entry, spread along the streets, facing the driving direction; after them each one's
+			// counterpart across the street, facing the other way (a route takes the one facing the way it runs).
 			var stops = BusStopID.data.busstops;
-			for (int i = 0; i < stops.Count; i++)
+			for (int n = 0; n < 2 * stops.Count; n++)
 			{
-				int side = i % 4;
+				int i = n % stops.Count, side = i % 4;
+				float facing = n < stops.Count ? 1f : -1f;
 				Vector3 from = corners[side], to = corners[(side + 1) % 4], dir = (to - from).normalized;
 				GameObject stop = obj("Busstop " + stops[i].name, city);
-				stop.transform.position = from + dir * (100f + 100f * (i / 4)) + Vector3.Cross(Vector3.up, dir) * 5f;
-				stop.transform.forward = dir;
+				stop.transform.position = from + dir * (100f + 100f * (i / 4)) + Vector3.Cross(Vector3.up, dir) * 5f * facing;
+				stop.transform.forward = dir * facing;
 				GameObject trigger = obj("BusFinder", stop);
 				add<BoxCollider>(trigger).isTrigger = true;
 				add<BusFinder>(trigger).registerObjectOnTrigger = add<TriggerDelegate>(trigger);

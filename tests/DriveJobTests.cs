@@ -193,20 +193,39 @@ public class DriveJobTests
 	}
 
 	[Fact]
-	public void aFinishedDriveIsPaidOutByTheTick()
+	public void aReversedRouteIsPlayedToItsEndAndConfirmTicksIt()
 	{
 		Steamworks.SteamTestControl.reset();
-		driving("Tick Busses", () =>
+		// The game's dice (passengers, their stops, the in-bus events) are seeded, so a run repeats (this seed jams no door).
+		UnityEngine.Random.seed = 7;
+		inManagement("Tick Busses", () =>
 		{
 			long money = data.money;
 			float reputation = data.reputation;
+			// Reverse ticked in the drive dialogue: the route runs from its last stop to its first, each stop on the other side of the street.
+			DriveDialogue dialogue = Drive.openDialogue();
+			Play.click(Scenes.field<UIToggle>(dialogue, "reverseButton"));
+			Drive.start(dialogue);
+			BusRouteRuntime route = Registry.Session.activeRoute;
+			Assert.True(Registry.Session.reverseDrive);
+			Assert.Equal(Enumerable.Reverse(data.busRoutes.Single().route), Enumerable.Range(0, route.getStopCount()).Select(i => route.getStop(i).busstopID));
+			Assert.All(Enumerable.Range(0, route.getStopCount()), i => Assert.Equal(-1f, route.getStop(i).busstop.getOnStreetForwardFactor()));
+			Bus bus = (Bus)Registry.player.getDrivenVehicle();
 			Play.hold(KeyCode.H);
 			// Confirm ends nothing while the route is not completed.
 			Play.press(KeyCode.Return);
 			Play.wait(1);
 			Assert.NotNull(Play.state<PlayerController>());
-			// F2 fakes the route's completion (one point of reputation) and ends the drive.
-			Play.press(KeyCode.F2);
+			// Every stop served in turn; at the last one every rider gets off, which completes the route.
+			for (int i = 0; i < route.getStopCount(); i++)
+			{
+				serveNextStop(bus);
+				leaveStop();
+			}
+			Play.until(() => Registry.Session.routeCompleted, "the route completed");
+			Assert.Equal(0, bus.GetComponent<SmartBus>().getPassengerCount());
+			Assert.Equal(route.getStopCount(), company.getTickData().busStopStops);
+			Play.press(KeyCode.Return);
 			Play.until(() => Play.state<CompanyManagementController>() != null, "management");
 			Play.until(() => Object.FindObjectOfType<TickCompletedDialogue>() != null, "the tick completed dialogue");
 			Assert.Equal(1, data.ticksPassed);
@@ -504,9 +523,9 @@ public class DriveJobTests
 		Play.wait(0.5f);
 	}
 
-	/// <summary>In the tutorial: the bus driven to the route's next stop; stop brake, kneeling, all doors open; the stop served
-	/// until the route has moved on and all who boarded are inside; all doors closed.</summary>
-	static void tutorialStop(Bus bus)
+	/// <summary>The bus driven to the route's next stop; stop brake, kneeling, all doors open; the stop served until the route
+	/// has moved on, those who got off are out and all who boarded are inside; all doors closed.</summary>
+	static void serveNextStop(Bus bus)
 	{
 		SmartBus smart = bus.GetComponent<SmartBus>();
 		int next = Registry.Session.activeRoute.getNextStopIndex();
@@ -519,8 +538,8 @@ public class DriveJobTests
 		Play.hold(KeyCode.Alpha4);
 	}
 
-	/// <summary>In the tutorial, ready to drive off a stop: kneeling and stop brake off, the left indicator set.</summary>
-	static void tutorialLeave()
+	/// <summary>Ready to drive off a stop: kneeling and stop brake off, the left indicator set.</summary>
+	static void leaveStop()
 	{
 		foreach (KeyCode key in new[] { KeyCode.B, KeyCode.P, KeyCode.Comma })
 			Play.hold(key);
@@ -609,18 +628,18 @@ public class DriveJobTests
 			Play.press(KeyCode.C);
 			// Driving off to each stop in turn, halting there as it asks, the route moves on.
 			message("message_tutBusControls");
-			tutorialStop(bus);
-			tutorialLeave();
+			serveNextStop(bus);
+			leaveStop();
 			// Cruise control on as asked, then off.
 			message("action_cruiseControlOn [Z]");
 			Play.hold(KeyCode.Z);
 			Assert.True(bus.cruiseControlEnabled());
 			Play.hold(KeyCode.Z);
-			tutorialStop(bus);
-			tutorialLeave();
+			serveNextStop(bus);
+			leaveStop();
 			// At the third stop the front doors jam as they close: the parking brake on, out of the seat, the emergency lever on,
 			// the door pushed shut, the lever off, back into the seat, the parking brake off.
-			tutorialStop(bus);
+			serveNextStop(bus);
 			Assert.True(bus.areAnyDoorsJammed());
 			message("message_tutExitCockpit");
 			Play.hold(KeyCode.G);
@@ -634,12 +653,12 @@ public class DriveJobTests
 			message("message_tutEnterCockpit");
 			enterCockpit(bus);
 			Play.hold(KeyCode.G);
-			tutorialLeave();
+			leaveStop();
 			// The two cashier stops (a ticket sold to each who asks) and the last one.
 			for (int i = 0; i < 3; i++)
 			{
-				tutorialStop(bus);
-				tutorialLeave();
+				serveNextStop(bus);
+				leaveStop();
 			}
 			// Home to the garage: parking brake, ignition off, headlights off, the lights inside off, out by the front door.
 			CompanyGarage garage = Registry.Session.activeRoute.getEndGarage();

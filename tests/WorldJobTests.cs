@@ -168,7 +168,7 @@ public class WorldJobTests
 			driveTo(first);
 			Play.hold(KeyCode.Alpha4);
 			Drive.serve(first, bus, () => first.getWaitingPassengerCount() == 0, "the passengers boarded");
-			Play.until(() => Object.FindObjectsOfType<CharacterNPC>().Any(c => c.hasBehavior<PassengerLateRunningAI>()), "the late runner");
+			Drive.serve(first, bus, () => Object.FindObjectsOfType<CharacterNPC>().Any(c => c.hasBehavior<PassengerLateRunningAI>()), "the late runner");
 			foreach (CharacterNPC c in Object.FindObjectsOfType<CharacterNPC>().Where(c => c.hasBehavior<PassengerLateRunningAI>())) Host.arrive(c.GetComponent<NavMeshAgent>());
 			Play.wait(1);
 			Drive.serve(first, bus, () => first.getWaitingPassengerCount() == 0, "the late runner boarded");

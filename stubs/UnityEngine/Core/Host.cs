@@ -195,10 +195,10 @@ namespace UnityEngine
 			s_motions.Add(new Motion { body = body, from = body.position, to = to, turnFrom = turn, turnTo = forward.HasValue ? Quaternion.LookRotation(forward.Value) : turn,
 				start = Time.s_fixedTime, seconds = seconds });
 		}
-		/// <summary>The agent walks to the end of its path, as the navigation engine moves it there.</summary>
+		/// <summary>The agent walks to the end of its path, as the navigation engine moves it there (not while it is disabled).</summary>
 		public static void arrive(NavMeshAgent agent)
 		{
-			if (agent.hasPath) agent.transform.position = agent.path.corners[agent.path.corners.Length - 1];
+			if (agent.hasPath && agent.isActiveAndEnabled) agent.transform.position = agent.path.corners[agent.path.corners.Length - 1];
 		}
 		static void moveBodies()
 		{

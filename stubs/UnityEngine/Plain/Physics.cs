@@ -102,8 +102,8 @@ namespace UnityEngine
 
 	public class BoxCollider : Collider
 	{
-		public Vector3 size = Vector3.one;
-		protected override Bounds localBounds { get { return new Bounds(Vector3.zero, size); } }
+		public Vector3 center, size = Vector3.one;
+		protected override Bounds localBounds { get { return new Bounds(center, size); } }
 	}
 
 	public class SphereCollider : Collider

@@ -157,10 +157,10 @@ namespace Example
 			// A stop per BusStopIDData entry, spread along the streets, facing the driving direction; after them each one's
 			// counterpart across the street, facing the other way (a route takes the one facing the way it runs).
 			var stops = BusStopID.data.busstops;
-			for (int n = 0; n < 2 * stops.Count; n++)
+			for (int j = 0; j < 2 * stops.Count; j++)
 			{
-				int i = n % stops.Count, side = i % 4;
-				float facing = n < stops.Count ? 1f : -1f;
+				int i = j % stops.Count, side = i % 4;
+				float facing = j < stops.Count ? 1f : -1f;
 				Vector3 from = corners[side], to = corners[(side + 1) % 4], dir = (to - from).normalized;
 				GameObject stop = obj("Busstop " + stops[i].name, city);
 				stop.transform.position = from + dir * (100f + 100f * (i / 4 % 2) - 30f * (i / 8)) + Vector3.Cross(Vector3.up, dir) * 5f * facing;

@@ -95,6 +95,8 @@ namespace Example
 			blocked.speedReductionStartPoint.localPosition = new Vector3(0f, 0f, -40f);
 			blocked.firstObstaclePoint.localPosition = new Vector3(0f, 0f, -5f);
 			set(add<SpecialEventHeavyTraffic>(obj("SpecialEventHeavyTraffic", s_director.gameObject)), "jamPrefab", jam);
+			// The same jam stands for the accidents the traffic director spawns (more of them in heavy traffic).
+			field<System.Collections.Generic.List<SmartTrafficJam>>(s_director.GetComponentsInChildren<TrafficDirector>(true)[0], "spawnedAccidentPrefabs").Add(blocked);
 			field<System.Collections.Generic.List<GameObject>>(add<SpecialEventConstructions>(obj("SpecialEventConstructions", s_director.gameObject)), "prefabs").Add(jam);
 			add<SpecialEventReroute>(obj("SpecialEventReroute", s_director.gameObject));
 

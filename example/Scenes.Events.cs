@@ -81,7 +81,7 @@ namespace Example
 				GameObject leaf = bus.transform.Find("Doors_" + type + "/Door_" + type).gameObject;
 				leaf.layer = LayerMask.NameToLayer("VehicleInterior");
 				add<BoxCollider>(leaf).size = new Vector3(0.1f, 2.5f, 1.2f);
-				locator("DoorEmergencyLever_" + type, bus, leaf.transform.localPosition + new Vector3(0.3f, 1.2f, -0.8f));
+				locator("DoorEmergencyLever_" + type, bus, leaf.transform.localPosition + new Vector3(0.3f, 2f, -0.8f));
 				// The leaf stands on the door's sill, the riders' step.
 				leaf.GetComponent<BoxCollider>().center = new Vector3(0f, 1.25f, 0f);
 			}

@@ -68,7 +68,7 @@ public class EventJobTests
 		Play.wait(2f);
 		Play.hold(KeyCode.Alpha4);
 		Play.wait(2f);
-		drive(bus, 150f, 8f, 2f);
+		drive(bus, 120f, 8f, 2f);
 	}
 
 	static string[] notices(NotificationType type) { return NotificationSystem.inst.getAllNotifications(type).Select(n => n.text).ToArray(); }
@@ -238,9 +238,9 @@ public class EventJobTests
 				}
 				else if (name == "Reroute")
 				{
-					// One stop of three swapped for the nearest other one, the swapped one closed.
+					// One stop of three swapped for the nearest other one, the swapped one closed (on both sides of its street).
 					Assert.Single(driven.Except(route));
-					Assert.Equal(route.Except(driven), closed().Select(st => st.getBusstopID().getID()));
+					Assert.Equal(route.Except(driven), closed().Select(st => st.getBusstopID().getID()).Distinct());
 				}
 				else
 				{

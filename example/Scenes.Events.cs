@@ -120,7 +120,8 @@ namespace Example
 				ground.layer = LayerMask.NameToLayer("Ground");
 				ground.transform.position = (from + to) * 0.5f - Vector3.up * 0.1f;
 				ground.transform.rotation = Quaternion.LookRotation(to - from);
-				add<BoxCollider>(ground).size = new Vector3(10f, 0.2f, Vector3.Distance(from, to));
+				// On over the intersections to the corners, where the spline stops 10 m short.
+				add<BoxCollider>(ground).size = new Vector3(10f, 0.2f, Vector3.Distance(from, to) + 20f);
 			}
 			// Each street's end at an intersection: its road link, the stop line before the crossing, facing into the street; and
 			// its lanes' links across the corner (lane 1 runs along a street, lane 0 against it): arriving along the street that

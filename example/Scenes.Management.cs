@@ -181,6 +181,11 @@ namespace Example
 
 		static Street street(GameObject city, string name, Vector3 from, Vector3 to)
 		{
+			// The spline runs between the stop lines 10 m from the corners (where the intersections' links start), so no node
+			// of two streets lies on one spot and a car put on the nearest node stays on its own street.
+			Vector3 inset = (to - from).normalized * 10f;
+			from += inset;
+			to -= inset;
 			GameObject go = obj(name, city);
 			add<GSDRoad>(go);
 			GSDSplineC spline = add<GSDSplineC>(obj("Spline", go));

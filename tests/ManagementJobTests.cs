@@ -432,7 +432,7 @@ public class ManagementJobTests
 			Assert.Equal(7 + 6, level5.newDriverApplications);
 			// Route timings: the path along the streets (the crossings not counted), 30 km/h, 25 s a stop and 10 s for each of two crossings a stop.
 			float oneSide = BusRouteRuntime.calcRouteLength(new System.Collections.Generic.List<int> { 0, 1 });
-			Assert.InRange(oneSide, 270f, 330f);
+			Assert.InRange(oneSide, 270f, 310f);
 			Assert.Equal(oneSide / (30f / 3.6f) + 2 * 25f + 4 * 10f, BusRouteRuntime.calcRouteDuration(new System.Collections.Generic.List<int> { 0, 1 }), 3);
 			Assert.Equal(0f, BusRouteRuntime.calcRouteLength(new System.Collections.Generic.List<int> { 0, 77 }));
 		});

@@ -66,24 +66,25 @@ namespace Example
 				fill(dialogue);
 			}
 			// Each bus's door leaves are solid inside the bus (the bus copies one as a jammed door's interactor), and an emergency
-			// lever VehicleSetup puts beside each door unlocks it.
+			// lever VehicleSetup puts above each door unlocks it.
 			VehicleSetup setup = s_session.GetComponentsInChildren<VehicleSetup>(true)[0];
 			setup.doorEmergencyLeverPrefabs.Add(cockpit<BusDoorJamUnlocker, BusDoorUnlockerObserver>("DoorEmergencyLever"));
 			foreach (ConfigData.BusModel model in Config.data.getBusDB().Values)
 				jammable(model.prefab);
 		}
 
-		/// <summary>The bus's door leaves solid inside it and the emergency lever's place beside each door.</summary>
+		/// <summary>The bus's door leaves solid inside it and the emergency lever's place above each door.</summary>
 		static void jammable(GameObject bus)
 		{
 			foreach (Bus.DoorType type in new[] { Bus.DoorType.Front, Bus.DoorType.Mid, Bus.DoorType.Rear })
 			{
 				GameObject leaf = bus.transform.Find("Doors_" + type + "/Door_" + type).gameObject;
 				leaf.layer = LayerMask.NameToLayer("VehicleInterior");
-				add<BoxCollider>(leaf).size = new Vector3(0.1f, 2.5f, 1.2f);
-				locator("DoorEmergencyLever_" + type, bus, leaf.transform.localPosition + new Vector3(0.3f, 2f, -0.8f));
 				// The leaf stands on the door's sill, the riders' step.
-				leaf.GetComponent<BoxCollider>().center = new Vector3(0f, 1.25f, 0f);
+				BoxCollider solid = add<BoxCollider>(leaf);
+				solid.size = new Vector3(0.1f, 2.5f, 1.2f);
+				solid.center = new Vector3(0f, 1.25f, 0f);
+				locator("DoorEmergencyLever_" + type, bus, leaf.transform.localPosition + new Vector3(0.3f, 2f, -0.8f));
 			}
 		}
 

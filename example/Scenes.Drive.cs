@@ -257,6 +257,11 @@ namespace Example
 			if (field<UIButton>(drive, "driveButton") != null) return;
 			fill(drive);
 			BusListEntriesController list = field<BusListEntriesController>(drive, "busListEntriesController");
+			// The bus list's entry: the bus's name and a toggle, one bus picked at a time in the list's toggle group.
+			GameObject busEntry = prefab<BusListEntry>("BusListEntry");
+			add<UIToggle>(busEntry);
+			set(list, "entryPrefab", busEntry);
+			set(list, "toggleGroup", add<ToggleGroup>(child<RectTransform>(list, "listTransform").gameObject));
 			fill(list);
 			Component tick = field<Component>(s_dialogues, "_tickCompletedDialogue");
 			GameObject entry = obj("TickLeaderboardEntry", obj("(prefabs)", s_dialogues.gameObject, false));

@@ -97,7 +97,7 @@ public class MissionJobTests
 		return id;
 	}
 
-	/// <summary>The route picked on the route page and driven with this bus (the drive dialogue's pick), finished with F2.</summary>
+	/// <summary>The route picked on the route page and driven with this bus, clicked in the drive dialogue's list, finished with F2.</summary>
 	static void driveRoute(int id, int bus = 0)
 	{
 		Play.click(TabletMenuStateMachine.inst.companyButton);
@@ -107,8 +107,11 @@ public class MissionJobTests
 		Play.click(row);
 		Play.click(Object.FindObjectOfType<TabletMenuRouteState>().driveRouteButton);
 		DriveDialogue dialogue = Drive.dialogue();
-		Registry.Session.driveBusID = bus;
+		BusListEntry entry = null;
+		Play.until(() => (entry = dialogue.GetComponentsInChildren<BusListEntry>().FirstOrDefault(e => e.getBusID() == bus)) != null, "bus " + bus + " listed");
+		Play.click(entry);
 		Drive.start(dialogue);
+		Assert.Equal(bus, Registry.spawnedBusses[0].ID);
 		Drive.finish();
 	}
 

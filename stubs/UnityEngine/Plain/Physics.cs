@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine physics (engine stand-in): bodies, colliders and materials keep their values; nothing is simulated. Rays (Raycast, RaycastAll, a collider's own Raycast) hit the colliders' shapes; the other scene queries find nothing. Collider bounds are real (the shape around its transform).
+// Stand-in for UnityEngine physics (engine stand-in): bodies, colliders and materials keep their values; nothing is simulated, the stand-in moves nothing itself. The scene queries answer from the colliders' shapes: rays (Raycast, RaycastAll, a collider's own Raycast) hit them, CheckCapsule finds one that overlaps the capsule, a wheel is grounded where a ray down from its centre meets one not of its own car (GetGroundHit gives that point); the other queries find nothing. Collider bounds are real (the shape around its transform).
 using System.Linq;
 
 namespace UnityEngine
@@ -42,7 +42,24 @@ namespace UnityEngine
 		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = DefaultRaycastLayers) { hitInfo = default(RaycastHit); return false; }
 		public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) { hitInfo = default(RaycastHit); return false; }
 		public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) { return new RaycastHit[0]; }
-		public static bool CheckCapsule(Vector3 start, Vector3 end, float radius, int layerMask = DefaultRaycastLayers) { return false; }
+		// Whether an enabled collider of an active object on the mask's layers (triggers too, as Unity's default; not wheel colliders)
+		// overlaps the capsule: its shape comes within the radius of the segment between the capsule's two sphere centres. The
+		// distance along the segment is convex, so its nearest point is found by narrowing down thirds.
+		public static bool CheckCapsule(Vector3 start, Vector3 end, float radius, int layerMask = DefaultRaycastLayers)
+		{
+			foreach (Collider c in Object.FindObjectsOfType<Collider>())
+			{
+				if (!c.enabled || c is WheelCollider || (layerMask & (1 << c.gameObject.layer)) == 0) continue;
+				float a = 0f, b = 1f;
+				for (int i = 0; i < 30; i++)
+				{
+					float t1 = a + (b - a) / 3f, t2 = b - (b - a) / 3f;
+					if (c.distance(Vector3.Lerp(start, end, t1)) < c.distance(Vector3.Lerp(start, end, t2))) b = t2; else a = t1;
+				}
+				if (c.distance(Vector3.Lerp(start, end, (a + b) * 0.5f)) <= radius) return true;
+			}
+			return false;
+		}
 		public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore = true) { }
 		// No layer pair is set to ignore the other (there are no physics settings).
 		public static bool GetIgnoreLayerCollision(int layer1, int layer2) { return false; }
@@ -78,6 +95,12 @@ namespace UnityEngine
 		public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
 		protected virtual Bounds localBounds { get { return default(Bounds); } }
 		public Bounds bounds { get { return WorldBounds.of(transform, localBounds); } }
+		// The distance from a point to this collider's shape (0 inside it; infinite for a shape without size).
+		internal float distance(Vector3 p)
+		{
+			Bounds b = localBounds;
+			return b.size == Vector3.zero ? Mathf.Infinity : Vector3.Distance(p, transform.TransformPoint(b.ClosestPoint(transform.InverseTransformPoint(p))));
+		}
 		// The ray against this collider's own shape (its local bounds, in its transform): geometry, no simulation. As in Unity, a
 		// ray that starts inside the shape does not hit it.
 		public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
@@ -147,8 +170,19 @@ namespace UnityEngine
 		public JointSpring suspensionSpring = new JointSpring { spring = 35000f, damper = 4500f, targetPosition = 0.5f };
 		public WheelFrictionCurve forwardFriction, sidewaysFriction;
 		public float sprungMass { get { return 0f; } }
-		public bool isGrounded { get { return false; } }
-		public bool GetGroundHit(out WheelHit hit) { hit = default(WheelHit); return false; }
+		public bool isGrounded { get { WheelHit hit; return GetGroundHit(out hit); } }
+		// An enabled wheel touches the ground where a ray from its centre, down its radius and its suspension's travel, first meets a
+		// solid collider that is not its own car's (the colliders below its rigidbody, else below its root).
+		public bool GetGroundHit(out WheelHit hit)
+		{
+			hit = default(WheelHit);
+			if (!enabled) return false;
+			Transform car = attachedRigidbody != null ? attachedRigidbody.transform : transform.root;
+			RaycastHit ground = Physics.RaycastAll(transform.position, -transform.up, radius + suspensionDistance)
+				.Where(h => !h.collider.isTrigger && !h.collider.transform.IsChildOf(car)).OrderBy(h => h.distance).FirstOrDefault();
+			hit = new WheelHit { point = ground.point };
+			return ground.collider != null;
+		}
 	}
 
 	public class CharacterController : Collider

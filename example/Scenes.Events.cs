@@ -1,8 +1,8 @@
 // The start's scene builder, the world of a drive (example/): the notices' room, the rain effect, the passengers' reactions,
 // a kind of pedestrian and of car for the directors, the hints, the buses' door leaves and emergency lever, the
 // level-of-detail system, the fun missions; in the city part the streets' ground (the bus finds the street it is on by a ray
-// down), a road link at each street end of the intersections, the traffic light of one intersection, each stop's waiting
-// area, the garage's fun mission spot and a speed camera.
+// down) and the intersections' (where the cars turn), a road link at each street end of the intersections, the traffic light
+// of one intersection, each stop's waiting area, the garage's fun mission spot and a speed camera.
 using CyriTec;
 using UnityEngine;
 
@@ -34,16 +34,19 @@ namespace Example
 				GameObject carBody = obj("geo", car);
 				carBody.layer = LayerMask.NameToLayer("Vehicle");
 				add<BoxCollider>(carBody).size = new Vector3(1.8f, 1.5f, 4.5f);
-				// Four wheels (each turning its mesh), the centre of mass, its motor and its sounds (the horn silent).
+				// Four wheels standing on the ground (their centres their radius above the car's pivot, which the motor keeps on the
+				// street), each with its pivot in its place turning its mesh; the centre of mass, its motor and its sounds (the horn silent).
 				VehicleNPC npc = add<VehicleNPC>(car);
 				npc.centerOfMass = obj("CenterOfMass", car).transform;
 				npc.wheels = new EVP.Wheel[4];
 				for (int i = 0; i < 4; i++)
 				{
 					WheelCollider wheel = add<WheelCollider>(obj("Wheel" + i, car));
-					wheel.transform.localPosition = new Vector3(i % 2 == 0 ? 0.8f : -0.8f, -0.4f, i < 2 ? 1.4f : -1.4f);
-					obj("_Mesh", wheel.gameObject);
-					npc.wheels[i] = new EVP.Wheel { wheelCollider = wheel, wheelTransform = wheel.transform };
+					wheel.transform.localPosition = new Vector3(i % 2 == 0 ? 0.8f : -0.8f, wheel.radius, i < 2 ? 1.4f : -1.4f);
+					GameObject pivot = obj("WheelPivot" + i, car);
+					pivot.transform.localPosition = wheel.transform.localPosition;
+					obj("_Mesh", pivot);
+					npc.wheels[i] = new EVP.Wheel { wheelCollider = wheel, wheelTransform = pivot.transform };
 				}
 				add<VehicleNPCMotor>(car);
 				add<VehicleNPCAudio>(car);
@@ -123,6 +126,14 @@ namespace Example
 				ground.transform.rotation = Quaternion.LookRotation(to - from);
 				// On over the intersections to the corners, where the spline stops 10 m short.
 				add<BoxCollider>(ground).size = new Vector3(10f, 0.2f, Vector3.Distance(from, to) + 20f);
+			}
+			// Each intersection's ground, where the cars turn inside its corner: 1 cm below the streets', which stay the road where both lie.
+			foreach (Intersection corner in city.GetComponentsInChildren<Intersection>(true))
+			{
+				GameObject ground = obj("Ground", corner.gameObject);
+				ground.layer = LayerMask.NameToLayer("Ground");
+				ground.transform.localPosition = new Vector3(0f, -0.11f, 0f);
+				add<BoxCollider>(ground).size = new Vector3(20f, 0.2f, 20f);
 			}
 			// Each street's end at an intersection: its road link, the stop line before the crossing, facing into the street; and
 			// its lanes' links across the corner (lane 1 runs along a street, lane 0 against it): arriving along the street that

@@ -200,14 +200,21 @@ public class EventJobTests
 			TrafficDirector traffic = director.getTrafficDirector();
 			SmartBusstop first = SmartBusstop.getAllBusstops().First(s => s.getBusstopID().getID() == company.getCompanyData().busRoutes[0].route[0]);
 			// The holiday applies: three times the passengers waiting. Cars on the streets near the bus; nobody waits at the
-			// first stop until the bus comes within 75 m of it, then its minimum does (by the director's next round, 6.5 s at most).
+			// first stop until the bus comes within 75 m of it, then its minimum does (by the director's next round, 6.5 s at most),
+			// as many as its waiting area has free spots for: more than without the holiday.
 			Assert.IsType<SpecialEventHoliday>(director.getActiveSpecialEvent());
 			Play.wait(5f);
 			Assert.InRange(traffic.getVehicleCount(), traffic.initialSpawnCount, traffic.maxTotalVehicleCount);
+			// The cars drive (the game's own motor, their wheels on the ground), each spawned on a free spot: over 3 s most of them
+			// move on along the street they are on by more than a car's length.
+			Dictionary<VehicleNPC, (Street, float)> cars = Object.FindObjectsOfType<VehicleNPC>().ToDictionary(v => v, v => (v.getOnStreet(), v.getOnStreetDistance()));
+			Assert.DoesNotContain(cars.Keys, a => cars.Keys.Any(b => b != a && Vector3.Distance(a.getPosition(), b.getPosition()) < 2f));
+			Play.wait(3f);
+			Assert.True(cars.Count(c => c.Key && c.Key.getOnStreet() == c.Value.Item1 && Mathf.Abs(c.Key.getOnStreetDistance() - c.Value.Item2) > 5f) * 2 > cars.Count);
 			Assert.Equal(0, first.getWaitingPassengerCount());
 			Host.moveBody(bus.GetComponent<Rigidbody>(), new Vector3(30f, 0f, -2.5f), Vector3.zero, 8f);
-			Assert.Equal(first.getMinPassengers(), first.getWaitingPassengerCount());
 			Assert.True(first.getMinPassengers() >= 11);
+			Assert.InRange(first.getWaitingPassengerCount(), first.getMinPassengers() / 3 + 1, first.getMinPassengers());
 			// Back in management the directors are off: the cars and the passengers are gone.
 			Play.press(KeyCode.F2);
 			Play.until(() => Play.state<CompanyManagementController>() != null, "management");

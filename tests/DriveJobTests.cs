@@ -585,7 +585,7 @@ public class DriveJobTests
 		try
 		{
 			// The game's dice (passengers, their stops) are seeded, so a run repeats.
-			UnityEngine.Random.seed = 3;
+			UnityEngine.Random.seed = 4;
 			Play.start(folder, "Tutorial Busses");
 			Play.answer("dlg_tutorial", "buttonOkYes");
 			Play.until(() => Play.state<PlayerController>() != null, "the tutorial");

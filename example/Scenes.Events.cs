@@ -1,8 +1,8 @@
 // The start's scene builder, the world of a drive (example/): the notices' room, the rain effect, the passengers' reactions,
 // a kind of pedestrian and of car for the directors, the hints, the buses' door leaves and emergency lever, the
 // level-of-detail system, the fun missions; in the city part the streets' ground (the bus finds the street it is on by a ray
-// down), a road link at each street end of the intersections, the traffic light of one intersection, each stop's waiting
-// area, the garage's fun mission spot and a speed camera.
+// down), a road link at each street end of the intersections, the traffic light of one intersection, each stop's bay centre
+// and waiting area, the garage's fun mission spot and a speed camera.
 using CyriTec;
 using UnityEngine;
 
@@ -147,9 +147,11 @@ namespace Example
 			IntersectionSemaphores semaphores = add<IntersectionSemaphores>(lights.gameObject);
 			foreach (Intersection.StreetInfo info in lights.connectedStreets)
 				semaphores.semaphoreGroups.Add(new IntersectionSemaphores.Group { memberStreets = { info.linkGenerator } });
-			// Each stop's waiting area on its stretch of sidewalk, where the passenger director puts the passengers who wait.
+			// Each stop's bay centre, where a bus halts at it facing the stop's way (the traffic director may put a car there), and
+			// its waiting area on its stretch of sidewalk, where the passenger director puts the passengers who wait.
 			foreach (SmartBusstop stop in city.GetComponentsInChildren<SmartBusstop>(true))
 			{
+				if (stop.busBayCenter == null) stop.busBayCenter = obj("BusBayCenter", stop.gameObject).transform;
 				if (stop.waitingArea != null) continue;
 				GameObject sidewalk = obj("Sidewalk", stop.gameObject);
 				sidewalk.layer = LayerMask.NameToLayer("WalkableSurface");

@@ -541,7 +541,7 @@ public class InBusEventDirector : BaseDirector, GARRETRAFriendSingleton<VoiceOve
 				while (enumerator.MoveNext())
 				{
 					KeyValuePair<Puppet, BusstopPassengerAI.Data> current = enumerator.Current;
-					if (current.Key != null && current.Value != null && bus.getDoorType(current.Value.busDoor) == doorType)
+					if (current.Key != null && current.Value != null && current.Value.busDoor >= 0 && bus.getDoorType(current.Value.busDoor) == doorType)
 					{
 						return;
 					}

@@ -196,8 +196,9 @@ public class DriveJobTests
 	public void aReversedRouteIsPlayedToItsEndAndConfirmTicksIt()
 	{
 		Steamworks.SteamTestControl.reset();
-		// The game's dice (passengers, their stops, the in-bus events) are seeded, so a run repeats (this seed jams no door).
-		UnityEngine.Random.seed = 7;
+		// The game's dice (passengers, their stops, the in-bus events, traffic) are seeded, so a run repeats (this seed jams no
+		// door and puts a car in the last stop's bay).
+		UnityEngine.Random.seed = 21;
 		inManagement("Tick Busses", () =>
 		{
 			long money = data.money;
@@ -216,9 +217,11 @@ public class DriveJobTests
 			Play.press(KeyCode.Return);
 			Play.wait(1);
 			Assert.NotNull(Play.state<PlayerController>());
-			// Every stop served in turn; at the last one every rider gets off, which completes the route.
+			// Every stop served in turn (the car in the last one's bay honked away first); at the last one every rider gets off, which
+			// completes the route.
 			for (int i = 0; i < route.getStopCount(); i++)
 			{
+				if (i == 2) honkAway(bus, route.getNextStop().busstop);
 				serveNextStop(bus);
 				leaveStop();
 			}
@@ -231,8 +234,8 @@ public class DriveJobTests
 			Assert.Equal(1, data.ticksPassed);
 			Assert.NotEqual(money, data.money);
 			Assert.True(data.reputation > reputation);
-			Assert.Equal(1, data.lastTickData.hornUseCount);
-			Assert.Equal(1, data.totalHornUseCount);
+			Assert.Equal(2, data.lastTickData.hornUseCount);
+			Assert.Equal(2, data.totalHornUseCount);
 			Assert.Equal(data.ticksPassed - 1, data.busRoutes.Single().lastTimeDriven);
 			Assert.Equal((int)data.money, Drive.myScore("RichestPlayers_sp"));
 			DateTime now = SteamManager.getCurrentSteamTime();
@@ -521,6 +524,19 @@ public class DriveJobTests
 		Play.wait(seconds + 0.5f);
 		UnityEngine.Host.trigger(stop.busFinder.GetComponent<Collider>(), bus.GetComponentInChildren<Collider>());
 		Play.wait(0.5f);
+	}
+
+	/// <summary>A car the traffic director put in the stop's bay as the doors opened at the stop before (5 % a stop): the bus
+	/// driven up to 20 m before it, the horn sends it away (25 reputation).</summary>
+	static void honkAway(Bus bus, SmartBusstop stop)
+	{
+		VehicleNPC car = Object.FindObjectsOfType<VehicleNPC>().Single(v => v.hasBehavior<VehicleBlockingStopAI>());
+		Assert.InRange(Vector3.Distance(car.getPosition(), stop.busBayCenter.position), 0f, 1f);
+		UnityEngine.Host.move(bus.GetComponent<Rigidbody>(), stop.busBayCenter.position - stop.busBayCenter.forward * 20f, 5f, stop.busBayCenter.forward);
+		Play.wait(5.5f);
+		Play.hold(KeyCode.H);
+		Assert.False(car.hasBehavior<VehicleBlockingStopAI>());
+		Assert.Contains(company.getTickData().repEvents, e => e.third == Company.TickData.Event.ClearBusstop && e.first == 25);
 	}
 
 	/// <summary>The bus driven to the route's next stop; stop brake, kneeling, all doors open; the stop served until the route

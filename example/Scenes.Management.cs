@@ -168,7 +168,10 @@ namespace Example
 				GameObject trigger = obj("BusFinder", stop);
 				add<BoxCollider>(trigger).isTrigger = true;
 				add<BusFinder>(trigger).registerObjectOnTrigger = add<TriggerDelegate>(trigger);
-				add<PassengerFinder>(obj("PassengerFinder", stop));
+				// Where passers-by may be recruited: on the pavement, out of the bay (where the riders of a passing bus would be).
+				GameObject finder = obj("PassengerFinder", stop);
+				finder.transform.localPosition = new Vector3(3.5f, 0f, 0f);
+				add<PassengerFinder>(finder);
 				add<SmartBusstop>(stop);
 				add<BusStopID>(stop).busstopName = stops[i].name;
 			}

@@ -84,6 +84,8 @@ public class DriveJobTests
 	[Fact]
 	public void aRouteIsDrivenWithTheCompanysBus()
 	{
+		// The game's dice are seeded: this seed rolls no special event (a reroute would change the route's stops).
+		UnityEngine.Random.seed = 1;
 		inManagement("Drive Busses", () =>
 		{
 			Play.click(Scenes.field<UIButton>(Drive.openDialogue(), "driveButton"));
@@ -197,8 +199,8 @@ public class DriveJobTests
 	{
 		Steamworks.SteamTestControl.reset();
 		// The game's dice (passengers, their stops, the in-bus events, traffic) are seeded, so a run repeats (this seed jams no
-		// door and puts a car in the last stop's bay).
-		UnityEngine.Random.seed = 21;
+		// door and puts a car in a stop's bay).
+		UnityEngine.Random.seed = 61;
 		inManagement("Tick Busses", () =>
 		{
 			long money = data.money;
@@ -217,11 +219,11 @@ public class DriveJobTests
 			Play.press(KeyCode.Return);
 			Play.wait(1);
 			Assert.NotNull(Play.state<PlayerController>());
-			// Every stop served in turn (the car in the last one's bay honked away first); at the last one every rider gets off, which
+			// Every stop served in turn (a car in one's bay honked away first); at the last one every rider gets off, which
 			// completes the route.
 			for (int i = 0; i < route.getStopCount(); i++)
 			{
-				if (i == 2) honkAway(bus, route.getNextStop().busstop);
+				if (Object.FindObjectsOfType<VehicleNPC>().Any(v => v.hasBehavior<VehicleBlockingStopAI>())) honkAway(bus, route.getNextStop().busstop);
 				serveNextStop(bus);
 				leaveStop();
 			}
@@ -601,7 +603,7 @@ public class DriveJobTests
 		try
 		{
 			// The game's dice (passengers, their stops) are seeded, so a run repeats.
-			UnityEngine.Random.seed = 4;
+			UnityEngine.Random.seed = 3;
 			Play.start(folder, "Tutorial Busses");
 			Play.answer("dlg_tutorial", "buttonOkYes");
 			Play.until(() => Play.state<PlayerController>() != null, "the tutorial");

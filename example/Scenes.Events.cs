@@ -158,11 +158,11 @@ namespace Example
 			IntersectionSemaphores semaphores = add<IntersectionSemaphores>(lights.gameObject);
 			foreach (Intersection.StreetInfo info in lights.connectedStreets)
 				semaphores.semaphoreGroups.Add(new IntersectionSemaphores.Group { memberStreets = { info.linkGenerator } });
-			// Each stop's bay centre, where a bus halts at it facing the stop's way (the traffic director may put a car there), and
+			// Each stop's bay centre, the stop's own place, where a bus halts at it facing its way (the traffic director may put a car there), and
 			// its waiting area on its stretch of sidewalk, where the passenger director puts the passengers who wait.
 			foreach (SmartBusstop stop in city.GetComponentsInChildren<SmartBusstop>(true))
 			{
-				if (stop.busBayCenter == null) stop.busBayCenter = obj("BusBayCenter", stop.gameObject).transform;
+				stop.busBayCenter = stop.transform;
 				if (stop.waitingArea != null) continue;
 				GameObject sidewalk = obj("Sidewalk", stop.gameObject);
 				sidewalk.layer = LayerMask.NameToLayer("WalkableSurface");

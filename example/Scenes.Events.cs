@@ -2,7 +2,7 @@
 // a kind of pedestrian and of car for the directors, the hints, the buses' door leaves and emergency lever, the
 // level-of-detail system, the fun missions; in the city part the streets' ground (the bus finds the street it is on by a ray
 // down) and the intersections' (where the cars turn), a road link at each street end of the intersections, the traffic light
-// of one intersection, each stop's bay centre and waiting area, the garage's fun mission spot and a speed camera.
+// of one intersection, each stop's bay centre and bay ground, the garage's fun mission spot and a speed camera.
 using CyriTec;
 using UnityEngine;
 
@@ -158,19 +158,15 @@ namespace Example
 			IntersectionSemaphores semaphores = add<IntersectionSemaphores>(lights.gameObject);
 			foreach (Intersection.StreetInfo info in lights.connectedStreets)
 				semaphores.semaphoreGroups.Add(new IntersectionSemaphores.Group { memberStreets = { info.linkGenerator } });
-			// Each stop's bay centre, the stop's own place, where a bus halts at it facing its way (the traffic director may put a car there), and
-			// its waiting area on its stretch of sidewalk, where the passenger director puts the passengers who wait.
+			// Each stop's bay centre, the stop's own place, where a bus halts at it facing its way (the traffic director may put a car
+			// there), and the bay's ground beyond the street's edge, 1 cm below the street's, which stays the road where both lie.
 			foreach (SmartBusstop stop in city.GetComponentsInChildren<SmartBusstop>(true))
 			{
 				stop.busBayCenter = stop.transform;
-				if (stop.waitingArea != null) continue;
-				GameObject sidewalk = obj("Sidewalk", stop.gameObject);
-				sidewalk.layer = LayerMask.NameToLayer("WalkableSurface");
-				sidewalk.transform.localPosition = new Vector3(2.5f, -0.1f, 0f);
-				add<BoxCollider>(sidewalk).size = new Vector3(3f, 0.2f, 12f);
-				stop.waitingArea = add<PassengerArea>(obj("WaitingArea", stop.gameObject));
-				stop.waitingArea.transform.localPosition = new Vector3(2.5f, 0f, 0f);
-				stop.waitingArea.transform.localScale = new Vector3(1.5f, 1f, 6f);
+				GameObject bay = obj("BayGround", stop.gameObject);
+				bay.layer = LayerMask.NameToLayer("Ground");
+				bay.transform.localPosition = new Vector3(0f, -0.11f, 0f);
+				add<BoxCollider>(bay).size = new Vector3(2f, 0.2f, 20f);
 			}
 			// Where a fun mission's offerer waits at the garage.
 			CompanyGarage garage = city.GetComponentsInChildren<CompanyGarage>(true)[0];

@@ -184,8 +184,8 @@ namespace Example
 
 		static Street street(GameObject city, string name, Vector3 from, Vector3 to)
 		{
-			// The spline runs between the stop lines 10 m from the corners (where the intersections' links start), so no node
-			// of two streets lies on one spot and a car put on the nearest node stays on its own street.
+			// The spline ends 10 m from the corners (where the intersections' links start), so no node of two streets lies
+			// on one spot and a car put on the nearest node stays on its own street.
 			Vector3 inset = (to - from).normalized * 10f;
 			from += inset;
 			to -= inset;
@@ -204,11 +204,13 @@ namespace Example
 			return add<Street>(go);
 		}
 
+		/// <summary>A street at an intersection: its end 10 m from the corner, its stop line 5 m from it (a car held on red waits
+		/// on the connection between the two).</summary>
 		static Intersection.StreetInfo streetInfo(Street street, float outgoing, Vector3 at, Vector3 other)
 		{
 			Vector3 dir = (other - at).normalized;
 			return new Intersection.StreetInfo { street = street, outgoingForwardFactor = outgoing, priorityStreet = true, streetStartPos = at + dir * 10f,
-				streetStartDir = dir, connectionStartPos = at + dir * 10f, connectionStartDir = dir, connectionTangentScale = 1f };
+				streetStartDir = dir, connectionStartPos = at + dir * 5f, connectionStartDir = dir, connectionTangentScale = 1f };
 		}
 
 		/// <summary>The customization page: each grid in its own panel (the page shows and hides a grid's parent), one entry chosen

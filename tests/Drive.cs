@@ -106,6 +106,12 @@ public static class Drive
 		Play.hold(KeyCode.T);
 	}
 
+	/// <summary>Every rider who boarded is inside the bus (none still walking up to its doors).</summary>
+	public static bool allInside(Bus bus)
+	{
+		return bus.GetComponentsInChildren<CharacterNPC>().Count(c => c.hasBehavior<BusPassengerAI>()) == bus.GetComponent<SmartBus>().getPassengerCount();
+	}
+
 	/// <summary>The bus serves the stop until the condition holds: its waiting passengers walk to the doors (as the navigation
 	/// walks them), the ramp goes out when a wheelchair user asks for it and a ticket buyer at the cashier is served.</summary>
 	public static void serve(SmartBusstop stop, Bus bus, Func<bool> until, string what)

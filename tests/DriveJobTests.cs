@@ -200,7 +200,7 @@ public class DriveJobTests
 		Steamworks.SteamTestControl.reset();
 		// The game's dice (passengers, their stops, the in-bus events, traffic) are seeded, so a run repeats (this seed jams no
 		// door and puts a car in a stop's bay).
-		UnityEngine.Random.seed = 61;
+		UnityEngine.Random.seed = 11;
 		inManagement("Tick Busses", () =>
 		{
 			long money = data.money;
@@ -529,7 +529,7 @@ public class DriveJobTests
 	}
 
 	/// <summary>A car the traffic director put in the stop's bay as the doors opened at the stop before (5 % a stop): the bus
-	/// driven up to 20 m before it, the horn sends it away (25 reputation).</summary>
+	/// driven up to 20 m before it, the horn sends it away (25 reputation) and it drives off.</summary>
 	static void honkAway(Bus bus, SmartBusstop stop)
 	{
 		VehicleNPC car = Object.FindObjectsOfType<VehicleNPC>().Single(v => v.hasBehavior<VehicleBlockingStopAI>());
@@ -539,6 +539,8 @@ public class DriveJobTests
 		Play.hold(KeyCode.H);
 		Assert.False(car.hasBehavior<VehicleBlockingStopAI>());
 		Assert.Contains(company.getTickData().repEvents, e => e.third == Company.TickData.Event.ClearBusstop && e.first == 25);
+		// Released, the car drives off the bay (its wheels on the bay's ground).
+		Play.until(() => Vector3.Distance(car.getPosition(), stop.busBayCenter.position) > 10f, "the car gone from the bay", 500);
 	}
 
 	/// <summary>The bus driven to the route's next stop; stop brake, kneeling, all doors open; the stop served until the route
@@ -552,7 +554,7 @@ public class DriveJobTests
 		foreach (KeyCode key in new[] { KeyCode.P, KeyCode.B, KeyCode.Alpha4 })
 			Play.hold(key);
 		Drive.serve(stop, bus, () => Registry.Session.activeRoute.getNextStopIndex() > next && !smart.isUnboarding() && stop.getWaitingPassengerCount() == 0
-			&& !smart.isCashierBusy() && bus.GetComponentsInChildren<CharacterNPC>().Count(c => c.hasBehavior<BusPassengerAI>()) == smart.getPassengerCount(), "the stop served");
+			&& !smart.isCashierBusy() && Drive.allInside(bus), "the stop served");
 		Play.hold(KeyCode.Alpha4);
 	}
 

@@ -64,7 +64,7 @@ public class EventJobTests
 		halt(bus, first.getBusstopID().getID());
 		Play.until(() => first.getWaitingPassengerCount() > 0, "the first stop's passengers");
 		Play.hold(KeyCode.Alpha4);
-		Drive.serve(first, bus, () => first.getWaitingPassengerCount() == 0 && !bus.GetComponent<SmartBus>().isCashierBusy(), "the passengers boarded");
+		Drive.serve(first, bus, () => first.getWaitingPassengerCount() == 0 && !bus.GetComponent<SmartBus>().isCashierBusy() && Drive.allInside(bus), "the passengers boarded");
 		Play.wait(2f);
 		Play.hold(KeyCode.Alpha4);
 		Play.wait(2f);
@@ -200,8 +200,7 @@ public class EventJobTests
 			TrafficDirector traffic = director.getTrafficDirector();
 			SmartBusstop first = SmartBusstop.getAllBusstops().First(s => s.getBusstopID().getID() == company.getCompanyData().busRoutes[0].route[0]);
 			// The holiday applies: three times the passengers waiting. Cars on the streets near the bus; nobody waits at the
-			// first stop until the bus comes within 75 m of it, then its minimum does (by the director's next round, 6.5 s at most),
-			// as many as its waiting area has free spots for: more than without the holiday.
+			// first stop until the bus comes within 75 m of it, then its minimum does (by the director's next round, 6.5 s at most).
 			Assert.IsType<SpecialEventHoliday>(director.getActiveSpecialEvent());
 			Play.wait(5f);
 			Assert.InRange(traffic.getVehicleCount(), traffic.initialSpawnCount, traffic.maxTotalVehicleCount);
@@ -214,7 +213,16 @@ public class EventJobTests
 			Assert.Equal(0, first.getWaitingPassengerCount());
 			Host.moveBody(bus.GetComponent<Rigidbody>(), new Vector3(30f, 0f, -2.5f), Vector3.zero, 8f);
 			Assert.True(first.getMinPassengers() >= 11);
-			Assert.InRange(first.getWaitingPassengerCount(), first.getMinPassengers() / 3 + 1, first.getMinPassengers());
+			Assert.Equal(first.getMinPassengers(), first.getWaitingPassengerCount());
+			// A car reaching the corner with the traffic light on red halts before its stop line and waits there until green, then drives on.
+			Intersection lights = Object.FindObjectsOfType<Intersection>().Single(i => i.name == "Intersection1");
+			VehicleIntersectionAI.VehicleInfo held = null;
+			Play.until(() => (held = Scenes.field<VehicleIntersectionAI>(lights, "_vehIntersectionAI").getVehicleInfos().FirstOrDefault(i =>
+				!lights.hasGreen(i.fromStreet) && i.currDistance > 0f && i.currDistance < i.interStartLength && i.vehicle.getForwardSpeed() < 0.1f)) != null, "a car held on red", 4000);
+			Play.until(() => lights.hasGreen(held.fromStreet), "green", 2500);
+			Assert.InRange(held.currDistance, 0f, held.interStartLength);
+			Play.wait(4f);
+			Assert.True(held.currDistance > held.interStartLength);
 			// Back in management the directors are off: the cars and the passengers are gone.
 			Play.press(KeyCode.F2);
 			Play.until(() => Play.state<CompanyManagementController>() != null, "management");

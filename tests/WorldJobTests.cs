@@ -171,7 +171,7 @@ public class WorldJobTests
 			Drive.serve(first, bus, () => Object.FindObjectsOfType<CharacterNPC>().Any(c => c.hasBehavior<PassengerLateRunningAI>()), "the late runner");
 			foreach (CharacterNPC c in Object.FindObjectsOfType<CharacterNPC>().Where(c => c.hasBehavior<PassengerLateRunningAI>())) Host.arrive(c.GetComponent<NavMeshAgent>());
 			Play.wait(1);
-			Drive.serve(first, bus, () => first.getWaitingPassengerCount() == 0, "the late runner boarded");
+			Drive.serve(first, bus, () => first.getWaitingPassengerCount() == 0 && Drive.allInside(bus), "the late runner boarded");
 			Play.wait(3);
 			Assert.Equal(waiting + 1, tick.passengersTransported);
 			Assert.Equal(waiting + 1, smart.getPassengerCount());

@@ -91,6 +91,16 @@ namespace Example
 			}
 		}
 
+		/// <summary>Ground below the object, a box of the size on the Ground layer (the wheels stand on it, the bus finds the street
+		/// it is on by it).</summary>
+		static Transform ground(GameObject under, Vector3 size)
+		{
+			GameObject go = obj("Ground", under);
+			go.layer = LayerMask.NameToLayer("Ground");
+			add<BoxCollider>(go).size = size;
+			return go.transform;
+		}
+
 		/// <summary>A fun mission: its start, the pedestrian who offers it (a trigger, moved to the garage when picked) and its goal (a trigger).</summary>
 		static void funMission<T>(string name, Vector3 start, Vector3 goal) where T : FunMissionController
 		{
@@ -120,22 +130,15 @@ namespace Example
 			{
 				var nodes = street.GetComponentsInChildren<GSDSplineC>(true)[0].mNodes;
 				Vector3 from = nodes[0].pos, to = nodes[nodes.Count - 1].pos;
-				GameObject ground = obj("Ground", street.gameObject);
-				ground.layer = LayerMask.NameToLayer("Ground");
-				ground.transform.position = (from + to) * 0.5f - Vector3.up * 0.1f;
-				ground.transform.rotation = Quaternion.LookRotation(to - from);
 				// On over the intersections to the corners, where the spline stops 10 m short.
-				add<BoxCollider>(ground).size = new Vector3(10f, 0.2f, Vector3.Distance(from, to) + 20f);
+				Transform under = ground(street.gameObject, new Vector3(10f, 0.2f, Vector3.Distance(from, to) + 20f));
+				under.position = (from + to) * 0.5f - Vector3.up * 0.1f;
+				under.rotation = Quaternion.LookRotation(to - from);
 			}
 			// Each intersection's ground, where the cars turn inside its corner: 1 cm below the streets', which stay the road where both lie.
 			foreach (Intersection corner in city.GetComponentsInChildren<Intersection>(true))
-			{
-				GameObject ground = obj("Ground", corner.gameObject);
-				ground.layer = LayerMask.NameToLayer("Ground");
-				ground.transform.localPosition = new Vector3(0f, -0.11f, 0f);
-				add<BoxCollider>(ground).size = new Vector3(20f, 0.2f, 20f);
-			}
-			// Each street's end at an intersection: its road link, the stop line before the crossing, facing into the street; and
+				ground(corner.gameObject, new Vector3(20f, 0.2f, 20f)).localPosition = new Vector3(0f, -0.11f, 0f);
+			// Each street's end at an intersection: its road link where the street ends, facing into the street; and
 			// its lanes' links across the corner (lane 1 runs along a street, lane 0 against it): arriving along the street that
 			// ends here, turn left onto the one that starts here; arriving against that one, turn right onto the other (straight on
 			// where the two run on in one line).
@@ -163,10 +166,7 @@ namespace Example
 			foreach (SmartBusstop stop in city.GetComponentsInChildren<SmartBusstop>(true))
 			{
 				stop.busBayCenter = stop.transform;
-				GameObject bay = obj("BayGround", stop.gameObject);
-				bay.layer = LayerMask.NameToLayer("Ground");
-				bay.transform.localPosition = new Vector3(0f, -0.11f, 0f);
-				add<BoxCollider>(bay).size = new Vector3(2f, 0.2f, 20f);
+				ground(stop.gameObject, new Vector3(2f, 0.2f, 20f)).localPosition = new Vector3(0f, -0.11f, 0f);
 			}
 			// Where a fun mission's offerer waits at the garage.
 			CompanyGarage garage = city.GetComponentsInChildren<CompanyGarage>(true)[0];

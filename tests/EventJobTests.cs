@@ -216,8 +216,9 @@ public class EventJobTests
 			Assert.Equal(first.getMinPassengers(), first.getWaitingPassengerCount());
 			// A car reaching the corner with the traffic light on red halts before its stop line and waits there until green, then drives on.
 			Intersection lights = Object.FindObjectsOfType<Intersection>().Single(i => i.name == "Intersection1");
+			VehicleIntersectionAI crossing = Scenes.field<VehicleIntersectionAI>(lights, "_vehIntersectionAI");
 			VehicleIntersectionAI.VehicleInfo held = null;
-			Play.until(() => (held = Scenes.field<VehicleIntersectionAI>(lights, "_vehIntersectionAI").getVehicleInfos().FirstOrDefault(i =>
+			Play.until(() => (held = crossing.getVehicleInfos().FirstOrDefault(i =>
 				!lights.hasGreen(i.fromStreet) && i.currDistance > 0f && i.currDistance < i.interStartLength && i.vehicle.getForwardSpeed() < 0.1f)) != null, "a car held on red", 4000);
 			Play.until(() => lights.hasGreen(held.fromStreet), "green", 2500);
 			Assert.InRange(held.currDistance, 0f, held.interStartLength);

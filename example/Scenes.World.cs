@@ -220,10 +220,11 @@ namespace Example
 			foreach (SmartBusstop stop in city.GetComponentsInChildren<SmartBusstop>(true))
 				if (stop.waitingArea == null)
 				{
-					// The bay's trigger: as long as a bay and a bus's width; the waiting area beside the bay, with room for a holiday's
-					// crowd and the riders getting off there.
+					// The bay's trigger: as long as a bay and a bus's width; the waiting area beside the bay's front, deep enough for a
+					// holiday's crowd and the riders getting off there, each of its points within a late runner's reach (7 m) of the
+					// front door of a 12 m bus halted at the bay's centre.
 					stop.GetComponentsInChildren<BusFinder>(true)[0].transform.localScale = new Vector3(3f, 3f, 20f);
-					stop.waitingArea = area<PassengerArea>("WaitingArea", stop, new Vector3(3.5f, 0f, 0f), new Vector3(4f, 1f, 24f));
+					stop.waitingArea = area<PassengerArea>("WaitingArea", stop, new Vector3(3.85f, 0f, 5f), new Vector3(4.7f, 1f, 9.6f));
 					// Where a late runner comes from: the pavement a little behind the stop.
 					if (field<PassengerSpawnArea>(stop, "_lateRunningPassengerSpawnPoint") == null)
 						set(stop, "_lateRunningPassengerSpawnPoint", area<PassengerSpawnArea>("LateRunnerSpawn", stop, new Vector3(3.5f, 0f, -15f), new Vector3(2f, 1f, 2f)));

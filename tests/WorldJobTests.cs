@@ -16,14 +16,14 @@ public class WorldJobTests
 	static Company company { get { return Object.FindObjectOfType<Company>(); } }
 
 	/// <summary>A new company driving its first route with quick start; the test's body, then the folder is deleted.</summary>
-	static void driving(string name, Action body, bool quickStart = true)
+	static void driving(string name, Action body, bool quickStart = true, int seed = 2)
 	{
 		string folder = Play.newData();
 		try
 		{
-			// The game's dice (weather, events, passengers) are seeded, so a run repeats (this seed brings no in-bus
+			// The game's dice (weather, events, passengers) are seeded, so a run repeats (these seeds bring no in-bus
 			// troublemaker or door blocker, which the jobs here don't deal with).
-			UnityEngine.Random.seed = 2;
+			UnityEngine.Random.seed = seed;
 			Play.start(folder, name);
 			Play.answer("dlg_tutorial", "buttonNo");
 			TabletMenuStateMachine tablet = TabletMenuStateMachine.inst;
@@ -168,10 +168,12 @@ public class WorldJobTests
 			driveTo(first);
 			Play.hold(KeyCode.Alpha4);
 			Drive.serve(first, bus, () => first.getWaitingPassengerCount() == 0, "the passengers boarded");
+			// It runs to a free point of the waiting area; each lies in its reach of the front door (7 m), so it joins and boards.
 			Drive.serve(first, bus, () => Object.FindObjectsOfType<CharacterNPC>().Any(c => c.hasBehavior<PassengerLateRunningAI>()), "the late runner");
-			foreach (CharacterNPC c in Object.FindObjectsOfType<CharacterNPC>().Where(c => c.hasBehavior<PassengerLateRunningAI>())) Host.arrive(c.GetComponent<NavMeshAgent>());
+			CharacterNPC runner = Object.FindObjectsOfType<CharacterNPC>().Single(c => c.hasBehavior<PassengerLateRunningAI>());
+			Host.arrive(runner.GetComponent<NavMeshAgent>());
 			Play.wait(1);
-			Drive.serve(first, bus, () => first.getWaitingPassengerCount() == 0 && Drive.allInside(bus), "the late runner boarded");
+			Drive.serve(first, bus, () => smart.getAllPassengers().Contains(runner) && Drive.allInside(bus), "the late runner boarded");
 			Play.wait(3);
 			Assert.Equal(waiting + 1, tick.passengersTransported);
 			Assert.Equal(waiting + 1, smart.getPassengerCount());
@@ -192,7 +194,7 @@ public class WorldJobTests
 			Assert.Equal(2, tick.busStopStops);
 			Assert.True(tick.accumulatedScheduleDelays > 20f);
 			Assert.True(tick.repEvents.Last(e => e.third == Company.TickData.Event.WrongBusstop).first < 12);
-		});
+		}, seed: 4);
 	}
 
 	[Fact]

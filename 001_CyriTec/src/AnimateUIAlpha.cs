@@ -65,7 +65,7 @@ public class AnimateUIAlpha : GARRETRAMonoBehaviour
             // mode.
             while(_currTime > getAnimLength())
             {
-                if(!loop)
+                if(!loop || getAnimLength() <= 0)
                 {
                     break;
                 }

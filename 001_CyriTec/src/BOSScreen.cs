@@ -37,6 +37,9 @@ public class BOSScreen : GARRETRAMonoBehaviour
       if (_movieTexture == null)
       {
          Debug.Log("MovieTexture was not found", gameObject);
+         SingletonMenuStateMachine<TabletMenuStateMachine>.inst.unregisterOnStateSwitch(exitVideo);
+         movieImage.enabled = false;
+         Registry.bosScreenPlaying = false;
          yield break;
       }
 

@@ -39,7 +39,7 @@ public class BallSocketJoint : GARRETRAMonoBehaviour {
 		_relSocketDir = _trans.InverseTransformDirection((socketTransform.position - getCenterOfMass()).normalized);
 		_socketDistance = (socketTransform.position - getCenterOfMass()).magnitude;
 
-		_oldSocketPos = _trans.position;
+		_oldSocketPos = socketTransform.position;
 	}
 
 	public void resetVelocity () {
@@ -60,7 +60,7 @@ public class BallSocketJoint : GARRETRAMonoBehaviour {
 	}
 	
 	protected override void onStart() {
-		base.onAwake();
+		base.onStart();
 		if(_rb != null)
 			_relCOM = _trans.InverseTransformDirection(_rb.worldCenterOfMass - _trans.position);
 		else

@@ -150,6 +150,7 @@ public abstract class BasicMenuMapState : BasicBusMenuState, GARRETRAFriendSingl
 
         cityMap.transform.localScale = Vector.One * _desiredZoom;
         centerOnPosition (newCenter);
+        updateRanges (true);
 
         // Redraw the routes on the map
         redrawVisibleRoutes ();

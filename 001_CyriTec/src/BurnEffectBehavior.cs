@@ -80,7 +80,9 @@ public class BurnEffectBehavior : BurnableObject
             rend.shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
         }
         foreach (GameObject go in disableAfterInitialDelay) {
-            go.SetActive(false);
+            if (go != null) {
+                go.SetActive(false);
+            }
         }
         foreach (GameObject obj in activateObjectsAfterInitialDelay) {
             if (obj != null) {

@@ -77,7 +77,7 @@ public class BusMod : Mod, GARRETRAFriendSingleton<ModManager>.Friend, GARRETRAF
 						bool spec = false;
 						string shaderTypeName = busEntry.meshMatEntries[meshName][i].shaderName;
 
-						// Only these two shader names are handled.
+						// Only these two shader names are handled; any other name gets a plain Standard material.
 						switch (shaderTypeName)
 						{
 							case "StandardMetalness":
@@ -112,6 +112,11 @@ public class BusMod : Mod, GARRETRAFriendSingleton<ModManager>.Friend, GARRETRAF
 									this.checkForTextureAndAssign(busEntry.meshMatEntries[meshName][i], mats[i], "Normals", "_BumpMap", true);
 									this.checkForTextureAndAssign(busEntry.meshMatEntries[meshName][i], mats[i], "Specular", "_SpecGlossMap");
 								}
+								break;
+
+							default:
+								mats[i] = new Material(Shader.Find("Standard"));
+								mats[i].SetColor("_Color", busEntry.meshMatEntries[meshName][i].mainColor);
 								break;
 						}
 						mats[i].name = busEntry.meshMatEntries[meshName][i].materialName;

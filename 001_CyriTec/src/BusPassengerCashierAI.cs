@@ -294,7 +294,10 @@ public class BusPassengerCashierAI
 				case Data.State.takeMoney:
 					if ( UnityEngine.Time.time > data.walkAwayAt )
 					{
-						data.anim.setGiveAnim( false );
+						if ( data.anim )
+						{
+							data.anim.setGiveAnim( false );
+						}
 						_cashier.passengerTookMoney( c );
 						data.state++;
 					}

@@ -97,9 +97,9 @@ public class BusRaceCompletedDialogue : BasicDialogue, GARRETRAFriendSingleton<M
       go.transform.SetParent(container, false);
       UILeaderboardEntry comp = go.GetComponent<UILeaderboardEntry>();
       // entry.third is in milliseconds. Only the minutes component is shown and seconds are not
-      // padded: 83456 ms gives "1:23.45" and 61050 ms gives "1:1.5".
+      // padded: 83456 ms gives "1:23.45" and 61050 ms gives "1:1.05".
       TimeSpan timeSpan = TimeSpan.FromMilliseconds(entry.third);
-      var formattedTime = timeSpan.Minutes + ":" + timeSpan.Seconds + "." + timeSpan.Milliseconds / 10;
+      var formattedTime = timeSpan.Minutes + ":" + timeSpan.Seconds + "." + (timeSpan.Milliseconds / 10).ToString("D2");
       comp.fill(entry.second.ToString(), entry.first, formattedTime);
       _goEntries.Add(go);
     }

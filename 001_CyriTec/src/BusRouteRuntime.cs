@@ -295,7 +295,7 @@ public class BusRouteRuntime
             return getNextStop().busstop;
         }
 
-        if (Registry.Session.routeCompleted && !Config.data.isDemoVersion)
+        if (Registry.Session.routeCompleted && !Config.data.isDemoVersion && getEndGarage() != null)
         {
             CompanyGarage endGarage = getEndGarage();
             Vector3 distVector = Registry.player.getPosition() - endGarage.getPosition();

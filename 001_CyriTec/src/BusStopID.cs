@@ -82,6 +82,12 @@ public class BusStopID : GARRETRAMonoBehaviour {
 	}
 
 	protected override void onDestroy() {
-		_busstopIDs.Clear();
+		List<BusStopID> stops;
+		if(_associatedItem != null && _busstopIDs.TryGetValue(_associatedItem.id, out stops)) {
+			stops.Remove(this);
+			if(stops.Count == 0) {
+				_busstopIDs.Remove(_associatedItem.id);
+			}
+		}
 	}
 }

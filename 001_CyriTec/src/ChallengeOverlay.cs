@@ -65,8 +65,9 @@ public class ChallengeOverlay : GARRETRAMonoBehaviour, GARRETRAFriendSingleton<U
 		base.onEnable();
 		// On enable the overlay appears or hides at once, without a fade, matching whether a
 		// challenge is active.
-		visualCanvas.alpha = challengeSystem.isChallengeActive() ? 1 : 0;
-		visualCanvas.gameObject.SetActive(challengeSystem.isChallengeActive());
+		bool active = challengeSystem != null && challengeSystem.isChallengeActive();
+		visualCanvas.alpha = active ? 1 : 0;
+		visualCanvas.gameObject.SetActive(active);
 		StartCoroutine(delayedStartup());
 	}
 	
@@ -74,7 +75,10 @@ public class ChallengeOverlay : GARRETRAMonoBehaviour, GARRETRAFriendSingleton<U
 	{
 		// Challenge info is read one frame after enabling, not in the same frame.
 		yield return null;
-		fillChallengeInfo();
+		if (challengeSystem != null)
+		{
+			fillChallengeInfo();
+		}
 	}
 	
 	private void fillChallengeInfo()

@@ -94,10 +94,10 @@ public class CharMecanimController : BUSMecanimController
         {
             var dir2d  = _char.getHeadDirection();
             dir2d.y    = 0;
-            // Vector3.Angle is unsigned, so the target lies in 0..1. Example:
+            // The angle is signed around Up, so the target lies in -1..1. Example:
             // turnSpeedForMaxRotateValue 90, dt 0.02 and 0.9° give 0.9 / 1.8 = 0.5.
             Smoother.linear(ref _rotate, 
-                            Mathf.Clamp(Vector3.Angle(_oldHeadDir2d, dir2d) / (Time.deltaTime * turnSpeedForMaxRotateValue), -1.0f, 1.0f), 
+                            Mathf.Clamp(Vector3.SignedAngle(_oldHeadDir2d, dir2d, Vector3.up) / (Time.deltaTime * turnSpeedForMaxRotateValue), -1.0f, 1.0f), 
                             rotateValueSmoothTime,
                             true);
             _oldHeadDir2d = dir2d;

@@ -51,6 +51,7 @@ namespace UnityEngine
 			if (den < 1e-15f) return 0f;
 			return (float)Math.Acos(Mathf.Clamp(Dot(from, to) / den, -1f, 1f)) * Mathf.Rad2Deg;
 		}
+		public static float SignedAngle(Vector3 from, Vector3 to, Vector3 axis) { return Angle(from, to) * Mathf.Sign(Dot(axis, Cross(from, to))); }
 
 		public static Vector3 Project(Vector3 v, Vector3 onNormal)
 		{

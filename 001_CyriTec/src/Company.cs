@@ -1408,6 +1408,7 @@ public class Company : GARRETRAFriendSingleton<Company>, GARRETRAFriendSingleton
         _tickData.repEvents.Clear();
 
         _tickData.reputationGain = 0;
+        _tickData.bonusReputation = 0;
         _tickData.maxReputationGain = 0;
 
         _tickData.distanceDriven = 0;
@@ -1561,11 +1562,11 @@ public class Company : GARRETRAFriendSingleton<Company>, GARRETRAFriendSingleton
         }
 
         // A route with no result yet takes the first money value as its record and credits the
-        // local player.
-        if (route.bestReputation < 0)
+        // local player, or no player for a job offer.
+        if (route.bestReputation < 0 && route.bestMoney == -1 && route.bestMoneyBy == ulong.MaxValue)
         {
             route.bestMoney = money;
-            route.bestMoneyBy = GARRETRASingleton<SteamManager>.inst.getSteamID();
+            route.bestMoneyBy = byJobOffer ? ulong.MaxValue : GARRETRASingleton<SteamManager>.inst.getSteamID();
         }
 
         if (money > route.bestMoney)

@@ -367,6 +367,8 @@ public class CompanyEntriesController : GARRETRAMonoBehaviour, GARRETRAFriendSin
             this.StopCoroutine(this._updateOnlineCompaniesRoutine);
         }
 
+        GARRETRAFriendSingleton<NetworkManager>.instance<CompanyEntriesController>(this).unregisterJoinedRoomCallback(this.onJoinedRoom);
+
         if (GARRETRAFriendSingleton<NetworkManager>.instance<CompanyEntriesController>(this).isConnectedToPhotonRoom()) {
             GARRETRAFriendSingleton<NetworkManager>.instance<CompanyEntriesController>(this).leaveRoom(string.Empty);
         }

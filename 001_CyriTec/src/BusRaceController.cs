@@ -180,6 +180,7 @@ public class BusRaceController : FunMissionController, GARRETRAFriendSingleton<M
 		if (_goalArrow != null)
 		{
 			ObjectPoolController.Destroy(_goalArrow);
+			_goalArrow = null;
 		}
 	}
 	

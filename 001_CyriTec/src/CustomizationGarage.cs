@@ -141,11 +141,16 @@ public class CustomizationGarage : GARRETRAMonoBehaviour
 
 	private void createCustomizationCollider(MeshFilter meshFilter, out MeshCollider coll)
 	{
-		GameObject gameObject = new GameObject("CustomizationCollider");
+		Transform existing = meshFilter.transform.Find("CustomizationCollider");
+		GameObject gameObject = (existing != null) ? existing.gameObject : new GameObject("CustomizationCollider");
 		// Passing false keeps an identity local transform, so the collider lines up with the
 		// rendered mesh.
 		gameObject.transform.SetParent(meshFilter.transform, false);
-		coll = gameObject.AddComponent<MeshCollider>();
+		coll = gameObject.GetComponent<MeshCollider>();
+		if (coll == null)
+		{
+			coll = gameObject.AddComponent<MeshCollider>();
+		}
 		coll.sharedMesh = meshFilter.sharedMesh;
 		// Non-convex, so decal raycasts hit the exact mesh surface rather than a hull.
 		coll.convex = false;
@@ -156,6 +161,7 @@ public class CustomizationGarage : GARRETRAMonoBehaviour
 		if ((bool)_busGO)
 		{
 			ObjectPoolController.Destroy(_busGO);
+			_busGO = null;
 		}
 	}
 

@@ -72,6 +72,7 @@ namespace CyriTec {
 			outerLabelToUse.GetComponentInChildren<Text>().text = busstopName;
 			_outsideLabelTop.SetActive(!isBottom);
 			_outsideLabelBottom.SetActive(isBottom);
+			_labelsVisible = true;
 
 			// Cleared here; setIndex fills it when the stop is part of a route.
 			_insideLabel.text = string.Empty;

@@ -235,7 +235,7 @@ namespace CyriTec
 
             // After a rebuild, an equal element replaces the old, destroyed one; the text stays
             // and no one is notified.
-            if (this._currentSelection != null && (this._currentSelection.isSame(dropDownElement) || dropDownElement.isSame(this._currentSelection)))
+            if (!ReferenceEquals(this._currentSelection, null) && (this._currentSelection.isSame(dropDownElement) || dropDownElement.isSame(this._currentSelection)))
             {
                 this._currentSelection = dropDownElement;               
                 return;

@@ -55,7 +55,9 @@ namespace CyriTec
                         if (resolutions[i].width >= this.minWidth &&
                             resolutions[i].width <= this.maxWidth &&
                             resolutions[i].height >= this.minHeight &&
-                            resolutions[i].height <= this.maxHeight)
+                            resolutions[i].height <= this.maxHeight &&
+                            (this.resolutions.Count == 0 ||
+                             this.compareResolutions(this.resolutions[this.resolutions.Count - 1], resolutions[i]) != 0))
                         {
                             this.resolutions.Add(resolutions[i]);
                         }

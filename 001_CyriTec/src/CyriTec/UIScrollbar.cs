@@ -44,6 +44,8 @@ namespace CyriTec
     protected override void onEnable()
     {
       base.onEnable();
+      // Deactivation stops any queued coroutine, so none can still be pending here.
+      this.visibilityUpdatePending = false;
       this.updateHiddenState();
     }
 

@@ -599,6 +599,9 @@ public class DynamicPartBreakOut : GARRETRAMonoBehaviour
 		// vertices, which holds only when the original mesh has both channels.
 		for (int i = 0; i < 2; i++)
 		{
+			if (_tmpNormals[i].Count != _tmpVertices[i].Count)
+				continue;
+
 			for (int j = 0; j < _newTriangleCache[i].Count / 3; j++)
 			{
 				int _tmp = j * 3;
@@ -625,9 +628,12 @@ public class DynamicPartBreakOut : GARRETRAMonoBehaviour
 
 				// A normal parallel to surfaceNormal gives a zero cross product and hence a zero
 				// tangent.
-				_tmpTangents[i][index0] = Vector3.Cross(_tmpNormals[i][index0], surfaceNormal).normalized;
-				_tmpTangents[i][index1] = Vector3.Cross(_tmpNormals[i][index1], surfaceNormal).normalized;
-				_tmpTangents[i][index2] = Vector3.Cross(_tmpNormals[i][index2], surfaceNormal).normalized;
+				if (_tmpTangents[i].Count == _tmpVertices[i].Count)
+				{
+					_tmpTangents[i][index0] = Vector3.Cross(_tmpNormals[i][index0], surfaceNormal).normalized;
+					_tmpTangents[i][index1] = Vector3.Cross(_tmpNormals[i][index1], surfaceNormal).normalized;
+					_tmpTangents[i][index2] = Vector3.Cross(_tmpNormals[i][index2], surfaceNormal).normalized;
+				}
 			}
 		}
 
@@ -651,8 +657,12 @@ public class DynamicPartBreakOut : GARRETRAMonoBehaviour
 		{
 			parts[i].GetComponent<MeshFilter>().mesh = mesh[i];
 			// Clearing sharedMesh first makes the MeshCollider rebuild from the new mesh.
-			parts[i].GetComponent<MeshCollider>().sharedMesh = null;
-			parts[i].GetComponent<MeshCollider>().sharedMesh = mesh[i];
+			MeshCollider meshCollider = parts[i].GetComponent<MeshCollider>();
+			if (meshCollider != null)
+			{
+				meshCollider.sharedMesh = null;
+				meshCollider.sharedMesh = mesh[i];
+			}
 		}
 
 		// Re-reading the mesh makes the trimmed mesh the source for the next break.

@@ -157,7 +157,7 @@ public class ForceFeedbackManager : GARRETRAFriendSingleton<ForceFeedbackManager
             int speedDependentDamperForce = (int)(overallSetting * CustomSettings.data.getFfbSetting(CustomSettings.Settings.FFBSettings.Damping) * Mathf.Lerp(_lowSpeedDamping, _drivingDamperForce, HelperFunctions.squared(_currentSpeed / _maxSpeedForLowSpeedDamping)));
 
             // apply forces
-            for (int deviceIndex = 0; deviceIndex < _forceFeedbackDeviceIndices.Count; deviceIndex++)
+            foreach (int deviceIndex in _forceFeedbackDeviceIndices)
             {
                 LogitechGSDK.LogiPlayConstantForce(deviceIndex, (int) totalForce);
                 if (frontalCollisionForce > 0)
@@ -182,7 +182,7 @@ public class ForceFeedbackManager : GARRETRAFriendSingleton<ForceFeedbackManager
 
     public void stopForceFeedbackForces()
     {
-        for (int deviceIndex = 0; deviceIndex < _forceFeedbackDeviceIndices.Count; deviceIndex++)
+        foreach (int deviceIndex in _forceFeedbackDeviceIndices)
         {
             if (LogitechGSDK.LogiIsPlaying(deviceIndex, LogitechGSDK.LOGI_FORCE_CONSTANT))
             {

@@ -78,7 +78,7 @@ namespace GARRETRA
         {
             if (_fadingProcess != null) { StopCoroutine(_fadingProcess); }
             _fadingProcess = null;
-            _currLinAlpha = 0.0f;
+            setAlpha(0.0f);
         }
 
         private void failsafeAbort()

@@ -76,7 +76,7 @@ namespace GARRETRA
 		}
 
 		// Returns a random direction vector on a sphere starting from (1|0|0) CCW around the y axis and ranging from minAzimuth to maxAzimuth and from the y axis ranging from minTheta to maxTheta, statements in pi
-		public Vector3 getRandomDirection3D (float minAzimuth = 0, float maxAzimuth = Mathf.PI * 2, float minTheta = 0, float maxTheta = Mathf.PI)
+		public Vector3 getRandomDirection3D (float minAzimuth = 0, float maxAzimuth = 1, float minTheta = 0, float maxTheta = 1)
 		{
 			// Azimuth is scaled by 2π and theta by π, so both ranges are read as fractions: an
 			// azimuth of 0.25 lands at 90°. Theta 0 points along +y.

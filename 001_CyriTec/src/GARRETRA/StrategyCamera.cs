@@ -229,8 +229,7 @@ namespace GARRETRA
                     Ray cursorRay = _camera.ScreenPointToRay(Input.mousePosition);
                     Plane cameraPlane = new Plane(Vector3.up, orbitCenter);
                     float enter;
-                    cameraPlane.Raycast(cursorRay, out enter);
-                    Vector3 cursorOnPlane = cursorRay.GetPoint(enter);
+                    Vector3 cursorOnPlane = cameraPlane.Raycast(cursorRay, out enter) ? cursorRay.GetPoint(enter) : orbitCenter;
                     Vector3 rightPlanar = right * Vector3.Dot(right, cursorOnPlane - orbitCenter);
                     Vector3 forwardPlanar = forwardOnBoard * Vector3.Dot(forwardOnBoard, cursorOnPlane - orbitCenter);
                     // Fraction of the zoom change. Going from 20 to 15 gives 0.25 and moves the

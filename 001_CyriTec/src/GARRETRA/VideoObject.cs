@@ -91,15 +91,17 @@ namespace GARRETRA
             if (pausable == false) return;
             if (movie == null) return;
 
-            // Only the movie is paused or resumed here; the audio source is left as it is.
+            // The movie and its audio source are paused or resumed together.
             if (_isPaused)
             {
                 movie.Play();
+                _audio.UnPause();
                 _isPaused = false;
             }
             else
             {
                 movie.Pause();
+                _audio.Pause();
                 _isPaused = true;
             }
         }
@@ -128,6 +130,8 @@ namespace GARRETRA
             if (movie == null) return;
 
             movie.Stop();
+            _audio.Stop();
+            _isPaused = false;
 
             _show = false;
         }

@@ -22,14 +22,16 @@ namespace UnityEngine
 		public float volume = 1f, pitch = 1f, panStereo, spatialBlend, dopplerLevel = 1f, minDistance = 1f, maxDistance = 500f, time;
 		public bool loop, playOnAwake = true, ignoreListenerPause;
 		public int priority = 128;
-		bool _playing;
+		bool _playing, _paused;
 		float _start;
 
 		// Playing lasts the clip's length (scaled by pitch), or until stopped when looping.
 		public bool isPlaying { get { return _playing && clip != null && (loop || Time.time - _start < clip.length / Mathf.Max(Mathf.Abs(pitch), 0.0001f)); } }
 		public void Play() { _playing = true; _start = Time.time - time; }
 		public void PlayOneShot(AudioClip clip, float volumeScale = 1f) { }
-		public void Stop() { _playing = false; time = 0f; }
+		public void Stop() { _playing = _paused = false; time = 0f; }
+		public void Pause() { if (_playing) { time = Time.time - _start; _playing = false; _paused = true; } }
+		public void UnPause() { if (_paused) { _paused = false; Play(); } }
 	}
 
 	public class AudioListener : Behaviour

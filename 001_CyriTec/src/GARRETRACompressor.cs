@@ -15,7 +15,7 @@ public static class GARRETRACompressor
 			// Close finishes the deflate stream, so its last block is in ms before the buffer is
 			// returned.
 			z.Close();
-			return ms.GetBuffer();
+			return ms.ToArray();
 		}
 	}
 

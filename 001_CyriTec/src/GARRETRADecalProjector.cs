@@ -364,9 +364,11 @@ public class GARRETRADecalProjector : GARRETRAMonoBehaviour {
     [ContextMenu("Update Decal")]
     public void updateDecal()
     {
-        // An axis-aligned broad-phase box sized by lossyScale. Rotation is ignored here, and the
-        // exact test happens per triangle in local space.
-        Bounds projectionBounds = new Bounds(transform.position, transform.lossyScale);
+        // An axis-aligned broad-phase box enclosing the rotated and scaled unit cube. The exact
+        // test happens per triangle in local space.
+        Bounds projectionBounds = new Bounds(transform.position, Vector3.zero);
+        for (int c = 0; c < 8; c++)
+            projectionBounds.Encapsulate(transform.TransformPoint(new Vector3((c & 1) - 0.5f, ((c >> 1) & 1) - 0.5f, ((c >> 2) & 1) - 0.5f)));
 
         // find targets
         using (GARRETRA.TempList<MeshInfo> targetMeshes = GARRETRA.TempList<MeshInfo>.acquire())

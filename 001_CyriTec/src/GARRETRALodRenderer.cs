@@ -53,8 +53,8 @@ public class GARRETRALodRenderer : GARRETRALodObject
 			if (_renderer.enabled == false)
 				return;
 		}
-		// Scans from the list end and takes the first entry not above the current level.
-		for (int i = lodLevels.Count - 1; i >= 0; i--)
+		// Scans from the list start and takes the first entry not above the current level.
+		for (int i = 0; i < lodLevels.Count; i++)
 			if (lodLevels[i].lodLevel <= lodLevel)
 			{
 				// A null LODmesh restores the mesh captured in onEnable.

@@ -74,6 +74,8 @@ public class GARRETRAMonoBehaviour : GARRETRAMonoBehaviourBase
 	[MeansImplicitUse]
 	protected class InvokeAttribute : Attribute
 	{
+		static readonly System.Random _random = new System.Random();
+
 		public readonly float delay = 0;
 		/// if interval>0, then InvokeRepeating is called with <paramref name="delay"/> & <paramref name="interval"/> after OnEnable.
 		public readonly float interval = -1;
@@ -91,7 +93,7 @@ public class GARRETRAMonoBehaviour : GARRETRAMonoBehaviourBase
 
 			// A positive delay is at least 0.001. A delay of zero or less becomes a random start
 			// between 0.001 and interval, e.g. interval 2 gives a first call within 2 seconds.
-			this.delay = delay > 0 ? Mathf.Max(0.001f,delay) : Random.Range(0.001f, this.interval);
+			this.delay = delay > 0 ? Mathf.Max(0.001f,delay) : 0.001f + (float)_random.NextDouble() * (this.interval - 0.001f);
 		}
 
 		public struct MemberInfo
@@ -486,7 +488,7 @@ public class GARRETRAMonoBehaviour : GARRETRAMonoBehaviourBase
 
 		foreach (MonoBehaviour behaviour in monoBehaviours)
 		{
-			I component = behaviour.GetComponent(typeof(I)) as I;
+			I component = behaviour as I;
 			if (component != null)
 			{
 				list.Add(component);

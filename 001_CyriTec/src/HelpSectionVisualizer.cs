@@ -113,7 +113,7 @@ public class HelpSectionVisualizer : GARRETRAMonoBehaviour, ILayoutElement
     {
         // Children must compute their vertical input before their heights are read below.
         contentParent.CalculateLayoutInputVertical();
-        if(_titleText.enabled)
+        if(_titleText != null && _titleText.enabled)
             _titleText.CalculateLayoutInputVertical();
     }
 
@@ -127,7 +127,7 @@ public class HelpSectionVisualizer : GARRETRAMonoBehaviour, ILayoutElement
             CalculateLayoutInputVertical();
             // Height is the content height plus one spacing, plus the title height when the title
             // is shown. Content 200, spacing 10 and title 30 give 240.
-            return (contentParent.minHeight + contentParent.spacing) + (_titleText.enabled ? _titleText.minHeight : 0);
+            return (contentParent.minHeight + contentParent.spacing) + (_titleText != null && _titleText.enabled ? _titleText.minHeight : 0);
         }
     }
 
@@ -137,7 +137,7 @@ public class HelpSectionVisualizer : GARRETRAMonoBehaviour, ILayoutElement
         get
         {
             CalculateLayoutInputVertical();
-            return (contentParent.preferredHeight + contentParent.spacing) + (_titleText.enabled ? _titleText.preferredHeight : 0);
+            return (contentParent.preferredHeight + contentParent.spacing) + (_titleText != null && _titleText.enabled ? _titleText.preferredHeight : 0);
         }
     }
 

@@ -24,7 +24,7 @@ public class INIParserBUS : INIParser
 	{
 		// A value with fewer than three numbers falls into the catch and returns DefaultValue;
 		// numbers past the third are ignored. "1, 2.5,3" gives (1, 2.5, 3).
-		string strValue = this.ReadValue(SectionName, Key, "0, 0, 0");
+		string strValue = this.ReadValue(SectionName, Key, string.Empty);
 
 		//filter short key value out if it has whitespaces to avoid confusion in the pattern
 		string noWhitespaces = Regex.Replace(strValue, @"\s+", "");
@@ -35,7 +35,7 @@ public class INIParserBUS : INIParser
 		Vector3 rslt;
 		try
 		{
-			rslt = new Vector3(float.Parse(numbers[0]), float.Parse(numbers[1]), float.Parse(numbers[2]));
+			rslt = new Vector3(float.Parse(numbers[0], CultureInfo.InvariantCulture), float.Parse(numbers[1], CultureInfo.InvariantCulture), float.Parse(numbers[2], CultureInfo.InvariantCulture));
 		}
 
 		catch
@@ -68,9 +68,11 @@ public class INIParserBUS : INIParser
 
 		try
 		{
-			// The vector reader never throws and returns zero on bad input, so a malformed entry
-			// becomes the identity rotation rather than DefaultValue.
-			Vector3 euler = ReadValue(SectionName, Key, Vector.Zero);
+			// The vector reader never throws and returns the given default on bad input, so a NaN
+			// default marks a missing or malformed entry, which maps to DefaultValue.
+			Vector3 euler = ReadValue(SectionName, Key, new Vector3(float.NaN, float.NaN, float.NaN));
+			if (float.IsNaN(euler.x))
+				return DefaultValue;
 			rslt = Quaternion.Euler(euler);
 		}
 
@@ -115,10 +117,10 @@ public class INIParserBUS : INIParser
 			// "0.5,0,0" gives (0.5, 0, 0, 1).
 			rslt = new Color
 			(
-				float.Parse(numbers[0]),
-				float.Parse(numbers[1]),
-				float.Parse(numbers[2]),
-				((numbers.Length == 4) ? float.Parse(numbers[3]) : 1.0f)
+				float.Parse(numbers[0], CultureInfo.InvariantCulture),
+				float.Parse(numbers[1], CultureInfo.InvariantCulture),
+				float.Parse(numbers[2], CultureInfo.InvariantCulture),
+				((numbers.Length == 4) ? float.Parse(numbers[3], CultureInfo.InvariantCulture) : 1.0f)
 			);
 		}
 		catch

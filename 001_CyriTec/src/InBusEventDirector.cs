@@ -237,7 +237,7 @@ public class InBusEventDirector : BaseDirector, GARRETRAFriendSingleton<VoiceOve
 				// later instead.
 				_timeForNextACchangeReq = Time.time + Random.Range(timeUntilACRequestFails.x, timeUntilACRequestFails.y);
 			}
-			else
+			else if (_timeForNextACchangeReq >= 0f)
 			{
 				_timeForNextACchangeReq += 5f;
 			}

@@ -175,7 +175,10 @@ public class InputSetup : GARRETRAFriendSingleton<InputSetup> {
 
         updateDefaultControls();
 
-        _currentControls = loadControlsFromFile() ?? _defaultControls;
+        _currentControls = loadControlsFromFile();
+        if (_currentControls == null) {
+            serializeControls(ref _currentControls);
+        }
         applyControlSettings(_currentControls);
 
         // Subscribed after the initial apply, so connection events never see _currentControls
@@ -244,8 +247,8 @@ public class InputSetup : GARRETRAFriendSingleton<InputSetup> {
 			left *= ffbStrength;
 			right *= ffbStrength;
 
-			left = Mathf.Clamp01(left) * ffbStrength;
-			right = Mathf.Clamp01(right) * ffbStrength;
+			left = Mathf.Clamp01(left);
+			right = Mathf.Clamp01(right);
 		}
 
 		if (_stopXInputRumbleCo != null) {
@@ -902,9 +905,8 @@ public class InputSetup : GARRETRAFriendSingleton<InputSetup> {
         }
 
         public override int GetHashCode() {
-            // Null parts hash like empty strings.
-            var hashCode = 13 + (rewiredGuid ?? string.Empty).GetHashCode();
-            return (hashCode * 7) + (productGUID ?? string.Empty).GetHashCode();
+            // Either part alone can make two values equal, so all values share one hash.
+            return 13;
         }
 
         public bool isSet() {

@@ -211,7 +211,7 @@ public class Intersection : GARRETRAMonoBehaviour, ISASLodIgnoreParent, ISASLodO
 			return;
 		}
 		// On red or yellow, the vehicle is still recorded but no lane connection is registered.
-		if(!hasGreen(street))
+		if(street != null && !hasGreen(street))
 		{
 			return;
 		}
@@ -228,15 +228,17 @@ public class Intersection : GARRETRAMonoBehaviour, ISASLodIgnoreParent, ISASLodO
 		_incomingPlayerInfo.connection.toStreet = -1;
 		Vector3 vehPos = veh.getPosition();
 		Vector3 vehDir = veh.getForwardDirection();
-		HashSet<VehicleIntersectionAI.VehicleInfo> vehicles = _vehIntersectionAI.getIncomingVehicles(_incomingPlayerInfo.connection);
-		if(vehicles != null)
+		foreach(int lane in lanes)
 		{
+			HashSet<VehicleIntersectionAI.VehicleInfo> vehicles = _vehIntersectionAI.getIncomingVehicles(new ConnectionID(street.street.ID, lane));
+			if(vehicles == null)
+				continue;
 			foreach(VehicleIntersectionAI.VehicleInfo vInfo in vehicles)
 			{
 				if(vInfo == null || vInfo.vehicle == null)
 					continue;
 
-				if(vInfo.fromStreet.street.ID == _incomingPlayerInfo.connection.fromStreet && vInfo.fromLane == _incomingPlayerInfo.connection.fromLane && vInfo.vehicle.getYieldState() != VehicleNPC.YieldState.Drive)
+				if(vInfo.vehicle.getYieldState() != VehicleNPC.YieldState.Drive)
 				{
 					// The player does not register while a yielding NPC from the same street and
 					// lane is at or ahead of the player's position.
@@ -507,6 +509,14 @@ public class Intersection : GARRETRAMonoBehaviour, ISASLodIgnoreParent, ISASLodO
 
 	protected override void onDisable()
 	{
+		if(!_currentlyActive && _renderers != null)
+		{
+			foreach(var r in _renderers)
+			{
+				r.enabled = true;
+			}
+			_currentlyActive = true;
+		}
 		if(GARRETRAFriendSingleton<GARRETRALodSystemBase>.instance<Intersection>(this))
 		{
 			GARRETRAFriendSingleton<GARRETRALodSystemBase>.instance<Intersection>(this).unregisterObject(this);

@@ -95,7 +95,7 @@ public class JSON : MonoBehaviour {
 			{
 				// the currentstring has something e.g. complete list: [1,2,3]
 				// last element of list = 3
-				if(escapequote || currstring != null) {
+				if(escapequote || currstring.Length > 0) {
 					if(islist)
 						list.Add(currstring);
 					//or single field like "a":"a" so this is a cross quote
@@ -129,7 +129,7 @@ public class JSON : MonoBehaviour {
 			else if(c == ',')
 			{
 				//next item please
-				if(escapequote || currstring != null) {
+				if(escapequote || currstring.Length > 0) {
 					if(islist)
 						list.Add(currstring);
 					else {
@@ -144,7 +144,7 @@ public class JSON : MonoBehaviour {
 				currstring += c;
 		}
 		//Final item cross quote
-		if(escapequote || currstring != null) {
+		if(escapequote || currstring.Length > 0) {
 			if(islist)
 				list.Add(currstring);
 			else {

@@ -59,7 +59,7 @@ public class JiraConnector : GARRETRAMonoBehaviour, SendFeedback.IConnector {
 		;	
 		
 		// An issue is created as a Task whose summary and description are both the feedback text.
-		WWW w = new WWW(getIssueURL(), System.Text.Encoding.ASCII.GetBytes(rawData), headers);
+		WWW w = new WWW(getIssueURL(), System.Text.Encoding.UTF8.GetBytes(rawData), headers);
 		yield return w;
 		if(w.error != null) {
 			Debug.LogError(w.error);

@@ -128,15 +128,15 @@ public class MIInstancer : GARRETRAMonoBehaviour
             maxInstanceCount = MIRenderer.getMaxInstanceCountPerRenderer(baseMesh);
         }
 
-        // Square texture edge for one texel per instance. Example: 10000 gives sqrt 100, so 128
-        // (16384 texels).
-        _positionTexRes = Mathf.NextPowerOfTwo((int)Mathf.Sqrt(maxInstanceCount));
-
         // Example: a 24-vertex mesh fits 2708 per renderer, so 10000 needs 4 renderers.
         int rendererCount = Mathf.CeilToInt((float)maxInstanceCount / (float)MIRenderer.getMaxInstanceCountPerRenderer(baseMesh));
 
         // Adjust instances to fit renderer evenly
         maxInstanceCount = rendererCount * MIRenderer.getMaxInstanceCountPerRenderer(baseMesh);
+
+        // Square texture edge for one texel per instance. Example: 10000 gives sqrt 100, so 128
+        // (16384 texels).
+        _positionTexRes = Mathf.NextPowerOfTwo(Mathf.CeilToInt(Mathf.Sqrt(maxInstanceCount)));
 
 
         int offset = 0;

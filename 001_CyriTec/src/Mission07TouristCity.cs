@@ -62,8 +62,10 @@ public class Mission07TouristCity : Mission
 
     public override string localizeGoal(GARRETRALocaKey goal)
     {
-        if (goal == BUSLocaKeys.mission_07_GoalA__ || goal == BUSLocaKeys.mission_07_GoalB__)
+        if (goal == BUSLocaKeys.mission_07_GoalA__)
             return goal.localize(new object[] { Config.data.mission07AmaxIntervalMinutes, Config.data.mission07AmaxDurationMinutes });
+        if (goal == BUSLocaKeys.mission_07_GoalB__)
+            return goal.localize(new object[] { Config.data.mission07BmaxIntervalMinutes, Config.data.mission07AmaxDurationMinutes });
         if (goal == BUSLocaKeys.mission_07_GoalC_)
             return goal.localize(new object[] { Mathf.RoundToInt(100.0f * Config.data.mission07CminConnected) });
         return base.localizeGoal(goal);

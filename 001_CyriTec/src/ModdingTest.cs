@@ -30,6 +30,7 @@ public class ModdingTest : GARRETRAMonoBehaviour
 			yield return new WaitForSeconds(0.2f);
 		}
 		Texture2D newTex = new Texture2D(tex.width, tex.height);
+		newTex.name = tex.name;
 		loadTex.LoadImageIntoTexture(newTex);
 		base.GetComponent<Renderer>().material.mainTexture = newTex;
 		UnityEngine.Debug.Log("Done loading texture!");

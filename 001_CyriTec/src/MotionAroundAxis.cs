@@ -14,10 +14,10 @@ public class MotionAroundAxis : GARRETRAMonoBehaviour {
 
 	protected override void onAwake() {
 		// _axisX is perpendicular to axis and Right; if axis is parallel to Right the cross
-		// product is zero, so Right is used instead.
+		// product is zero, so Up is used instead.
 		_axisX = Vector3.Cross(axis, Vector.Right);
 		if(_axisX == Vector.Zero) {
-			_axisX = Vector.Right;
+			_axisX = Vector.Up;
 		}
 		_axisX.Normalize();
 		axis.Normalize();

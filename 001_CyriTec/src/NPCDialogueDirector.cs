@@ -216,7 +216,7 @@ public class NPCDialogueDirector : BaseDirector, GARRETRAFriendSingleton<Weather
 	}
 
     private void enqueueDialogues() {
-        if (!canEnqueueDialogues() && _dialogueKeys.Count > 0 && _monologueKeys.Count > 0)
+        if (!canEnqueueDialogues() || _dialogueKeys.Count == 0 || _monologueKeys.Count == 0)
         {
             return;
         }

@@ -329,6 +329,8 @@ public class NavigationGPS : GARRETRASingleton<NavigationGPS>
 
         if (to.isOneWay())
         {
+            if (fromDir == 0.0f)
+                return calcPath(from, to, to.getOneWayForwardFactor(), ref path, out length);
             return calcPath(from, fromDir, to, to.getOneWayForwardFactor(), path, out length, true, true);
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using ExitGames.Client.Photon;
 using ExitGames.Client.Photon.LoadBalancing;
 using UnityEngine;
@@ -380,7 +381,8 @@ public class NetworkManager : GARRETRAFriendSingleton<NetworkManager>, GARRETRAF
             if (!haveLock())
                 Debug.LogWarning("Lost lock during save or lock was not acquired!");
 
-            lbClient.CurrentRoom.SetCustomProperties(hashtable);
+            if (lbClient.CurrentRoom != null)
+                lbClient.CurrentRoom.SetCustomProperties(hashtable);
 
             if (sendPhotonEvent)
                 sendEventToPhoton(EventCode.CompanySaved);
@@ -558,6 +560,7 @@ public class NetworkManager : GARRETRAFriendSingleton<NetworkManager>, GARRETRAF
     }
 
     private int _lastRouteOfferedId = -1;
+    private Queue<int> _pendingRouteOfferIds = new Queue<int>();
 
     public void createJobOffer(int routeID, bool friendsOnly, string offerName, bool reverseRoute)
     {
@@ -577,14 +580,16 @@ public class NetworkManager : GARRETRAFriendSingleton<NetworkManager>, GARRETRAF
 
         req.Add("Data", jobData);
 
-        // The callback is registered before the request is sent and removes itself on the first
-        // reply.
-        lbClient.registerJobCreatedCallback(jobWasCreated);
-        lbClient.OpWebRpc(JOB_WEBHOOK_NAME, req);
+        // A request that is not sent gets no reply. Replies come in the service call, so the
+        // callback is registered after sending, once for the first pending request, and removes
+        // itself after the last pending reply.
+        if (!lbClient.OpWebRpc(JOB_WEBHOOK_NAME, req))
+            return;
+        if (_pendingRouteOfferIds.Count == 0)
+            lbClient.registerJobCreatedCallback(jobWasCreated);
 
-        // The reply is written to the route offered most recently, so this id must match the
-        // request that is waiting for its reply.
-        _lastRouteOfferedId = routeID;
+        // Each reply is written to the oldest route still waiting for its reply.
+        _pendingRouteOfferIds.Enqueue(routeID);
     }
 
 
@@ -618,6 +623,11 @@ public class NetworkManager : GARRETRAFriendSingleton<NetworkManager>, GARRETRAF
                 StopCoroutine(_waitForConnAndJoinCreateRoom);
             _waitForConnAndJoinCreateRoom = waitForConnAndJoinCreateRoom(JOB_QUERY_ROOM);
             yield return StartCoroutine(_waitForConnAndJoinCreateRoom);
+            if (!isConnectedToPhotonRoom())
+            {
+                _retrievingJobOffers = false;
+                yield break;
+            }
             _joinedQueryRoom = true;
         }
 
@@ -698,8 +708,8 @@ public class NetworkManager : GARRETRAFriendSingleton<NetworkManager>, GARRETRAF
         finishedData.Add("MoneyChange", moneyChange);
         finishedData.Add("ReputationGain", repGain);
         // Floats are sent as strings and read back with float.Parse in jobViewsReceived.
-        finishedData.Add("ReputationPercentage", repPerc.ToString());
-        finishedData.Add("Duration", duration.ToString());
+        finishedData.Add("ReputationPercentage", repPerc.ToString(CultureInfo.InvariantCulture));
+        finishedData.Add("Duration", duration.ToString(CultureInfo.InvariantCulture));
 
         req.Add("FinishedData", finishedData);
 
@@ -905,8 +915,8 @@ public class NetworkManager : GARRETRAFriendSingleton<NetworkManager>, GARRETRAF
 
                 offer.routeMoney = routeMoney;
                 offer.routeRep = routeRep;
-                offer.finishDuration = float.Parse(sDuration);
-                offer.repPercent = float.Parse(sRepPerc);
+                offer.finishDuration = float.Parse(sDuration, CultureInfo.InvariantCulture);
+                offer.repPercent = float.Parse(sRepPerc, CultureInfo.InvariantCulture);
             }
 
             jobOffers.Add(offer);
@@ -932,7 +942,9 @@ public class NetworkManager : GARRETRAFriendSingleton<NetworkManager>, GARRETRAF
 
     private void jobWasCreated(int jobOnlineId)
     {
-        lbClient.unregisterJobCreatedCallback(jobWasCreated);
+        _lastRouteOfferedId = _pendingRouteOfferIds.Dequeue();
+        if (_pendingRouteOfferIds.Count == 0)
+            lbClient.unregisterJobCreatedCallback(jobWasCreated);
         StartCoroutine(setOnlineIDForRoute(jobOnlineId));
     }
 
@@ -940,9 +952,10 @@ public class NetworkManager : GARRETRAFriendSingleton<NetworkManager>, GARRETRAF
     {
         // The online id is written through a synced operation, so the change is made under the
         // shared lock.
+        int routeId = _lastRouteOfferedId;
         yield return StartCoroutine(GARRETRAFriendSingleton<Company>.instance<NetworkManager>(this).performSyncedOperation((() =>
         {
-            GARRETRAFriendSingleton<Company>.instance<NetworkManager>(this).getBusRoute(_lastRouteOfferedId).onlineId = jobOnlineId;
+            GARRETRAFriendSingleton<Company>.instance<NetworkManager>(this).getBusRoute(routeId).onlineId = jobOnlineId;
         })));
     }
 

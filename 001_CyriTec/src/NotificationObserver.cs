@@ -19,6 +19,8 @@ public class NotificationObserver : GARRETRAMonoBehaviour {
 
     private List<NotificationSystem.Notification> _tmpNotifications = new List<NotificationSystem.Notification>(16);
     private Dictionary<NotificationSystem.Notification, NotificationMessageUI> _instances = new Dictionary<NotificationSystem.Notification, NotificationMessageUI>();
+    private NotificationSystem.Notification _removedNotification;
+    private bool _isRemoving;
 
     protected override void onStart()
     {
@@ -54,6 +56,8 @@ public class NotificationObserver : GARRETRAMonoBehaviour {
         // remains.
         this._tmpNotifications.Clear();
         sys.getAllNotifications(this.displayType, ref this._tmpNotifications);
+        if (this._isRemoving)
+            this._tmpNotifications.Remove(this._removedNotification);
         for (int i = 0; i < this._tmpNotifications.Count; i++)
         {
             NotificationSystem.Notification msg = this._tmpNotifications[i];
@@ -92,7 +96,10 @@ public class NotificationObserver : GARRETRAMonoBehaviour {
             // fades out.
             this._instances.Remove(msg);
         }
+        this._removedNotification = msg;
+        this._isRemoving = true;
         this.updateSlots();
+        this._isRemoving = false;
     }
 
     private void setSlot(int slot, NotificationSystem.Notification msg)

@@ -43,6 +43,7 @@ public class PIDController : BasePIDController
 	{
 		this._lastError = copy._lastError;
 		this._integral = copy._integral;
+		this._maxIntegralLength = copy._maxIntegralLength;
 	}
 
 	public PIDController(float pp, float ii, float dd) : base(pp, ii, dd)

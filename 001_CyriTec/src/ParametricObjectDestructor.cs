@@ -221,6 +221,8 @@ public class ParametricObjectDestructor : GARRETRAMonoBehaviour{
 		// The plane contains the contact normal and the line from the centre of mass to the
 		// contact point. A hit aimed straight at the centre of mass gives a zero normal.
 		Vector3 planeNormal = Vector3.Cross(coll.contacts[0].normal, coll.contacts[0].point - _rb.worldCenterOfMass);
+		if (planeNormal.normalized == Vector3.zero)
+			return;
 		splitObject(coll.contacts[0].point, planeNormal.normalized);
 	}
 	
@@ -231,7 +233,8 @@ public class ParametricObjectDestructor : GARRETRAMonoBehaviour{
 		}
 		// With no splits left the component removes itself, so the object stops reacting to hits.
 		if (maxNumberOfTotalSplitting <= 0){
-			Destroy(this);
+			// Removal waits while a counter decrement is still pending, so that call still runs.
+			Destroy(this, IsInvoking("reduceDestructionCounter") ? destructionPeriod : 0.0f);
 			return;
 		}
 		if (_destroyedInCurrPeriodCount >= maxDestructionsWithinPeriod)

@@ -185,6 +185,11 @@ public class ParcourDriveController : FunMissionController, GARRETRAFriendSingle
 	public override void stopMission()
 	{
 		CancelInvoke(updateTime);
+		if (_collDelegate != null)
+		{
+			_collDelegate.unregisterOnCollisionEnter(obstacleHit);
+			_collDelegate = null;
+		}
 		GARRETRAFriendSingleton<FunMissionOverlayController>.instance<ParcourDriveController>(this).activateParcourDriveOverlay(activate: false);
 		setPreStartState();
 		base.stopMission();

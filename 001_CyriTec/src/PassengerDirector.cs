@@ -176,7 +176,7 @@ public class PassengerDirector : BaseDirector, GARRETRAFriendSingleton<WeatherSy
 
 			int densityArea = assignToDensityArea(pax, pPos);
 			// -1 means the passenger is beyond playerProximityRadius.
-			if (densityArea < 0 || (pax.isScheduledForDespawn() && densityArea > 2))
+			if (densityArea < 0 || (pax.isScheduledForDespawn() && densityArea >= densityAreas - 1))
 			{
 				despawnPassenger(pax);
 				// despawnPassenger removes the entry from _passengers, so the index steps back.

@@ -242,6 +242,14 @@ public class PlayerObserver : GARRETRAFriendSingleton<PlayerObserver>, GARRETRAF
 	protected override void onDisable()
 	{
 		removeAllListener();
+		if (_observedVehicle != null)
+		{
+			observeColliders(false, _observedVehicle);
+		}
+		if (_smartBus != null)
+		{
+			_smartBus.unregisterOnTicketSold(onTicketSold);
+		}
 		Messenger<UnityEngine.GameObject>.RemoveAnonymousListener(MsgEvent.onSpeedCameraFlash, onSpeedCameraFlash);
 		Messenger<GameObject>.RemoveAnonymousListener(MsgEvent.onDealtWithDoorBlocker, onDealtWithDoorBlocker);
 		Messenger<GameObject>.RemoveAnonymousListener(MsgEvent.onEnterActionCam, onActionCamEntered);

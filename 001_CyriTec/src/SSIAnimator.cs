@@ -18,8 +18,11 @@ public class SSIAnimator : ScriptedSequenceItem
 			// Waits while the layer's current state is named "Layer.State", checked once per
 			// frame.
 			if (waitUntilFinished)
+			{
+				yield return null;
 				while (animation.GetCurrentAnimatorStateInfo(animationLayer).IsName(animation.GetLayerName(animationLayer) + "." + stateToPlay))
 					yield return null;
+			}
 		}
 	}
 }

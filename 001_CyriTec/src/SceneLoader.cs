@@ -92,7 +92,9 @@ public class SceneLoader : GARRETRAMonoBehaviour, GARRETRAFriendSingleton<Compan
 		foreach (var mixer in this.audioMixers) {
 			if (mixer != null) {
 				var snapshot = mixer.FindSnapshot(this.defaultSnapshot);
-				snapshot.TransitionTo(0.1f);
+				if (snapshot != null) {
+					snapshot.TransitionTo(0.1f);
+				}
 			}
 		}
 

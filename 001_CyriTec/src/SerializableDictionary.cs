@@ -46,7 +46,8 @@ public class SerializableDictionary<TKey, TValue> : Dictionary<TKey, TValue>, IS
 	public void OnAfterDeserialize ()
 	{
 		// Assigning through the indexer lets a later duplicate key overwrite an earlier one
-		// instead of throwing. Entries already present but absent from the list are kept.
+		// instead of throwing. Entries already present but absent from the list are dropped.
+		Clear ();
 		foreach (var pair in keyValuePairs) {
 			this [pair.first] = pair.second;
 		}

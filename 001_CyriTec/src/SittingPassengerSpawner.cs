@@ -37,6 +37,16 @@ public class SittingPassengerSpawner : GARRETRALodGameObject, GARRETRAFriendSing
         base.onStart();
     }
 
+    protected override void onDestroy()
+    {
+        if(_charEnabled)
+        {
+            activePassengerCount -= _spawnedNPCCount;
+            _charEnabled = false;
+        }
+        base.onDestroy();
+    }
+
     private IEnumerator spawnPassengersDelayed()
     {
         // Waits at least one frame, then until the scene loader is done, before asking the session

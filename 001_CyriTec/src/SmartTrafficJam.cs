@@ -118,6 +118,11 @@ public class SmartTrafficJam : GARRETRAMonoBehaviour
             _vehFinder.unregisterRigidbodyAddCallback(onRBEnter);
             _vehFinder.unregisterRigidbodyRemoveCallback(onRBExit);
         }
+        foreach(VehicleNPC veh in _addedVehicles) {
+            if(veh != null)
+                veh.removeBehavior(_jamBehavior);
+        }
+        _addedVehicles.Clear();
         // jamStopped can recreate the construction-site icon, which the following lines remove
         // again.
         jamStopped();
@@ -240,6 +245,7 @@ public class SmartTrafficJam : GARRETRAMonoBehaviour
         //destroy sound instance
         if(_jamSoundInstance != null) {
             ObjectPoolController.Destroy(_jamSoundInstance);
+            _jamSoundInstance = null;
         }
     }
 

@@ -117,7 +117,7 @@ public class StatisticsTopEarnersState : StatisticsLeaderboardState
     {
         base.updateLeaderboards();
         DateTime dateTime = GARRETRASingleton<SteamManager>.inst.getCalendar().AddWeeks(new DateTime(_currentDisplayingYear, 1, 1), _currentDisplayingWeek);
-        dateTime = dateTime.AddDays(-(int)dateTime.DayOfWeek);
+        dateTime = dateTime.AddDays(-(((int)dateTime.DayOfWeek + 6) % 7));
         // The span ends 13 days after its start, so it covers 14 days with both ends included.
         DateTime dateTime2 = GARRETRASingleton<SteamManager>.inst.getCalendar().AddDays(dateTime, 13);
         // The start date gets a year only when the span crosses into a new year, e.g. "28 Dec 2020

@@ -736,7 +736,7 @@ public class TabletMenuBusCustomizationState : BasicBusMenuState,
                 }
 
                 //update container
-				decalsContainer.setInteractable(true);
+				colorsContainer.setInteractable(true);
 				scaleSlider.setInteractable(false);
                 colorsContainer.initializeColorsContainer(Config.data.getBusColors(), applyColor, _companyData.unlockedBusColors);
 

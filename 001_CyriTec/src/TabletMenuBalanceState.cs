@@ -59,7 +59,7 @@ public class TabletMenuBalanceState : BasicBusMenuState, GARRETRAFriendSingleton
 
     private void updateMoneyValues(Company.CompanyData data, Company.TickData tickData)
     {
-        float duration = BusRouteRuntime.calcRouteDuration(Registry.Session.activeRoute.getRawRoute());
+        float duration = Registry.Session.activeRoute != null ? BusRouteRuntime.calcRouteDuration(Registry.Session.activeRoute.getRawRoute()) : 0f;
         // The total extrapolates earnings over the active route's duration, then subtracts the
         // losses as they stand.
         float val = Company.extrapolatMoneyPerTick(tickData.moneyEarn, duration) - tickData.moneyLoss;

@@ -198,7 +198,7 @@ public class TabletMenuMapState : BasicMenuMapState
  
                             // Drawn only when at least two stops remain from the next one. With 5
                             // stops and next index 3, GetRange(3, 2) covers stops 3 and 4.
-                            if (activeRoute.isNextStopAvailable() && activeRoute.getStopCount() - activeRoute.getNextStopIndex() > 1)
+                            if (activeRoute != null && activeRoute.isNextStopAvailable() && activeRoute.getStopCount() - activeRoute.getNextStopIndex() > 1)
                             {
                                 int currentStop = activeRoute.getNextStopIndex();
                                 List<int> remainingRoute = new List<int>(activeRoute.getRawRoute().GetRange(currentStop, activeRoute.getStopCount() - currentStop));
@@ -210,7 +210,7 @@ public class TabletMenuMapState : BasicMenuMapState
                         if (_route != null)
                             _route.destroy(true);
 
-                        IOnStreetObject goal = activeRoute.getNextTargetOnRoute();
+                        IOnStreetObject goal = activeRoute != null ? activeRoute.getNextTargetOnRoute() : null;
                         if (goal != null)
                         {
                             _route = calculateAndDrawRoute(bus, goal, Config.data.curRouteNextLineColor);
@@ -239,10 +239,13 @@ public class TabletMenuMapState : BasicMenuMapState
 
                     // Rounded to whole seconds and shown as minutes and seconds only. Hours are
                     // dropped, so 3725 s shows as 02:05.
-                    float leftTime = activeRoute.getScheduleTimeToStop(activeRoute.getNextStopIndex());
-                    TimeSpan leftTimeAsTime = new TimeSpan(0, 0, Mathf.RoundToInt(leftTime));
-                    if (remainingTime != null)
-                        remainingTime.text = leftTimeAsTime.Minutes.ToString("00") + ":" + leftTimeAsTime.Seconds.ToString("00");
+                    if (activeRoute != null)
+                    {
+                        float leftTime = activeRoute.getScheduleTimeToStop(activeRoute.getNextStopIndex());
+                        TimeSpan leftTimeAsTime = new TimeSpan(0, 0, Mathf.RoundToInt(leftTime));
+                        if (remainingTime != null)
+                            remainingTime.text = leftTimeAsTime.Minutes.ToString("00") + ":" + leftTimeAsTime.Seconds.ToString("00");
+                    }
 
                     #region Traffic Indications
                     updateTrafficIndications();

@@ -501,6 +501,12 @@ public class TabletMenuRouteState : BasicMenuMapState, GARRETRAFriendSingleton<C
                 bestReputationBy.text = (GARRETRAFriendSingleton<Company>.instance<TabletMenuRouteState>(this).isSharedAndOnline() ? Language.Get(BUSLocaKeys.ui_bestResultBy_, GARRETRAFriendSingleton<Company>.instance<TabletMenuRouteState>(this).getSteamNameFromID(routeInfo.bestReputationBy)) : string.Empty);
                 bestReputation.gameObject.SetActive(true);
             }
+            else
+            {
+                bestMoney.text = "-";
+                bestMoneyBy.text = bestReputationBy.text = string.Empty;
+                bestReputation.gameObject.SetActive(false);
+            }
 
             long moneyGain = 0;
             long reputationGain = 0;

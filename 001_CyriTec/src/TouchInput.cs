@@ -34,8 +34,8 @@ public class TouchInput : GARRETRAMonoBehaviour
 		}
 		else {
 			int touchCount = 0;
-			if(Input.GetMouseButton(0))touchCount++;
-			if(Input.GetMouseButton(1))touchCount++;
+			if(Input.GetMouseButton(0) || Input.GetMouseButtonUp(0))touchCount = 1;
+			if(Input.GetMouseButton(1) || Input.GetMouseButtonUp(1))touchCount = 2;
 			return touchCount;
 		}
 	}
@@ -58,6 +58,7 @@ public class TouchInput : GARRETRAMonoBehaviour
 		// Measured against the position stored in the previous LateUpdate, so both mouse slots
 		// share the same delta.
 		tInfo.deltaPosition = tInfo.position - _lastMousePosition;
+		_deltaTimeMouse[index] = Time.deltaTime;
 		tInfo.deltaTime = _deltaTimeMouse[index];
 		
 		// Canceled marks a button that is not down, pressed or released this frame; such entries

@@ -257,6 +257,8 @@ public class TrafficDirector : BaseDirector
 			despawnVehicle(_activeEmergencyVehicle, true);
 		}
 
+		_lastEmergencyVehicleSpawn = Time.time;
+
 		if( _emergencyVehiclePool.Count == 0 )
 		{
 			Debug.Log("No Emergency Vehicle in pool!", this);
@@ -848,6 +850,7 @@ public class TrafficDirector : BaseDirector
 	private void despawnAccident()
 	{
 		if( _accidentInstance ) ObjectPoolController.Destroy( _accidentInstance.gameObject );
+		_accidentInstance = null;
 
 		if( _accidentCharacters != null )
 		{

@@ -175,7 +175,7 @@ public class TrafficLightObserver : GARRETRAMonoBehaviour
         if (diffVectorForward.sqrMagnitude < ACTIVE_AREA * ACTIVE_AREA)
         {
             var fwd = proFlareContainerGreen.transform.forward;
-            var diffVectorNormalizedUnit = proFlareContainerGreen.transform.TransformDirection(fwd);
+            var diffVectorNormalizedUnit = fwd;
             var dotProdForward = Vector3.Dot(diffVectorForward.normalized, diffVectorNormalizedUnit);
             // The flares show only if the light roughly faces the camera. A dot above 0.15 is
             // within about 81 degrees.

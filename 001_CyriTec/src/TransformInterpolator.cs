@@ -63,14 +63,14 @@ public class TransformInterpolator
 		else {
 			float angle;
 			Vector3 axis;
-			_maxPos.second.ToAngleAxis (out angle, out axis);
+			(Quaternion.Inverse (_minPos.second) * _maxPos.second).ToAngleAxis (out angle, out axis);
 
-			// Turns the end rotation a further 180° about its own axis, slerps toward that, then
-			// doubles the resulting angle.
-			var fDS = Quaternion.AngleAxis (angle + 180, axis);
+			// Takes the rotation from the start to the end pose and turns through it the other way
+			// round, going beyond 180° about the same axis.
+			if (angle <= 180)
+				angle -= 360;
 
-			Quaternion.Slerp (_minPos.second, fDS, interpolationFactor).ToAngleAxis (out angle, out axis);
-			rot = Quaternion.AngleAxis (angle * 2, axis);
+			rot = _minPos.second * Quaternion.AngleAxis (angle * Mathf.Clamp01 (interpolationFactor), axis);
 		}
 	}
 

@@ -72,7 +72,8 @@ public class UCColorFade : UCItem {
 
     protected override void onAbort()
     {
-        StopCoroutine(_fadingProcess);
+        if (_fadingProcess != null)
+            StopCoroutine(_fadingProcess);
     }
 	
 

@@ -228,7 +228,7 @@ public abstract class UCItem : GARRETRAMonoBehaviour, IUCItemInfo
 
     public void skipToLastFrame()
     {
-        skipToTime(getDuration());
+        skipToTime(getDuration() + 0.001f);
     }
 
 

@@ -214,7 +214,7 @@ public class UCManager : GARRETRASingleton<UCManager>
 
 
 
-        StartCoroutine(playCutsceneCo(item));
+        _playCutsceneRoutine = StartCoroutine(playCutsceneCo(item));
 
     }
 
@@ -383,8 +383,15 @@ public class UCManager : GARRETRASingleton<UCManager>
 
     private bool _cutsceneStarted = false;
 
+    private Coroutine _playCutsceneRoutine = null;
+
     public void stopCutscene()
     {
+        if (_playCutsceneRoutine != null)
+        {
+            StopCoroutine(_playCutsceneRoutine);
+            _playCutsceneRoutine = null;
+        }
         // Reset first, so a later playCutscene is accepted even when nothing is playing.
         _cutsceneStarted = false;
         if (!isCutsceneActive()) {

@@ -368,7 +368,7 @@ public class UIRoute : GARRETRAFriendSingleton<Company>.Friend {
                 curPointsAreInRange = false;
 
                 if(curRoutePoints.Count > 1) {
-                    this.createLinesFromPoints(curRoutePoints);
+                    this.createLinesFromPoints(new List<Vector2>(curRoutePoints));
                 }
 
                 curRoutePoints.Clear();

@@ -60,7 +60,7 @@ public class UIStreet : UIBasicRouteLine  {
             this.route.processRouetPoint(segment, curRouetPoints, ref curPointsAreInRange);
         }
 
-        if(count > 0) {
+        if(count > 0 && !Mathf.Approximately(this.startDistance + (count * this.segmentLength * factor), this.endDistance)) {
             Vector2 segment = this.getSegment(this.endDistance);
             this.route.processRouetPoint(segment, curRouetPoints, ref curPointsAreInRange);
         }

@@ -45,7 +45,7 @@ public class UITooltips : GARRETRASingleInstance<UITooltips>
     protected override void onDestroy()
     {
         CyriTec.UIBase.unregisterCreationCallback(onCreation);
-        CyriTec.UIBase.registerDisableCallback(onDisableUIElement);
+        CyriTec.UIBase.unregisterDisableCallback(onDisableUIElement);
         CyriTec.UIBase.unregisterDestructionCallback(onDestruction);
     }
 

@@ -209,7 +209,7 @@ public class VehicleEngineAudio : GARRETRAMonoBehaviour, GARRETRAFriendSingleton
 			// A sound set to Undefined always plays. Any other sound plays only while the current
 			// weather matches.
 			bool flag = (GARRETRAFriendSingleton<WeatherSystem>.instance<VehicleEngineAudio>(this) != null && GARRETRAFriendSingleton<WeatherSystem>.instance<VehicleEngineAudio>(this).getCurrentWeather() == speedSounds[j].onlyPlayOnWeather) || speedSounds[j].onlyPlayOnWeather == WeatherSystem.Weather.Undefined;
-			if (!_soundOn && flag)
+			if (flag && (!_soundOn || !speedSounds[j].source.isPlaying))
 			{
 				speedSounds[j].source.Play();
 			}

@@ -518,7 +518,7 @@ public class VehicleNPCAudio : GARRETRAMonoBehaviour
         float speed = _vehicle.getVelocity().magnitude;
         // Below 0.5 speed the slip stays 0, so near-standstill jitter gives no skid.
         if (speed > 0.5f) {
-            float sidewaysSpeed = HelperFunctions.dot(v, _vehicle.getStrafeDirection());
+            float sidewaysSpeed = Mathf.Abs(HelperFunctions.dot(v, _vehicle.getStrafeDirection()));
             // Sideways speed under 10% of the total counts as no slip. At speed 10 with sideways
             // speed 5 the ratio is (5 - 1) / 9 = 0.44.
             slipRatio = Mathf.InverseLerp(0.1f * speed, speed, sidewaysSpeed); // 側邊速度佔總速的比例, 越大越接近打滑
@@ -652,9 +652,10 @@ public class VehicleNPCAudio : GARRETRAMonoBehaviour
     void ProcessVolume(AudioSource audio, float volume, float changeRateUp, float changeRateDown)
     {
         // 向上變化用 changeRateUp, 向下變化用 changeRateDown
+        volume = volume * CustomSettings.data.audioAmbientVolume * Registry.Session.vehicleVolumeMultiplier;
         float rate = (volume > audio.volume ? changeRateUp : changeRateDown);
 
-        audio.volume = Mathf.Lerp(audio.volume, volume, (Time.deltaTime * rate)) * CustomSettings.data.audioAmbientVolume * Registry.Session.vehicleVolumeMultiplier;
+        audio.volume = Mathf.Lerp(audio.volume, volume, (Time.deltaTime * rate));
     }
 
     void ProcessSpeedBasedAudio(AudioSource audio, float speed, float cutoutSpeed, float minSpeed, float maxSpeed, float cutoutPitch, float minPitch, float maxPitch, float minVolume, float maxVolume)

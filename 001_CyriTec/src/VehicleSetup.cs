@@ -290,7 +290,9 @@ public class VehicleSetup : GARRETRAFriendSingleton<VehicleSetup> {
 			var diff = Vector3.Lerp(pivot.position, posMarker.position, 0.5f) - pivot.position;
 			wheel.transform.position = pivot.position + diff;
 			
-			mesh.transform.position -= diff;
+			if(mesh != null) {
+				mesh.transform.position -= diff;
+			}
 			pivot.position = wheel.transform.position;
 		}
 		

@@ -68,9 +68,11 @@ public class VideoObject : GARRETRAMonoBehaviour{
 		}
 		if (_isPaused) {
 			movie.Play();
+			_audio.UnPause();
 			_isPaused = false;
 		} else {
 			movie.Pause();
+			_audio.Pause();
 			_isPaused = true;
 		}
 	}
@@ -93,6 +95,8 @@ public class VideoObject : GARRETRAMonoBehaviour{
 			return;
 		}
 		movie.Stop();
+		_audio.Stop();
+		_isPaused = false;
 		_show = false;
 	}
 	

@@ -62,13 +62,17 @@ public class VoiceOverSystem : GARRETRAFriendSingleton<VoiceOverSystem>
 			if (isDone())
 				return;
 
+			bool wasPlaying = _state == State.Playing;
 			_state = abort ? State.Aborted : State.HasPlayed;
 
-			// All dialogs share the singleton's one panel and one audio source, so ending any
-			// dialog hides and stops that shared output.
-			inst.visual.SetActive(false);
-			inst._audioSource.Stop();
-			inst._audioSourceParenting.setAttachedTo(null, true, true);
+			// All dialogs share the singleton's one panel and one audio source, so only ending
+			// the playing dialog hides and stops that shared output.
+			if (wasPlaying)
+			{
+				inst.visual.SetActive(false);
+				inst._audioSource.Stop();
+				inst._audioSourceParenting.setAttachedTo(null, true, true);
+			}
 
 			if (_onEnd != null)
 				_onEnd(this);

@@ -46,7 +46,10 @@ public class WeatherParticleBehaviour : GARRETRAMonoBehaviour, GARRETRAFriendSin
 
         // Horizontal camera movement since the last frame, with height ignored. It offsets where
         // the ground probe starts.
-        Vector3 diff = _oldCamPos - GARRETRAFriendSingleton<WeatherSystem>.instance(this).getCurrentCamera().transform.position;
+        var currentCam = GARRETRAFriendSingleton<WeatherSystem>.instance(this).getCurrentCamera();
+        if(currentCam == null)
+            return;
+        Vector3 diff = _oldCamPos - currentCam.transform.position;
         diff.y = 0f;
 
         // The rate is truncated and capped. At 150 and dt 0.016, 2 particles; at dt 0.05, 7.5 is

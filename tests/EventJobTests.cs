@@ -312,6 +312,15 @@ public class EventJobTests
 				Drive.clickAt(wipers.GetComponent<Collider>());
 				Assert.Equal(state, bus.getWindscreenWiperState());
 			}
+			// A request left unanswered fails after its time, and no other follows on this drive.
+			Play.press(KeyCode.F8);
+			Host.pressGUI("ACChangeRequest");
+			Play.wait(2f);
+			Play.press(KeyCode.F8);
+			Assert.Contains(notices(NotificationType.Message), t => t.StartsWith("message_ACRequest_"));
+			Play.until(() => !notices(NotificationType.Message).Any(t => t.StartsWith("message_ACRequest_")), "the request ignored");
+			Play.wait(6f);
+			Assert.DoesNotContain(notices(NotificationType.Message), t => t.StartsWith("message_ACRequest_"));
 		});
 	}
 

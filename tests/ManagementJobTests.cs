@@ -435,6 +435,16 @@ public class ManagementJobTests
 			Assert.InRange(oneSide, 270f, 310f);
 			Assert.Equal(oneSide / (30f / 3.6f) + 2 * 25f + 4 * 10f, BusRouteRuntime.calcRouteDuration(new System.Collections.Generic.List<int> { 0, 1 }), 3);
 			Assert.Equal(0f, BusRouteRuntime.calcRouteLength(new System.Collections.Generic.List<int> { 0, 77 }));
+			// Job offers on a route never driven: the best money stays the highest, by no player.
+			Company.CompanyData.RouteInfo offered = company.getBusRoute(company.createNewBusRoute());
+			company.jobOfferFinished(offered, 5000);
+			company.jobOfferFinished(offered, 3000);
+			Assert.Equal(5000, offered.bestMoney);
+			Assert.Equal(ulong.MaxValue, offered.bestMoneyBy);
+			// A new tick starts without the last one's bonus reputation.
+			company.addTickReputation(15, 10, Company.TickData.Event.PerfectBusStop);
+			company.startNewTick(-1, "Driver");
+			Assert.Equal(0, company.getTickData().bonusReputation);
 		});
 	}
 }

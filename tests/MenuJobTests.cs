@@ -250,6 +250,9 @@ public class MenuJobTests
 			Assert.Equal(new[] { 1280, 720, 1 }, new[] { Screen.width, Screen.height, QualitySettings.GetQualityLevel() });
 			Assert.Equal(180, CustomSettings.data.viewDistance);
 			Play.slide(Scenes.field<UISlider>(graphics, "viewDistanceSlider"), 250);
+			// The quality picked again changes nothing.
+			pick(Scenes.field<UILocalizedDropdown>(graphics, "qualitySettingsDropdown"), "ui_settings_quality_low");
+			Assert.Equal(250, CustomSettings.data.viewDistance);
 			closeSettings();
 			Play.start();
 			Assert.Equal(250, CustomSettings.data.viewDistance);
@@ -289,7 +292,7 @@ public class MenuJobTests
 	public void controlsAreReboundInvertedResetSavedAndReadBack() => run(() =>
 	{
 		Play.start();
-		settingsPage<SettingsMenuControlsState>();
+		SettingsMenuControlsState controls = settingsPage<SettingsMenuControlsState>();
 		Assert.Equal("H", hornKey());
 		Play.click(Scenes.field<UIButton>(controlRow(InputSetup.soundHorn), "primaryKeyButton"));
 		Play.press(KeyCode.M);
@@ -298,11 +301,17 @@ public class MenuJobTests
 		Play.click(Scenes.field<UIButton>(controlRow(InputSetup.soundHorn), "primaryKeyButton"));
 		Play.press(KeyCode.K);
 		Assert.Equal("K", hornKey());
+		// With no saved controls read at the start, reset still restores the defaults.
+		Play.click(Scenes.field<UIButton>(controls, "resetButton"));
+		Play.answer("ui_settings_dialog_resetKeyBinding_Title", "buttonOkYes");
+		Assert.Equal("H", hornKey());
+		Play.click(Scenes.field<UIButton>(controlRow(InputSetup.soundHorn), "primaryKeyButton"));
+		Play.press(KeyCode.K);
 		Play.click(Scenes.field<UIToggle>(Object.FindObjectOfType<ControlSettingsAxisInvert>(), "axisInvertToggle"));
 		closeSettings();
 		Play.start();
 		Assert.Equal("K", InputSetup.getAssignedButton(InputSetup.soundHorn));
-		SettingsMenuControlsState controls = settingsPage<SettingsMenuControlsState>();
+		controls = settingsPage<SettingsMenuControlsState>();
 		Assert.True(Scenes.field<UIToggle>(Object.FindObjectOfType<ControlSettingsAxisInvert>(), "axisInvertToggle").Element.isOn);
 		Play.click(Scenes.field<UIButton>(controls, "resetButton"));
 		Play.answer("ui_settings_dialog_resetKeyBinding_Title", "buttonOkYes");

@@ -486,7 +486,11 @@ public class OnlineJobTests
 			routes = Object.FindObjectOfType<TabletMenuRouteState>();
 			click(Example.Scenes.field<UIBusToggle>(routes, "offersToggle"));
 			JobOfferEntriesController others = Example.Scenes.field<JobOfferEntriesController>(routes, "jobOffersController");
-			Play.until(() => offerRows(others).Length > 0, "the global offers");
+			// Read under a decimal comma, the offers' figures still parse.
+			System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+			System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");
+			try { Play.until(() => offerRows(others).Length > 0, "the global offers"); }
+			finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
 			Assert.Equal(Enumerable.Range(1, 8).Select(i => "Their job " + i), offerRows(others));
 			click(Example.Scenes.field<UIBusToggle>(others, "friendsToggle"));
 			Play.until(() => offerRows(others).Length == 1, "the friends' offers");

@@ -1,4 +1,4 @@
-using JBA;
+using JetBrains.Annotations;
 using UnityEngine;
 
 /**

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using JBA;
+using JetBrains.Annotations;
 using UnityEngine;
 
 /// <summary>

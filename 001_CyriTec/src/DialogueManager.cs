@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
-using JBA;
+using JetBrains.Annotations;
 using Steamworks;
 using UnityEngine;
 using UnityEngine.UI;

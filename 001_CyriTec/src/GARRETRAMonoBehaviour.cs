@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using JBA;
+using JetBrains.Annotations;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

@@ -1,5 +1,5 @@
 using System;
-using JBA;
+using JetBrains.Annotations;
 using UnityEngine;
 
 public class GarretraFSM<T> where T: IGarretraFSMState

@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 using System.Collections.Generic;
-using JBA;
+using JetBrains.Annotations;
 using GARRETRAHelperExtensions;
 using Object = UnityEngine.Object;
 

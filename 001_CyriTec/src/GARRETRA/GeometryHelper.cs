@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using JBA;
+using JetBrains.Annotations;
 using UnityEngine;
 
 namespace GARRETRA

@@ -8,14 +8,14 @@ namespace MantisConnect {
     public partial class MantisConnect : SoapHttpClientProtocol {
 
         /// <summary>
-        /// Handlers are kept in the delegate field au and changed without a lock. Each accessor
-        /// builds a new delegate and installs it only if au still holds the one it started from.
+        /// Handlers are kept in the delegate field mc_project_version_addCompletedHandler and changed without a lock. Each accessor
+        /// builds a new delegate and installs it only if mc_project_version_addCompletedHandler still holds the one it started from.
         /// </summary>
         public event mc_project_version_addCompletedEventHandler mc_project_version_addCompleted {
             add {
                 // The snapshot is taken once. Later rounds reuse the value that CompareExchange
-                // hands back, so au is not read again inside the loop.
-                mc_project_version_addCompletedEventHandler current = this.au;
+                // hands back, so mc_project_version_addCompletedHandler is not read again inside the loop.
+                mc_project_version_addCompletedEventHandler current = this.mc_project_version_addCompletedHandler;
                 mc_project_version_addCompletedEventHandler original;
                 do {
                     original = current;
@@ -23,505 +23,505 @@ namespace MantisConnect {
                     // event with the old list still sees a consistent set. Combining a null value
                     // returns original unchanged.
                     mc_project_version_addCompletedEventHandler combined = (mc_project_version_addCompletedEventHandler)Delegate.Combine(original, value);
-                    // This succeeds only when au still equals original. Otherwise another add or
+                    // This succeeds only when mc_project_version_addCompletedHandler still equals original. Otherwise another add or
                     // remove got in first, and current now holds its result. The loop then redoes
                     // the combine on top of that result, so neither change is lost.
-                    current = System.Threading.Interlocked.CompareExchange(ref this.au, combined, original);
+                    current = System.Threading.Interlocked.CompareExchange(ref this.mc_project_version_addCompletedHandler, combined, original);
                 } while (!object.ReferenceEquals(current, original));
             }
             // This uses the same retry loop as add, so a concurrent add is never overwritten by a
             // remove.
             remove {
-                mc_project_version_addCompletedEventHandler current = this.au;
+                mc_project_version_addCompletedEventHandler current = this.mc_project_version_addCompletedHandler;
                 mc_project_version_addCompletedEventHandler original;
                 do {
                     original = current;
                     // Remove drops only the last occurrence of value, so a handler added twice
                     // needs two removals. Removing an absent handler returns original. Removing
-                    // the only handler leaves au null.
+                    // the only handler leaves mc_project_version_addCompletedHandler null.
                     mc_project_version_addCompletedEventHandler reduced = (mc_project_version_addCompletedEventHandler)Delegate.Remove(original, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref this.au, reduced, original);
+                    current = System.Threading.Interlocked.CompareExchange(ref this.mc_project_version_addCompletedHandler, reduced, original);
                 } while (!object.ReferenceEquals(current, original));
             }
         }
 
         /// <summary>
         /// These are the same compare-and-swap accessors as mc_project_version_addCompleted, with
-        /// handlers stored in av.
+        /// handlers stored in mc_project_version_updateCompletedHandler.
         /// </summary>
         public event mc_project_version_updateCompletedEventHandler mc_project_version_updateCompleted {
             add {
-                mc_project_version_updateCompletedEventHandler current = this.av;
+                mc_project_version_updateCompletedEventHandler current = this.mc_project_version_updateCompletedHandler;
                 mc_project_version_updateCompletedEventHandler original;
                 do {
                     original = current;
                     mc_project_version_updateCompletedEventHandler combined = (mc_project_version_updateCompletedEventHandler)Delegate.Combine(original, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref this.av, combined, original);
+                    current = System.Threading.Interlocked.CompareExchange(ref this.mc_project_version_updateCompletedHandler, combined, original);
                 } while (!object.ReferenceEquals(current, original));
             }
             remove {
-                mc_project_version_updateCompletedEventHandler current = this.av;
+                mc_project_version_updateCompletedEventHandler current = this.mc_project_version_updateCompletedHandler;
                 mc_project_version_updateCompletedEventHandler original;
                 do {
                     original = current;
                     mc_project_version_updateCompletedEventHandler reduced = (mc_project_version_updateCompletedEventHandler)Delegate.Remove(original, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref this.av, reduced, original);
+                    current = System.Threading.Interlocked.CompareExchange(ref this.mc_project_version_updateCompletedHandler, reduced, original);
                 } while (!object.ReferenceEquals(current, original));
             }
         }
 
         /// <summary>
-        /// The same compare-and-swap accessors store handlers in aw.
+        /// The same compare-and-swap accessors store handlers in mc_project_version_deleteCompletedHandler.
         /// </summary>
         public event mc_project_version_deleteCompletedEventHandler mc_project_version_deleteCompleted {
             add {
-                mc_project_version_deleteCompletedEventHandler current = this.aw;
+                mc_project_version_deleteCompletedEventHandler current = this.mc_project_version_deleteCompletedHandler;
                 mc_project_version_deleteCompletedEventHandler original;
                 do {
                     original = current;
                     mc_project_version_deleteCompletedEventHandler combined = (mc_project_version_deleteCompletedEventHandler)Delegate.Combine(original, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref this.aw, combined, original);
+                    current = System.Threading.Interlocked.CompareExchange(ref this.mc_project_version_deleteCompletedHandler, combined, original);
                 } while (!object.ReferenceEquals(current, original));
             }
             remove {
-                mc_project_version_deleteCompletedEventHandler current = this.aw;
+                mc_project_version_deleteCompletedEventHandler current = this.mc_project_version_deleteCompletedHandler;
                 mc_project_version_deleteCompletedEventHandler original;
                 do {
                     original = current;
                     mc_project_version_deleteCompletedEventHandler reduced = (mc_project_version_deleteCompletedEventHandler)Delegate.Remove(original, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref this.aw, reduced, original);
+                    current = System.Threading.Interlocked.CompareExchange(ref this.mc_project_version_deleteCompletedHandler, reduced, original);
                 } while (!object.ReferenceEquals(current, original));
             }
         }
 
         /// <summary>
-        /// The same compare-and-swap accessors store handlers in ax.
+        /// The same compare-and-swap accessors store handlers in mc_project_get_released_versionsCompletedHandler.
         /// </summary>
         public event mc_project_get_released_versionsCompletedEventHandler mc_project_get_released_versionsCompleted {
             add {
-                mc_project_get_released_versionsCompletedEventHandler current = this.ax;
+                mc_project_get_released_versionsCompletedEventHandler current = this.mc_project_get_released_versionsCompletedHandler;
                 mc_project_get_released_versionsCompletedEventHandler original;
                 do {
                     original = current;
                     mc_project_get_released_versionsCompletedEventHandler combined = (mc_project_get_released_versionsCompletedEventHandler)Delegate.Combine(original, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref this.ax, combined, original);
+                    current = System.Threading.Interlocked.CompareExchange(ref this.mc_project_get_released_versionsCompletedHandler, combined, original);
                 } while (!object.ReferenceEquals(current, original));
             }
             remove {
-                mc_project_get_released_versionsCompletedEventHandler current = this.ax;
+                mc_project_get_released_versionsCompletedEventHandler current = this.mc_project_get_released_versionsCompletedHandler;
                 mc_project_get_released_versionsCompletedEventHandler original;
                 do {
                     original = current;
                     mc_project_get_released_versionsCompletedEventHandler reduced = (mc_project_get_released_versionsCompletedEventHandler)Delegate.Remove(original, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref this.ax, reduced, original);
+                    current = System.Threading.Interlocked.CompareExchange(ref this.mc_project_get_released_versionsCompletedHandler, reduced, original);
                 } while (!object.ReferenceEquals(current, original));
             }
         }
 
         /// <summary>
-        /// The same compare-and-swap accessors store handlers in ay.
+        /// The same compare-and-swap accessors store handlers in mc_project_get_unreleased_versionsCompletedHandler.
         /// </summary>
         public event mc_project_get_unreleased_versionsCompletedEventHandler mc_project_get_unreleased_versionsCompleted {
             add {
-                mc_project_get_unreleased_versionsCompletedEventHandler current = this.ay;
+                mc_project_get_unreleased_versionsCompletedEventHandler current = this.mc_project_get_unreleased_versionsCompletedHandler;
                 mc_project_get_unreleased_versionsCompletedEventHandler original;
                 do {
                     original = current;
                     mc_project_get_unreleased_versionsCompletedEventHandler combined = (mc_project_get_unreleased_versionsCompletedEventHandler)Delegate.Combine(original, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref this.ay, combined, original);
+                    current = System.Threading.Interlocked.CompareExchange(ref this.mc_project_get_unreleased_versionsCompletedHandler, combined, original);
                 } while (!object.ReferenceEquals(current, original));
             }
             remove {
-                mc_project_get_unreleased_versionsCompletedEventHandler current = this.ay;
+                mc_project_get_unreleased_versionsCompletedEventHandler current = this.mc_project_get_unreleased_versionsCompletedHandler;
                 mc_project_get_unreleased_versionsCompletedEventHandler original;
                 do {
                     original = current;
                     mc_project_get_unreleased_versionsCompletedEventHandler reduced = (mc_project_get_unreleased_versionsCompletedEventHandler)Delegate.Remove(original, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref this.ay, reduced, original);
+                    current = System.Threading.Interlocked.CompareExchange(ref this.mc_project_get_unreleased_versionsCompletedHandler, reduced, original);
                 } while (!object.ReferenceEquals(current, original));
             }
         }
 
         /// <summary>
-        /// The same compare-and-swap accessors store handlers in az.
+        /// The same compare-and-swap accessors store handlers in mc_project_get_attachmentsCompletedHandler.
         /// </summary>
         public event mc_project_get_attachmentsCompletedEventHandler mc_project_get_attachmentsCompleted {
             add {
-                mc_project_get_attachmentsCompletedEventHandler current = this.az;
+                mc_project_get_attachmentsCompletedEventHandler current = this.mc_project_get_attachmentsCompletedHandler;
                 mc_project_get_attachmentsCompletedEventHandler original;
                 do {
                     original = current;
                     mc_project_get_attachmentsCompletedEventHandler combined = (mc_project_get_attachmentsCompletedEventHandler)Delegate.Combine(original, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref this.az, combined, original);
+                    current = System.Threading.Interlocked.CompareExchange(ref this.mc_project_get_attachmentsCompletedHandler, combined, original);
                 } while (!object.ReferenceEquals(current, original));
             }
             remove {
-                mc_project_get_attachmentsCompletedEventHandler current = this.az;
+                mc_project_get_attachmentsCompletedEventHandler current = this.mc_project_get_attachmentsCompletedHandler;
                 mc_project_get_attachmentsCompletedEventHandler original;
                 do {
                     original = current;
                     mc_project_get_attachmentsCompletedEventHandler reduced = (mc_project_get_attachmentsCompletedEventHandler)Delegate.Remove(original, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref this.az, reduced, original);
+                    current = System.Threading.Interlocked.CompareExchange(ref this.mc_project_get_attachmentsCompletedHandler, reduced, original);
                 } while (!object.ReferenceEquals(current, original));
             }
         }
 
         /// <summary>
-        /// The same compare-and-swap accessors store handlers in ba.
+        /// The same compare-and-swap accessors store handlers in mc_project_get_custom_fieldsCompletedHandler.
         /// </summary>
         public event mc_project_get_custom_fieldsCompletedEventHandler mc_project_get_custom_fieldsCompleted {
             add {
-                mc_project_get_custom_fieldsCompletedEventHandler current = this.ba;
+                mc_project_get_custom_fieldsCompletedEventHandler current = this.mc_project_get_custom_fieldsCompletedHandler;
                 mc_project_get_custom_fieldsCompletedEventHandler original;
                 do {
                     original = current;
                     mc_project_get_custom_fieldsCompletedEventHandler combined = (mc_project_get_custom_fieldsCompletedEventHandler)Delegate.Combine(original, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref this.ba, combined, original);
+                    current = System.Threading.Interlocked.CompareExchange(ref this.mc_project_get_custom_fieldsCompletedHandler, combined, original);
                 } while (!object.ReferenceEquals(current, original));
             }
             remove {
-                mc_project_get_custom_fieldsCompletedEventHandler current = this.ba;
+                mc_project_get_custom_fieldsCompletedEventHandler current = this.mc_project_get_custom_fieldsCompletedHandler;
                 mc_project_get_custom_fieldsCompletedEventHandler original;
                 do {
                     original = current;
                     mc_project_get_custom_fieldsCompletedEventHandler reduced = (mc_project_get_custom_fieldsCompletedEventHandler)Delegate.Remove(original, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref this.ba, reduced, original);
+                    current = System.Threading.Interlocked.CompareExchange(ref this.mc_project_get_custom_fieldsCompletedHandler, reduced, original);
                 } while (!object.ReferenceEquals(current, original));
             }
         }
 
         /// <summary>
-        /// The same compare-and-swap accessors store handlers in bb.
+        /// The same compare-and-swap accessors store handlers in mc_project_attachment_getCompletedHandler.
         /// </summary>
         public event mc_project_attachment_getCompletedEventHandler mc_project_attachment_getCompleted {
             add {
-                mc_project_attachment_getCompletedEventHandler current = this.bb;
+                mc_project_attachment_getCompletedEventHandler current = this.mc_project_attachment_getCompletedHandler;
                 mc_project_attachment_getCompletedEventHandler original;
                 do {
                     original = current;
                     mc_project_attachment_getCompletedEventHandler combined = (mc_project_attachment_getCompletedEventHandler)Delegate.Combine(original, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref this.bb, combined, original);
+                    current = System.Threading.Interlocked.CompareExchange(ref this.mc_project_attachment_getCompletedHandler, combined, original);
                 } while (!object.ReferenceEquals(current, original));
             }
             remove {
-                mc_project_attachment_getCompletedEventHandler current = this.bb;
+                mc_project_attachment_getCompletedEventHandler current = this.mc_project_attachment_getCompletedHandler;
                 mc_project_attachment_getCompletedEventHandler original;
                 do {
                     original = current;
                     mc_project_attachment_getCompletedEventHandler reduced = (mc_project_attachment_getCompletedEventHandler)Delegate.Remove(original, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref this.bb, reduced, original);
+                    current = System.Threading.Interlocked.CompareExchange(ref this.mc_project_attachment_getCompletedHandler, reduced, original);
                 } while (!object.ReferenceEquals(current, original));
             }
         }
 
         /// <summary>
-        /// The same compare-and-swap accessors store handlers in bc.
+        /// The same compare-and-swap accessors store handlers in mc_project_attachment_addCompletedHandler.
         /// </summary>
         public event mc_project_attachment_addCompletedEventHandler mc_project_attachment_addCompleted {
             add {
-                mc_project_attachment_addCompletedEventHandler current = this.bc;
+                mc_project_attachment_addCompletedEventHandler current = this.mc_project_attachment_addCompletedHandler;
                 mc_project_attachment_addCompletedEventHandler original;
                 do {
                     original = current;
                     mc_project_attachment_addCompletedEventHandler combined = (mc_project_attachment_addCompletedEventHandler)Delegate.Combine(original, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref this.bc, combined, original);
+                    current = System.Threading.Interlocked.CompareExchange(ref this.mc_project_attachment_addCompletedHandler, combined, original);
                 } while (!object.ReferenceEquals(current, original));
             }
             remove {
-                mc_project_attachment_addCompletedEventHandler current = this.bc;
+                mc_project_attachment_addCompletedEventHandler current = this.mc_project_attachment_addCompletedHandler;
                 mc_project_attachment_addCompletedEventHandler original;
                 do {
                     original = current;
                     mc_project_attachment_addCompletedEventHandler reduced = (mc_project_attachment_addCompletedEventHandler)Delegate.Remove(original, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref this.bc, reduced, original);
+                    current = System.Threading.Interlocked.CompareExchange(ref this.mc_project_attachment_addCompletedHandler, reduced, original);
                 } while (!object.ReferenceEquals(current, original));
             }
         }
 
         /// <summary>
-        /// The same compare-and-swap accessors store handlers in bd.
+        /// The same compare-and-swap accessors store handlers in mc_project_attachment_deleteCompletedHandler.
         /// </summary>
         public event mc_project_attachment_deleteCompletedEventHandler mc_project_attachment_deleteCompleted {
             add {
-                mc_project_attachment_deleteCompletedEventHandler current = this.bd;
+                mc_project_attachment_deleteCompletedEventHandler current = this.mc_project_attachment_deleteCompletedHandler;
                 mc_project_attachment_deleteCompletedEventHandler original;
                 do {
                     original = current;
                     mc_project_attachment_deleteCompletedEventHandler combined = (mc_project_attachment_deleteCompletedEventHandler)Delegate.Combine(original, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref this.bd, combined, original);
+                    current = System.Threading.Interlocked.CompareExchange(ref this.mc_project_attachment_deleteCompletedHandler, combined, original);
                 } while (!object.ReferenceEquals(current, original));
             }
             remove {
-                mc_project_attachment_deleteCompletedEventHandler current = this.bd;
+                mc_project_attachment_deleteCompletedEventHandler current = this.mc_project_attachment_deleteCompletedHandler;
                 mc_project_attachment_deleteCompletedEventHandler original;
                 do {
                     original = current;
                     mc_project_attachment_deleteCompletedEventHandler reduced = (mc_project_attachment_deleteCompletedEventHandler)Delegate.Remove(original, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref this.bd, reduced, original);
+                    current = System.Threading.Interlocked.CompareExchange(ref this.mc_project_attachment_deleteCompletedHandler, reduced, original);
                 } while (!object.ReferenceEquals(current, original));
             }
         }
 
         /// <summary>
-        /// The same compare-and-swap accessors store handlers in be.
+        /// The same compare-and-swap accessors store handlers in mc_project_get_all_subprojectsCompletedHandler.
         /// </summary>
         public event mc_project_get_all_subprojectsCompletedEventHandler mc_project_get_all_subprojectsCompleted {
             add {
-                mc_project_get_all_subprojectsCompletedEventHandler current = this.be;
+                mc_project_get_all_subprojectsCompletedEventHandler current = this.mc_project_get_all_subprojectsCompletedHandler;
                 mc_project_get_all_subprojectsCompletedEventHandler original;
                 do {
                     original = current;
                     mc_project_get_all_subprojectsCompletedEventHandler combined = (mc_project_get_all_subprojectsCompletedEventHandler)Delegate.Combine(original, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref this.be, combined, original);
+                    current = System.Threading.Interlocked.CompareExchange(ref this.mc_project_get_all_subprojectsCompletedHandler, combined, original);
                 } while (!object.ReferenceEquals(current, original));
             }
             remove {
-                mc_project_get_all_subprojectsCompletedEventHandler current = this.be;
+                mc_project_get_all_subprojectsCompletedEventHandler current = this.mc_project_get_all_subprojectsCompletedHandler;
                 mc_project_get_all_subprojectsCompletedEventHandler original;
                 do {
                     original = current;
                     mc_project_get_all_subprojectsCompletedEventHandler reduced = (mc_project_get_all_subprojectsCompletedEventHandler)Delegate.Remove(original, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref this.be, reduced, original);
+                    current = System.Threading.Interlocked.CompareExchange(ref this.mc_project_get_all_subprojectsCompletedHandler, reduced, original);
                 } while (!object.ReferenceEquals(current, original));
             }
         }
 
         /// <summary>
-        /// The same compare-and-swap accessors store handlers in bf.
+        /// The same compare-and-swap accessors store handlers in mc_filter_getCompletedHandler.
         /// </summary>
         public event mc_filter_getCompletedEventHandler mc_filter_getCompleted {
             add {
-                mc_filter_getCompletedEventHandler current = this.bf;
+                mc_filter_getCompletedEventHandler current = this.mc_filter_getCompletedHandler;
                 mc_filter_getCompletedEventHandler original;
                 do {
                     original = current;
                     mc_filter_getCompletedEventHandler combined = (mc_filter_getCompletedEventHandler)Delegate.Combine(original, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref this.bf, combined, original);
+                    current = System.Threading.Interlocked.CompareExchange(ref this.mc_filter_getCompletedHandler, combined, original);
                 } while (!object.ReferenceEquals(current, original));
             }
             remove {
-                mc_filter_getCompletedEventHandler current = this.bf;
+                mc_filter_getCompletedEventHandler current = this.mc_filter_getCompletedHandler;
                 mc_filter_getCompletedEventHandler original;
                 do {
                     original = current;
                     mc_filter_getCompletedEventHandler reduced = (mc_filter_getCompletedEventHandler)Delegate.Remove(original, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref this.bf, reduced, original);
+                    current = System.Threading.Interlocked.CompareExchange(ref this.mc_filter_getCompletedHandler, reduced, original);
                 } while (!object.ReferenceEquals(current, original));
             }
         }
 
         /// <summary>
-        /// The same compare-and-swap accessors store handlers in bg.
+        /// The same compare-and-swap accessors store handlers in mc_filter_get_issuesCompletedHandler.
         /// </summary>
         public event mc_filter_get_issuesCompletedEventHandler mc_filter_get_issuesCompleted {
             add {
-                mc_filter_get_issuesCompletedEventHandler current = this.bg;
+                mc_filter_get_issuesCompletedEventHandler current = this.mc_filter_get_issuesCompletedHandler;
                 mc_filter_get_issuesCompletedEventHandler original;
                 do {
                     original = current;
                     mc_filter_get_issuesCompletedEventHandler combined = (mc_filter_get_issuesCompletedEventHandler)Delegate.Combine(original, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref this.bg, combined, original);
+                    current = System.Threading.Interlocked.CompareExchange(ref this.mc_filter_get_issuesCompletedHandler, combined, original);
                 } while (!object.ReferenceEquals(current, original));
             }
             remove {
-                mc_filter_get_issuesCompletedEventHandler current = this.bg;
+                mc_filter_get_issuesCompletedEventHandler current = this.mc_filter_get_issuesCompletedHandler;
                 mc_filter_get_issuesCompletedEventHandler original;
                 do {
                     original = current;
                     mc_filter_get_issuesCompletedEventHandler reduced = (mc_filter_get_issuesCompletedEventHandler)Delegate.Remove(original, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref this.bg, reduced, original);
+                    current = System.Threading.Interlocked.CompareExchange(ref this.mc_filter_get_issuesCompletedHandler, reduced, original);
                 } while (!object.ReferenceEquals(current, original));
             }
         }
 
         /// <summary>
-        /// The same compare-and-swap accessors store handlers in bh.
+        /// The same compare-and-swap accessors store handlers in mc_filter_get_issue_headersCompletedHandler.
         /// </summary>
         public event mc_filter_get_issue_headersCompletedEventHandler mc_filter_get_issue_headersCompleted {
             add {
-                mc_filter_get_issue_headersCompletedEventHandler current = this.bh;
+                mc_filter_get_issue_headersCompletedEventHandler current = this.mc_filter_get_issue_headersCompletedHandler;
                 mc_filter_get_issue_headersCompletedEventHandler original;
                 do {
                     original = current;
                     mc_filter_get_issue_headersCompletedEventHandler combined = (mc_filter_get_issue_headersCompletedEventHandler)Delegate.Combine(original, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref this.bh, combined, original);
+                    current = System.Threading.Interlocked.CompareExchange(ref this.mc_filter_get_issue_headersCompletedHandler, combined, original);
                 } while (!object.ReferenceEquals(current, original));
             }
             remove {
-                mc_filter_get_issue_headersCompletedEventHandler current = this.bh;
+                mc_filter_get_issue_headersCompletedEventHandler current = this.mc_filter_get_issue_headersCompletedHandler;
                 mc_filter_get_issue_headersCompletedEventHandler original;
                 do {
                     original = current;
                     mc_filter_get_issue_headersCompletedEventHandler reduced = (mc_filter_get_issue_headersCompletedEventHandler)Delegate.Remove(original, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref this.bh, reduced, original);
+                    current = System.Threading.Interlocked.CompareExchange(ref this.mc_filter_get_issue_headersCompletedHandler, reduced, original);
                 } while (!object.ReferenceEquals(current, original));
             }
         }
 
         /// <summary>
-        /// The same compare-and-swap accessors store handlers in bi.
+        /// The same compare-and-swap accessors store handlers in mc_config_get_stringCompletedHandler.
         /// </summary>
         public event mc_config_get_stringCompletedEventHandler mc_config_get_stringCompleted {
             add {
-                mc_config_get_stringCompletedEventHandler current = this.bi;
+                mc_config_get_stringCompletedEventHandler current = this.mc_config_get_stringCompletedHandler;
                 mc_config_get_stringCompletedEventHandler original;
                 do {
                     original = current;
                     mc_config_get_stringCompletedEventHandler combined = (mc_config_get_stringCompletedEventHandler)Delegate.Combine(original, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref this.bi, combined, original);
+                    current = System.Threading.Interlocked.CompareExchange(ref this.mc_config_get_stringCompletedHandler, combined, original);
                 } while (!object.ReferenceEquals(current, original));
             }
             remove {
-                mc_config_get_stringCompletedEventHandler current = this.bi;
+                mc_config_get_stringCompletedEventHandler current = this.mc_config_get_stringCompletedHandler;
                 mc_config_get_stringCompletedEventHandler original;
                 do {
                     original = current;
                     mc_config_get_stringCompletedEventHandler reduced = (mc_config_get_stringCompletedEventHandler)Delegate.Remove(original, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref this.bi, reduced, original);
+                    current = System.Threading.Interlocked.CompareExchange(ref this.mc_config_get_stringCompletedHandler, reduced, original);
                 } while (!object.ReferenceEquals(current, original));
             }
         }
 
         /// <summary>
-        /// The same compare-and-swap accessors store handlers in bj.
+        /// The same compare-and-swap accessors store handlers in mc_issue_checkinCompletedHandler.
         /// </summary>
         public event mc_issue_checkinCompletedEventHandler mc_issue_checkinCompleted {
             add {
-                mc_issue_checkinCompletedEventHandler current = this.bj;
+                mc_issue_checkinCompletedEventHandler current = this.mc_issue_checkinCompletedHandler;
                 mc_issue_checkinCompletedEventHandler original;
                 do {
                     original = current;
                     mc_issue_checkinCompletedEventHandler combined = (mc_issue_checkinCompletedEventHandler)Delegate.Combine(original, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref this.bj, combined, original);
+                    current = System.Threading.Interlocked.CompareExchange(ref this.mc_issue_checkinCompletedHandler, combined, original);
                 } while (!object.ReferenceEquals(current, original));
             }
             remove {
-                mc_issue_checkinCompletedEventHandler current = this.bj;
+                mc_issue_checkinCompletedEventHandler current = this.mc_issue_checkinCompletedHandler;
                 mc_issue_checkinCompletedEventHandler original;
                 do {
                     original = current;
                     mc_issue_checkinCompletedEventHandler reduced = (mc_issue_checkinCompletedEventHandler)Delegate.Remove(original, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref this.bj, reduced, original);
+                    current = System.Threading.Interlocked.CompareExchange(ref this.mc_issue_checkinCompletedHandler, reduced, original);
                 } while (!object.ReferenceEquals(current, original));
             }
         }
 
         /// <summary>
-        /// The same compare-and-swap accessors store handlers in bk.
+        /// The same compare-and-swap accessors store handlers in mc_user_pref_get_prefCompletedHandler.
         /// </summary>
         public event mc_user_pref_get_prefCompletedEventHandler mc_user_pref_get_prefCompleted {
             add {
-                mc_user_pref_get_prefCompletedEventHandler current = this.bk;
+                mc_user_pref_get_prefCompletedEventHandler current = this.mc_user_pref_get_prefCompletedHandler;
                 mc_user_pref_get_prefCompletedEventHandler original;
                 do {
                     original = current;
                     mc_user_pref_get_prefCompletedEventHandler combined = (mc_user_pref_get_prefCompletedEventHandler)Delegate.Combine(original, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref this.bk, combined, original);
+                    current = System.Threading.Interlocked.CompareExchange(ref this.mc_user_pref_get_prefCompletedHandler, combined, original);
                 } while (!object.ReferenceEquals(current, original));
             }
             remove {
-                mc_user_pref_get_prefCompletedEventHandler current = this.bk;
+                mc_user_pref_get_prefCompletedEventHandler current = this.mc_user_pref_get_prefCompletedHandler;
                 mc_user_pref_get_prefCompletedEventHandler original;
                 do {
                     original = current;
                     mc_user_pref_get_prefCompletedEventHandler reduced = (mc_user_pref_get_prefCompletedEventHandler)Delegate.Remove(original, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref this.bk, reduced, original);
+                    current = System.Threading.Interlocked.CompareExchange(ref this.mc_user_pref_get_prefCompletedHandler, reduced, original);
                 } while (!object.ReferenceEquals(current, original));
             }
         }
 
         /// <summary>
-        /// The same compare-and-swap accessors store handlers in bl.
+        /// The same compare-and-swap accessors store handlers in mc_user_profiles_get_allCompletedHandler.
         /// </summary>
         public event mc_user_profiles_get_allCompletedEventHandler mc_user_profiles_get_allCompleted {
             add {
-                mc_user_profiles_get_allCompletedEventHandler current = this.bl;
+                mc_user_profiles_get_allCompletedEventHandler current = this.mc_user_profiles_get_allCompletedHandler;
                 mc_user_profiles_get_allCompletedEventHandler original;
                 do {
                     original = current;
                     mc_user_profiles_get_allCompletedEventHandler combined = (mc_user_profiles_get_allCompletedEventHandler)Delegate.Combine(original, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref this.bl, combined, original);
+                    current = System.Threading.Interlocked.CompareExchange(ref this.mc_user_profiles_get_allCompletedHandler, combined, original);
                 } while (!object.ReferenceEquals(current, original));
             }
             remove {
-                mc_user_profiles_get_allCompletedEventHandler current = this.bl;
+                mc_user_profiles_get_allCompletedEventHandler current = this.mc_user_profiles_get_allCompletedHandler;
                 mc_user_profiles_get_allCompletedEventHandler original;
                 do {
                     original = current;
                     mc_user_profiles_get_allCompletedEventHandler reduced = (mc_user_profiles_get_allCompletedEventHandler)Delegate.Remove(original, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref this.bl, reduced, original);
+                    current = System.Threading.Interlocked.CompareExchange(ref this.mc_user_profiles_get_allCompletedHandler, reduced, original);
                 } while (!object.ReferenceEquals(current, original));
             }
         }
 
         /// <summary>
-        /// The same compare-and-swap accessors store handlers in bm.
+        /// The same compare-and-swap accessors store handlers in mc_tag_get_allCompletedHandler.
         /// </summary>
         public event mc_tag_get_allCompletedEventHandler mc_tag_get_allCompleted {
             add {
-                mc_tag_get_allCompletedEventHandler current = this.bm;
+                mc_tag_get_allCompletedEventHandler current = this.mc_tag_get_allCompletedHandler;
                 mc_tag_get_allCompletedEventHandler original;
                 do {
                     original = current;
                     mc_tag_get_allCompletedEventHandler combined = (mc_tag_get_allCompletedEventHandler)Delegate.Combine(original, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref this.bm, combined, original);
+                    current = System.Threading.Interlocked.CompareExchange(ref this.mc_tag_get_allCompletedHandler, combined, original);
                 } while (!object.ReferenceEquals(current, original));
             }
             remove {
-                mc_tag_get_allCompletedEventHandler current = this.bm;
+                mc_tag_get_allCompletedEventHandler current = this.mc_tag_get_allCompletedHandler;
                 mc_tag_get_allCompletedEventHandler original;
                 do {
                     original = current;
                     mc_tag_get_allCompletedEventHandler reduced = (mc_tag_get_allCompletedEventHandler)Delegate.Remove(original, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref this.bm, reduced, original);
+                    current = System.Threading.Interlocked.CompareExchange(ref this.mc_tag_get_allCompletedHandler, reduced, original);
                 } while (!object.ReferenceEquals(current, original));
             }
         }
 
         /// <summary>
-        /// The same compare-and-swap accessors store handlers in bn.
+        /// The same compare-and-swap accessors store handlers in mc_tag_addCompletedHandler.
         /// </summary>
         public event mc_tag_addCompletedEventHandler mc_tag_addCompleted {
             add {
-                mc_tag_addCompletedEventHandler current = this.bn;
+                mc_tag_addCompletedEventHandler current = this.mc_tag_addCompletedHandler;
                 mc_tag_addCompletedEventHandler original;
                 do {
                     original = current;
                     mc_tag_addCompletedEventHandler combined = (mc_tag_addCompletedEventHandler)Delegate.Combine(original, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref this.bn, combined, original);
+                    current = System.Threading.Interlocked.CompareExchange(ref this.mc_tag_addCompletedHandler, combined, original);
                 } while (!object.ReferenceEquals(current, original));
             }
             remove {
-                mc_tag_addCompletedEventHandler current = this.bn;
+                mc_tag_addCompletedEventHandler current = this.mc_tag_addCompletedHandler;
                 mc_tag_addCompletedEventHandler original;
                 do {
                     original = current;
                     mc_tag_addCompletedEventHandler reduced = (mc_tag_addCompletedEventHandler)Delegate.Remove(original, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref this.bn, reduced, original);
+                    current = System.Threading.Interlocked.CompareExchange(ref this.mc_tag_addCompletedHandler, reduced, original);
                 } while (!object.ReferenceEquals(current, original));
             }
         }
 
         /// <summary>
-        /// The same compare-and-swap accessors store handlers in bo.
+        /// The same compare-and-swap accessors store handlers in mc_tag_deleteCompletedHandler.
         /// </summary>
         public event mc_tag_deleteCompletedEventHandler mc_tag_deleteCompleted {
             add {
-                mc_tag_deleteCompletedEventHandler current = this.bo;
+                mc_tag_deleteCompletedEventHandler current = this.mc_tag_deleteCompletedHandler;
                 mc_tag_deleteCompletedEventHandler original;
                 do {
                     original = current;
                     mc_tag_deleteCompletedEventHandler combined = (mc_tag_deleteCompletedEventHandler)Delegate.Combine(original, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref this.bo, combined, original);
+                    current = System.Threading.Interlocked.CompareExchange(ref this.mc_tag_deleteCompletedHandler, combined, original);
                 } while (!object.ReferenceEquals(current, original));
             }
             remove {
-                mc_tag_deleteCompletedEventHandler current = this.bo;
+                mc_tag_deleteCompletedEventHandler current = this.mc_tag_deleteCompletedHandler;
                 mc_tag_deleteCompletedEventHandler original;
                 do {
                     original = current;
                     mc_tag_deleteCompletedEventHandler reduced = (mc_tag_deleteCompletedEventHandler)Delegate.Remove(original, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref this.bo, reduced, original);
+                    current = System.Threading.Interlocked.CompareExchange(ref this.mc_tag_deleteCompletedHandler, reduced, original);
                 } while (!object.ReferenceEquals(current, original));
             }
         }
@@ -573,13 +573,13 @@ namespace MantisConnect {
         /// </summary>
         private void Onmc_versionOperationCompleted(object arg) {
             // When nothing is stored in a, the result is dropped without building any args.
-            if ((this.a != null)) {
+            if ((this.mc_versionCompleted != null)) {
                 // The protocol posts InvokeCompletedEventArgs to this callback, which is why the
                 // cast holds.
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
                 // Results, Error, Cancelled and UserState are passed through in that order. Only
                 // the args object decides how a failed call surfaces to the handler.
-                this.a(this, new mc_versionCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.mc_versionCompleted(this, new mc_versionCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -628,9 +628,9 @@ namespace MantisConnect {
         /// </summary>
         private void Onmc_loginOperationCompleted(object arg) {
             // When nothing is stored in b, completion is silently ignored.
-            if ((this.b != null)) {
+            if ((this.mc_loginCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.b(this, new mc_loginCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.mc_loginCompleted(this, new mc_loginCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -678,9 +678,9 @@ namespace MantisConnect {
         /// </summary>
         private void Onmc_enum_statusOperationCompleted(object arg) {
             // When nothing is stored in c, the result is discarded.
-            if ((this.c != null)) {
+            if ((this.mc_enum_statusCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.c(this, new mc_enum_statusCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.mc_enum_statusCompleted(this, new mc_enum_statusCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -726,9 +726,9 @@ namespace MantisConnect {
         /// </summary>
         private void Onmc_enum_prioritiesOperationCompleted(object arg) {
             // When nothing is stored in d, completion is ignored.
-            if ((this.d != null)) {
+            if ((this.mc_enum_prioritiesCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.d(this, new mc_enum_prioritiesCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.mc_enum_prioritiesCompleted(this, new mc_enum_prioritiesCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
     }

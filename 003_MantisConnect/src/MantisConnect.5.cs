@@ -295,9 +295,9 @@ namespace MantisConnect {
         }
         
         private void Onmc_project_version_addOperationCompleted(object arg) {
-            if ((this.au != null)) {
+            if ((this.mc_project_version_addCompletedHandler != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.au(this, new mc_project_version_addCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.mc_project_version_addCompletedHandler(this, new mc_project_version_addCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -335,9 +335,9 @@ namespace MantisConnect {
         }
         
         private void Onmc_project_version_updateOperationCompleted(object arg) {
-            if ((this.av != null)) {
+            if ((this.mc_project_version_updateCompletedHandler != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.av(this, new mc_project_version_updateCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.mc_project_version_updateCompletedHandler(this, new mc_project_version_updateCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -370,9 +370,9 @@ namespace MantisConnect {
         }
         
         private void Onmc_project_version_deleteOperationCompleted(object arg) {
-            if ((this.aw != null)) {
+            if ((this.mc_project_version_deleteCompletedHandler != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.aw(this, new mc_project_version_deleteCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.mc_project_version_deleteCompletedHandler(this, new mc_project_version_deleteCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -407,9 +407,9 @@ namespace MantisConnect {
         }
         
         private void Onmc_project_get_released_versionsOperationCompleted(object arg) {
-            if ((this.ax != null)) {
+            if ((this.mc_project_get_released_versionsCompletedHandler != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.ax(this, new mc_project_get_released_versionsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.mc_project_get_released_versionsCompletedHandler(this, new mc_project_get_released_versionsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -443,9 +443,9 @@ namespace MantisConnect {
         }
         
         private void Onmc_project_get_unreleased_versionsOperationCompleted(object arg) {
-            if ((this.ay != null)) {
+            if ((this.mc_project_get_unreleased_versionsCompletedHandler != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.ay(this, new mc_project_get_unreleased_versionsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.mc_project_get_unreleased_versionsCompletedHandler(this, new mc_project_get_unreleased_versionsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -479,9 +479,9 @@ namespace MantisConnect {
         }
         
         private void Onmc_project_get_attachmentsOperationCompleted(object arg) {
-            if ((this.az != null)) {
+            if ((this.mc_project_get_attachmentsCompletedHandler != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.az(this, new mc_project_get_attachmentsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.mc_project_get_attachmentsCompletedHandler(this, new mc_project_get_attachmentsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -514,9 +514,9 @@ namespace MantisConnect {
         }
         
         private void Onmc_project_get_custom_fieldsOperationCompleted(object arg) {
-            if ((this.ba != null)) {
+            if ((this.mc_project_get_custom_fieldsCompletedHandler != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.ba(this, new mc_project_get_custom_fieldsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.mc_project_get_custom_fieldsCompletedHandler(this, new mc_project_get_custom_fieldsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -552,9 +552,9 @@ namespace MantisConnect {
         }
         
         private void Onmc_project_attachment_getOperationCompleted(object arg) {
-            if ((this.bb != null)) {
+            if ((this.mc_project_attachment_getCompletedHandler != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.bb(this, new mc_project_attachment_getCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.mc_project_attachment_getCompletedHandler(this, new mc_project_attachment_getCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -604,9 +604,9 @@ namespace MantisConnect {
         }
         
         private void Onmc_project_attachment_addOperationCompleted(object arg) {
-            if ((this.bc != null)) {
+            if ((this.mc_project_attachment_addCompletedHandler != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.bc(this, new mc_project_attachment_addCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.mc_project_attachment_addCompletedHandler(this, new mc_project_attachment_addCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -642,9 +642,9 @@ namespace MantisConnect {
         }
         
         private void Onmc_project_attachment_deleteOperationCompleted(object arg) {
-            if ((this.bd != null)) {
+            if ((this.mc_project_attachment_deleteCompletedHandler != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.bd(this, new mc_project_attachment_deleteCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.mc_project_attachment_deleteCompletedHandler(this, new mc_project_attachment_deleteCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
     }

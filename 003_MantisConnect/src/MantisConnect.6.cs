@@ -38,9 +38,9 @@ namespace MantisConnect {
         }
         
         private void Onmc_project_get_all_subprojectsOperationCompleted(object arg) {
-            if ((this.be != null)) {
+            if ((this.mc_project_get_all_subprojectsCompletedHandler != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.be(this, new mc_project_get_all_subprojectsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.mc_project_get_all_subprojectsCompletedHandler(this, new mc_project_get_all_subprojectsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -72,9 +72,9 @@ namespace MantisConnect {
         }
         
         private void Onmc_filter_getOperationCompleted(object arg) {
-            if ((this.bf != null)) {
+            if ((this.mc_filter_getCompletedHandler != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.bf(this, new mc_filter_getCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.mc_filter_getCompletedHandler(this, new mc_filter_getCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -113,9 +113,9 @@ namespace MantisConnect {
         }
         
         private void Onmc_filter_get_issuesOperationCompleted(object arg) {
-            if ((this.bg != null)) {
+            if ((this.mc_filter_get_issuesCompletedHandler != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.bg(this, new mc_filter_get_issuesCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.mc_filter_get_issuesCompletedHandler(this, new mc_filter_get_issuesCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -154,9 +154,9 @@ namespace MantisConnect {
         }
         
         private void Onmc_filter_get_issue_headersOperationCompleted(object arg) {
-            if ((this.bh != null)) {
+            if ((this.mc_filter_get_issue_headersCompletedHandler != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.bh(this, new mc_filter_get_issue_headersCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.mc_filter_get_issue_headersCompletedHandler(this, new mc_filter_get_issue_headersCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -189,9 +189,9 @@ namespace MantisConnect {
         }
         
         private void Onmc_config_get_stringOperationCompleted(object arg) {
-            if ((this.bi != null)) {
+            if ((this.mc_config_get_stringCompletedHandler != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.bi(this, new mc_config_get_stringCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.mc_config_get_stringCompletedHandler(this, new mc_config_get_stringCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -227,9 +227,9 @@ namespace MantisConnect {
         }
         
         private void Onmc_issue_checkinOperationCompleted(object arg) {
-            if ((this.bj != null)) {
+            if ((this.mc_issue_checkinCompletedHandler != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.bj(this, new mc_issue_checkinCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.mc_issue_checkinCompletedHandler(this, new mc_issue_checkinCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -264,9 +264,9 @@ namespace MantisConnect {
         }
         
         private void Onmc_user_pref_get_prefOperationCompleted(object arg) {
-            if ((this.bk != null)) {
+            if ((this.mc_user_pref_get_prefCompletedHandler != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.bk(this, new mc_user_pref_get_prefCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.mc_user_pref_get_prefCompletedHandler(this, new mc_user_pref_get_prefCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
 
@@ -301,9 +301,9 @@ namespace MantisConnect {
         }
         
         private void Onmc_user_profiles_get_allOperationCompleted(object arg) {
-            if ((this.bl != null)) {
+            if ((this.mc_user_profiles_get_allCompletedHandler != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.bl(this, new mc_user_profiles_get_allCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.mc_user_profiles_get_allCompletedHandler(this, new mc_user_profiles_get_allCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -337,9 +337,9 @@ namespace MantisConnect {
         }
         
         private void Onmc_tag_get_allOperationCompleted(object arg) {
-            if ((this.bm != null)) {
+            if ((this.mc_tag_get_allCompletedHandler != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.bm(this, new mc_tag_get_allCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.mc_tag_get_allCompletedHandler(this, new mc_tag_get_allCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -371,9 +371,9 @@ namespace MantisConnect {
         }
         
         private void Onmc_tag_addOperationCompleted(object arg) {
-            if ((this.bn != null)) {
+            if ((this.mc_tag_addCompletedHandler != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.bn(this, new mc_tag_addCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.mc_tag_addCompletedHandler(this, new mc_tag_addCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -405,9 +405,9 @@ namespace MantisConnect {
         }
         
         private void Onmc_tag_deleteOperationCompleted(object arg) {
-            if ((this.bo != null)) {
+            if ((this.mc_tag_deleteCompletedHandler != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.bo(this, new mc_tag_deleteCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.mc_tag_deleteCompletedHandler(this, new mc_tag_deleteCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         

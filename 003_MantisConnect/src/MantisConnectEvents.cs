@@ -4,31 +4,27 @@ namespace MantisConnect {
     
     public partial class MantisConnect {
         
-        private mc_project_version_addCompletedEventHandler au;
-        private mc_project_version_updateCompletedEventHandler av;
-        private mc_project_version_deleteCompletedEventHandler aw;
-        private mc_project_get_released_versionsCompletedEventHandler ax;
-        private mc_project_get_unreleased_versionsCompletedEventHandler ay;
-        private mc_project_get_attachmentsCompletedEventHandler az;
-        private mc_project_get_custom_fieldsCompletedEventHandler ba;
-        private mc_project_attachment_getCompletedEventHandler bb;
-        private mc_project_attachment_addCompletedEventHandler bc;
-        private mc_project_attachment_deleteCompletedEventHandler bd;
-        private mc_project_get_all_subprojectsCompletedEventHandler be;
-        private mc_filter_getCompletedEventHandler bf;
-        private mc_filter_get_issuesCompletedEventHandler bg;
-        private mc_filter_get_issue_headersCompletedEventHandler bh;
-        private mc_config_get_stringCompletedEventHandler bi;
-        private mc_issue_checkinCompletedEventHandler bj;
-        private mc_user_pref_get_prefCompletedEventHandler bk;
-        private mc_user_profiles_get_allCompletedEventHandler bl;
-        private mc_tag_get_allCompletedEventHandler bm;
-        private mc_tag_addCompletedEventHandler bn;
-        private mc_tag_deleteCompletedEventHandler bo;
-        private mc_versionCompletedEventHandler a { get { return this.mc_versionCompleted; } }
-        private mc_loginCompletedEventHandler b { get { return this.mc_loginCompleted; } }
-        private mc_enum_statusCompletedEventHandler c { get { return this.mc_enum_statusCompleted; } }
-        private mc_enum_prioritiesCompletedEventHandler d { get { return this.mc_enum_prioritiesCompleted; } }
+        private mc_project_version_addCompletedEventHandler mc_project_version_addCompletedHandler;
+        private mc_project_version_updateCompletedEventHandler mc_project_version_updateCompletedHandler;
+        private mc_project_version_deleteCompletedEventHandler mc_project_version_deleteCompletedHandler;
+        private mc_project_get_released_versionsCompletedEventHandler mc_project_get_released_versionsCompletedHandler;
+        private mc_project_get_unreleased_versionsCompletedEventHandler mc_project_get_unreleased_versionsCompletedHandler;
+        private mc_project_get_attachmentsCompletedEventHandler mc_project_get_attachmentsCompletedHandler;
+        private mc_project_get_custom_fieldsCompletedEventHandler mc_project_get_custom_fieldsCompletedHandler;
+        private mc_project_attachment_getCompletedEventHandler mc_project_attachment_getCompletedHandler;
+        private mc_project_attachment_addCompletedEventHandler mc_project_attachment_addCompletedHandler;
+        private mc_project_attachment_deleteCompletedEventHandler mc_project_attachment_deleteCompletedHandler;
+        private mc_project_get_all_subprojectsCompletedEventHandler mc_project_get_all_subprojectsCompletedHandler;
+        private mc_filter_getCompletedEventHandler mc_filter_getCompletedHandler;
+        private mc_filter_get_issuesCompletedEventHandler mc_filter_get_issuesCompletedHandler;
+        private mc_filter_get_issue_headersCompletedEventHandler mc_filter_get_issue_headersCompletedHandler;
+        private mc_config_get_stringCompletedEventHandler mc_config_get_stringCompletedHandler;
+        private mc_issue_checkinCompletedEventHandler mc_issue_checkinCompletedHandler;
+        private mc_user_pref_get_prefCompletedEventHandler mc_user_pref_get_prefCompletedHandler;
+        private mc_user_profiles_get_allCompletedEventHandler mc_user_profiles_get_allCompletedHandler;
+        private mc_tag_get_allCompletedEventHandler mc_tag_get_allCompletedHandler;
+        private mc_tag_addCompletedEventHandler mc_tag_addCompletedHandler;
+        private mc_tag_deleteCompletedEventHandler mc_tag_deleteCompletedHandler;
     }
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("wsdl", "0.0.0.0")]

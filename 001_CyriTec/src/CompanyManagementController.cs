@@ -65,26 +65,26 @@ public class CompanyManagementController : GameMainState, INetworkListener, GARR
 	public override void onEntry(IGarretraFSMState from)
 	{
 		GARRETRAFriendSingleton<Company>.instance<CompanyManagementController>(this).registerOnMoneyChangeCallback(new Action<long, long>(this.onMoneyChange));
-		bool flag = false;
-		foreach (Company.CompanyData.RouteInfo current in GARRETRAFriendSingleton<Company>.instance<CompanyManagementController>(this).getAllBusRoutes())
+		bool staleRouteFound = false;
+		foreach (Company.CompanyData.RouteInfo routeInfo in GARRETRAFriendSingleton<Company>.instance<CompanyManagementController>(this).getAllBusRoutes())
 		{
 			// Any route still driven or locked means an earlier drive did not release it, so all
 			// routes are unlocked in one synced operation. Null entries are skipped.
-			if (current == null || !current.isBeingDriven(true))
+			if (routeInfo == null || !routeInfo.isBeingDriven(true))
 			{
-				if (current != null && current.haveLock())
+				if (routeInfo != null && routeInfo.haveLock())
 				{
-					flag = true;
+					staleRouteFound = true;
 					break;
 				}
 			}
 			else
 			{
-				flag = true;
+				staleRouteFound = true;
 				break;
 			}
 		}
-		if (flag)
+		if (staleRouteFound)
 		{
 			base.StartCoroutine(GARRETRAFriendSingleton<Company>.instance<CompanyManagementController>(this).performSyncedOperation(new Action(GARRETRAFriendSingleton<Company>.instance<CompanyManagementController>(this).unlockAllBusRoutes)));
 		}
@@ -96,10 +96,10 @@ public class CompanyManagementController : GameMainState, INetworkListener, GARR
 			this._driveIsOngoing = false;
 			foreach (UnityEngine.Object uObj in UnityEngine.Object.FindObjectsOfType(typeof(GameObject)))
 			{
-				GameObject gameObject = (GameObject)uObj;
-				if (!(gameObject == null) && !(gameObject.transform.parent != null))
+				GameObject rootObject = (GameObject)uObj;
+				if (!(rootObject == null) && !(rootObject.transform.parent != null))
 				{
-					gameObject.BroadcastMessage("OnDriveSessionEnd", SendMessageOptions.DontRequireReceiver);
+					rootObject.BroadcastMessage("OnDriveSessionEnd", SendMessageOptions.DontRequireReceiver);
 				}
 			}
 		}
@@ -120,11 +120,11 @@ public class CompanyManagementController : GameMainState, INetworkListener, GARR
 		}
 		// The player leaves any vehicle before the spawned busses are destroyed.
 		Registry.player.unboardVehicle(Registry.player.getPosition(), Registry.player.getForwardDirection(), true);
-		foreach (Bus current2 in Registry.spawnedBusses)
+		foreach (Bus spawnedBus in Registry.spawnedBusses)
 		{
-			if (!(current2 == null))
+			if (!(spawnedBus == null))
 			{
-				UnityEngine.Object.Destroy(current2.gameObject);
+				UnityEngine.Object.Destroy(spawnedBus.gameObject);
 			}
 		}
 		Registry.spawnedBusses.Clear();
@@ -182,12 +182,12 @@ public class CompanyManagementController : GameMainState, INetworkListener, GARR
 
 	private void executeCompanyTick()
 	{
-		int drivenPassengerDistance;
-		int num;
-		float reputationPercentage;
+		int routeMoney;
+		int routeRep;
+		float routeDuration;
 		// Finish data is computed once and feeds both the job report and the changelog entry
 		// below.
-		GARRETRAFriendSingleton<Company>.instance<CompanyManagementController>(this).calculateFinishData(Registry.Session.activeRoute, out drivenPassengerDistance, out num, out reputationPercentage);
+		GARRETRAFriendSingleton<Company>.instance<CompanyManagementController>(this).calculateFinishData(Registry.Session.activeRoute, out routeMoney, out routeRep, out routeDuration);
 		// Own route: a normal tick. Job offer: the tick is built from tick data and the result is
 		// reported to the network.
 		if (Registry.Session.activeRouteID >= 0)
@@ -201,16 +201,16 @@ public class CompanyManagementController : GameMainState, INetworkListener, GARR
 				UnityEngine.Debug.LogError("The active route is null, this should NEVER happen, after finishing a driver session!");
 			}
 			GARRETRAFriendSingleton<Company>.instance<CompanyManagementController>(this).tickOtherJobOfferFinishedFromTickData(Registry.Session.activeRoute);
-			GARRETRAFriendSingleton<NetworkManager>.instance<CompanyManagementController>(this).finishJob(Registry.Session.activeJobID, drivenPassengerDistance, num, reputationPercentage, GARRETRAFriendSingleton<Company>.instance<CompanyManagementController>(this).getTickData().getReputationPercentage(true));
+			GARRETRAFriendSingleton<NetworkManager>.instance<CompanyManagementController>(this).finishJob(Registry.Session.activeJobID, routeMoney, routeRep, routeDuration, GARRETRAFriendSingleton<Company>.instance<CompanyManagementController>(this).getTickData().getReputationPercentage(true));
 		}
 		Company.CompanyData companyData = GARRETRAFriendSingleton<Company>.instance<CompanyManagementController>(this).getCompanyData();
 		DateTime creationDate = companyData.creationDate;
 		DateTime currentSteamTime = SteamManager.getCurrentSteamTime();
-		bool flag = GARRETRAFriendSingleton<ModManager>.instance<CompanyManagementController>(this).isModTypeActive(ModManager.ModType.Traffic);
+		bool trafficModActive = GARRETRAFriendSingleton<ModManager>.instance<CompanyManagementController>(this).isModTypeActive(ModManager.ModType.Traffic);
 		// The startup board only takes companies created in the current month by Steam time. Month
 		// and year are concatenated as plain integers, so month 3 gives "_3", not "_03". Active
 		// traffic mods keep the score off both boards.
-		if (creationDate.Year == currentSteamTime.Year && creationDate.Month == currentSteamTime.Month && !flag)
+		if (creationDate.Year == currentSteamTime.Year && creationDate.Month == currentSteamTime.Month && !trafficModActive)
 		{
 			GARRETRASingleton<SteamManager>.inst.postScoreToLeaderboard(string.Concat(new object[]
 			{
@@ -221,7 +221,7 @@ public class CompanyManagementController : GameMainState, INetworkListener, GARR
 				(!companyData.isShared) ? "_sp" : "_mp"
 			}), (int)companyData.reputation);
 		}
-		if (!flag)
+		if (!trafficModActive)
 		{
 			GARRETRASingleton<SteamManager>.inst.postScoreToLeaderboard("RichestPlayers" + ((!companyData.isShared) ? "_sp" : "_mp"), (int)companyData.money);
 		}
@@ -236,7 +236,7 @@ public class CompanyManagementController : GameMainState, INetworkListener, GARR
 			{
 				completedDrive = new CompanyChangelog.CompletedOffer();
 			}
-			completedDrive.driveIncome = drivenPassengerDistance;
+			completedDrive.driveIncome = routeMoney;
 			completedDrive.companyIncome = GARRETRAFriendSingleton<Company>.instance<CompanyManagementController>(this).getLastTickIncomeMoney();
 			GARRETRAFriendSingleton<Company>.instance<CompanyManagementController>(this).addChangelogLine(completedDrive);
 			GARRETRAFriendSingleton<NetworkManager>.instance<CompanyManagementController>(this).sendEventToPhoton(NetworkManager.EventCode.TickCompleted, null);
@@ -453,14 +453,14 @@ public class CompanyManagementController : GameMainState, INetworkListener, GARR
 		CompanyGarage.setGaragesLocked(GARRETRAFriendSingleton<Company>.instance<CompanyManagementController>(this).getCompanyData().unlockedGarages);
 		Registry.Session.quickEnd = false;
 		Registry.Session.activeRoute = null;
-		List<int> list = null;
+		List<int> routeStopIDs = null;
 		int routeID = -1;
 		if (Registry.Session.activeRouteID >= 0)
 		{
 			Company.CompanyData.RouteInfo busRoute = GARRETRAFriendSingleton<Company>.instance<CompanyManagementController>(this).getBusRoute(Registry.Session.activeRouteID);
 			if (busRoute != null)
 			{
-				list = busRoute.route;
+				routeStopIDs = busRoute.route;
 				routeID = Registry.Session.activeRouteID;
 				// The drive must hold the route. If it is not yet marked, it is marked now through
 				// a synced operation.
@@ -476,13 +476,13 @@ public class CompanyManagementController : GameMainState, INetworkListener, GARR
 		}
 		else if (Registry.Session.activeJobID >= 0)
 		{
-			list = new List<int>(JobOfferEntriesController.getBusStopsForID(Registry.Session.activeJobID));
+			routeStopIDs = new List<int>(JobOfferEntriesController.getBusStopsForID(Registry.Session.activeJobID));
 		}
-		if (list == null)
+		if (routeStopIDs == null)
 		{
 			if (Config.data.enableDevShortcuts)
 			{
-				list = new List<int>
+				routeStopIDs = new List<int>
 				{
 					45,
 					12,
@@ -496,9 +496,9 @@ public class CompanyManagementController : GameMainState, INetworkListener, GARR
 		}
 		Registry.Session.routeCompleted = false;
 		// _tmpRoute is static and reused for every drive, so it is cleared first. The reversal
-		// acts on this list, not on list itself, so the company's stored route keeps its order.
+		// acts on this list, not on routeStopIDs itself, so the company's stored route keeps its order.
 		CompanyManagementController._tmpRoute.Clear();
-		CompanyManagementController._tmpRoute.AddRange(list);
+		CompanyManagementController._tmpRoute.AddRange(routeStopIDs);
 		if (Registry.Session.reverseDrive)
 		{
 			CompanyManagementController._tmpRoute.Reverse();
@@ -508,11 +508,11 @@ public class CompanyManagementController : GameMainState, INetworkListener, GARR
 		// The last stop of the runtime route, after any reversal, is the end station. Every other
 		// stop has the flag cleared so none is left over from an earlier drive.
 		int busstopID = Registry.Session.activeRoute.getStop(Registry.Session.activeRoute.getStopCount() - 1).busstopID;
-		foreach (SmartBusstop current in SmartBusstop.getAllBusstops())
+		foreach (SmartBusstop smartBusstop in SmartBusstop.getAllBusstops())
 		{
-			if (!(current == null))
+			if (!(smartBusstop == null))
 			{
-				current.setEndStation(current.getBusstopID().getID() == busstopID);
+				smartBusstop.setEndStation(smartBusstop.getBusstopID().getID() == busstopID);
 			}
 		}
 		GARRETRAFriendSingleton<WeatherSystem>.instance<CompanyManagementController>(this).setRandomWeather();
@@ -527,45 +527,45 @@ public class CompanyManagementController : GameMainState, INetworkListener, GARR
 				GARRETRACamera.main.transform.position = Registry.player.getCameraPivotPosition();
 				GARRETRACamera.main.transform.forward = playerSpawnPoint.forward;
 			}
-			List<int> list2 = new List<int>
+			List<int> busIDsToSpawn = new List<int>
 			{
 				Registry.Session.driveBusID,
 				GARRETRAFriendSingleton<Company>.instance<CompanyManagementController>(this).getNewestBusID(),
 				-1
 			};
-			int num = 1;
-			for (int i = 0; i < num; i++)
+			int busSpawnCount = 1;
+			for (int i = 0; i < busSpawnCount; i++)
 			{
 				Company.CompanyData.BusInfo busInfo = null;
-				int num2 = 0;
+				int attempts = 0;
 				// Each slot gets up to 100 tries. A negative ID means a random company bus; an ID
 				// not found in the company or already used by an earlier slot is reset to -1 and
 				// retried.
-				while (num2++ < 100)
+				while (attempts++ < 100)
 				{
-					if (list2[i] < 0)
+					if (busIDsToSpawn[i] < 0)
 					{
-						list2[i] = GARRETRAFriendSingleton<Company>.instance<CompanyManagementController>(this).getRandomBusID();
+						busIDsToSpawn[i] = GARRETRAFriendSingleton<Company>.instance<CompanyManagementController>(this).getRandomBusID();
 					}
-					busInfo = GARRETRAFriendSingleton<Company>.instance<CompanyManagementController>(this).getBusInfo(list2[i]);
+					busInfo = GARRETRAFriendSingleton<Company>.instance<CompanyManagementController>(this).getBusInfo(busIDsToSpawn[i]);
 					if (busInfo == null)
 					{
-						UnityEngine.Debug.LogWarning("Should only happen when starting the drive with F2: Bus with ID " + list2[i] + " was not found in company, selecting a random one.");
-						list2[i] = -1;
+						UnityEngine.Debug.LogWarning("Should only happen when starting the drive with F2: Bus with ID " + busIDsToSpawn[i] + " was not found in company, selecting a random one.");
+						busIDsToSpawn[i] = -1;
 					}
 					else
 					{
-						bool flag = false;
+						bool busIdAlreadyUsed = false;
 						for (int j = 0; j < i; j++)
 						{
-							if (list2[j] == list2[i])
+							if (busIDsToSpawn[j] == busIDsToSpawn[i])
 							{
-								flag = true;
+								busIdAlreadyUsed = true;
 							}
 						}
-						if (flag)
+						if (busIdAlreadyUsed)
 						{
-							list2[i] = -1;
+							busIDsToSpawn[i] = -1;
 						}
 						else
 						{
@@ -573,29 +573,29 @@ public class CompanyManagementController : GameMainState, INetworkListener, GARR
 						}
 					}
 				}
-				if (num2 >= 100)
+				if (attempts >= 100)
 				{
 					UnityEngine.Debug.LogWarning("Was not able to spawn a bus, because no model was found that was not the same as an already spawned one!", base.gameObject);
 				}
 				else if (busInfo == null)
 				{
-					UnityEngine.Debug.LogError(string.Format("The search for a suitable busmodel to spawn was unsuccessful! i = {0}, busTryingToSpawn = {1}", i, list2[i]));
+					UnityEngine.Debug.LogError(string.Format("The search for a suitable busmodel to spawn was unsuccessful! i = {0}, busTryingToSpawn = {1}", i, busIDsToSpawn[i]));
 				}
 				else
 				{
 					ConfigData.BusModel busModel = Config.data.getBusModel(busInfo.busModel);
-					GameObject gameObject = UnityEngine.Object.Instantiate(busModel.prefab, garage.getBusSpawnPointPosition(i, busModel.isBendyBus), Quaternion.LookRotation(garage.getBusSpawnPointForward(i))) as GameObject;
-					Bus component = gameObject.GetComponent<Bus>();
-					if (component)
+					GameObject busObject = UnityEngine.Object.Instantiate(busModel.prefab, garage.getBusSpawnPointPosition(i, busModel.isBendyBus), Quaternion.LookRotation(garage.getBusSpawnPointForward(i))) as GameObject;
+					Bus spawnedBus = busObject.GetComponent<Bus>();
+					if (spawnedBus)
 					{
-						Registry.spawnedBusses.Add(component);
-						component.ID = busInfo.ID;
+						Registry.spawnedBusses.Add(spawnedBus);
+						spawnedBus.ID = busInfo.ID;
 					}
 					GARRETRAFriendSingleton<WeatherSystem>.instance<CompanyManagementController>(this).applyTireFrictionValues();
-					BusCustomization component2 = gameObject.GetComponent<BusCustomization>();
-					if (component2 != null && busInfo.customization != null)
+					BusCustomization busCustomization = busObject.GetComponent<BusCustomization>();
+					if (busCustomization != null && busInfo.customization != null)
 					{
-						component2.apply(busInfo.customization);
+						busCustomization.apply(busInfo.customization);
 					}
 				}
 			}
@@ -611,43 +611,43 @@ public class CompanyManagementController : GameMainState, INetworkListener, GARR
 			// The intersection at the end of the first stop's street that lies behind the stop,
 			// found through the negated forward factor.
 			Intersection attachedIntersection = Intersection.getAttachedIntersection(onStreet, -stop.busstop.getOnStreetForwardFactor());
-			Intersection.StreetInfo streetInfo = attachedIntersection.connectedStreets.Find((Intersection.StreetInfo x) => x.street == onStreet);
+			Intersection.StreetInfo stopStreetInfo = attachedIntersection.connectedStreets.Find((Intersection.StreetInfo x) => x.street == onStreet);
 			this._tmpWeightedSet.Clear();
-			Intersection.StreetInfo streetInfo2;
+			Intersection.StreetInfo spawnStreetInfo;
 			// Candidates leave out one-way streets that do not carry traffic into this
 			// intersection, the stop's own street, and streets with no intersection at their far
 			// end.
-			foreach (Intersection.StreetInfo current2 in attachedIntersection.connectedStreets)
+			foreach (Intersection.StreetInfo candidateStreet in attachedIntersection.connectedStreets)
 			{
-				if (current2.street.isOneWay() && !current2.isIncomingOneWay())
+				if (candidateStreet.street.isOneWay() && !candidateStreet.isIncomingOneWay())
 				{
 					continue;
 				}
-				if (current2 == streetInfo)
+				if (candidateStreet == stopStreetInfo)
 				{
 					continue;
 				}
-				if (Intersection.getAttachedIntersection(current2.street, current2.outgoingForwardFactor) == null)
+				if (Intersection.getAttachedIntersection(candidateStreet.street, candidateStreet.outgoingForwardFactor) == null)
 				{
 					continue;
 				}
-				this._tmpWeightedSet.Add((WeightedSet.IBaseType)current2);
+				this._tmpWeightedSet.Add((WeightedSet.IBaseType)candidateStreet);
 			}
-			streetInfo2 = (WeightedSet.selectRandom(this._tmpWeightedSet) as Intersection.StreetInfo);
-			if (streetInfo2 == null)
+			spawnStreetInfo = (WeightedSet.selectRandom(this._tmpWeightedSet) as Intersection.StreetInfo);
+			if (spawnStreetInfo == null)
 			{
 				UnityEngine.Debug.LogError("No attached street leading to the first busstop street could be found on intersection " + attachedIntersection, attachedIntersection.gameObject);
 			}
 			else
 			{
-				Vector3 vector;
+				Vector3 laneDirection;
 				// Samples the middle of the street on the rightmost lane for traffic heading into
-				// the intersection. vector receives the lane direction at that point.
-				Vector3 vector2 = streetInfo2.street.sampleLanePosition(streetInfo2.street.getLength() * 0.5f, streetInfo2.street.getRightMostLane(-streetInfo2.outgoingForwardFactor), out vector);
+				// the intersection. laneDirection receives the lane direction at that point.
+				Vector3 lanePosition = spawnStreetInfo.street.sampleLanePosition(spawnStreetInfo.street.getLength() * 0.5f, spawnStreetInfo.street.getRightMostLane(-spawnStreetInfo.outgoingForwardFactor), out laneDirection);
 				// Flips the sampled direction so the bus faces the intersection and the first
 				// stop.
-				vector *= -streetInfo2.outgoingForwardFactor;
-				Registry.spawnedBusses[0].setPosition(vector2, vector.normalized);
+				laneDirection *= -spawnStreetInfo.outgoingForwardFactor;
+				Registry.spawnedBusses[0].setPosition(lanePosition, laneDirection.normalized);
 				if (GARRETRACamera.main != null)
 				{
 					GARRETRACamera.main.transform.position = Registry.spawnedBusses[0].getPosition() + Vector.Up * 12f;
@@ -668,10 +668,10 @@ public class CompanyManagementController : GameMainState, INetworkListener, GARR
 		}
 		foreach (UnityEngine.Object uObj in UnityEngine.Object.FindObjectsOfType(typeof(GameObject)))
 		{
-			GameObject gameObject2 = (GameObject)uObj;
-			if (!(gameObject2 == null) && !(gameObject2.transform.parent != null))
+			GameObject rootObject = (GameObject)uObj;
+			if (!(rootObject == null) && !(rootObject.transform.parent != null))
 			{
-				gameObject2.BroadcastMessage("OnDriveSessionStart", SendMessageOptions.DontRequireReceiver);
+				rootObject.BroadcastMessage("OnDriveSessionStart", SendMessageOptions.DontRequireReceiver);
 			}
 		}
 		// Makes the next onEntry send OnDriveSessionEnd.
@@ -692,11 +692,11 @@ public class CompanyManagementController : GameMainState, INetworkListener, GARR
 	{
 		if (eventCode == 3)
 		{
-			Dictionary<byte, object> obj = (Dictionary<byte, object>)eventData[245];
+			Dictionary<byte, object> eventContent = (Dictionary<byte, object>)eventData[245];
 			// Entry 1 holds a Steam ID as a decimal string. ulong.Parse throws if it is not one.
 			GARRETRASingleton<DialogueManager>.inst.openGeneralDialogue(null, GeneralDialogue.DialogueMode.Ok, Language.Get(BUSLocaKeys.dlg_shareholderJoined_title, new object[0]), Language.Get(BUSLocaKeys.dlg_shareholderJoined_content_, new object[]
 			{
-				GARRETRAFriendSingleton<Company>.instance<CompanyManagementController>(this).getSteamNameFromID(ulong.Parse((string)obj[1]))
+				GARRETRAFriendSingleton<Company>.instance<CompanyManagementController>(this).getSteamNameFromID(ulong.Parse((string)eventContent[1]))
 			}), GARRETRASingleton<DialogueManager>.inst.shareholderJoinedBanner, 600);
 		}
 	}

@@ -9,7 +9,7 @@ using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// A drive from the start (issue 13): start it from the route page, the cockpit, the tablet, the end and the tick, weather, radio,
+// A drive from the start: start it from the route page, the cockpit, the tablet, the end and the tick, weather, radio,
 // the session menu, the demo, the developer shortcuts and the tutorial's drive.
 [Collection("Host")]
 public class DriveJobTests

@@ -10,7 +10,7 @@ using Host = UnityEngine.Host;
 using Object = UnityEngine.Object;
 using Event = Company.TickData.Event;
 
-// The world of a drive (issue 14): the driving evaluation, in-bus events, traffic and passengers, the fun missions. Physics is
+// The world of a drive: the driving evaluation, in-bus events, traffic and passengers, the fun missions. Physics is
 // not simulated: the host moves the bus and delivers its contacts as the engine would.
 [Collection("Host")]
 public class EventJobTests

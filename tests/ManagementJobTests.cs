@@ -8,7 +8,7 @@ using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// Company management from the start (issue 11): the tutorial choice, then the tablet's management pages.
+// Company management from the start: the tutorial choice, then the tablet's management pages.
 [Collection("Host")]
 public class ManagementJobTests
 {

@@ -8,7 +8,7 @@ using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// The main menu's front-end jobs (jobs.md §2, 5 to 15), each from the start through the menu's own buttons.
+// The main menu's front-end jobs, each from the start through the menu's own buttons.
 [Collection("Host")]
 public class MenuJobTests
 {

@@ -7,7 +7,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// Missions, challenges and achievements from the start (issue 12). Where a goal or a challenge needs a finished drive, the
+// Missions, challenges and achievements from the start. Where a goal or a challenge needs a finished drive, the
 // route is driven from the route page and finished with F2 (tests/Drive.cs); management's entry ticks it.
 [Collection("Host")]
 public class MissionJobTests

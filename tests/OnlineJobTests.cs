@@ -10,7 +10,7 @@ using Steamworks;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// Online play from the start (issue 15): sharing a company, invites, shareholders, chat and changelog, job offers, sync.
+// Online play from the start: sharing a company, invites, shareholders, chat and changelog, job offers, sync.
 // The game's server and Steam are the stand-ins; the other player is either the game restarted as another Steam user
 // (STEAM_USER_ID, read when Steam starts) or a client of the server speaking for the other game as its code would.
 [Collection("Host")]

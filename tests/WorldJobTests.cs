@@ -8,7 +8,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// The world of a drive from the start (issue 14): driving the bus, on foot, passengers at the stops and the cashier. What
+// The world of a drive from the start: driving the bus, on foot, passengers at the stops and the cashier. What
 // physics and navigation would do (a moved bus, a contact, a passenger's walk) the host delivers.
 [Collection("Host")]
 public class WorldJobTests

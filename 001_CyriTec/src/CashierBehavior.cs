@@ -199,18 +199,18 @@ public class CashierBehavior : GARRETRAMonoBehaviour, GARRETRAFriendSingleton<UI
 		this._desiredTicketAmount = ticketCount;
         _ticketRequestTime = Time.time;
 		
-		string text = Language.Get( BUSLocaKeys.message_requestedTickets );
-		text += ": " + ticketCount;
-		text += " " + Language.Get( "message_ticketClass" + priceClass );
-		text += ", " + Language.Get( "cashier_ticket" + type );
+		string notificationText = Language.Get( BUSLocaKeys.message_requestedTickets );
+		notificationText += ": " + ticketCount;
+		notificationText += " " + Language.Get( "message_ticketClass" + priceClass );
+		notificationText += ", " + Language.Get( "cashier_ticket" + type );
 
 		// The hotkey hint is shown only while the driver is not at the counter.
 		if( !this._active )
 		{
-			text += " [" + InputSetup.getAssignedButton( "Cashier" ) + "]";
+			notificationText += " [" + InputSetup.getAssignedButton( "Cashier" ) + "]";
 		}
 
-        _msgId = GARRETRASingleton<NotificationSystem>.inst.addNotificationAsText( text, NotificationSystem.symbols.info, -1, NotificationType.Message, NotificationSystem.colors.info );
+        _msgId = GARRETRASingleton<NotificationSystem>.inst.addNotificationAsText( notificationText, NotificationSystem.symbols.info, -1, NotificationType.Message, NotificationSystem.colors.info );
         GARRETRAFriendSingleton<UISoundController>.instance( this ).play( UISoundEvent.onNotification );
 
 		// Drunk passengers still raise the notice but say no ticket line.
@@ -311,10 +311,10 @@ public class CashierBehavior : GARRETRAMonoBehaviour, GARRETRAFriendSingleton<UI
         // Replaces the request notice with a running money total.
         GARRETRASingleton<NotificationSystem>.inst.removeNotification( _msgId, 0.0f );
 
-        string text = Language.Get( BUSLocaKeys.message_moneyReceived ) + ": ";
-        text += _moneyReceived.toCurrency();
+        string notificationText = Language.Get( BUSLocaKeys.message_moneyReceived ) + ": ";
+        notificationText += _moneyReceived.toCurrency();
         _msgId = GARRETRASingleton<NotificationSystem>.inst
-                                               .addNotificationAsText( text, NotificationSystem.symbols.money, -1, NotificationType.Message, NotificationSystem.colors.info );
+                                               .addNotificationAsText( notificationText, NotificationSystem.symbols.money, -1, NotificationType.Message, NotificationSystem.colors.info );
         GARRETRAFriendSingleton<UISoundController>.instance( this ).play( UISoundEvent.onPositiveNotification );
 	}
 
@@ -329,12 +329,12 @@ public class CashierBehavior : GARRETRAMonoBehaviour, GARRETRAFriendSingleton<UI
         if( _moneyReceived > 0.0f )
         {
             GARRETRASingleton<NotificationSystem>.inst.removeNotification( _msgId, 0.0f );
-            string text = Language.Get( BUSLocaKeys.message_moneyReceived ) + ": ";
-            text += _moneyReceived.toCurrency();
-            text += "  |  " + Language.Get( BUSLocaKeys.message_moneyReturned ) + ": ";
-            text += _returnMoney.toCurrency();
+            string notificationText = Language.Get( BUSLocaKeys.message_moneyReceived ) + ": ";
+            notificationText += _moneyReceived.toCurrency();
+            notificationText += "  |  " + Language.Get( BUSLocaKeys.message_moneyReturned ) + ": ";
+            notificationText += _returnMoney.toCurrency();
             _msgId = GARRETRASingleton<NotificationSystem>.inst
-                                                   .addNotificationAsText( text, NotificationSystem.symbols.money, -1, NotificationType.Message, NotificationSystem.colors.info );
+                                                   .addNotificationAsText( notificationText, NotificationSystem.symbols.money, -1, NotificationType.Message, NotificationSystem.colors.info );
         }
 	}
 

@@ -294,10 +294,10 @@ public class Character : Puppet, GARRETRAFriendSingleton<VoiceOverSystem>.Friend
 
     public float getSpeedModifier(string modifierKey)
     {
-        float result = 1;
+        float storedModifier = 1;
         // Unknown keys count as a neutral 1.
-        if (_speedModifier.TryGetValue(modifierKey, out result))
-            return result;
+        if (_speedModifier.TryGetValue(modifierKey, out storedModifier))
+            return storedModifier;
 
         return 1.0f;
     }

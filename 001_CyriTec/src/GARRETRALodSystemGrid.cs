@@ -213,10 +213,10 @@ public class GARRETRALodSystemGrid : GARRETRALodSystemBase
 	}
 	public int getCellCountToUpdate()
 	{
-		int num = 0;
+		int cellsToUpdate = 0;
 		for (int i = 0; i < _lodLevels.Count; i++)
-			num += _lodLevels[i] == null ? 0 : _lodLevels[i].getNumOfCellsToUpdate();
-		return num;
+			cellsToUpdate += _lodLevels[i] == null ? 0 : _lodLevels[i].getNumOfCellsToUpdate();
+		return cellsToUpdate;
 	}
 
 	override protected void onEnable()
@@ -339,16 +339,16 @@ public class GARRETRALodSystemGrid : GARRETRALodSystemBase
 		if (_cell2Obj.TryGetValue(cellIndex, out objList))
 		{
 			int updates = 0;
-			foreach (var obj in objList)
+			foreach (var objInfo in objList)
 			{
 				// Objects sit in up to four cells; each is updated once per center.
-				if (_updatedObjects.Contains(obj))
+				if (_updatedObjects.Contains(objInfo))
 					continue;
 				var lodLevel = forcedLodLevel;
 				if (forcedLodLevel < 0)
-					lodLevel = obj.getMinLodLevel(_centerCell, _lodLevels);
-				obj.obj.updateObject(lodLevel);
-				_updatedObjects.Add(obj);
+					lodLevel = objInfo.getMinLodLevel(_centerCell, _lodLevels);
+				objInfo.obj.updateObject(lodLevel);
+				_updatedObjects.Add(objInfo);
 				updates++;
 			}
 			return updates;
@@ -429,12 +429,12 @@ public class GARRETRALodSystemGrid : GARRETRALodSystemBase
 		_obj2Cell[obj] = cellList;
 	}
 
-	private void registerObject(LodObjectInfo obj, int cellIndex)
+	private void registerObject(LodObjectInfo objInfo, int cellIndex)
 	{
 		HashSet<LodObjectInfo> cellObjs;
 		if (_cell2Obj.TryGetValue(cellIndex, out cellObjs) == false)
 			cellObjs = new HashSet<LodObjectInfo>();
-		cellObjs.Add(obj);
+		cellObjs.Add(objInfo);
 		_cell2Obj[cellIndex] = cellObjs;
 	}
 
@@ -442,10 +442,10 @@ public class GARRETRALodSystemGrid : GARRETRALodSystemBase
 	{
 		if (obj == null)
 			return;
-		List<int> list;
-		if (_obj2Cell.TryGetValue(obj, out list))
+		List<int> cellList;
+		if (_obj2Cell.TryGetValue(obj, out cellList))
 		{
-			foreach (var cellIndex in list)
+			foreach (var cellIndex in cellList)
 				_cell2Obj[cellIndex].RemoveWhere(x => x.obj == obj);
 			_obj2Cell.Remove(obj);
 		}

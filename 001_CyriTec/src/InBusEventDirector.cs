@@ -277,9 +277,9 @@ public class InBusEventDirector : BaseDirector, GARRETRAFriendSingleton<VoiceOve
 		}
 	}
 
-	private void onBusstopHandledBus(GameObject obj)
+	private void onBusstopHandledBus(GameObject busObject)
 	{
-		if (obj == null)
+		if (busObject == null)
 		{
 			return;
 		}
@@ -289,13 +289,13 @@ public class InBusEventDirector : BaseDirector, GARRETRAFriendSingleton<VoiceOve
 		}
 		// The cheat flag is used up here even if the stop below doesn't qualify.
 		_cheatScheduled[InBusEvent.LateRunningPassenger] = false;
-		SmartBus component = obj.GetComponent<SmartBus>();
-		SmartBusstop smartBusstop = ((!(component != null)) ? null : component.getLastHaltedBusstop());
+		SmartBus smartBus = busObject.GetComponent<SmartBus>();
+		SmartBusstop smartBusstop = ((!(smartBus != null)) ? null : smartBus.getLastHaltedBusstop());
 		// No late runner at the last stop of the route, or at stops without a spawn area.
 		if (smartBusstop != null && smartBusstop.getBusstopID().getID() != HelperFunctions.last(Registry.Session.activeRoute.getRawRoute(), dispose: false) && smartBusstop.getLateRunningSpawnArea() != null)
 		{
 			_lastLateRunningPassenger = Time.time;
-			StartCoroutine(lateRunningPassengerCo(component, smartBusstop));
+			StartCoroutine(lateRunningPassengerCo(smartBus, smartBusstop));
 		}
 	}
 
@@ -367,9 +367,9 @@ public class InBusEventDirector : BaseDirector, GARRETRAFriendSingleton<VoiceOve
 		{
 			return false;
 		}
-		List<Character> list = new List<Character>(smartBus.getAllPassengers());
-		Character random = HelperFunctions.getRandom(list);
-		if (random == null)
+		List<Character> passengers = new List<Character>(smartBus.getAllPassengers());
+		Character randomPassenger = HelperFunctions.getRandom(passengers);
+		if (randomPassenger == null)
 		{
 			return false;
 		}
@@ -381,22 +381,22 @@ public class InBusEventDirector : BaseDirector, GARRETRAFriendSingleton<VoiceOve
 		_acRequestMesage = GARRETRASingleton<NotificationSystem>.inst.addNotification((_acChangeRequested != ACChange.Raise) ? BUSLocaKeys.message_ACRequest_Lower : BUSLocaKeys.message_ACRequest_Raise, NotificationSystem.symbols.info, -1f, NotificationType.Message, NotificationSystem.colors.info);
 		if (_acChangeRequested == ACChange.Raise)
 		{
-			GARRETRAFriendSingleton<VoiceOverSystem>.instance<InBusEventDirector>(this).enqueue(random.gameObject, HelperFunctions.getRandom(acChangeRaiseRequests));
+			GARRETRAFriendSingleton<VoiceOverSystem>.instance<InBusEventDirector>(this).enqueue(randomPassenger.gameObject, HelperFunctions.getRandom(acChangeRaiseRequests));
 		}
 		else if (_acChangeRequested == ACChange.Lower)
 		{
-			GARRETRAFriendSingleton<VoiceOverSystem>.instance<InBusEventDirector>(this).enqueue(random.gameObject, HelperFunctions.getRandom(acChangeLowerRequests));
+			GARRETRAFriendSingleton<VoiceOverSystem>.instance<InBusEventDirector>(this).enqueue(randomPassenger.gameObject, HelperFunctions.getRandom(acChangeLowerRequests));
 		}
 		return true;
 	}
 
-	private void onAirConditionChanged(GameObject obj)
+	private void onAirConditionChanged(GameObject vehicleObject)
 	{
 		if (_acChangeRequested == ACChange.None)
 		{
 			return;
 		}
-		if (obj == Registry.player.getDrivenVehicle().gameObject)
+		if (vehicleObject == Registry.player.getDrivenVehicle().gameObject)
 		{
 			if (_processAirConditionChangeCo != null)
 			{
@@ -438,7 +438,7 @@ public class InBusEventDirector : BaseDirector, GARRETRAFriendSingleton<VoiceOve
 		_acRequestMesage = -1;
 	}
 
-	private void recruitTroubleMaker(GameObject obj)
+	private void recruitTroubleMaker(GameObject passengerObject)
 	{
 		// Rolled on every boarding, but only while no troublemaker has been picked this session,
 		// unless forced by the cheat.
@@ -446,7 +446,7 @@ public class InBusEventDirector : BaseDirector, GARRETRAFriendSingleton<VoiceOve
 		{
 			return;
 		}
-		CharacterNPC pax = ((!(obj != null)) ? null : obj.GetComponent<CharacterNPC>());
+		CharacterNPC pax = ((!(passengerObject != null)) ? null : passengerObject.GetComponent<CharacterNPC>());
 		if (pax == null)
 		{
 			return;
@@ -500,10 +500,10 @@ public class InBusEventDirector : BaseDirector, GARRETRAFriendSingleton<VoiceOve
 		if (GARRETRAFriendSingleton<HintSequenceSystem>.instance<InBusEventDirector>(this).showSequence<HintSequenceSystem.InteractThroughMirror.TroubleMaker>() is HintSequenceSystem.InteractThroughMirror.TroubleMaker troubleMaker)
 		{
 			troubleMaker.passenger = pax;
-			VehicleMirrorInteractor componentInChildren = bus.GetComponentInChildren<VehicleMirrorInteractor>();
-			if ((bool)componentInChildren)
+			VehicleMirrorInteractor mirrorInteractor = bus.GetComponentInChildren<VehicleMirrorInteractor>();
+			if ((bool)mirrorInteractor)
 			{
-				troubleMaker.mirror = componentInChildren.getTargetTransform();
+				troubleMaker.mirror = mirrorInteractor.getTargetTransform();
 			}
 		}
 	}
@@ -540,8 +540,8 @@ public class InBusEventDirector : BaseDirector, GARRETRAFriendSingleton<VoiceOve
 			{
 				while (enumerator.MoveNext())
 				{
-					KeyValuePair<Puppet, BusstopPassengerAI.Data> current = enumerator.Current;
-					if (current.Key != null && current.Value != null && current.Value.busDoor >= 0 && bus.getDoorType(current.Value.busDoor) == doorType)
+					KeyValuePair<Puppet, BusstopPassengerAI.Data> waitingEntry = enumerator.Current;
+					if (waitingEntry.Key != null && waitingEntry.Value != null && waitingEntry.Value.busDoor >= 0 && bus.getDoorType(waitingEntry.Value.busDoor) == doorType)
 					{
 						return;
 					}
@@ -558,10 +558,10 @@ public class InBusEventDirector : BaseDirector, GARRETRAFriendSingleton<VoiceOve
 			if (GARRETRAFriendSingleton<HintSequenceSystem>.instance<InBusEventDirector>(this).showSequence<HintSequenceSystem.InteractThroughMirror.DoorBlocker>() is HintSequenceSystem.InteractThroughMirror.DoorBlocker doorBlocker)
 			{
 				doorBlocker.passenger = c;
-				VehicleMirrorInteractor componentInChildren = bus.GetComponentInChildren<VehicleMirrorInteractor>();
-				if ((bool)componentInChildren)
+				VehicleMirrorInteractor mirrorInteractor = bus.GetComponentInChildren<VehicleMirrorInteractor>();
+				if ((bool)mirrorInteractor)
 				{
-					doorBlocker.mirror = componentInChildren.getTargetTransform();
+					doorBlocker.mirror = mirrorInteractor.getTargetTransform();
 				}
 			}
 		}

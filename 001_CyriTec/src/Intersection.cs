@@ -580,14 +580,14 @@ public class Intersection : GARRETRAMonoBehaviour, ISASLodIgnoreParent, ISASLodO
 
 			currentInfo.connSplineLengthPerLane = new Dictionary<int, float>();
 
-			for(int i2 = 0; i2 < currentInfo.street.getLaneCount(); i2++)
+			for(int laneIndex = 0; laneIndex < currentInfo.street.getLaneCount(); laneIndex++)
 			{
 				float length = 0;
 				Vector3 startPos;
 				Vector3 endPos;
 				Vector3 startTangent;
 				Vector3 endTangent;
-				getLaneSamplePoints(currentInfo, true, i2, out startPos, out endTangent, out endPos, out startTangent);
+				getLaneSamplePoints(currentInfo, true, laneIndex, out startPos, out endTangent, out endPos, out startTangent);
 				PathInterpolator.iterateBicubicSplineBySegment(startPos, endTangent * currentInfo.connectionTangentScale,
 						endPos, startTangent * currentInfo.connectionTangentScale, 
 						(a, b)=>
@@ -595,7 +595,7 @@ public class Intersection : GARRETRAMonoBehaviour, ISASLodIgnoreParent, ISASLodO
 							length += Vector3.Distance(a, b);
 						}, 
 						0.5f);
-				currentInfo.connSplineLengthPerLane[i2] = length;
+				currentInfo.connSplineLengthPerLane[laneIndex] = length;
 			}
 		}
 

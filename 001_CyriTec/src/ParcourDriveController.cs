@@ -85,8 +85,8 @@ public class ParcourDriveController : FunMissionController, GARRETRAFriendSingle
 	{
 		// Adds only the time since the last tick, so penalty seconds added to _currentTime are
 		// kept. Example: 125.7 s shows "02:05", and goal 3 of 10 shows "03 / 10".
-		float num = Time.time - _oldTime;
-		_currentTime += num;
+		float elapsedSinceTick = Time.time - _oldTime;
+		_currentTime += elapsedSinceTick;
 		_updateValues["passedTime"] = ((int)(_currentTime / 60f)).ToString("00") + ":" + Mathf.FloorToInt(_currentTime % 60f).ToString("00");
 		_updateValues["goalsState"] = _currentGoalIndex.ToString("00") + " / " + busRaceGoals.Count.ToString("00");
 		_updateValues["obstaclesHit"] = _obstacleHitCounter.ToString();
@@ -110,13 +110,13 @@ public class ParcourDriveController : FunMissionController, GARRETRAFriendSingle
 				// Adds the time since the last tick, then stores milliseconds. Example: 83.4567 s
 				// becomes 83457.
 				_currentTime += Time.time - _oldTime;
-				int num = Mathf.RoundToInt(_currentTime * 1000f);
-				GARRETRASingleton<SteamManager>.inst.postScoreToLeaderboard("ParcourDrive", num);
+				int runTimeMs = Mathf.RoundToInt(_currentTime * 1000f);
+				GARRETRASingleton<SteamManager>.inst.postScoreToLeaderboard("ParcourDrive", runTimeMs);
 				if (GARRETRAFriendSingleton<Company>.instance<ParcourDriveController>(this).isSharedAndOnline())
 				{
 					Company company = GARRETRAFriendSingleton<Company>.instance<ParcourDriveController>(this);
 					CompanyChangelog.ParcourCompleted parcourCompleted = new CompanyChangelog.ParcourCompleted();
-					parcourCompleted.milliseconds = num;
+					parcourCompleted.milliseconds = runTimeMs;
 					company.addChangelogLine(parcourCompleted);
 				}
 				GARRETRASingleton<DialogueManager>.inst.openParcourDriveCompletedDialogue(onCloseParcourCompletedDialogue);

@@ -706,9 +706,9 @@ public class PlayerController : GameMainState, GARRETRAFriendSingleton<VoiceOver
 			for (int i = nodeIndex; i <= nodeCount; i++)
 			{
 				float distSq = (GARRETRASingleton<StreetSystem>.inst.getStreetNode(streetID, i) - _playerPos).sqrMagnitude;
-				bool result = distSq < _maxDistSqr;
-				distanceCheck |= result;
-				if (result)
+				bool nodeInRange = distSq < _maxDistSqr;
+				distanceCheck |= nodeInRange;
+				if (nodeInRange)
 					nodesAtDepth.Add(new SpawnNode { streetID = streetID, nodeID = i, fwdToPlayer = info.fwdToPlayer});
 				_hasNodes = true;
 			}

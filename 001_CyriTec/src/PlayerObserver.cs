@@ -1007,8 +1007,8 @@ public class PlayerObserver : GARRETRAFriendSingleton<PlayerObserver>, GARRETRAF
 	private void removeAllListenerOfSender(GameObject sender)
 	{
 		// Senders are compared by reference as objects.
-		List<ListenerInfo> list = _registeredListener.FindAll(x => x.sender == (System.Object)sender);
-		foreach (var info in list)
+		List<ListenerInfo> senderListeners = _registeredListener.FindAll(x => x.sender == (System.Object)sender);
+		foreach (var info in senderListeners)
 		{
 			Messenger<GameObject>.RemoveListener(info.evt, info.sender, info.callback);
 		}
@@ -1754,9 +1754,9 @@ public class PlayerObserver : GARRETRAFriendSingleton<PlayerObserver>, GARRETRAF
 		GARRETRASingleton<NotificationSystem>.inst.addNotification(!granted ? BUSLocaKeys.sidebar_ACchangeDenied : BUSLocaKeys.sidebar_ACchangeGranted, !granted ? NotificationSystem.symbols.reputationLoss : NotificationSystem.symbols.reputation, NotificationSystem.defaultNotificationDuration, NotificationType.Sidebar, !granted ? NotificationSystem.colors.negative : NotificationSystem.colors.positive);
 	}
 
-	private void onDoorStuck(GameObject obj)
+	private void onDoorStuck(GameObject vehicleObject)
 	{
-		Bus bus = obj.GetComponent<Bus>();
+		Bus bus = vehicleObject.GetComponent<Bus>();
 		if (bus == null)
 		{
 			return;
@@ -1780,9 +1780,9 @@ public class PlayerObserver : GARRETRAFriendSingleton<PlayerObserver>, GARRETRAF
 		_doorStuckBus = null;
 	}
 	
-	private void onDoorBlocked(GameObject obj)
+	private void onDoorBlocked(GameObject vehicleObject)
 	{
-		Bus bus = obj.GetComponent<Bus>();
+		Bus bus = vehicleObject.GetComponent<Bus>();
 		if (bus == null)
 		{
 			return;

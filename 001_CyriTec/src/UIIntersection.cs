@@ -63,9 +63,9 @@ public class UIIntersection : UIBasicRouteLine {
 		// Samples 11 points at t = 0, 0.1, …, 1.0 and skips any point with t below startDistance.
 		// For example, startDistance 0.35 starts drawing at t = 0.4. A value of 0 draws all
 		// points; a value above 1 draws none.
-		int num = 10;
-		for (int i = 0; i <= num; i++) {
-			float t = i * (1.0f / num);
+		int segmentCount = 10;
+		for (int i = 0; i <= segmentCount; i++) {
+			float t = i * (1.0f / segmentCount);
 			if (t < startDistance) {
 				continue;
 			}

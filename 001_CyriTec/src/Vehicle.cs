@@ -472,11 +472,11 @@ public abstract class Vehicle : Puppet, IOnStreetObject, IOnStreetObjectDirected
 
     private static bool pointInside(Vector2 point, Vector2 frontLeft, Vector2 rearRight, Vector2 fwd, Vector2 strafe, float negSlack)
     {
-        Vector2 tmp = point - frontLeft, tmp2 = point - rearRight;
+        Vector2 fromFrontLeft = point - frontLeft, fromRearRight = point - rearRight;
         // Four half-planes: not ahead of the front edge, not behind the rear, not left of the left
         // side, not right of the right side. With zero slack, points exactly on an edge count as
         // outside.
-        return HelperFunctions.dot(tmp, -fwd) > negSlack && HelperFunctions.dot(tmp2, fwd) > negSlack && HelperFunctions.dot(tmp, strafe) > negSlack && HelperFunctions.dot(tmp2, -strafe) > negSlack;
+        return HelperFunctions.dot(fromFrontLeft, -fwd) > negSlack && HelperFunctions.dot(fromRearRight, fwd) > negSlack && HelperFunctions.dot(fromFrontLeft, strafe) > negSlack && HelperFunctions.dot(fromRearRight, -strafe) > negSlack;
     }
 
     public float getProjected2DExtent(Vector3 projectionVector)

@@ -44,32 +44,32 @@ public class VehicleEmergencyAvoidAI : Behavior
 		{
 			return false;
 		}
-		// Positive when the emergency vehicle is ahead of this one along its own heading. b is the
+		// Positive when the emergency vehicle is ahead of this one along its own heading. leadOverEmergency is the
 		// same distance with the sign flipped.
-		float val = HelperFunctions.dot(_emergencyVehicle.getPosition() - vehicleNPC.getPosition(), _emergencyVehicle.getForwardDirection());
-		float b = 0f - val;
+		float emergencyAheadDist = HelperFunctions.dot(_emergencyVehicle.getPosition() - vehicleNPC.getPosition(), _emergencyVehicle.getForwardDirection());
+		float leadOverEmergency = 0f - emergencyAheadDist;
 		// The speed cap rises with the lead over the emergency vehicle. A lead of 0 gives 20% of
 		// max speed, 17.5 gives 60%, and 35 or more gives full speed.
-		float val2 = vehicleNPC.getCurrMaxSpeed() * Mathf.Lerp(0.2f, 1f, b / 35f);
+		float speedCap = vehicleNPC.getCurrMaxSpeed() * Mathf.Lerp(0.2f, 1f, leadOverEmergency / 35f);
 		// React only while the emergency vehicle is less than 10 ahead, which includes every
 		// position behind.
-		if (val < 10f)
+		if (emergencyAheadDist < 10f)
 		{
-			float num = 0.5f * vehicleNPC.getOnStreet().getLaneWidth() - vehicleNPC.getSizeExtentRight();
-			bool flag = vehicleNPC.getLateralLaneDev() > num * 0.9f;
-			vehicleNPC.setCurrLaneCenterOffset(num, false);
+			float laneEdgeOffset = 0.5f * vehicleNPC.getOnStreet().getLaneWidth() - vehicleNPC.getSizeExtentRight();
+			bool atLaneEdge = vehicleNPC.getLateralLaneDev() > laneEdgeOffset * 0.9f;
+			vehicleNPC.setCurrLaneCenterOffset(laneEdgeOffset, false);
 			if (!vehicleNPC.isOffRoad())
 			{
 				// True when the emergency vehicle moves faster than half its max speed. Squared
 				// values are compared, so no square root is needed.
-				bool flag2 = _emergencyVehicle.getVelocity().sqrMagnitude > HelperFunctions.squared(0.5f * _emergencyVehicle.getCurrMaxSpeed());
-				if (flag2 && (!vehicleNPC.isOnRoadSpline() || val > 4f || (flag && b < 10f)))
+				bool emergencyMovingFast = _emergencyVehicle.getVelocity().sqrMagnitude > HelperFunctions.squared(0.5f * _emergencyVehicle.getCurrMaxSpeed());
+				if (emergencyMovingFast && (!vehicleNPC.isOnRoadSpline() || emergencyAheadDist > 4f || (atLaneEdge && leadOverEmergency < 10f)))
 				{
 					vehicleNPC.setCurrMaxSpeed(0f);
 				}
 				else
 				{
-					vehicleNPC.setCurrMaxSpeed(val2);
+					vehicleNPC.setCurrMaxSpeed(speedCap);
 				}
 			}
 		}

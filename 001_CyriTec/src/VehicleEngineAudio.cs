@@ -108,16 +108,16 @@ public class VehicleEngineAudio : GARRETRAMonoBehaviour, GARRETRAFriendSingleton
 		{
 			return;
 		}
-		bool flag = _vehicleAudio.wasLastGearShiftUp();
+		bool shiftedUp = _vehicleAudio.wasLastGearShiftUp();
 		// Shifts into or out of gear 0 or -1 play nothing. An upshift landing on 1 or 0 is
 		// skipped, and so is a downshift landing on 0 or -1.
-		if ((flag && (_vehicleAudio.simulatedGear == 1 || _vehicleAudio.simulatedGear == 0)) || (!flag && (_vehicleAudio.simulatedGear == 0 || _vehicleAudio.simulatedGear == -1)))
+		if ((shiftedUp && (_vehicleAudio.simulatedGear == 1 || _vehicleAudio.simulatedGear == 0)) || (!shiftedUp && (_vehicleAudio.simulatedGear == 0 || _vehicleAudio.simulatedGear == -1)))
 		{
 			return;
 		}
 		for (int i = 0; i < gearSounds.Count; i++)
 		{
-			if (gearSounds[i].source != null && ((gearSounds[i].onGearUp && flag) || (gearSounds[i].onGearDown && !flag)))
+			if (gearSounds[i].source != null && ((gearSounds[i].onGearUp && shiftedUp) || (gearSounds[i].onGearDown && !shiftedUp)))
 			{
 				gearSounds[i].source.Play();
 			}
@@ -179,15 +179,15 @@ public class VehicleEngineAudio : GARRETRAMonoBehaviour, GARRETRAFriendSingleton
 				{
 					rpmSounds[i].source.Play();
 				}
-				float num = 0f;
+				float targetVolumeChange = 0f;
 				if (rpmSounds[i].volChangeOverRPMNoAccel != null && _veh != null)
 				{
 					// The extra volume applies only off throttle. It is scaled by 1 - |input|, so
 					// full throttle gives 0 and no input gives the full curve value.
-					num = rpmSounds[i].volChangeOverRPMNoAccel.Evaluate(rpm) * (1f - HelperFunctions.abs(_veh.getForwardInput()));
+					targetVolumeChange = rpmSounds[i].volChangeOverRPMNoAccel.Evaluate(rpm) * (1f - HelperFunctions.abs(_veh.getForwardInput()));
 				}
 				// Smooth the extra volume so throttle changes don't make the volume jump.
-				rpmSounds[i]._lastVolumeChange = HelperFunctions.applyRecursiveFilter(rpmSounds[i]._lastVolumeChange, num, 0.1f);
+				rpmSounds[i]._lastVolumeChange = HelperFunctions.applyRecursiveFilter(rpmSounds[i]._lastVolumeChange, targetVolumeChange, 0.1f);
 				if (rpmSounds[i].volumeOverRPM != null)
 				{
 					rpmSounds[i].source.volume = Mathf.Clamp01(rpmSounds[i].volumeOverRPM.Evaluate(rpm) + rpmSounds[i]._lastVolumeChange);
@@ -208,12 +208,12 @@ public class VehicleEngineAudio : GARRETRAMonoBehaviour, GARRETRAFriendSingleton
 			}
 			// A sound set to Undefined always plays. Any other sound plays only while the current
 			// weather matches.
-			bool flag = (GARRETRAFriendSingleton<WeatherSystem>.instance<VehicleEngineAudio>(this) != null && GARRETRAFriendSingleton<WeatherSystem>.instance<VehicleEngineAudio>(this).getCurrentWeather() == speedSounds[j].onlyPlayOnWeather) || speedSounds[j].onlyPlayOnWeather == WeatherSystem.Weather.Undefined;
-			if (flag && (!_soundOn || !speedSounds[j].source.isPlaying))
+			bool shouldPlay = (GARRETRAFriendSingleton<WeatherSystem>.instance<VehicleEngineAudio>(this) != null && GARRETRAFriendSingleton<WeatherSystem>.instance<VehicleEngineAudio>(this).getCurrentWeather() == speedSounds[j].onlyPlayOnWeather) || speedSounds[j].onlyPlayOnWeather == WeatherSystem.Weather.Undefined;
+			if (shouldPlay && (!_soundOn || !speedSounds[j].source.isPlaying))
 			{
 				speedSounds[j].source.Play();
 			}
-			else if (!flag)
+			else if (!shouldPlay)
 			{
 				speedSounds[j].source.Stop();
 			}

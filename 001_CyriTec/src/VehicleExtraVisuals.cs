@@ -76,16 +76,16 @@ public class VehicleExtraVisuals : GARRETRAMonoBehaviour
 		target.localScale = Vector.One;
 		// The right target mirrors the left one in position and rotation.
 		target.localRotation = Quaternion.Euler(17.5f, right ? 78.5f : (-78.5f), right ? 230f : 130f);
-		float num = (right ? (-1f) : 1f);
+		float sideSign = (right ? (-1f) : 1f);
 		MeshFilter component = ((Component)steeringWheel).GetComponent<MeshFilter>();
-		float num2 = 0f;
-		float num3 = 0f;
-		float num4 = 0.1f;
+		float sideOffset = 0f;
+		float heightOffset = 0f;
+		float forwardOffset = 0.1f;
 		if (component != null)
 		{
 			// Place the target half the mesh width to the side, at the mesh's full height and 0.1
 			// forward. Without a MeshFilter the position stays at the parent origin.
-			target.localPosition = new Vector3((component.mesh.bounds.size.x * 0.5f + num2) * num, component.mesh.bounds.size.y + num3, num4);
+			target.localPosition = new Vector3((component.mesh.bounds.size.x * 0.5f + sideOffset) * sideSign, component.mesh.bounds.size.y + heightOffset, forwardOffset);
 		}
 	}
 

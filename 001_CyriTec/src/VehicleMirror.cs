@@ -131,16 +131,16 @@ public class VehicleMirror : GARRETRAMonoBehaviour
 		_vehWidth = _veh.getTotalWidth();
 		// The reference point is the front top of the vehicle, moved to the chosen side. It is
 		// stored in local space so it follows the vehicle.
-		Vector3 val = _veh.getPosition() + _veh.getSizeExtentFront() * ((Component)_veh).transform.forward + _veh.getSizeExtentUpper() * ((Component)_veh).transform.up;
+		Vector3 referencePoint = _veh.getPosition() + _veh.getSizeExtentFront() * ((Component)_veh).transform.forward + _veh.getSizeExtentUpper() * ((Component)_veh).transform.up;
 		if (referenceAnchor == ReferencePos.Left)
 		{
-			val -= _veh.getSizeExtentLeft() * ((Component)_veh).transform.right;
+			referencePoint -= _veh.getSizeExtentLeft() * ((Component)_veh).transform.right;
 		}
 		else if (referenceAnchor == ReferencePos.Right)
 		{
-			val += _veh.getSizeExtentRight() * ((Component)_veh).transform.right;
+			referencePoint += _veh.getSizeExtentRight() * ((Component)_veh).transform.right;
 		}
-		_localReferencePoint = ((Component)_veh).transform.InverseTransformPoint(val);
+		_localReferencePoint = ((Component)_veh).transform.InverseTransformPoint(referencePoint);
 		setupMirrorCamera();
 		foreach (MirrorInfo item in _mirrorMesh)
 		{
@@ -151,31 +151,31 @@ public class VehicleMirror : GARRETRAMonoBehaviour
 	private void setupMirrorCamera()
 	{
 		_cam.nearClipPlane = nearClip;
-		float num = _vehHeight * vehicleHeightFactor;
+		float scaledHeight = _vehHeight * vehicleHeightFactor;
 		// Vertical field of view spanning the scaled height at the near plane, converted from
 		// radians. Example: height 3 and near clip 15 give about 11.3 degrees.
-		_cam.fieldOfView = Mathf.Atan(num / nearClip) * 57.29578f;
-		float num2 = _vehWidth * vehicleWidthFactor + leftRightStreetViewWidth;
+		_cam.fieldOfView = Mathf.Atan(scaledHeight / nearClip) * 57.29578f;
+		float viewWidth = _vehWidth * vehicleWidthFactor + leftRightStreetViewWidth;
 		// Example: width 2.5 plus 1.5 of street, over height 3, gives aspect 1.33.
-		_cam.aspect = num2 / num;
-		Vector3 val = ((Component)_veh).transform.TransformPoint(_localReferencePoint);
-		Vector3 val2 = val;
+		_cam.aspect = viewWidth / scaledHeight;
+		Vector3 camPosition = ((Component)_veh).transform.TransformPoint(_localReferencePoint);
+		Vector3 lookTarget = camPosition;
 		// The camera sits nearClip - cutInDistance ahead and looks back. The near plane therefore
 		// lands roughly cutInDistance behind the reference point.
-		val += _veh.getForwardDirection() * (nearClip - cutInDistance) + ((Component)_veh).transform.up * upPos + ((Component)_veh).transform.right * rightPos;
-		val2 += ((Component)_veh).transform.up * targetPosUp + ((Component)_veh).transform.right * targetPosRight;
-		((Component)_cam).transform.position = val;
-		((Component)_cam).transform.rotation = Quaternion.LookRotation(val2 - val, ((Component)_veh).transform.up);
+		camPosition += _veh.getForwardDirection() * (nearClip - cutInDistance) + ((Component)_veh).transform.up * upPos + ((Component)_veh).transform.right * rightPos;
+		lookTarget += ((Component)_veh).transform.up * targetPosUp + ((Component)_veh).transform.right * targetPosRight;
+		((Component)_cam).transform.position = camPosition;
+		((Component)_cam).transform.rotation = Quaternion.LookRotation(lookTarget - camPosition, ((Component)_veh).transform.up);
 		// Texture height is half the screen height times resolutionFactor. Example: 1080 gives
 		// 540, and aspect 1.33 then gives width 720. Textures are recreated only when the size
 		// changes.
-		int num3 = Mathf.RoundToInt(0.5f * (float)Screen.height * resolutionFactor);
-		int num4 = Mathf.RoundToInt((float)num3 * _cam.aspect);
-		if (_targetTex == null || _targetTex[0] == null || _targetTex[0].width != num4 || _targetTex[0].height != num3)
+		int texHeight = Mathf.RoundToInt(0.5f * (float)Screen.height * resolutionFactor);
+		int texWidth = Mathf.RoundToInt((float)texHeight * _cam.aspect);
+		if (_targetTex == null || _targetTex[0] == null || _targetTex[0].width != texWidth || _targetTex[0].height != texHeight)
 		{
 			for (int i = 0; i < _targetTex.Length; i++)
 			{
-				_targetTex[i] = new RenderTexture(num4, num3, 16);
+				_targetTex[i] = new RenderTexture(texWidth, texHeight, 16);
 				_targetTex[i].Create();
 			}
 		}
@@ -201,11 +201,11 @@ public class VehicleMirror : GARRETRAMonoBehaviour
 	{
 		// Keep the existing material if it already uses the mirror shader. Otherwise a new
 		// material with that shader is made.
-		Material val = ((((Renderer)mesh).material.shader == mirrorImageShader) ? ((Renderer)mesh).material : new Material(mirrorImageShader));
+		Material mirrorMaterial = ((((Renderer)mesh).material.shader == mirrorImageShader) ? ((Renderer)mesh).material : new Material(mirrorImageShader));
 		getTextureScaleOffset(mirrorPos, out var texScale, out var texOffset);
-		val.SetTextureScale("_MainTex", texScale);
-		val.SetTextureOffset("_MainTex", texOffset);
-		((Renderer)mesh).material = val;
+		mirrorMaterial.SetTextureScale("_MainTex", texScale);
+		mirrorMaterial.SetTextureOffset("_MainTex", texOffset);
+		((Renderer)mesh).material = mirrorMaterial;
 	}
 
 	public bool shouldRender()
@@ -214,28 +214,28 @@ public class VehicleMirror : GARRETRAMonoBehaviour
 		{
 			return true;
 		}
-		bool flag = true;
+		bool renderMirror = true;
 		if (!CustomSettings.data.alwaysUpdateVehicleMirrors)
 		{
 			// Unless the always-update setting is on, render only while the player drives this
 			// vehicle, in camera mode 0 or cashier mode.
-			flag = _veh.getDriver() == Registry.player && (CustomSettings.data.cameraMode == 0 || Registry.player.inCashierMode());
+			renderMirror = _veh.getDriver() == Registry.player && (CustomSettings.data.cameraMode == 0 || Registry.player.inCashierMode());
 		}
-		if (flag)
+		if (renderMirror)
 		{
-			bool flag2 = false;
+			bool anyMirrorVisible = false;
 			for (int i = 0; i < _visibility.Count; i++)
 			{
 				if (_visibility[i] != null)
 				{
-					flag2 = flag2 || _visibility[i].isRenderedBy(GARRETRACamera.main);
+					anyMirrorVisible = anyMirrorVisible || _visibility[i].isRenderedBy(GARRETRACamera.main);
 				}
 			}
 			// Also needs at least one registered mirror seen by the main camera. With no mirrors
 			// this is false.
-			flag = flag2;
+			renderMirror = anyMirrorVisible;
 		}
-		return flag;
+		return renderMirror;
 	}
 
 	public void update(bool render)

@@ -97,14 +97,14 @@ public class VehicleMirrorSystem : GARRETRAMonoBehaviour
             {
                 init();
             }
-            int num = HelperFunctions.FindIndexOf(_mirrors, (VehicleMirrorSystem.MirrorInfo x) => x.coversMirrorPos.Contains(mirrorPos));
-            if (num < 0)
+            int mirrorIndex = HelperFunctions.FindIndexOf(_mirrors, (VehicleMirrorSystem.MirrorInfo x) => x.coversMirrorPos.Contains(mirrorPos));
+            if (mirrorIndex < 0)
             {
                 UnityEngine.Debug.LogError("No mirror could have been found for this mirror position!", base.gameObject);
             }
             else
             {
-                _mirrors[num].mirror.addMirrorRenderer(mirrorMesh, mirrorPos);
+                _mirrors[mirrorIndex].mirror.addMirrorRenderer(mirrorMesh, mirrorPos);
             }
         }
     }
@@ -127,16 +127,16 @@ public class VehicleMirrorSystem : GARRETRAMonoBehaviour
                 // Start one past the last rendered mirror so rendering rotates between mirrors.
                 // With two mirrors and _lastRenderedMirror 0, index 1 is checked first, then 0.
                 // With -1 the scan starts at 0.
-                int num = (_lastRenderedMirror + i + 1) % _mirrors.Count;
-                if (_mirrors[num] != null && !(_mirrors[num].mirror == null))
+                int mirrorIndex = (_lastRenderedMirror + i + 1) % _mirrors.Count;
+                if (_mirrors[mirrorIndex] != null && !(_mirrors[mirrorIndex].mirror == null))
                 {
-                    if (mirrorToRender < 0 && _mirrors[num].mirror.shouldRender())
+                    if (mirrorToRender < 0 && _mirrors[mirrorIndex].mirror.shouldRender())
                     {
-                        mirrorToRender = num;
+                        mirrorToRender = mirrorIndex;
                     }
                     // Every valid mirror gets update(false) each frame, including the one picked
                     // to render. The picked one then also gets update(true) below.
-                    _mirrors[num].mirror.update(false);
+                    _mirrors[mirrorIndex].mirror.update(false);
                 }
             }
             // If no mirror wants to render, this resets to -1, so the next frame's scan starts

@@ -353,13 +353,13 @@ public class SmartBus : GARRETRAMonoBehaviour {
 		int deeper = ( _passengerNodes[from].depth <= _passengerNodes[to].depth ) ? to : from;
 		int shallower = ( _passengerNodes[from].depth >= _passengerNodes[to].depth ) ? to : from;
 
-		int tmp = deeper;
-		while( tmp >= 0 && tmp != shallower ) {
-			path.Add( tmp );
-			tmp = _passengerNodes[tmp].parent;
+		int currentNode = deeper;
+		while( currentNode >= 0 && currentNode != shallower ) {
+			path.Add( currentNode );
+			currentNode = _passengerNodes[currentNode].parent;
 		}
 		// reached the shallower node
-		if( tmp == shallower ) {
+		if( currentNode == shallower ) {
 			path.Add( shallower );
 			// The path is collected from the deeper end upward. Reversing it when "from" is the
 			// shallower node makes the path always run from "from" to "to". Example: going from

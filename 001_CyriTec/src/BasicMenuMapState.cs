@@ -86,18 +86,18 @@ public abstract class BasicMenuMapState : BasicBusMenuState, GARRETRAFriendSingl
                         continue;
                     }
 
-                    var instance = Instantiate (garageIconPrefab);
-                    if (instance != null)
+                    var garageIcon = Instantiate (garageIconPrefab);
+                    if (garageIcon != null)
                     {
                         // Attach Garage icon to garage container
-                        instance.transform.SetParent (garageContainer, false);
-                        instance.transform.localScale = Vector.One;
+                        garageIcon.transform.SetParent (garageContainer, false);
+                        garageIcon.transform.localScale = Vector.One;
                         var garagePos = garage.getPosition ();
                         // The garage's world x/z becomes the map's x/y and its height is dropped.
                         // This relies on map local units matching world units.
                         garagePos.y = garagePos.z;
                         garagePos.z = 0f;
-                        instance.transform.localPosition = garagePos;
+                        garageIcon.transform.localPosition = garagePos;
                     }
                     else
                     {

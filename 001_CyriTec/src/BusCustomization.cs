@@ -66,16 +66,16 @@ public class BusCustomization : GARRETRAMonoBehaviour
 		/// </summary>
 		public long getEarningFromAds()
 		{
-			long num = 0L;
-			DecalData[] array = adSlots;
-			foreach (DecalData decalData in array)
+			long adEarnings = 0L;
+			DecalData[] slots = adSlots;
+			foreach (DecalData decalData in slots)
 			{
 				if (decalData.hasInformation())
 				{
-					num += Config.data.adWeeklyEarnings;
+					adEarnings += Config.data.adWeeklyEarnings;
 				}
 			}
-			return num;
+			return adEarnings;
 		}
 
 		public bool hasData()
@@ -88,8 +88,8 @@ public class BusCustomization : GARRETRAMonoBehaviour
 			{
 				return true;
 			}
-			DecalData[] array = decalSlots;
-			foreach (DecalData decalData in array)
+			DecalData[] slots = decalSlots;
+			foreach (DecalData decalData in slots)
 			{
 				if (decalData.hasInformation())
 				{
@@ -101,8 +101,8 @@ public class BusCustomization : GARRETRAMonoBehaviour
 
 		public bool hasDecals()
 		{
-			DecalData[] array = decalSlots;
-			foreach (DecalData decalData in array)
+			DecalData[] slots = decalSlots;
+			foreach (DecalData decalData in slots)
 			{
 				if (decalData.hasInformation())
 				{
@@ -114,8 +114,8 @@ public class BusCustomization : GARRETRAMonoBehaviour
 
 		public bool hasAds()
 		{
-			DecalData[] array = adSlots;
-			foreach (DecalData decalData in array)
+			DecalData[] slots = adSlots;
+			foreach (DecalData decalData in slots)
 			{
 				if (decalData.hasInformation())
 				{
@@ -207,11 +207,11 @@ public class BusCustomization : GARRETRAMonoBehaviour
 	protected override void onAwake()
 	{
 		_trans = base.transform;
-		Vehicle component = GetComponent<Vehicle>();
-		if (component != null)
+		Vehicle vehicle = GetComponent<Vehicle>();
+		if (vehicle != null)
 		{
-			_mainMeshRenderer = component.mainExteriorMesh;
-			_mainMeshRendererBendy = component.bendyExteriorMesh;
+			_mainMeshRenderer = vehicle.mainExteriorMesh;
+			_mainMeshRendererBendy = vehicle.bendyExteriorMesh;
 		}
 		// Default colours are stored main body first, then the bendy section, in material order.
 		// apply consumes them in that same order.
@@ -233,12 +233,12 @@ public class BusCustomization : GARRETRAMonoBehaviour
 		}
 		if ((bool)_mainMeshRendererBendy)
 		{
-			Material[] sharedMaterials2 = _mainMeshRendererBendy.sharedMaterials;
-			foreach (Material material2 in sharedMaterials2)
+			Material[] bendySharedMaterials = _mainMeshRendererBendy.sharedMaterials;
+			foreach (Material bendyMaterial in bendySharedMaterials)
 			{
-				if (material2 != null && material2.name.Contains("_Colorable"))
+				if (bendyMaterial != null && bendyMaterial.name.Contains("_Colorable"))
 				{
-					_defaultMainColors.Add(material2.color);
+					_defaultMainColors.Add(bendyMaterial.color);
 				}
 			}
 		}
@@ -331,11 +331,11 @@ public class BusCustomization : GARRETRAMonoBehaviour
 			// Visualizers are created on demand so that list index i always matches slot i.
 			while (i > visualizers.Count - 1)
 			{
-				GameObject gameObject = ObjectPoolController.Instantiate(Config.data.decalPrefab, Vector.Zero, Vector.IdentityQuat);
-				gameObject.transform.position = _trans.position;
-				gameObject.transform.rotation = _trans.rotation;
-				gameObject.transform.SetParent(mesh.transform, true);
-				visualizers.Add(gameObject.GetComponent<DecalVisualizer>());
+				GameObject decalObject = ObjectPoolController.Instantiate(Config.data.decalPrefab, Vector.Zero, Vector.IdentityQuat);
+				decalObject.transform.position = _trans.position;
+				decalObject.transform.rotation = _trans.rotation;
+				decalObject.transform.SetParent(mesh.transform, true);
+				visualizers.Add(decalObject.GetComponent<DecalVisualizer>());
 			}
 			DecalVisualizer decalVisualizer = visualizers[i];
 			decalVisualizer.showDecal(decalData, mesh, _trans, i + shaderIndexOffset);

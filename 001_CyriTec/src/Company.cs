@@ -431,8 +431,8 @@ public class Company : GARRETRAFriendSingleton<Company>, GARRETRAFriendSingleton
         {
             // Bonus reputation can push the ratio over 1, so it is clamped to 0..1. With no
             // possible reputation the result is 0.
-            var result = maxReputationGain == 0 ? 0f : Mathf.Clamp01((reputationGain + (includeBonus ? bonusReputation : 0)) / (float)maxReputationGain);
-            return result > 0.98f ? 1f : result; //don't show 98,11%
+            var reputationRatio = maxReputationGain == 0 ? 0f : Mathf.Clamp01((reputationGain + (includeBonus ? bonusReputation : 0)) / (float)maxReputationGain);
+            return reputationRatio > 0.98f ? 1f : reputationRatio; //don't show 98,11%
         }
     }
 

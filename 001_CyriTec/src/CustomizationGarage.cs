@@ -129,10 +129,10 @@ public class CustomizationGarage : GARRETRAMonoBehaviour
 			{
 				Debug.LogWarning("Bus had no MainMeshFilter, placing decals will not be possible!", component);
 			}
-			MeshFilter meshFilter2 = (!(component.bendyExteriorMesh != null)) ? null : component.bendyExteriorMesh.GetComponent<MeshFilter>();
-			if ((bool)meshFilter2)
+			MeshFilter bendyMeshFilter = (!(component.bendyExteriorMesh != null)) ? null : component.bendyExteriorMesh.GetComponent<MeshFilter>();
+			if ((bool)bendyMeshFilter)
 			{
-				createCustomizationCollider(meshFilter2, out bendyMeshCollider);
+				createCustomizationCollider(bendyMeshFilter, out bendyMeshCollider);
 			}
 		}
 		updateCamera();
@@ -169,10 +169,10 @@ public class CustomizationGarage : GARRETRAMonoBehaviour
 	{
 		Vector3 position = busSpawnPoint.position;
 		// Example: with min 10, max 25 and _zoom 0.5, the distance is 17.5.
-		float num = Mathf.Lerp(_minCamDist, maxCamDistance, _zoom);
-		position.x += num * Mathf.Sin(_theta) * Mathf.Cos(_phi);
-		position.y += num * Mathf.Cos(_theta);
-		position.z += num * Mathf.Sin(_theta) * Mathf.Sin(_phi);
+		float camDistance = Mathf.Lerp(_minCamDist, maxCamDistance, _zoom);
+		position.x += camDistance * Mathf.Sin(_theta) * Mathf.Cos(_phi);
+		position.y += camDistance * Mathf.Cos(_theta);
+		position.z += camDistance * Mathf.Sin(_theta) * Mathf.Sin(_phi);
 		_cam.transform.position = position;
 		_cam.transform.LookAt(busSpawnPoint);
 	}

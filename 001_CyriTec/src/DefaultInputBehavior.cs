@@ -140,17 +140,17 @@ public abstract class DefaultInputBehavior : InputBehavior
 			return null;
 		}
 		Interactible result = null;
-		float num = float.MaxValue;
+		float nearestHitDistance = float.MaxValue;
 		int layers = (int)Layers.Start().AddAllStatics().AddCharacters()
 			.AddVehicles()
 			.AddDynamics()
 			.AddInteractibles();
 		Ray ray = cam.ScreenPointToRay(Input.mousePosition);
-		RaycastHit[] array = null;
-		array = Physics.RaycastAll(ray, range, layers);
-		for (int i = 0; i < array?.Length; i++)
+		RaycastHit[] raycastHits = null;
+		raycastHits = Physics.RaycastAll(ray, range, layers);
+		for (int i = 0; i < raycastHits?.Length; i++)
 		{
-			RaycastHit raycastHit = array[i];
+			RaycastHit raycastHit = raycastHits[i];
 			if ((bool)ignoredCollider && ignoredCollider == raycastHit.collider)
 			{
 				continue;
@@ -162,9 +162,9 @@ public abstract class DefaultInputBehavior : InputBehavior
 			int layer = raycastHit.collider.gameObject.layer;
 			// RaycastAll is unordered, so the nearest hit is tracked explicitly. A nearer
 			// non-interactible hit clears the result and blocks anything behind it. An
-			// interactible that is not valid for the puppet leaves num unchanged, so hits behind
+			// interactible that is not valid for the puppet leaves nearestHitDistance unchanged, so hits behind
 			// it can still win.
-			if (raycastHit.distance < num)
+			if (raycastHit.distance < nearestHitDistance)
 			{
 				Interactible interactible = null;
 				if (Layers.Start().AddInteractibles().contains(layer))
@@ -174,14 +174,14 @@ public abstract class DefaultInputBehavior : InputBehavior
 					{
 						if (forPuppet == null || interactible.isValidFor(forPuppet))
 						{
-							num = raycastHit.distance;
+							nearestHitDistance = raycastHit.distance;
 							result = interactible;
 						}
 					}
 				}
 				else
 				{
-					num = raycastHit.distance;
+					nearestHitDistance = raycastHit.distance;
 					result = null;
 				}
 			}
@@ -200,12 +200,12 @@ public abstract class DefaultInputBehavior : InputBehavior
 			return null;
 		}
 		Interactible result = null;
-		float num = float.MaxValue;
+		float bestCursorSqrDistance = float.MaxValue;
 		Vector3 mousePosition = Input.mousePosition;
 		Layers layers = Layers.Start().AddInteractibles();
-		Vector3 position = cam.transform.position;
+		Vector3 camPosition = cam.transform.position;
 		// Squared range is compared against squared distance to avoid a square root.
-		float num2 = HelperFunctions.squared(range);
+		float sqrRange = HelperFunctions.squared(range);
 		foreach (KeyValuePair<Interactible, InteractibleHint> setOfInteractible in setOfInteractibles)
 		{
 			Interactible key = setOfInteractible.Key;
@@ -218,43 +218,43 @@ public abstract class DefaultInputBehavior : InputBehavior
 			{
 				continue;
 			}
-			Collider component = key.getTargetTransform().GetComponent<Collider>();
-			if (component == null)
+			Collider targetCollider = key.getTargetTransform().GetComponent<Collider>();
+			if (targetCollider == null)
 			{
 				Debug.LogError("Interactible has no collider, must have one to determine screen-position!", gameObject);
 				continue;
 			}
-			if (!layers.contains(component.gameObject.layer))
+			if (!layers.contains(targetCollider.gameObject.layer))
 			{
 				continue;
 			}
-			if ((bool)ignoredCollider && ignoredCollider == component)
+			if ((bool)ignoredCollider && ignoredCollider == targetCollider)
 			{
 				continue;
 			}
-			if (ignoredColliders != null && ignoredColliders.Contains(component))
+			if (ignoredColliders != null && ignoredColliders.Contains(targetCollider))
 			{
 				continue;
 			}
-			Vector3 position2 = key.getTargetTransform().position;
-			float num3 = Vector3.SqrMagnitude(position2 - position);
-			if (num3 > num2)
+			Vector3 targetPosition = key.getTargetTransform().position;
+			float sqrDistance = Vector3.SqrMagnitude(targetPosition - camPosition);
+			if (sqrDistance > sqrRange)
 			{
 				continue;
 			}
-			Vector3 vector = cam.WorldToScreenPoint(position2);
+			Vector3 screenPoint = cam.WorldToScreenPoint(targetPosition);
 			// The pick radius on screen is the collider's extents length projected sideways along
 			// the camera's right. The cursor must fall inside it, and the candidate closest to the
 			// cursor wins.
-			float magnitude = ((!(component != null)) ? 0.05f : component.bounds.extents.magnitude);
-			float num4 = Vector2.SqrMagnitude(cam.WorldToScreenPoint(position2 + cam.transform.right * magnitude) - vector);
-			Vector3 vector2 = vector - mousePosition;
+			float magnitude = ((!(targetCollider != null)) ? 0.05f : targetCollider.bounds.extents.magnitude);
+			float sqrPickRadius = Vector2.SqrMagnitude(cam.WorldToScreenPoint(targetPosition + cam.transform.right * magnitude) - screenPoint);
+			Vector3 cursorOffset = screenPoint - mousePosition;
 			// WorldToScreenPoint puts depth in z, so z is zeroed to compare pixel distance only.
-			vector2.z = 0f;
-			float sqrMagnitude = vector2.sqrMagnitude;
-			if (num4 >= sqrMagnitude && key != null && (forPuppet == null || key.isValidFor(forPuppet)) && num > sqrMagnitude)
+			cursorOffset.z = 0f;
+			float sqrMagnitude = cursorOffset.sqrMagnitude;
+			if (sqrPickRadius >= sqrMagnitude && key != null && (forPuppet == null || key.isValidFor(forPuppet)) && bestCursorSqrDistance > sqrMagnitude)
 			{
-				num = sqrMagnitude;
+				bestCursorSqrDistance = sqrMagnitude;
 				result = key;
 			}
 		}
@@ -263,12 +263,12 @@ public abstract class DefaultInputBehavior : InputBehavior
 
 	public static List<Interactible> executeHotkeys(Puppet hotkeysOf, Puppet executeAs)
 	{
-		if (!_hotkeyInteractibles.TryGetValue(hotkeysOf, out var value))
+		if (!_hotkeyInteractibles.TryGetValue(hotkeysOf, out var interactibles))
 		{
-			value = new List<Interactible>(hotkeysOf.GetComponentsInChildren<Interactible>());
-			_hotkeyInteractibles[hotkeysOf] = value;
+			interactibles = new List<Interactible>(hotkeysOf.GetComponentsInChildren<Interactible>());
+			_hotkeyInteractibles[hotkeysOf] = interactibles;
 		}
-		foreach (Interactible item in value)
+		foreach (Interactible item in interactibles)
 		{
 			// An empty action name means the interactible has no hotkey.
 			if (item.getHotkeyAction() == string.Empty)
@@ -280,7 +280,7 @@ public abstract class DefaultInputBehavior : InputBehavior
 				item.interact(executeAs);
 			}
 		}
-		return value;
+		return interactibles;
 	}
 
 	public override void setCameraDirection(Vector3 dir)
@@ -300,28 +300,28 @@ public abstract class DefaultInputBehavior : InputBehavior
 
 	public override void updateCameraFor(Puppet pup)
 	{
-		bool flag = pup is Character;
-		Vector3 vector = pup.getCameraPivotPosition();
+		bool isCharacter = pup is Character;
+		Vector3 targetPivotPosition = pup.getCameraPivotPosition();
 		// Within 1.5 mm the pivot snaps instead of filtering forever toward the target.
-		if (Vector3.SqrMagnitude(vector - _pivotPosition) < HelperFunctions.squared(0.0015f))
+		if (Vector3.SqrMagnitude(targetPivotPosition - _pivotPosition) < HelperFunctions.squared(0.0015f))
 		{
-			_pivotPosition = vector;
+			_pivotPosition = targetPivotPosition;
 		}
 		else
 		{
 			// First person uses factor 1, following the pivot at once. Third person moves 10*dt of
 			// the gap each frame, for example about 0.17 at 60 fps.
-			_pivotPosition = HelperFunctions.applyRecursiveFilter(_pivotPosition, vector, (_thisFrameCamMode != CameraMode.FirstPerson) ? (10f * Time.deltaTime) : 1f);
+			_pivotPosition = HelperFunctions.applyRecursiveFilter(_pivotPosition, targetPivotPosition, (_thisFrameCamMode != CameraMode.FirstPerson) ? (10f * Time.deltaTime) : 1f);
 		}
-		Vector3 vector2 = pup.getCameraPivotDirection();
-		if (Vector3.Dot(vector2, _pivotDirection) > 0.999999f)
+		Vector3 targetPivotDirection = pup.getCameraPivotDirection();
+		if (Vector3.Dot(targetPivotDirection, _pivotDirection) > 0.999999f)
 		{
-			_pivotDirection = vector2;
+			_pivotDirection = targetPivotDirection;
 		}
 		else
 		{
 			// Blending unit vectors shortens them, hence the renormalize.
-			_pivotDirection = HelperFunctions.applyRecursiveFilter(_pivotDirection, vector2, 10f * Time.deltaTime).normalized;
+			_pivotDirection = HelperFunctions.applyRecursiveFilter(_pivotDirection, targetPivotDirection, 10f * Time.deltaTime).normalized;
 		}
 		// The cursor is freed for menus, dialogs or the lock button. Look input is applied only
 		// while the cursor is locked.
@@ -340,18 +340,18 @@ public abstract class DefaultInputBehavior : InputBehavior
 			{
 				// Yaw is clamped so the view edge, not the view centre, stays within the
 				// horizontal limits. Example: a 60 degree vertical FOV at 16:9 gives about 91.5
-				// degrees horizontal, so num4 is about 45.7.
-				float num = GARRETRACamera.main.fieldOfView * 0.017453292f;
-				float num2 = GARRETRACamera.main.fieldOfView * 0.5f;
-				float num3 = 2f * Mathf.Atan(Mathf.Tan(num * 0.5f) * GARRETRACamera.main.aspect);
-				float num4 = 57.29578f * num3 * 0.5f;
-				_targetThetaPhi.x = Mathf.Clamp(_targetThetaPhi.x, Config.data.cameraAngleLimitHorizontalDEG.x + num4, Config.data.cameraAngleLimitHorizontalDEG.y - num4);
+				// degrees horizontal, so halfHorizontalFovDeg is about 45.7.
+				float verticalFovRad = GARRETRACamera.main.fieldOfView * 0.017453292f;
+				float halfVerticalFovDeg = GARRETRACamera.main.fieldOfView * 0.5f;
+				float horizontalFovRad = 2f * Mathf.Atan(Mathf.Tan(verticalFovRad * 0.5f) * GARRETRACamera.main.aspect);
+				float halfHorizontalFovDeg = 57.29578f * horizontalFovRad * 0.5f;
+				_targetThetaPhi.x = Mathf.Clamp(_targetThetaPhi.x, Config.data.cameraAngleLimitHorizontalDEG.x + halfHorizontalFovDeg, Config.data.cameraAngleLimitHorizontalDEG.y - halfHorizontalFovDeg);
 				// t grows toward 1 as yaw nears the limit, with cameraAngleLimitsVertical.z
 				// shaping the curve. The vertical limits blend from x minus half the vertical FOV
 				// at centre to y at the edge.
-				float t = Mathf.Pow(Mathf.Abs(_targetThetaPhi.x / (Config.data.cameraAngleLimitHorizontalDEG.x + num4)), Config.data.cameraAngleLimitsVertical.z);
-				float min = Mathf.Lerp(0f - Config.data.cameraAngleLimitsVertical.x + num2, 0f - Config.data.cameraAngleLimitsVertical.y, t);
-				float max = Mathf.Lerp(Config.data.cameraAngleLimitsVertical.x - num2, Config.data.cameraAngleLimitsVertical.y, t);
+				float t = Mathf.Pow(Mathf.Abs(_targetThetaPhi.x / (Config.data.cameraAngleLimitHorizontalDEG.x + halfHorizontalFovDeg)), Config.data.cameraAngleLimitsVertical.z);
+				float min = Mathf.Lerp(0f - Config.data.cameraAngleLimitsVertical.x + halfVerticalFovDeg, 0f - Config.data.cameraAngleLimitsVertical.y, t);
+				float max = Mathf.Lerp(Config.data.cameraAngleLimitsVertical.x - halfVerticalFovDeg, Config.data.cameraAngleLimitsVertical.y, t);
 				_targetThetaPhi.y = Mathf.Clamp(_targetThetaPhi.y, min, max);
 			}
 			float exponential = ((_thisFrameCamMode != CameraMode.FirstPerson) ? 0.25f : 0.4f) * globalCamOrbitingSmoothingFactor;
@@ -360,17 +360,17 @@ public abstract class DefaultInputBehavior : InputBehavior
 			// back the long way.
 			if (_thetaPhi.curr.x > 180f)
 			{
-				ref Vector2 reference = ref _thetaPhi.curr;
-				reference.x -= 360f;
-				ref Vector2 reference2 = ref _targetThetaPhi;
-				reference2.x -= 360f;
+				ref Vector2 currAngles = ref _thetaPhi.curr;
+				currAngles.x -= 360f;
+				ref Vector2 targetAngles = ref _targetThetaPhi;
+				targetAngles.x -= 360f;
 			}
 			if (_thetaPhi.curr.x < -180f)
 			{
-				ref Vector2 reference3 = ref _thetaPhi.curr;
-				reference3.x += 360f;
-				ref Vector2 reference4 = ref _targetThetaPhi;
-				reference4.x += 360f;
+				ref Vector2 currAngles = ref _thetaPhi.curr;
+				currAngles.x += 360f;
+				ref Vector2 targetAngles = ref _targetThetaPhi;
+				targetAngles.x += 360f;
 			}
 		}
 		Vehicle vehicle = pup as Vehicle;
@@ -381,18 +381,18 @@ public abstract class DefaultInputBehavior : InputBehavior
 		}
 		_lastFrameCamMode = _thisFrameCamMode;
 		// Without an independent camera, the angles are taken relative to world forward.
-		Vector3 vector3 = (!pup.moveIndependentCamera) ? Vector.Forward : _pivotDirection;
-		vector3 = Quaternion.AngleAxis(_thetaPhi.curr.y, Vector3.Cross(Vector.Up, vector3).normalized) * vector3;
-		vector3 = Quaternion.AngleAxis(_thetaPhi.curr.x, Vector.Up) * vector3;
-		_cameraDirection = vector3;
+		Vector3 lookDirection = (!pup.moveIndependentCamera) ? Vector.Forward : _pivotDirection;
+		lookDirection = Quaternion.AngleAxis(_thetaPhi.curr.y, Vector3.Cross(Vector.Up, lookDirection).normalized) * lookDirection;
+		lookDirection = Quaternion.AngleAxis(_thetaPhi.curr.x, Vector.Up) * lookDirection;
+		_cameraDirection = lookDirection;
 		// This only affects the target, so the current pitch can still be below zero this frame.
-		if (!flag && _thisFrameCamMode == CameraMode.ThirdPerson && _targetThetaPhi.y < 0f)
+		if (!isCharacter && _thisFrameCamMode == CameraMode.ThirdPerson && _targetThetaPhi.y < 0f)
 		{
 			_targetThetaPhi.y = 0f;
 		}
 		_cameraDirection.Normalize();
-		float num5 = -1f;
-		float num6 = -1f;
+		float resetPitch = -1f;
+		float resetCamDistance = -1f;
 		// After more than 5 s of joystick steering with no look input, the camera eases back to
 		// defaults. Any look input cancels the reset.
 		if (Mathf.Abs(InputSetup.GetAxis("LookX")) < 0.001f && Mathf.Abs(InputSetup.GetAxis("LookY")) < 0.001f && !isScreenLocked() && InputSetup.getLastActiveController().type == Rewired.ControllerType.Joystick && Mathf.Abs(InputSetup.getRawAxis("Steering Wheel Axis")) > 0.05f)
@@ -411,52 +411,52 @@ public abstract class DefaultInputBehavior : InputBehavior
 		}
 		if (_thisFrameCamMode == CameraMode.ThirdPerson)
 		{
-			Vector3 vector4 = _pivotPosition;
+			Vector3 camPivot = _pivotPosition;
 			// The pivot is moved to the top of the puppet's own collider, found by a downward
 			// probe, then raised 0.3 m.
-			vector4 = findCamPivotOutsideCollider(vector4, flag) + Vector.Up * 0.3f;
-			float a = (float)_thirdPersonCamDistance;
-			float num7 = BUSSettingsApplier.radiusForMaxNearPlane;
+			camPivot = findCamPivotOutsideCollider(camPivot, isCharacter) + Vector.Up * 0.3f;
+			float camDistance = (float)_thirdPersonCamDistance;
+			float nearPlaneRadius = BUSSettingsApplier.radiusForMaxNearPlane;
 			int layerMask = (int)Layers.Start().AddAllStatics().AddCharacters()
 				.AddVehicles();
-			float num8 = ((GARRETRACamera.main != null) ? GARRETRACamera.main.nearClipPlane : 0f);
+			float nearClipDistance = ((GARRETRACamera.main != null) ? GARRETRACamera.main.nearClipPlane : 0f);
 			// The wide cast, with the near-plane radius, pulls the camera in front of obstacles.
 			// The thin cast then recovers distance lost to the radius difference, scaled by the
 			// surface angle. Example: radius 0.5, hit at 3, near plane 0.3, dot 1 gives about
 			// 2.99.
-			if (Physics.SphereCast(vector4, num7, -_cameraDirection, out var hitInfo, a, layerMask))
+			if (Physics.SphereCast(camPivot, nearPlaneRadius, -_cameraDirection, out var hitInfo, camDistance, layerMask))
 			{
-				a = Mathf.Min(hitInfo.distance + num8, a);
+				camDistance = Mathf.Min(hitInfo.distance + nearClipDistance, camDistance);
 			}
-			if (a > num7 && Physics.SphereCast(vector4, 0.19f, -_cameraDirection, out hitInfo, a, layerMask))
+			if (camDistance > nearPlaneRadius && Physics.SphereCast(camPivot, 0.19f, -_cameraDirection, out hitInfo, camDistance, layerMask))
 			{
-				a = Mathf.Clamp(hitInfo.distance + num8 - (num7 - 0.19f) / HelperFunctions.dot(hitInfo.normal, _cameraDirection), 0f, a);
+				camDistance = Mathf.Clamp(hitInfo.distance + nearClipDistance - (nearPlaneRadius - 0.19f) / HelperFunctions.dot(hitInfo.normal, _cameraDirection), 0f, camDistance);
 			}
-			_cameraPosition = vector4 - _cameraDirection * a;
-			float axis = InputSetup.GetAxis("Scroll");
+			_cameraPosition = camPivot - _cameraDirection * camDistance;
+			float scrollAxis = InputSetup.GetAxis("Scroll");
 			// Scrolling in at minimum distance switches to first person. executeBehavior reads the
 			// new mode next frame.
-			if (_targetThirdPersonCamDistance <= getMinMaxCameraDistance(pup).x && axis > 0.5f)
+			if (_targetThirdPersonCamDistance <= getMinMaxCameraDistance(pup).x && scrollAxis > 0.5f)
 			{
 				CustomSettings.data.cameraMode = CameraMode.FirstPerson;
 			}
 			// Each scroll unit moves vehicles 1 m and characters 0.5 m.
-			_targetThirdPersonCamDistance = clampCameraDistance(pup, _targetThirdPersonCamDistance - axis * ((!flag) ? 1f : 0.5f));
+			_targetThirdPersonCamDistance = clampCameraDistance(pup, _targetThirdPersonCamDistance - scrollAxis * ((!isCharacter) ? 1f : 0.5f));
 			Smoother.exponential(ref _thirdPersonCamDistance, _targetThirdPersonCamDistance, 0.2f);
 			if (_resetCam)
 			{
 				if (pup is Driver)
 				{
-					num5 = 30f;
-					num6 = 3f;
+					resetPitch = 30f;
+					resetCamDistance = 3f;
 				}
 				else if (vehicle != null)
 				{
-					num5 = 30f;
-					num6 = 10f;
+					resetPitch = 30f;
+					resetCamDistance = 10f;
 				}
-				_targetThetaPhi.y = Mathf.Lerp(_targetThetaPhi.y, num5, _dt);
-				_targetThirdPersonCamDistance = Mathf.Lerp(_targetThirdPersonCamDistance, num6, _dt);
+				_targetThetaPhi.y = Mathf.Lerp(_targetThetaPhi.y, resetPitch, _dt);
+				_targetThirdPersonCamDistance = Mathf.Lerp(_targetThirdPersonCamDistance, resetCamDistance, _dt);
 				if (inVehicle(pup))
 				{
 					_targetThetaPhi.x = Mathf.Lerp(_targetThetaPhi.x, 0f, _dt);
@@ -466,9 +466,9 @@ public abstract class DefaultInputBehavior : InputBehavior
 		else
 		{
 			_cameraPosition = _pivotPosition;
-			float axis2 = InputSetup.GetAxis("Scroll");
+			float scrollAxis = InputSetup.GetAxis("Scroll");
 			// Scrolling out switches to third person.
-			if (axis2 < -0.5f)
+			if (scrollAxis < -0.5f)
 			{
 				CustomSettings.data.cameraMode = CameraMode.ThirdPerson;
 			}

@@ -289,15 +289,15 @@ public class MissionOverlay : GARRETRAMonoBehaviour, GARRETRAFriendSingleton<UIS
 		}
 		// With no state yet, no goal is ticked.
 		List<GARRETRALocaKey> list = ((_displayedMission.getState() == null) ? _emptyGoalsList : _displayedMission.getState().doneGoals);
-		int num = 0;
+		int goalLineIndex = 0;
 		foreach (GARRETRALocaKey item in _displayedMission.getGoals())
 		{
 			// Goals beyond the built lines are not shown.
-			if (num >= _goalLines.Count)
+			if (goalLineIndex >= _goalLines.Count)
 			{
 				break;
 			}
-			UIMissionGoal uIMissionGoal = _goalLines[num++];
+			UIMissionGoal uIMissionGoal = _goalLines[goalLineIndex++];
 			if ((bool)uIMissionGoal.text)
 			{
 				uIMissionGoal.text.text = _displayedMission.localizeGoal(item);

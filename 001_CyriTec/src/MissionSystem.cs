@@ -170,30 +170,30 @@ public class MissionSystem : GARRETRASingleInstance<MissionSystem>, GARRETRAFrie
 					Debug.LogError("CompanyData is null!");
 					return;
 				}
-				bool flag = false;
+				bool savedProgressIsAhead = false;
 				if (companyData.savedMission != null)
 				{
-					int num = _missions.FindIndex((Mission x) => x.getTitleLoca() == _currMission.getTitleLoca());
-					int num2 = _missions.FindIndex((Mission x) => x.getTitleLoca() == companyData.savedMission.mission);
+					int currMissionIndex = _missions.FindIndex((Mission x) => x.getTitleLoca() == _currMission.getTitleLoca());
+					int savedMissionIndex = _missions.FindIndex((Mission x) => x.getTitleLoca() == companyData.savedMission.mission);
 					// The save is not overwritten when it is further along. Example: saved index 3
 					// and current 2 are skipped. So is the same mission with 2 saved done goals
 					// against 1 current. A saved mission not in the list gives index -1 and is
 					// overwritten.
-					if (num2 > num)
+					if (savedMissionIndex > currMissionIndex)
 					{
-						flag = true;
+						savedProgressIsAhead = true;
 					}
-					else if (num2 == num)
+					else if (savedMissionIndex == currMissionIndex)
 					{
-						int num3 = ((companyData.savedMission.state == null) ? 0 : companyData.savedMission.state.doneGoals.Count);
+						int savedDoneGoals = ((companyData.savedMission.state == null) ? 0 : companyData.savedMission.state.doneGoals.Count);
 						int count = _currMission.getState().doneGoals.Count;
-						if (num3 > count)
+						if (savedDoneGoals > count)
 						{
-							flag = true;
+							savedProgressIsAhead = true;
 						}
 					}
 				}
-				if (!flag)
+				if (!savedProgressIsAhead)
 				{
 					companyData.savedMission = new Company.CompanyData.MissionSave
 					{
@@ -239,10 +239,10 @@ public class MissionSystem : GARRETRASingleInstance<MissionSystem>, GARRETRAFrie
 		}
 		// With no current mission, FindIndex gives -1 and this becomes 0, the first mission. Past
 		// the last mission nothing starts.
-		int num = _missions.FindIndex((Mission x) => x == _currMission) + 1;
-		if (num < _missions.Count)
+		int nextMissionIndex = _missions.FindIndex((Mission x) => x == _currMission) + 1;
+		if (nextMissionIndex < _missions.Count)
 		{
-			startNewMission(_missions[num].getTitleLoca());
+			startNewMission(_missions[nextMissionIndex].getTitleLoca());
 		}
 	}
 

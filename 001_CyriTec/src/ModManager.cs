@@ -182,27 +182,27 @@ public class ModManager : GARRETRAFriendSingleton<ModManager>
 			return;
 		}
 		string[] directories = Directory.GetDirectories(ModStagingRootFolderName);
-		foreach (string text in directories)
+		foreach (string modFolder in directories)
 		{
 			// A folder with zero or several subfolders is skipped.
-			if (Directory.GetDirectories(text).Length != 1)
+			if (Directory.GetDirectories(modFolder).Length != 1)
 			{
 				UnityEngine.Debug.LogError("Only single folders are allowed for the staging directory");
 				continue;
 			}
-			string text2 = Directory.GetDirectories(text)[0];
+			string modRootFolder = Directory.GetDirectories(modFolder)[0];
 			Array values = Enum.GetValues(typeof(ModType));
 			foreach (ModType item in values)
 			{
 				string name = Enum.GetName(typeof(ModType), item);
-				if (Directory.Exists(text2 + "/Data"))
+				if (Directory.Exists(modRootFolder + "/Data"))
 				{
-					if (!File.Exists(text2 + "/Data/" + name + ".ini"))
+					if (!File.Exists(modRootFolder + "/Data/" + name + ".ini"))
 					{
 						continue;
 					}
 					// Local mods get workshop id 0.
-					modEntries[item].Add(createEntry(item, text2, text2 + "/Data"));
+					modEntries[item].Add(createEntry(item, modRootFolder, modRootFolder + "/Data"));
 				}
 			}
 		}
@@ -210,35 +210,35 @@ public class ModManager : GARRETRAFriendSingleton<ModManager>
 		{
 			return;
 		}
-		PublishedFileId_t[] array = new PublishedFileId_t[256];
-		SteamUGC.GetSubscribedItems(array, 256u);
+		PublishedFileId_t[] subscribedItems = new PublishedFileId_t[256];
+		SteamUGC.GetSubscribedItems(subscribedItems, 256u);
 		int i = 0;
 		ulong punSizeOnDisk = default(ulong);
 		string pchFolder = default(string);
 		uint punTimeStamp = default(uint);
-		while (i < array.Length)
+		while (i < subscribedItems.Length)
 		{
-			PublishedFileId_t publishedFileId_t = array[i];
+			PublishedFileId_t publishedFileId_t = subscribedItems[i];
 			// Items that are not installed are skipped. Installed ones must follow the same
 			// one-subfolder layout as local mods.
 			if (SteamUGC.GetItemInstallInfo(publishedFileId_t, out punSizeOnDisk, out pchFolder, 128u, out punTimeStamp))
 			{
 				if (Directory.GetDirectories(pchFolder).Length == 1)
 				{
-					string text3 = Directory.GetDirectories(pchFolder)[0];
-					Array values2 = Enum.GetValues(typeof(ModType));
-					foreach (ModType item2 in values2)
+					string workshopModFolder = Directory.GetDirectories(pchFolder)[0];
+					Array modTypes = Enum.GetValues(typeof(ModType));
+					foreach (ModType modType in modTypes)
 					{
-						string name2 = Enum.GetName(typeof(ModType), item2);
-						if (Directory.Exists(text3 + "/Data"))
+						string typeName = Enum.GetName(typeof(ModType), modType);
+						if (Directory.Exists(workshopModFolder + "/Data"))
 						{
-							if (!File.Exists(text3 + "/Data/" + name2 + ".ini"))
+							if (!File.Exists(workshopModFolder + "/Data/" + typeName + ".ini"))
 							{
 								continue;
 							}
 							// The workshop id reaches bus and decal mods, so their ids differ from
 							// local ones.
-							modEntries[item2].Add(createEntry(item2, publishedFileId_t.m_PublishedFileId.ToString(), text3 + "/Data", publishedFileId_t.m_PublishedFileId));
+							modEntries[modType].Add(createEntry(modType, publishedFileId_t.m_PublishedFileId.ToString(), workshopModFolder + "/Data", publishedFileId_t.m_PublishedFileId));
 						}
 					}
 				}
@@ -310,8 +310,8 @@ public class ModManager : GARRETRAFriendSingleton<ModManager>
 	/// </summary>
 	private ModEntry createEntry(ModType modType, string priorityId, string modDirectory, ulong workshopId = 0uL)
 	{
-		string text = Enum.GetName(typeof(ModType), modType);
-		string filePath = modDirectory + "/" + text + ".ini";
+		string typeName = Enum.GetName(typeof(ModType), modType);
+		string filePath = modDirectory + "/" + typeName + ".ini";
 		INIParserBUS iNIParserBUS = new INIParserBUS();
 		iNIParserBUS.Open(filePath);
 		ModEntry modEntry = new ModEntry();
@@ -381,22 +381,22 @@ public class ModManager : GARRETRAFriendSingleton<ModManager>
 		CityMod cityMod = new CityMod();
 		// Each name is an ini section for one placed object. Its MaterialSection names another
 		// section holding the material.
-		string[] array = parser.ReadValue("Settings", "ObjectSections", new string[0]);
-		string[] array2 = array;
-		foreach (string text in array2)
+		string[] objectSections = parser.ReadValue("Settings", "ObjectSections", new string[0]);
+		string[] objectSectionNames = objectSections;
+		foreach (string objectSection in objectSectionNames)
 		{
-			Vector3 position = parser.ReadValue(text, "Position", Vector.Zero);
-			Quaternion rotation = parser.ReadValue(text, "Rotation", Vector.IdentityQuat);
-			string mesh = parser.ReadValue(text, "MeshFile", string.Empty);
-			string text2 = parser.ReadValue(text, "MaterialSection", string.Empty);
-			string baseTexture = parser.ReadValue(text2, "BaseTexture", string.Empty);
-			string specularTexture = parser.ReadValue(text2, "SpecularTexture", string.Empty);
-			string normalMap = parser.ReadValue(text2, "Normalmap", string.Empty);
+			Vector3 position = parser.ReadValue(objectSection, "Position", Vector.Zero);
+			Quaternion rotation = parser.ReadValue(objectSection, "Rotation", Vector.IdentityQuat);
+			string mesh = parser.ReadValue(objectSection, "MeshFile", string.Empty);
+			string materialSection = parser.ReadValue(objectSection, "MaterialSection", string.Empty);
+			string baseTexture = parser.ReadValue(materialSection, "BaseTexture", string.Empty);
+			string specularTexture = parser.ReadValue(materialSection, "SpecularTexture", string.Empty);
+			string normalMap = parser.ReadValue(materialSection, "Normalmap", string.Empty);
 			// Any BlendMode other than exactly "Opaque" becomes Transparent.
-			string text3 = parser.ReadValue(text2, "BlendMode", "Opaque");
-			Color albedoColor = parser.ReadValue(text2, "Albedo", Color.white);
-			float metallic = parser.ReadValue(text2, "Metallic", 0.5f);
-			float smoothness = parser.ReadValue(text2, "Smoothness", 0.5f);
+			string blendModeName = parser.ReadValue(materialSection, "BlendMode", "Opaque");
+			Color albedoColor = parser.ReadValue(materialSection, "Albedo", Color.white);
+			float metallic = parser.ReadValue(materialSection, "Metallic", 0.5f);
+			float smoothness = parser.ReadValue(materialSection, "Smoothness", 0.5f);
 			CityMod.CityModEntry entry = new CityMod.CityModEntry
 			{
 				position = position,
@@ -408,7 +408,7 @@ public class ModManager : GARRETRAFriendSingleton<ModManager>
 				normalMapFilename = normalMap,
 				metallic = metallic,
 				smoothness = smoothness,
-				blendMode = ((!(text3 == "Opaque")) ? MaterialHelper.BlendMode.Transparent : MaterialHelper.BlendMode.Opaque)
+				blendMode = ((!(blendModeName == "Opaque")) ? MaterialHelper.BlendMode.Transparent : MaterialHelper.BlendMode.Opaque)
 			};
 			cityMod.addObjectEntry(entry);
 		}
@@ -418,69 +418,69 @@ public class ModManager : GARRETRAFriendSingleton<ModManager>
 	private BusMod createBusMod(INIParserBUS parser, ulong workshopId = 0uL)
 	{
 		BusMod busMod = new BusMod();
-		string[] array = parser.ReadValue("Settings", "Busses", new string[0]);
-		int num = 0;
-		string[] array2 = array;
-		foreach (string text in array2)
+		string[] busSections = parser.ReadValue("Settings", "Busses", new string[0]);
+		int busIndex = 0;
+		string[] busSectionNames = busSections;
+		foreach (string busSection in busSectionNames)
 		{
-			busMod.modEntries.Add(text, new BusMod.BusModEntry());
+			busMod.modEntries.Add(busSection, new BusMod.BusModEntry());
 			// Base must parse as an integer, since int.Parse throws on empty or non-numeric text.
-			int num2 = int.Parse(parser.ReadValue(text, "Base", string.Empty));
-			busMod.modEntries[text].baseIndex = num2;
-			busMod.modEntries[text].modelFilename = parser.ReadValue(text, "Model", string.Empty);
+			int baseIndex = int.Parse(parser.ReadValue(busSection, "Base", string.Empty));
+			busMod.modEntries[busSection].baseIndex = baseIndex;
+			busMod.modEntries[busSection].modelFilename = parser.ReadValue(busSection, "Model", string.Empty);
 			// Base 2, local mod, third bus listed gives "2_0_2".
-			busMod.modEntries[text].modBusId = num2 + "_" + workshopId + "_" + num++;
+			busMod.modEntries[busSection].modBusId = baseIndex + "_" + workshopId + "_" + busIndex++;
 			// "GARRETRADefaultBus_" plus Base must exist in the bus DB. Its model name forms the
 			// default name, e.g. "<modelName> Mod".
-			ConfigData.BusModel busModel = Config.data.getBusDB()["GARRETRADefaultBus_" + num2];
-			busMod.modEntries[text].busName = parser.ReadValue(text, "Name", busModel.modelName + " Mod");
-			busMod.modEntries[text].previewImageFilename = parser.ReadValue(text, "PreviewImage", string.Empty);
-			string[] array3 = parser.ReadValue(text, "Meshes", new string[0]);
-			string[] array4 = array3;
-			foreach (string text2 in array4)
+			ConfigData.BusModel busModel = Config.data.getBusDB()["GARRETRADefaultBus_" + baseIndex];
+			busMod.modEntries[busSection].busName = parser.ReadValue(busSection, "Name", busModel.modelName + " Mod");
+			busMod.modEntries[busSection].previewImageFilename = parser.ReadValue(busSection, "PreviewImage", string.Empty);
+			string[] meshSections = parser.ReadValue(busSection, "Meshes", new string[0]);
+			string[] meshSectionNames = meshSections;
+			foreach (string meshSection in meshSectionNames)
 			{
-				busMod.modEntries[text].meshMatEntries.Add(text2, new List<BusMod.MaterialEntry>());
-				string[] array5 = parser.ReadValue(text2, "Materials", new string[0]);
-				string[] array6 = array5;
-				foreach (string text3 in array6)
+				busMod.modEntries[busSection].meshMatEntries.Add(meshSection, new List<BusMod.MaterialEntry>());
+				string[] materialSections = parser.ReadValue(meshSection, "Materials", new string[0]);
+				string[] materialSectionNames = materialSections;
+				foreach (string materialSection in materialSectionNames)
 				{
 					BusMod.MaterialEntry materialEntry = new BusMod.MaterialEntry();
 					// Materials without Shader or BlendMode are skipped. A BlendMode other than
 					// Opaque or Transparent keeps the entry's default.
-					if (parser.IsKeyExists(text3, "Shader"))
+					if (parser.IsKeyExists(materialSection, "Shader"))
 					{
-						materialEntry.shaderName = parser.ReadValue(text3, "Shader", string.Empty);
+						materialEntry.shaderName = parser.ReadValue(materialSection, "Shader", string.Empty);
 					}
 					else
 					{
 						UnityEngine.Debug.LogError("A mod material entry needs a shader name!");
 						continue;
 					}
-					string text4 = parser.ReadValue(text3, "BlendMode", string.Empty);
-					if (text4 == string.Empty)
+					string blendModeName = parser.ReadValue(materialSection, "BlendMode", string.Empty);
+					if (blendModeName == string.Empty)
 					{
 						UnityEngine.Debug.LogError("A mod material entry needs a proper BlendMode setting");
 						continue;
 					}
-					if (text4 == "Opaque")
+					if (blendModeName == "Opaque")
 					{
 						materialEntry.blendMode = MaterialHelper.BlendMode.Opaque;
 					}
-					else if (text4 == "Transparent")
+					else if (blendModeName == "Transparent")
 					{
 						materialEntry.blendMode = MaterialHelper.BlendMode.Transparent;
 					}
-					materialEntry.mainColor = parser.ReadValue(text3, "Color", Color.white);
-					materialEntry.specColor = parser.ReadValue(text3, "SpecColor", Color.black);
-					materialEntry.metallic = parser.ReadValue(text3, "Metallic", 0f);
-					materialEntry.smoothness = parser.ReadValue(text3, "Smoothness", 0f);
+					materialEntry.mainColor = parser.ReadValue(materialSection, "Color", Color.white);
+					materialEntry.specColor = parser.ReadValue(materialSection, "SpecColor", Color.black);
+					materialEntry.metallic = parser.ReadValue(materialSection, "Metallic", 0f);
+					materialEntry.smoothness = parser.ReadValue(materialSection, "Smoothness", 0f);
 					// Only texture keys present in the section are added, keyed as Base, Normals
 					// or Specular.
-					addTexture(parser, text3, "Base", materialEntry);
-					addTexture(parser, text3, "Normals", materialEntry);
-					addTexture(parser, text3, "Specular", materialEntry);
-					materialEntry.materialName = text3;
-					busMod.modEntries[text].meshMatEntries[text2].Add(materialEntry);
+					addTexture(parser, materialSection, "Base", materialEntry);
+					addTexture(parser, materialSection, "Normals", materialEntry);
+					addTexture(parser, materialSection, "Specular", materialEntry);
+					materialEntry.materialName = materialSection;
+					busMod.modEntries[busSection].meshMatEntries[meshSection].Add(materialEntry);
 				}
 			}
 		}
@@ -538,10 +538,10 @@ public class ModManager : GARRETRAFriendSingleton<ModManager>
 		{
 		}
 		Texture2D texture = wWW.texture;
-		bool flag = Mathf.IsPowerOfTwo(texture.width) && Mathf.IsPowerOfTwo(texture.height);
-		Texture2D texture2D = new Texture2D(texture.width, texture.height, texture.format, flag);
+		bool useMipmaps = Mathf.IsPowerOfTwo(texture.width) && Mathf.IsPowerOfTwo(texture.height);
+		Texture2D texture2D = new Texture2D(texture.width, texture.height, texture.format, useMipmaps);
 		texture2D.SetPixels(texture.GetPixels());
-		texture2D.Apply(flag);
+		texture2D.Apply(useMipmaps);
 		_instantiatedResources.Add(texture2D);
 		// For normal maps both the copy and the converted texture are registered for destruction.
 		Texture2D result = (!isNormalMap) ? texture2D : NormalMapToUnityFormat(texture2D);

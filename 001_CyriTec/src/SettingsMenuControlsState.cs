@@ -54,30 +54,30 @@ public class SettingsMenuControlsState : BasicMenuState, InputSetup.Friend
         controllerDropdown.registerOnIndexChange(updateControlEntryList);
         resetButton.registerOnInput(onResetToDefaultsPressed);
 
-        foreach (var item in controlList)
+        foreach (var listEntry in controlList)
         {
             // Stays null for a type no branch handles. The second if-chain tests the same types,
             // so a null entry is never dereferenced.
             GameObject spawnedEntry = null;
-            if (item.type == ControlListEntry.Type.ControlSetting)
+            if (listEntry.type == ControlListEntry.Type.ControlSetting)
             {
                 spawnedEntry = instantiateEntry(entryPrefab.gameObject);
             }
-            else if (item.type == ControlListEntry.Type.Separator)
+            else if (listEntry.type == ControlListEntry.Type.Separator)
             {
                 spawnedEntry = instantiateEntry(separatorPrefab.gameObject);
             }
-            else if (item.type == ControlListEntry.Type.AxisSensitivitySetting)
+            else if (listEntry.type == ControlListEntry.Type.AxisSensitivitySetting)
             {
                 spawnedEntry = instantiateEntry(axSensPrefab.gameObject);
             }
-            else if (item.type == ControlListEntry.Type.AxisInvertSetting)
+            else if (listEntry.type == ControlListEntry.Type.AxisInvertSetting)
             {
                 spawnedEntry = instantiateEntry(axInvPrefab.gameObject);
             }
 
 
-            if (item.type == ControlListEntry.Type.ControlSetting)
+            if (listEntry.type == ControlListEntry.Type.ControlSetting)
             {
                 var control = spawnedEntry.GetComponent<ControlSettingsEntry>();
                 if (control != null)
@@ -85,31 +85,31 @@ public class SettingsMenuControlsState : BasicMenuState, InputSetup.Friend
                     controlEntries.Add(control);
                     // At this point this is the same controller as curController, so every row
                     // starts on the keyboard.
-                    control.setup(item.controlName, item.axisName, InputSetup.instance(this).getKeyboardController(), item.controlOptions);
+                    control.setup(listEntry.controlName, listEntry.axisName, InputSetup.instance(this).getKeyboardController(), listEntry.controlOptions);
                     control.registerOnKeyMapChangeRequest(onKeyMapChangeRequest);
                 }
             }
-            else if (item.type == ControlListEntry.Type.Separator)
+            else if (listEntry.type == ControlListEntry.Type.Separator)
             {
                 var separator = spawnedEntry.GetComponent<ControlSettingsSeparator>();
                 if (separator != null)
                 {
                     separatorEntries.Add(separator);
-                    separator.setup(item.separatorLocaKey, curController, item.controlOptions);
+                    separator.setup(listEntry.separatorLocaKey, curController, listEntry.controlOptions);
                 }
             }
 
-            else if (item.type == ControlListEntry.Type.AxisInvertSetting)
+            else if (listEntry.type == ControlListEntry.Type.AxisInvertSetting)
             {
                 var control = spawnedEntry.GetComponent<ControlSettingsAxisInvert>();
                 if (control != null)
                 {
-                    control.setup(item.axisName, curController, item.controlOptions);
+                    control.setup(listEntry.axisName, curController, listEntry.controlOptions);
                     control.registerAxisInvertChangeRequest(onAxisInvertChangeRequest);
                     invertEntries.Add(control);
                 }
             }
-            else if (item.type == ControlListEntry.Type.AxisSensitivitySetting)
+            else if (listEntry.type == ControlListEntry.Type.AxisSensitivitySetting)
             {
 
                 var control = spawnedEntry.GetComponent<ControlSettingsAxisSensitivity>();
@@ -117,9 +117,9 @@ public class SettingsMenuControlsState : BasicMenuState, InputSetup.Friend
                 {
                     // axisName must name an action defined in Rewired. Sensitivity is read from
                     // that action's input behavior for player 0.
-                    InputAction action = ReInput.mapping.GetAction(item.axisName);
+                    InputAction action = ReInput.mapping.GetAction(listEntry.axisName);
                     Rewired.InputBehavior behavior = ReInput.mapping.GetInputBehavior(ReInput.players.GetPlayer(0).id, action.behaviorId);
-                    control.setup(item.axisName, behavior, item.controlOptions, curController);
+                    control.setup(listEntry.axisName, behavior, listEntry.controlOptions, curController);
                     control.registerAxisSensChangeRequest(onAxisSensChangeRequest);
                     sensEntries.Add(control);
                 }
@@ -229,7 +229,7 @@ public class SettingsMenuControlsState : BasicMenuState, InputSetup.Friend
         Rewired.ReInput.ControllerDisconnectedEvent += onControllerConnectedOrDisconnected;
     }
 
-    private void onControllerConnectedOrDisconnected(ControllerStatusChangedEventArgs obj)
+    private void onControllerConnectedOrDisconnected(ControllerStatusChangedEventArgs eventArgs)
     {
         Invoke(updateControllerList, 0.1f);
     }

@@ -49,27 +49,27 @@ public class StatisticsTopEarnersState : StatisticsLeaderboardState
 
     private void handleLeftScrollClicked(byte value)
     {
-        DateTime dateTime = getCurrentDisplayingWeekMonday();
+        DateTime currentMonday = getCurrentDisplayingWeekMonday();
         // One step back is two weeks. The release date is first walked back to its Monday so that
         // the first period stays reachable.
-        DateTime dateTime2 = GARRETRASingleton<SteamManager>.inst.getCalendar().AddWeeks(dateTime, -2);
-        DateTime dateTime3 = SteamManager.releaseDate;
-        while (dateTime3.DayOfWeek != DayOfWeek.Monday)
+        DateTime previousMonday = GARRETRASingleton<SteamManager>.inst.getCalendar().AddWeeks(currentMonday, -2);
+        DateTime releaseMonday = SteamManager.releaseDate;
+        while (releaseMonday.DayOfWeek != DayOfWeek.Monday)
         {
-            dateTime3 = GARRETRASingleton<SteamManager>.inst.getCalendar().AddDays(dateTime3, -1);
+            releaseMonday = GARRETRASingleton<SteamManager>.inst.getCalendar().AddDays(releaseMonday, -1);
         }
         // When the step would fall before that Monday, the period stays as it is and the same
         // board is refreshed.
-        if (dateTime2 >= dateTime3)
+        if (previousMonday >= releaseMonday)
         {
-            _currentDisplayingWeek = GARRETRASingleton<SteamManager>.inst.getCalendar().GetWeekOfYear(dateTime2, System.Globalization.CalendarWeekRule.FirstFullWeek, DayOfWeek.Monday);
+            _currentDisplayingWeek = GARRETRASingleton<SteamManager>.inst.getCalendar().GetWeekOfYear(previousMonday, System.Globalization.CalendarWeekRule.FirstFullWeek, DayOfWeek.Monday);
             // Periods start on odd weeks, so an even week is folded into the pair it closes: week
             // 8 becomes 7, naming "_7_8".
             if (_currentDisplayingWeek % 2 == 0)
             {
                 _currentDisplayingWeek--;
             }
-            _currentDisplayingYear = dateTime2.Year;
+            _currentDisplayingYear = previousMonday.Year;
         }
         _currentDisplayingLeaderboardName = leaderboardNamePrefix + _currentDisplayingYear.ToString() + "_" + _currentDisplayingWeek.ToString() + "_" + Convert.ToString(_currentDisplayingWeek + 1);
         updateLeaderboards();
@@ -78,18 +78,18 @@ public class StatisticsTopEarnersState : StatisticsLeaderboardState
 
     private void handleRightScrollClicked(byte value)
     {
-        DateTime dateTime = getCurrentDisplayingWeekMonday();
-        DateTime dateTime2 = GARRETRASingleton<SteamManager>.inst.getCalendar().AddWeeks(dateTime, 2);
+        DateTime currentMonday = getCurrentDisplayingWeekMonday();
+        DateTime nextMonday = GARRETRASingleton<SteamManager>.inst.getCalendar().AddWeeks(currentMonday, 2);
         DateTime currentSteamTime = SteamManager.getCurrentSteamTime();
         // A step forward is only taken if the new Monday is not later than the current Steam time.
-        if (dateTime2 <= currentSteamTime)
+        if (nextMonday <= currentSteamTime)
         {
-            _currentDisplayingWeek = GARRETRASingleton<SteamManager>.inst.getCalendar().GetWeekOfYear(dateTime2, System.Globalization.CalendarWeekRule.FirstFullWeek, DayOfWeek.Monday);
+            _currentDisplayingWeek = GARRETRASingleton<SteamManager>.inst.getCalendar().GetWeekOfYear(nextMonday, System.Globalization.CalendarWeekRule.FirstFullWeek, DayOfWeek.Monday);
             if (_currentDisplayingWeek % 2 == 0)
             {
                 _currentDisplayingWeek--;
             }
-            _currentDisplayingYear = dateTime2.Year;
+            _currentDisplayingYear = nextMonday.Year;
         }
         _currentDisplayingLeaderboardName = leaderboardNamePrefix + _currentDisplayingYear.ToString() + "_" + _currentDisplayingWeek.ToString() + "_" + Convert.ToString(_currentDisplayingWeek + 1);
         updateLeaderboards();
@@ -98,32 +98,32 @@ public class StatisticsTopEarnersState : StatisticsLeaderboardState
 
     private void updateScrollbuttons()
     {
-        DateTime dateTime = getCurrentDisplayingWeekMonday();
-        DateTime dateTime2 = GARRETRASingleton<SteamManager>.inst.getCalendar().AddWeeks(dateTime, -2);
-        DateTime dateTime3 = GARRETRASingleton<SteamManager>.inst.getCalendar().AddWeeks(dateTime, 2);
-        DateTime dateTime4 = SteamManager.releaseDate;
-        while (dateTime4.DayOfWeek != DayOfWeek.Monday)
+        DateTime currentMonday = getCurrentDisplayingWeekMonday();
+        DateTime previousMonday = GARRETRASingleton<SteamManager>.inst.getCalendar().AddWeeks(currentMonday, -2);
+        DateTime nextMonday = GARRETRASingleton<SteamManager>.inst.getCalendar().AddWeeks(currentMonday, 2);
+        DateTime releaseMonday = SteamManager.releaseDate;
+        while (releaseMonday.DayOfWeek != DayOfWeek.Monday)
         {
-            dateTime4 = GARRETRASingleton<SteamManager>.inst.getCalendar().AddDays(dateTime4, -1);
+            releaseMonday = GARRETRASingleton<SteamManager>.inst.getCalendar().AddDays(releaseMonday, -1);
         }
         // Button visibility repeats the handlers' bounds, so a shown button leads to a period the
         // handler accepts.
-        _statsLeaderboard.getLeftScrollButton().gameObject.SetActive(dateTime2 >= dateTime4);
+        _statsLeaderboard.getLeftScrollButton().gameObject.SetActive(previousMonday >= releaseMonday);
         DateTime currentSteamTime = SteamManager.getCurrentSteamTime();
-        _statsLeaderboard.getRightScrollButton().gameObject.SetActive(dateTime3 <= currentSteamTime);
+        _statsLeaderboard.getRightScrollButton().gameObject.SetActive(nextMonday <= currentSteamTime);
     }
 
     protected override void updateLeaderboards()
     {
         base.updateLeaderboards();
-        DateTime dateTime = GARRETRASingleton<SteamManager>.inst.getCalendar().AddWeeks(new DateTime(_currentDisplayingYear, 1, 1), _currentDisplayingWeek);
-        dateTime = dateTime.AddDays(-(((int)dateTime.DayOfWeek + 6) % 7));
+        DateTime spanStart = GARRETRASingleton<SteamManager>.inst.getCalendar().AddWeeks(new DateTime(_currentDisplayingYear, 1, 1), _currentDisplayingWeek);
+        spanStart = spanStart.AddDays(-(((int)spanStart.DayOfWeek + 6) % 7));
         // The span ends 13 days after its start, so it covers 14 days with both ends included.
-        DateTime dateTime2 = GARRETRASingleton<SteamManager>.inst.getCalendar().AddDays(dateTime, 13);
+        DateTime spanEnd = GARRETRASingleton<SteamManager>.inst.getCalendar().AddDays(spanStart, 13);
         // The start date gets a year only when the span crosses into a new year, e.g. "28 Dec 2020
         // - 10 Jan 2021" but "04 May - 17 May 2021".
-        bool flag = dateTime.Year != dateTime2.Year;
-        _statsLeaderboard.setDisplayedTimespan(dateTime.ToString("dd MMM" + (flag ? " yyyy" : string.Empty), Registry.currLanguageCultureInfo) + " - " + dateTime2.ToString("dd MMM yyyy", Registry.currLanguageCultureInfo));
+        bool spanCrossesYear = spanStart.Year != spanEnd.Year;
+        _statsLeaderboard.setDisplayedTimespan(spanStart.ToString("dd MMM" + (spanCrossesYear ? " yyyy" : string.Empty), Registry.currLanguageCultureInfo) + " - " + spanEnd.ToString("dd MMM yyyy", Registry.currLanguageCultureInfo));
     }
 
     /// <summary>
@@ -132,12 +132,12 @@ public class StatisticsTopEarnersState : StatisticsLeaderboardState
     /// </summary>
     private DateTime getCurrentDisplayingWeekMonday()
     {
-        DateTime dateTime = new DateTime(_currentDisplayingYear, 1, 1);
-        dateTime = GARRETRASingleton<SteamManager>.inst.getCalendar().AddWeeks(dateTime, _currentDisplayingWeek);
-        while (dateTime.DayOfWeek != DayOfWeek.Monday)
+        DateTime monday = new DateTime(_currentDisplayingYear, 1, 1);
+        monday = GARRETRASingleton<SteamManager>.inst.getCalendar().AddWeeks(monday, _currentDisplayingWeek);
+        while (monday.DayOfWeek != DayOfWeek.Monday)
         {
-            dateTime = GARRETRASingleton<SteamManager>.inst.getCalendar().AddDays(dateTime, -1);
+            monday = GARRETRASingleton<SteamManager>.inst.getCalendar().AddDays(monday, -1);
         }
-        return dateTime;
+        return monday;
     }
 }

@@ -62,8 +62,8 @@ public class TabletMenuBalanceState : BasicBusMenuState, GARRETRAFriendSingleton
         float duration = Registry.Session.activeRoute != null ? BusRouteRuntime.calcRouteDuration(Registry.Session.activeRoute.getRawRoute()) : 0f;
         // The total extrapolates earnings over the active route's duration, then subtracts the
         // losses as they stand.
-        float val = Company.extrapolatMoneyPerTick(tickData.moneyEarn, duration) - tickData.moneyLoss;
-        moneyEntries.setSum(val.toCurrency());
+        float totalMoney = Company.extrapolatMoneyPerTick(tickData.moneyEarn, duration) - tickData.moneyLoss;
+        moneyEntries.setSum(totalMoney.toCurrency());
         List<MoneyRepEntry.Data> list = new List<MoneyRepEntry.Data>();
         if (tickData != null)
         {
@@ -81,15 +81,15 @@ public class TabletMenuBalanceState : BasicBusMenuState, GARRETRAFriendSingleton
                 value.first += current.first;
                 _tmpAccBuffer[current.second] = value;
             }
-            using Dictionary<Company.TickData.Event, Pair<float, float>>.Enumerator enumerator2 = _tmpAccBuffer.GetEnumerator();
+            using Dictionary<Company.TickData.Event, Pair<float, float>>.Enumerator sumEnumerator = _tmpAccBuffer.GetEnumerator();
             // Rows appear in dictionary order, which is not sorted by event or amount.
-            while (enumerator2.MoveNext())
+            while (sumEnumerator.MoveNext())
             {
-                KeyValuePair<Company.TickData.Event, Pair<float, float>> current2 = enumerator2.Current;
+                KeyValuePair<Company.TickData.Event, Pair<float, float>> eventSum = sumEnumerator.Current;
                 // Only the event whose value is 0 is extrapolated over the route duration like the
                 // total; other events show their plain sum. A sum of exactly zero gets the
                 // positive color.
-                MoneyRepEntry.Data item = ((current2.Key != 0) ? new MoneyRepEntry.Data(current2.Value.first.toCurrency(), current2.Key, (!(current2.Value.first >= 0f)) ? negativeColor : positiveColor) : new MoneyRepEntry.Data(Company.extrapolatMoneyPerTick(current2.Value.first, duration).toCurrency(), current2.Key, (!(current2.Value.first >= 0f)) ? negativeColor : positiveColor));
+                MoneyRepEntry.Data item = ((eventSum.Key != 0) ? new MoneyRepEntry.Data(eventSum.Value.first.toCurrency(), eventSum.Key, (!(eventSum.Value.first >= 0f)) ? negativeColor : positiveColor) : new MoneyRepEntry.Data(Company.extrapolatMoneyPerTick(eventSum.Value.first, duration).toCurrency(), eventSum.Key, (!(eventSum.Value.first >= 0f)) ? negativeColor : positiveColor));
                 list.Add(item);
             }
         }
@@ -114,23 +114,23 @@ public class TabletMenuBalanceState : BasicBusMenuState, GARRETRAFriendSingleton
                 value.second += (float)current.second;
                 _tmpAccBuffer[current.third] = value;
             }
-            using Dictionary<Company.TickData.Event, Pair<float, float>>.Enumerator enumerator2 = _tmpAccBuffer.GetEnumerator();
-            while (enumerator2.MoveNext())
+            using Dictionary<Company.TickData.Event, Pair<float, float>>.Enumerator sumEnumerator = _tmpAccBuffer.GetEnumerator();
+            while (sumEnumerator.MoveNext())
             {
-                KeyValuePair<Company.TickData.Event, Pair<float, float>> current2 = enumerator2.Current;
+                KeyValuePair<Company.TickData.Event, Pair<float, float>> eventSum = sumEnumerator.Current;
                 // The share of reached to possible points is clamped to 0..1: 30 of 40 gives 0.75,
                 // shown as "75%" and positive.
-                float num = Mathf.Clamp01(current2.Value.first / current2.Value.second);
+                float repShare = Mathf.Clamp01(eventSum.Value.first / eventSum.Value.second);
                 Color color;
                 MoneyRepEntry.Data.SpriteType type = MoneyRepEntry.Data.SpriteType.Neutral;
                 // Below 0.33 is negative, below 0.66 neutral, and anything higher positive. Each
                 // band sets both the color and the sprite.
-                if (num < 0.33f)
+                if (repShare < 0.33f)
                 {
                     color = negativeColor;
                     type = MoneyRepEntry.Data.SpriteType.Negative;
                 }
-                else if (num < 0.66f)
+                else if (repShare < 0.66f)
                 {
                     color = neutralColor;
                     type = MoneyRepEntry.Data.SpriteType.Neutral;
@@ -140,7 +140,7 @@ public class TabletMenuBalanceState : BasicBusMenuState, GARRETRAFriendSingleton
                     color = positiveColor;
                     type = MoneyRepEntry.Data.SpriteType.Positive;
                 }
-                list.Add(new MoneyRepEntry.Data(Mathf.RoundToInt(num * 100f).ToString() + "%", current2.Key, color, type));
+                list.Add(new MoneyRepEntry.Data(Mathf.RoundToInt(repShare * 100f).ToString() + "%", eventSum.Key, color, type));
             }
             // The overall slider only changes when tick data exists.
             reputation.value = tickData.getReputationPercentage(true);

@@ -99,9 +99,9 @@ public class TabletMenuRouteState : BasicMenuMapState, GARRETRAFriendSingleton<C
     public int getSelectedRouteID() { return _currentSelectedRouteIndex; }
     public Transform getBusStop(int id)
     {
-        BusstopButton result;
-        if (_busstopDic.TryGetValue(id, out result))
-            return result.transform;
+        BusstopButton busstopButton;
+        if (_busstopDic.TryGetValue(id, out busstopButton))
+            return busstopButton.transform;
         return null;
     }
 
@@ -119,11 +119,11 @@ public class TabletMenuRouteState : BasicMenuMapState, GARRETRAFriendSingleton<C
     /// </summary>
     public RouteListElement getRouteListElement(int routeID)
     {
-        RouteListElement result;
-        _routeListDic.TryGetValue(routeID, out result);
+        RouteListElement routeListElement;
+        _routeListDic.TryGetValue(routeID, out routeListElement);
 
-        if (result)
-            return result;
+        if (routeListElement)
+            return routeListElement;
 
         return null;
     }
@@ -369,8 +369,8 @@ public class TabletMenuRouteState : BasicMenuMapState, GARRETRAFriendSingleton<C
             BusstopButton bsb;
             if (!_busstopDic.TryGetValue(busstopID.getID(), out bsb))
             {
-                      		GameObject obj = ObjectPoolController.Instantiate(busstopElementPrefab);
-                bsb = obj.GetComponent<BusstopButton>();
+                      		GameObject busstopObject = ObjectPoolController.Instantiate(busstopElementPrefab);
+                bsb = busstopObject.GetComponent<BusstopButton>();
 
                 bsb.setBusstop(bs);
                 bsb.registerOnInput(onBusstopClick);
@@ -598,11 +598,11 @@ public class TabletMenuRouteState : BasicMenuMapState, GARRETRAFriendSingleton<C
 
     private void addToRouteList(Company.CompanyData.RouteInfo routeInfo)
     {
-        GameObject obj = ObjectPoolController.Instantiate(listElementPrefab);
-        RectTransform rect = obj.GetComponent<RectTransform>();
+        GameObject listElementObject = ObjectPoolController.Instantiate(listElementPrefab);
+        RectTransform rect = listElementObject.GetComponent<RectTransform>();
         rect.SetParent(listContainer, false);
 
-        RouteListElement routeElement = obj.GetComponent<RouteListElement>();
+        RouteListElement routeElement = listElementObject.GetComponent<RouteListElement>();
         routeElement.setRouteID(routeInfo.ID, this);
         routeElement.registerOnInput(onRouteListElementPressed);
 
@@ -670,12 +670,12 @@ public class TabletMenuRouteState : BasicMenuMapState, GARRETRAFriendSingleton<C
         {
             int driverID = routeInfo.assignedDrivers[i];
 
-            GameObject obj = ObjectPoolController.Instantiate(driverListElementPrefab);
-            RectTransform rect = obj.GetComponent<RectTransform>();
+            GameObject driverElementObject = ObjectPoolController.Instantiate(driverListElementPrefab);
+            RectTransform rect = driverElementObject.GetComponent<RectTransform>();
             rect.SetParent(driverListContainer);
             rect.localScale = Vector.One;
 
-            RouteDriverListElement rdle = obj.GetComponent<RouteDriverListElement>();
+            RouteDriverListElement rdle = driverElementObject.GetComponent<RouteDriverListElement>();
             rdle.setDriverInfo(driverID, routeInfo.ID);
             rdle.registerOnRemove(onDriverRemove);
         }
@@ -706,8 +706,8 @@ public class TabletMenuRouteState : BasicMenuMapState, GARRETRAFriendSingleton<C
         float entryHeight = busstopListContainer.GetComponent<GridLayoutGroup>().cellSize.y;
         foreach (int busstopIndex in routeInfo.route)
         {
-            GameObject obj = ObjectPoolController.Instantiate(busstopListElementPrefab);
-            RectTransform rect = obj.GetComponent<RectTransform>();
+            GameObject busstopElementObject = ObjectPoolController.Instantiate(busstopListElementPrefab);
+            RectTransform rect = busstopElementObject.GetComponent<RectTransform>();
             if (!init)
             {
                 init = true;
@@ -718,7 +718,7 @@ public class TabletMenuRouteState : BasicMenuMapState, GARRETRAFriendSingleton<C
             rect.SetParent(busstopListContainer);
             rect.localScale = Vector.One;
 
-            BusstopListElement busstopButton = obj.GetComponent<BusstopListElement>();
+            BusstopListElement busstopButton = busstopElementObject.GetComponent<BusstopListElement>();
             busstopButton.setBusstop(busstopIndex);
             busstopButton.setIndex(indexCounter);
             busstopButton.registerOnDragUp(onBusstopDragUp);
@@ -729,7 +729,7 @@ public class TabletMenuRouteState : BasicMenuMapState, GARRETRAFriendSingleton<C
         }
     }
 
-    private void onBusstopDragEnd(PointerEventData obj)
+    private void onBusstopDragEnd(PointerEventData eventData)
     {
         redrawCurrentEditingRoute();
         updateBusstopList();
@@ -744,18 +744,18 @@ public class TabletMenuRouteState : BasicMenuMapState, GARRETRAFriendSingleton<C
     private void swapBusstopListElements(int index, int delta)
     {
         List<int> currentBusRoute = _currentEditingRoute.route;
-        int idx1 = Mathf.Clamp(index, 0, currentBusRoute.Count - 1);
-        int idx2 = Mathf.Clamp(index + delta, 0, currentBusRoute.Count - 1);
+        int fromIndex = Mathf.Clamp(index, 0, currentBusRoute.Count - 1);
+        int toIndex = Mathf.Clamp(index + delta, 0, currentBusRoute.Count - 1);
 
-        Transform t1 = busstopListContainer.GetChild(idx1);
-        Transform t2 = busstopListContainer.GetChild(idx2);
+        Transform fromRow = busstopListContainer.GetChild(fromIndex);
+        Transform toRow = busstopListContainer.GetChild(toIndex);
 
-        t1.SetSiblingIndex(idx2);
-        t2.SetSiblingIndex(idx1);
+        fromRow.SetSiblingIndex(toIndex);
+        toRow.SetSiblingIndex(fromIndex);
 
-        int tmp = currentBusRoute[idx2];
-        currentBusRoute[idx2] = currentBusRoute[idx1];
-        currentBusRoute[idx1] = tmp;
+        int swappedStop = currentBusRoute[toIndex];
+        currentBusRoute[toIndex] = currentBusRoute[fromIndex];
+        currentBusRoute[fromIndex] = swappedStop;
         LayoutRebuilder.MarkLayoutForRebuild(busstopListContainer);
     }
 
@@ -773,8 +773,8 @@ public class TabletMenuRouteState : BasicMenuMapState, GARRETRAFriendSingleton<C
 	{
 		// Colors repeat every pool-size IDs. For example, ID 7 with a pool of 5 colors uses entry
 		// 2.
-		int color = info.ID % Config.data.routeColorPoolByID.Count;
-		return Config.data.routeColorPoolByID[color];
+		int colorIndex = info.ID % Config.data.routeColorPoolByID.Count;
+		return Config.data.routeColorPoolByID[colorIndex];
 	}
 
 	private void onBusstopClick(byte data, GameObject sender)

@@ -34,19 +34,19 @@ namespace CyriTec
 
     public void setSelected(bool state = true, bool alwaysNotifyListeners = true)
     {
-      // flag is true when the state actually changes.
-      bool flag = this.Element.isOn != state;
+      // stateChanged is true when the state actually changes.
+      bool stateChanged = this.Element.isOn != state;
       this.Element.isOn = state;
       // An unchanged state raises no Toggle event, so listeners are notified directly when
       // alwaysNotifyListeners asks for it. A change on an inactive or disabled toggle is also
       // forwarded directly. Both paths still respect the static mute flag.
-      if (alwaysNotifyListeners && !flag)
+      if (alwaysNotifyListeners && !stateChanged)
       {
         this.onValueChanged(state);
       }
       else
       {
-        if (!(flag & !this.Element.isActiveAndEnabled))
+        if (!(stateChanged & !this.Element.isActiveAndEnabled))
           return;
         this.onValueChanged(state);
       }

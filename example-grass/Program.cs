@@ -1,4 +1,4 @@
-// The grass example (example-grass/): plays Unity's part for the Shrubbery component of 002_part and no more. It builds a scene with
+// The grass example (example-grass/): plays Unity's part for the Shrubbery component (Shrubbery/) and no more. It builds a scene with
 // a camera, a ground collider and a Shrubbery, adds grass and detail instances through the component's API as its editor brush
 // would, steps frames, and prints what the component computed: the containers' meshes, the renderers switched by the camera's
 // distance, and the wind parameters pushed to the grass materials.

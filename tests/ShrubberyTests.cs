@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The grass and detail component (002_part): a meadow built from painted instances, culled by
+// The grass and detail component (Shrubbery): a meadow built from painted instances, culled by
 // distance from the camera as frames run; then the OctTree rules it rests on.
 [Collection("Host")]
 public class ShrubberyTests : IDisposable

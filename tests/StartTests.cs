@@ -7,12 +7,12 @@ using Xunit;
 // The start (example/) run as a user runs it: the first run creates and saves a new company, the second lists and loads it.
 public class StartTests
 {
-	// The start runs in the checkout, where the engine stand-in finds 001_CyriTec/Resources.
+	// The start runs in the checkout, where the engine stand-in finds CyriTec/Resources.
 	static string repoRoot([CallerFilePath] string file = "")
 	{
 		foreach (string from in new[] { Path.GetDirectoryName(file), System.AppDomain.CurrentDomain.BaseDirectory, Directory.GetCurrentDirectory() })
 			for (var d = new DirectoryInfo(from); d != null; d = d.Parent)
-				if (Directory.Exists(Path.Combine(d.FullName, "001_CyriTec", "Resources"))) return d.FullName;
+				if (Directory.Exists(Path.Combine(d.FullName, "CyriTec", "Resources"))) return d.FullName;
 		return Directory.GetCurrentDirectory();
 	}
 

@@ -27,7 +27,7 @@ namespace UnityEngine
 				if (s_resourcesPath != null) return s_resourcesPath;
 				for (DirectoryInfo d = new DirectoryInfo(Directory.GetCurrentDirectory()); d != null; d = d.Parent)
 				{
-					string p = Path.Combine(d.FullName, "001_CyriTec", "Resources");
+					string p = Path.Combine(d.FullName, "CyriTec", "Resources");
 					if (Directory.Exists(p)) return s_resourcesPath = p;
 				}
 				return s_resourcesPath = Path.Combine(Directory.GetCurrentDirectory(), "Resources");

@@ -90,7 +90,7 @@ public class ModManager : GARRETRAFriendSingleton<ModManager>
 		}
 		finally
 		{
-			((IDisposable)(object)enumerator).Dispose();
+			enumerator.Dispose();
 		}
 		return _tmpEntries.AsReadOnly();
 	}
@@ -273,7 +273,7 @@ public class ModManager : GARRETRAFriendSingleton<ModManager>
 			}
 			finally
 			{
-				((IDisposable)(object)enumerator).Dispose();
+				enumerator.Dispose();
 			}
 		}
 	}
@@ -300,7 +300,7 @@ public class ModManager : GARRETRAFriendSingleton<ModManager>
 			}
 			finally
 			{
-				((IDisposable)(object)enumerator).Dispose();
+				enumerator.Dispose();
 			}
 		}
 	}

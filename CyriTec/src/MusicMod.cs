@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -11,22 +10,22 @@ public class MusicMod : Mod, GARRETRAFriendSingleton<ModManager>.Friend
 	public override void activateMod()
 	{
 		List<string> musicFilenames = ModManager.getMusicFilenames(rootFolder);
-		List<AudioClip> list = new List<AudioClip>();
+		List<AudioClip> clips = new List<AudioClip>();
 		List<string>.Enumerator enumerator = musicFilenames.GetEnumerator();
 		try
 		{
 			while (enumerator.MoveNext())
 			{
-				string current = enumerator.Current;
-				AudioClip item = ModManager.loadAudioClipFromFile(current);
-				list.Add(item);
+				string musicFilename = enumerator.Current;
+				AudioClip item = ModManager.loadAudioClipFromFile(musicFilename);
+				clips.Add(item);
 			}
 		}
 		finally
 		{
-			((IDisposable)(object)enumerator).Dispose();
+			enumerator.Dispose();
 		}
 		// Reached through the friend singleton, passing this mod as the caller.
-		GARRETRAFriendSingleton<ModManager>.instance<MusicMod>(this).ModPlaylist.AddRange(list);
+		GARRETRAFriendSingleton<ModManager>.instance<MusicMod>(this).ModPlaylist.AddRange(clips);
 	}
 }

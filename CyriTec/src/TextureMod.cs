@@ -1,5 +1,4 @@
 using HeavyDutyInspector;
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -15,30 +14,28 @@ public class TextureMod : Mod
 
 	public override void activateMod()
 	{
-		List<Renderer> list = new List<Renderer>();
+		List<Renderer> sceneRenderers = new List<Renderer>();
 		// Includes inactive objects and assets. Only renderers with exactly one of these hide
 		// flags are excluded.
-		Renderer[] array = Resources.FindObjectsOfTypeAll<Renderer>();
-		foreach (Renderer item in array)
+		foreach (Renderer item in Resources.FindObjectsOfTypeAll<Renderer>())
 		{
 			if (item.hideFlags == HideFlags.NotEditable || item.hideFlags == HideFlags.HideAndDontSave || item.hideFlags == HideFlags.HideInHierarchy)
 			{
 				continue;
 			}
-			list.Add(item);
+			sceneRenderers.Add(item);
 		}
-		List<Renderer>.Enumerator enumerator = list.GetEnumerator();
+		List<Renderer>.Enumerator rendererEnumerator = sceneRenderers.GetEnumerator();
 		try
 		{
-			while (enumerator.MoveNext())
+			while (rendererEnumerator.MoveNext())
 			{
-				Renderer current = enumerator.Current;
-				if (current.sharedMaterials == null)
+				Renderer renderer = rendererEnumerator.Current;
+				if (renderer.sharedMaterials == null)
 				{
 					continue;
 				}
-				Material[] array2 = current.sharedMaterials;
-				foreach (Material mat in array2)
+				foreach (Material mat in renderer.sharedMaterials)
 				{
 					if (!(mat == null))
 					{
@@ -52,42 +49,42 @@ public class TextureMod : Mod
 		}
 		finally
 		{
-			((IDisposable)(object)enumerator).Dispose();
+			rendererEnumerator.Dispose();
 		}
 		List<string> textureFilenames = ModManager.getTextureFilenames(rootFolder);
-		List<string>.Enumerator enumerator2 = textureFilenames.GetEnumerator();
+		List<string>.Enumerator filenameEnumerator = textureFilenames.GetEnumerator();
 		try
 		{
-			while (enumerator2.MoveNext())
+			while (filenameEnumerator.MoveNext())
 			{
-				string current2 = enumerator2.Current;
-				string fileNameWithoutExtension = System.IO.Path.GetFileNameWithoutExtension(current2);
-				List<Pair<Material, string>> value;
-				if (sceneMaterials.TryGetValue(fileNameWithoutExtension, out value))
+				string textureFilename = filenameEnumerator.Current;
+				string fileNameWithoutExtension = System.IO.Path.GetFileNameWithoutExtension(textureFilename);
+				List<Pair<Material, string>> materialSlots;
+				if (sceneMaterials.TryGetValue(fileNameWithoutExtension, out materialSlots))
 				{
 					// Loaded once per file and shared by all matching materials. Files matching no
 					// texture name are never loaded.
-					Texture2D tex = ModManager.loadTextureFromFile(current2);
-					List<Pair<Material, string>>.Enumerator enumerator4 = value.GetEnumerator();
+					Texture2D tex = ModManager.loadTextureFromFile(textureFilename);
+					List<Pair<Material, string>>.Enumerator entryEnumerator = materialSlots.GetEnumerator();
 					try
 					{
-						while (enumerator4.MoveNext())
+						while (entryEnumerator.MoveNext())
 						{
-							Pair<Material, string> current4 = enumerator4.Current;
-							rollbackList.Add(current4.first);
-							current4.first.SetTexture(current4.second, tex);
+							Pair<Material, string> entry = entryEnumerator.Current;
+							rollbackList.Add(entry.first);
+							entry.first.SetTexture(entry.second, tex);
 						}
 					}
 					finally
 					{
-						((IDisposable)(object)enumerator4).Dispose();
+						entryEnumerator.Dispose();
 					}
 				}
 			}
 		}
 		finally
 		{
-			((IDisposable)(object)enumerator2).Dispose();
+			filenameEnumerator.Dispose();
 		}
 	}
 
@@ -115,13 +112,13 @@ public class TextureMod : Mod
 		{
 			while (enumerator.MoveNext())
 			{
-				Material current = enumerator.Current;
-				Resources.UnloadAsset(current);
+				Material mat = enumerator.Current;
+				Resources.UnloadAsset(mat);
 			}
 		}
 		finally
 		{
-			((IDisposable)(object)enumerator).Dispose();
+			enumerator.Dispose();
 		}
 		rollbackList.Clear();
 	}

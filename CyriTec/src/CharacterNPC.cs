@@ -389,7 +389,7 @@ public class CharacterNPC : Character, GARRETRAFriendSingleton<WeatherSystem>.Fr
     }
 
     private void checkLOD() {
-        if (((Behaviour) _motor).enabled) {
+        if (_motor.enabled) {
             float distToPlayer = (GARRETRACamera.main.transform.position - getPosition()).sqrMagnitude;
             // Both sides of the comparison are squared distances.
             _agent.obstacleAvoidanceType =

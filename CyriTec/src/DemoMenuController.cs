@@ -61,12 +61,12 @@ public class DemoMenuController : GameMainState, GARRETRAFriendSingleton<Weather
 	protected override void onAwake()
 	{
 		_missionSystem = GetComponentInChildren<MissionSystem>();
-		if ((UnityEngine.Object)_missionSystem != (UnityEngine.Object)null)
+		if (_missionSystem != null)
 		{
 			_missionSystem.enabled = false;
 		}
 		_challengeSystem = GetComponentInChildren<ChallengeSystem>();
-		if ((UnityEngine.Object)_challengeSystem != (UnityEngine.Object)null)
+		if (_challengeSystem != null)
 		{
 			_challengeSystem.enabled = false;
 		}
@@ -99,11 +99,11 @@ public class DemoMenuController : GameMainState, GARRETRAFriendSingleton<Weather
 		canvas.gameObject.SetActive(value: true);
 		updateScreen();
 		Registry.Tutorial.doingTutorial = false;
-		if ((UnityEngine.Object)_missionSystem != (UnityEngine.Object)null)
+		if (_missionSystem != null)
 		{
 			_missionSystem.enabled = false;
 		}
-		if ((UnityEngine.Object)_challengeSystem != (UnityEngine.Object)null)
+		if (_challengeSystem != null)
 		{
 			_challengeSystem.enabled = false;
 		}
@@ -115,7 +115,7 @@ public class DemoMenuController : GameMainState, GARRETRAFriendSingleton<Weather
 			while (enumerator.MoveNext())
 			{
 				Bus current = enumerator.Current;
-				if ((UnityEngine.Object)current != (UnityEngine.Object)null)
+				if (current != null)
 				{
 					UnityEngine.Object.Destroy(current.gameObject);
 				}
@@ -130,11 +130,11 @@ public class DemoMenuController : GameMainState, GARRETRAFriendSingleton<Weather
 		// The AI directors stay off in the menu and are turned back on only at the end of
 		// setupDriveSession.
 		aiDirector.enableDirectors(enable: false);
-		if ((UnityEngine.Object)lodSystem != (UnityEngine.Object)null)
+		if (lodSystem != null)
 		{
 			lodSystem.pause = true;
 		}
-		if ((UnityEngine.Object)playerObserver != (UnityEngine.Object)null)
+		if (playerObserver != null)
 		{
 			playerObserver.enabled = false;
 		}
@@ -145,11 +145,11 @@ public class DemoMenuController : GameMainState, GARRETRAFriendSingleton<Weather
 	{
 		canvas.gameObject.SetActive(value: false);
 		_currentActiveScreen = endScreensStart;
-		if ((UnityEngine.Object)_missionSystem != (UnityEngine.Object)null)
+		if (_missionSystem != null)
 		{
 			_missionSystem.enabled = false;
 		}
-		if ((UnityEngine.Object)_challengeSystem != (UnityEngine.Object)null)
+		if (_challengeSystem != null)
 		{
 			_challengeSystem.enabled = false;
 		}
@@ -227,21 +227,21 @@ public class DemoMenuController : GameMainState, GARRETRAFriendSingleton<Weather
 		ConfigData.BusModel busModel = Config.data.getBusModel(CustomSettings.data.demoVersionBusmodel);
 		GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(busModel.prefab, busspawnPosition.position, Quaternion.LookRotation(busspawnPosition.forward));
 		Registry.spawnedBusses.Add(gameObject.GetComponent<Bus>());
-		if ((UnityEngine.Object)GARRETRACamera.main != (UnityEngine.Object)null)
+		if (GARRETRACamera.main != null)
 		{
 			// Index 0 is the bus just added, which relies on onEntry having emptied the list. The
 			// camera starts 12 units above it, looking along its heading.
 			GARRETRACamera.main.transform.position = Registry.spawnedBusses[0].getPosition() + Vector.Up * 12f;
 			GARRETRACamera.main.transform.forward = Registry.spawnedBusses[0].getForwardDirection();
 		}
-		if ((UnityEngine.Object)lodSystem != (UnityEngine.Object)null)
+		if (lodSystem != null)
 		{
 			// The LOD system is updated fully before unpausing, so it starts from the new spawn
 			// position.
 			lodSystem.forceCompleteUpdate();
 			lodSystem.pause = false;
 		}
-		if ((UnityEngine.Object)playerObserver != (UnityEngine.Object)null)
+		if (playerObserver != null)
 		{
 			playerObserver.enabled = true;
 		}
@@ -250,7 +250,7 @@ public class DemoMenuController : GameMainState, GARRETRAFriendSingleton<Weather
 		{
 			// Only root objects are messaged. BroadcastMessage walks down to their children, so
 			// each active object is reached once.
-			if ((UnityEngine.Object)array[i] != (UnityEngine.Object)null && (UnityEngine.Object)array[i].transform.parent == (UnityEngine.Object)null)
+			if (array[i] != null && array[i].transform.parent == null)
 			{
 				array[i].BroadcastMessage("OnDriveSessionStart", SendMessageOptions.DontRequireReceiver);
 			}

@@ -173,7 +173,7 @@ public class VehicleEngineAudio : GARRETRAMonoBehaviour, GARRETRAFriendSingleton
 		rpm *= 0.001f;
 		for (int i = 0; i < rpmSounds.Count; i++)
 		{
-			if (!(rpmSounds[i].source == null) && ((Component)rpmSounds[i].source).gameObject.activeInHierarchy)
+			if (!(rpmSounds[i].source == null) && rpmSounds[i].source.gameObject.activeInHierarchy)
 			{
 				if (!_soundOn)
 				{
@@ -202,7 +202,7 @@ public class VehicleEngineAudio : GARRETRAMonoBehaviour, GARRETRAFriendSingleton
 		speed *= 3.6f;
 		for (int j = 0; j < speedSounds.Count; j++)
 		{
-			if (speedSounds[j].source == null || !((Component)speedSounds[j].source).gameObject.activeInHierarchy)
+			if (speedSounds[j].source == null || !speedSounds[j].source.gameObject.activeInHierarchy)
 			{
 				continue;
 			}

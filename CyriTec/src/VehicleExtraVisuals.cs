@@ -30,7 +30,7 @@ public class VehicleExtraVisuals : GARRETRAMonoBehaviour
 		{
 			if (_steeringWheelIKRoot == null && steeringWheel != null)
 			{
-				GameObject gameObject = new GameObject(((Object)steeringWheel).name + "_IKRoot");
+				GameObject gameObject = new GameObject(steeringWheel.name + "_IKRoot");
 				_steeringWheelIKRoot = gameObject.transform;
 				_steeringWheelIKRoot.parent = steeringWheel.parent;
 				_steeringWheelIKRoot.position = steeringWheel.position;
@@ -47,7 +47,7 @@ public class VehicleExtraVisuals : GARRETRAMonoBehaviour
 		{
 			if (SteeringWheelIKRoot != null && _steeringWheelIKLeftTarget == null && steeringWheel != null)
 			{
-				GameObject gameObject = new GameObject(((Object)steeringWheel).name + "_IKLeftTarget");
+				GameObject gameObject = new GameObject(steeringWheel.name + "_IKLeftTarget");
 				_steeringWheelIKLeftTarget = gameObject.transform;
 				_steeringWheelIKLeftTarget.parent = _steeringWheelIKRoot;
 				setInitialIKTargetPositioning(_steeringWheelIKLeftTarget, right: false);
@@ -62,7 +62,7 @@ public class VehicleExtraVisuals : GARRETRAMonoBehaviour
 		{
 			if (SteeringWheelIKRoot != null && _steeringWheelIKRightTarget == null && steeringWheel != null)
 			{
-				GameObject gameObject = new GameObject(((Object)steeringWheel).name + "_IKRightTarget");
+				GameObject gameObject = new GameObject(steeringWheel.name + "_IKRightTarget");
 				_steeringWheelIKRightTarget = gameObject.transform;
 				_steeringWheelIKRightTarget.parent = _steeringWheelIKRoot;
 				setInitialIKTargetPositioning(_steeringWheelIKRightTarget, right: true);
@@ -77,7 +77,7 @@ public class VehicleExtraVisuals : GARRETRAMonoBehaviour
 		// The right target mirrors the left one in position and rotation.
 		target.localRotation = Quaternion.Euler(17.5f, right ? 78.5f : (-78.5f), right ? 230f : 130f);
 		float sideSign = (right ? (-1f) : 1f);
-		MeshFilter component = ((Component)steeringWheel).GetComponent<MeshFilter>();
+		MeshFilter component = steeringWheel.GetComponent<MeshFilter>();
 		float sideOffset = 0f;
 		float heightOffset = 0f;
 		float forwardOffset = 0.1f;

@@ -25,7 +25,7 @@ public class VehicleFlaresActivator : GARRETRAMonoBehaviour
 			foreach (ProFlare childrenProFlare in childrenProFlares)
 			{
 				// Flares tagged FlareAlwaysActive keep their look and are never switched off.
-				if (!(((Component)childrenProFlare).tag == "FlareAlwaysActive"))
+				if (!(childrenProFlare.tag == "FlareAlwaysActive"))
 				{
 					childrenProFlare.GlobalBrightness *= Config.data.carFlareBrightnessFactor;
 					childrenProFlare.GlobalScale *= Config.data.carFlareGlobalScaleFactor;
@@ -55,9 +55,9 @@ public class VehicleFlaresActivator : GARRETRAMonoBehaviour
 					flaresEnabled = CustomSettings.data.enableCarFlares;
 					foreach (ProFlare childrenProFlare in childrenProFlares)
 					{
-						if (((Component)childrenProFlare).tag != "FlareAlwaysActive")
+						if (childrenProFlare.tag != "FlareAlwaysActive")
 						{
-							((Behaviour)childrenProFlare).enabled = flaresEnabled.Value;
+							childrenProFlare.enabled = flaresEnabled.Value;
 						}
 					}
 				}

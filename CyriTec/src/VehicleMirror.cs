@@ -120,7 +120,7 @@ public class VehicleMirror : GARRETRAMonoBehaviour
 	protected override void onAwake()
 	{
 		_cam = GetComponent<Camera>();
-		((Behaviour)_cam).enabled = false;
+		_cam.enabled = false;
 		_forceMirrorUpdate = true;
 	}
 
@@ -131,16 +131,16 @@ public class VehicleMirror : GARRETRAMonoBehaviour
 		_vehWidth = _veh.getTotalWidth();
 		// The reference point is the front top of the vehicle, moved to the chosen side. It is
 		// stored in local space so it follows the vehicle.
-		Vector3 referencePoint = _veh.getPosition() + _veh.getSizeExtentFront() * ((Component)_veh).transform.forward + _veh.getSizeExtentUpper() * ((Component)_veh).transform.up;
+		Vector3 referencePoint = _veh.getPosition() + _veh.getSizeExtentFront() * _veh.transform.forward + _veh.getSizeExtentUpper() * _veh.transform.up;
 		if (referenceAnchor == ReferencePos.Left)
 		{
-			referencePoint -= _veh.getSizeExtentLeft() * ((Component)_veh).transform.right;
+			referencePoint -= _veh.getSizeExtentLeft() * _veh.transform.right;
 		}
 		else if (referenceAnchor == ReferencePos.Right)
 		{
-			referencePoint += _veh.getSizeExtentRight() * ((Component)_veh).transform.right;
+			referencePoint += _veh.getSizeExtentRight() * _veh.transform.right;
 		}
-		_localReferencePoint = ((Component)_veh).transform.InverseTransformPoint(referencePoint);
+		_localReferencePoint = _veh.transform.InverseTransformPoint(referencePoint);
 		setupMirrorCamera();
 		foreach (MirrorInfo item in _mirrorMesh)
 		{
@@ -158,14 +158,14 @@ public class VehicleMirror : GARRETRAMonoBehaviour
 		float viewWidth = _vehWidth * vehicleWidthFactor + leftRightStreetViewWidth;
 		// Example: width 2.5 plus 1.5 of street, over height 3, gives aspect 1.33.
 		_cam.aspect = viewWidth / scaledHeight;
-		Vector3 camPosition = ((Component)_veh).transform.TransformPoint(_localReferencePoint);
+		Vector3 camPosition = _veh.transform.TransformPoint(_localReferencePoint);
 		Vector3 lookTarget = camPosition;
 		// The camera sits nearClip - cutInDistance ahead and looks back. The near plane therefore
 		// lands roughly cutInDistance behind the reference point.
-		camPosition += _veh.getForwardDirection() * (nearClip - cutInDistance) + ((Component)_veh).transform.up * upPos + ((Component)_veh).transform.right * rightPos;
-		lookTarget += ((Component)_veh).transform.up * targetPosUp + ((Component)_veh).transform.right * targetPosRight;
-		((Component)_cam).transform.position = camPosition;
-		((Component)_cam).transform.rotation = Quaternion.LookRotation(lookTarget - camPosition, ((Component)_veh).transform.up);
+		camPosition += _veh.getForwardDirection() * (nearClip - cutInDistance) + _veh.transform.up * upPos + _veh.transform.right * rightPos;
+		lookTarget += _veh.transform.up * targetPosUp + _veh.transform.right * targetPosRight;
+		_cam.transform.position = camPosition;
+		_cam.transform.rotation = Quaternion.LookRotation(lookTarget - camPosition, _veh.transform.up);
 		// Texture height is half the screen height times resolutionFactor. Example: 1080 gives
 		// 540, and aspect 1.33 then gives width 720. Textures are recreated only when the size
 		// changes.
@@ -184,10 +184,10 @@ public class VehicleMirror : GARRETRAMonoBehaviour
 	public void addMirrorRenderer(MeshRenderer mesh, MirrorType mirrorPos)
 	{
 		setupMirrorMaterial(mesh, mirrorPos);
-		OnVisibilityChangeDelegate onVisibilityChangeDelegate = ((Component)mesh).GetComponent<OnVisibilityChangeDelegate>();
+		OnVisibilityChangeDelegate onVisibilityChangeDelegate = mesh.GetComponent<OnVisibilityChangeDelegate>();
 		if (onVisibilityChangeDelegate == null)
 		{
-			onVisibilityChangeDelegate = ((Component)mesh).gameObject.AddComponent<OnVisibilityChangeDelegate>();
+			onVisibilityChangeDelegate = mesh.gameObject.AddComponent<OnVisibilityChangeDelegate>();
 		}
 		_mirrorMesh.Add(new MirrorInfo
 		{
@@ -201,11 +201,11 @@ public class VehicleMirror : GARRETRAMonoBehaviour
 	{
 		// Keep the existing material if it already uses the mirror shader. Otherwise a new
 		// material with that shader is made.
-		Material mirrorMaterial = ((((Renderer)mesh).material.shader == mirrorImageShader) ? ((Renderer)mesh).material : new Material(mirrorImageShader));
+		Material mirrorMaterial = ((mesh.material.shader == mirrorImageShader) ? mesh.material : new Material(mirrorImageShader));
 		getTextureScaleOffset(mirrorPos, out var texScale, out var texOffset);
 		mirrorMaterial.SetTextureScale("_MainTex", texScale);
 		mirrorMaterial.SetTextureOffset("_MainTex", texOffset);
-		((Renderer)mesh).material = mirrorMaterial;
+		mesh.material = mirrorMaterial;
 	}
 
 	public bool shouldRender()
@@ -260,7 +260,7 @@ public class VehicleMirror : GARRETRAMonoBehaviour
 		}
 		for (int i = 0; i < _mirrorMesh.Count; i++)
 		{
-			Material material = ((Renderer)_mirrorMesh[i].renderer).material;
+			Material material = _mirrorMesh[i].renderer.material;
 			// The main texture holds the older image and the blend texture the newest. The blend
 			// factor goes 0, 0.5, then 1 over the frames without a render.
 			material.mainTexture = _targetTex[(_currRenderTarget + 1) % _targetTex.Length];

@@ -35,7 +35,7 @@ namespace CyriTec
       // Handle resizes are observed through a RectTransformDimensionChangeDelegate on the handle.
       // An existing one is reused and a new one is added only if none is there.
       this.dimChangeDelegate = this.Element.handleRect.GetComponent<RectTransformDimensionChangeDelegate>();
-      if ((UnityEngine.Object) this.dimChangeDelegate == (UnityEngine.Object) null)
+      if (this.dimChangeDelegate == null)
         this.dimChangeDelegate = this.Element.handleRect.gameObject.AddComponent<RectTransformDimensionChangeDelegate>();
       this.dimChangeDelegate.registerDelegate(new Action<RectTransform>(this.onHandleDimensionChange));
       this.registerPointerEventListener(EventTriggerType.Scroll, new Action<PointerEventData>(this.onScroll));
@@ -60,7 +60,7 @@ namespace CyriTec
     protected override void onDestroy()
     {
       // Unity's null test also covers a delegate that was destroyed together with the handle.
-      if (!((UnityEngine.Object) this.dimChangeDelegate != (UnityEngine.Object) null))
+      if (!(this.dimChangeDelegate != null))
         return;
       this.dimChangeDelegate.unregisterDelegate(new Action<RectTransform>(this.onHandleDimensionChange));
     }
@@ -100,7 +100,7 @@ namespace CyriTec
     private IEnumerator updateVisibilityCo()
     {
       this.visibilityUpdatePending = true;
-      yield return (object) new WaitForEndOfFrame();
+      yield return new WaitForEndOfFrame();
       this.gameObject.SetActive(!this.hidden);
       this.visibilityUpdatePending = false;
     }

@@ -20,7 +20,6 @@ public class NotificationObserver : GARRETRAMonoBehaviour {
     private List<NotificationSystem.Notification> _tmpNotifications = new List<NotificationSystem.Notification>(16);
     private Dictionary<NotificationSystem.Notification, NotificationMessageUI> _instances = new Dictionary<NotificationSystem.Notification, NotificationMessageUI>();
     private NotificationSystem.Notification _removedNotification;
-    private bool _isRemoving;
 
     protected override void onStart()
     {
@@ -56,7 +55,7 @@ public class NotificationObserver : GARRETRAMonoBehaviour {
         // remains.
         this._tmpNotifications.Clear();
         sys.getAllNotifications(this.displayType, ref this._tmpNotifications);
-        if (this._isRemoving)
+        if (this._removedNotification != null)
             this._tmpNotifications.Remove(this._removedNotification);
         for (int i = 0; i < this._tmpNotifications.Count; i++)
         {
@@ -97,9 +96,8 @@ public class NotificationObserver : GARRETRAMonoBehaviour {
             this._instances.Remove(msg);
         }
         this._removedNotification = msg;
-        this._isRemoving = true;
         this.updateSlots();
-        this._isRemoving = false;
+        this._removedNotification = null;
     }
 
     private void setSlot(int slot, NotificationSystem.Notification msg)

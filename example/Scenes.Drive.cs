@@ -80,6 +80,8 @@ namespace Example
 				add<RainEffect>(cam).enabled = false;
 				weather.getWeatherEntries().Add(new WeatherSystem.WeatherEntry { weather = w, tireFriction = friction[(int)w], weight = weights[(int)w], camera = cam.GetComponent<Camera>() });
 			}
+			// Rain drops on the screen, shown in the rain alone.
+			set(add<UIWeatherEffectActivator>(obj("RainDrops", weather.gameObject)), "weather", WeatherSystem.Weather.Rain);
 
 			// The special events a route may bring: a holiday (more passengers and cashier requests), heavy traffic (jams at the
 			// corners), construction sites (a jam on a street without a stop) and a reroute (stops swapped for nearby ones).
@@ -194,11 +196,12 @@ namespace Example
 			GameObject body = obj("geo", bus);
 			body.layer = LayerMask.NameToLayer("Vehicle");
 			add<BoxCollider>(body).size = new Vector3(2.5f, 3f, length);
+			// The wheels in WheelIndex order: front left, front right, rear left, rear right.
 			car.wheels = new EVP.Wheel[4];
 			for (int i = 0; i < 4; i++)
 			{
 				WheelCollider wheel = add<WheelCollider>(obj("WheelCollider" + i, bus));
-				wheel.transform.localPosition = new Vector3(i % 2 == 0 ? 1f : -1f, -1f, i < 2 ? length * 0.35f : -length * 0.35f);
+				wheel.transform.localPosition = new Vector3(i % 2 == 0 ? -1f : 1f, -1f, i < 2 ? length * 0.35f : -length * 0.35f);
 				car.wheels[i] = new EVP.Wheel { wheelCollider = wheel, wheelTransform = wheel.transform };
 			}
 			// A door group per door type, each door with its open position.

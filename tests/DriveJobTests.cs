@@ -362,9 +362,14 @@ public class DriveJobTests
 	[Fact]
 	public void eachDriveSetsAWeightedWeatherAndItsTireFriction()
 	{
+		// The game's dice are seeded: this seed rolls rain.
+		UnityEngine.Random.seed = 19;
 		driving("Weather Busses", () =>
 		{
 			WeatherSystem weather = Object.FindObjectOfType<WeatherSystem>();
+			// The rain drops show in the rain, though management's weather had hidden them.
+			Assert.Equal(WeatherSystem.Weather.Rain, weather.getCurrentWeather());
+			Assert.True(weather.transform.Find("RainDrops").gameObject.activeSelf);
 			WeatherSystem.WeatherEntry entry = weather.getWeatherEntries().Find(e => e.weather == weather.getCurrentWeather());
 			Assert.True(entry.weight > 0);
 			Assert.Equal(entry.tireFriction, Registry.spawnedBusses.Single().getCarControl().tireFriction);

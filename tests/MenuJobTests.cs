@@ -35,6 +35,21 @@ public class MenuJobTests
 	}
 
 	[Fact]
+	public void theIntroPausedBeforeItPlaysRunsToItsEndAndTheMenuFollows() => run(() =>
+	{
+		Play.log.Clear();
+		Program.boot(Play.data);
+		Play.wait(0.5f);
+		Play.press(Config.data.pauseKey);
+		VideoObject video = Object.FindObjectOfType<VideoObject>();
+		Play.until(() => video.isPlaying(), "the intro playing");
+		Assert.False(video.isPaused());
+		// The movie ends, as the engine ends it.
+		video.movie.Stop();
+		Play.until(() => Play.log.Contains("All videos done! Moving to next scene..."), "the intro's end");
+	});
+
+	[Fact]
 	public void deleteCompanyAsksAndRemovesItsSave() => run(() =>
 	{
 		Play.start(Play.data, "Doomed");
@@ -177,7 +192,7 @@ public class MenuJobTests
 	public void activeModsApplyWhenTheGameStarts() => run(() =>
 	{
 		modIni("Pack", "Mod", "Traffic", true, "[Traffic Settings]\nMaxVehicleCount=7\nVehicleSpawnInterval=2.5\nStartVehicleCount=3\n[Passenger Settings]\nMaxPassengerCount=11\nPassengerSpawnInterval=4\n");
-		modIni("Pack", "Mod", "Bus", true, "[Settings]\nBusses=Red\n[Red]\nBase=0\nModel=red.dae\nName=Red Bus\n");
+		modIni("Pack", "Mod", "Bus", true, "[Settings]\nBusses=Red\n[Red]\nBase=0\nModel=red.dae\nName=Red Bus\nMeshes=Body\n[Body]\nMaterials=Paint\n[Paint]\nShader=Standard\nBlendMode=Opaque\nColor=1,0,0\n");
 		modIni("Pack", "Mod", "Music", true);
 		modIni("Pack", "Mod", "Decals", false);
 		string files = Path.Combine(Play.data, "Modding", "Pack", "Mod", "Data", "Files");
@@ -197,6 +212,9 @@ public class MenuJobTests
 			director.getTrafficDirector().initialSpawnCount, director.getPassengerDirector().maxPassengerCount, director.getPassengerDirector().spawnInterval }.Select(v => Convert.ToString(v, System.Globalization.CultureInfo.InvariantCulture)));
 		Assert.InRange(director.getTrafficDirector().getVehicleCount(), 3, 7);
 		Assert.Equal("Red Bus", Config.data.getBusDB()["0_0_0"].modelName);
+		// A colour the material leaves out takes the mod manager's default.
+		BusMod.MaterialEntry paint = mods.getActiveMods().Select(m => m.mod).OfType<BusMod>().Single().modEntries["Red"].meshMatEntries["Body"].Single();
+		Assert.Equal(new[] { Color.red, Color.black }, new[] { paint.mainColor, paint.specColor });
 		Assert.Single(mods.ModPlaylist);
 		Assert.Equal(new[] { ModManager.ModType.Music, ModManager.ModType.Bus, ModManager.ModType.Traffic }, mods.getActiveMods().Select(m => m.type).ToArray());
 	});

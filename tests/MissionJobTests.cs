@@ -331,6 +331,29 @@ public class MissionJobTests
 	}
 
 	[Fact]
+	public void aRouteRatingChallengeWithNoRouteToRateIsShownAndDropped()
+	{
+		inManagement("Unrated Busses", () =>
+		{
+			UnityEngine.Random.seed = 14;
+			Play.until(() => data.busRoutes.Count == 1, "mission 02's route");
+			TabletMenuStateMachine.inst.switchTo<TabletMenuMoneyState>();
+			while (data.reputationLevel < 12)
+			{
+				Play.press(KeyCode.F7);
+				Play.wait(0.1f);
+			}
+			// No route was driven in the last tick, so the rating has no route: the overlay shows it all the same, and the
+			// next check drops it.
+			TabletMenuStateMachine.inst.switchTo<TabletMenuRouteState>();
+			Play.until(() => data.activeChallengeID == 0, "route rating challenge");
+			Assert.Equal(new Vector2(-1, -1), data.activeChallengeData);
+			Assert.Equal(0f, management.getChallengeSystem().getCurrChallengeProgress());
+			Play.until(() => saved.activeChallengeID == -1 && saved.lastChallengeReceived == 0, "challenge dropped");
+		});
+	}
+
+	[Fact]
 	public void achievementRules()
 	{
 		SteamTestControl.reset();

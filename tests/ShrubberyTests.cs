@@ -86,6 +86,63 @@ public class ShrubberyTests : IDisposable
 		Assert.Equal(4, shrub.grassCollections[1].tree.FindAll((c, s) => true).Count);
 	}
 
+	static Shrubbery meadow()
+	{
+		var ground = new GameObject("ground").AddComponent<MeshCollider>();
+		ground.sharedMesh = quad(new Vector3(-50, 0, -400), new Vector3(50, 0, 400), false);
+		var shrub = new GameObject("meadow").AddComponent<Shrubbery>();
+		shrub.shrubberyObject = new GameObject("containers").transform;
+		shrub.colliders = new[] { ground };
+		return shrub;
+	}
+
+	[Fact]
+	public void anEditedGrassAndASecondDetailMeshKeepTheirOwnCollections()
+	{
+		Shrubbery shrub = meadow();
+		var oldTex = new Texture2D(4, 4) { name = "old" };
+		var newTex = new Texture2D(4, 4) { name = "new" };
+		shrub.AddGrass(oldTex);
+		shrub.EditGrass(oldTex, newTex, Vector2.zero, Vector2.one);
+		shrub.AddGrassInstances(newTex, ring(new Vector3(0, 0, 20), 8), ups(8));
+		Assert.Single(shrub.grassCollections);
+		Assert.Equal(8, shrub.grasses.Single().count);
+
+		// Two meshes painted without previews: each gets its own collection and instances.
+		var mat = new Material(Shader.Find("Standard")) { name = "rock" };
+		Mesh rock = quad(new Vector3(-0.5f, 0, 0), new Vector3(0.5f, 1, 0), true), stone = quad(Vector3.zero, Vector3.one, true);
+		shrub.AddDetailInstances(mat, rock, ring(new Vector3(0, 0, 30), 5), ups(5));
+		shrub.AddDetailInstances(mat, stone, ring(new Vector3(0, 0, 40), 3), ups(3));
+		Assert.Equal(2, shrub.detailCollections.Length);
+		Assert.Equal(new[] { 5, 3 }, shrub.details.Select(d => d.count));
+	}
+
+	/// <summary>The roots of the quads a container's triangles draw.</summary>
+	static Vector3[] drawn(Shrubbery.Grass grass)
+	{
+		int[] tris = grass.container.sharedMesh.triangles;
+		Vector3[] verts = grass.container.sharedMesh.vertices;
+		return Enumerable.Range(0, tris.Length / 6).Where(q => tris[q * 6 + 1] != 0).Select(q => (verts[tris[q * 6]] + verts[tris[q * 6 + 5]]) * 0.5f).ToArray();
+	}
+
+	[Fact]
+	public void clusteringMovesAQuadToTheNearestContainerWhereItIsDrawn()
+	{
+		Shrubbery shrub = meadow();
+		var tex = new Texture2D(4, 4) { name = "grass" };
+		shrub.AddGrass(tex);
+		shrub.AddGrass(tex);
+		shrub.AddGrassInstances(tex, ring(new Vector3(0, 0, 20), 8), ups(8));
+		// One stroke over both ends of the field lands in the second container; its near half belongs to the first.
+		shrub.AddGrassInstances(tex, ring(new Vector3(0, 0, -300), 4).Concat(ring(new Vector3(0, 0, 40), 4)).ToArray(), ups(8));
+		Assert.Equal(new[] { 8, 8 }, shrub.grasses.Select(g => g.count));
+		shrub.UpdateClusters();
+		Assert.Equal(new[] { 12, 4 }, shrub.grasses.Select(g => g.count));
+		Assert.Equal(12, drawn(shrub.grasses[0]).Count(p => p.z > 0));
+		Assert.Equal(4, drawn(shrub.grasses[1]).Count(p => p.z < -290));
+		Assert.Equal(16, shrub.grasses.Sum(g => drawn(g).Length));
+	}
+
 	[Fact]
 	public void octTreeFindsWithinARadiusSplitsPastItsLimitAndClears()
 	{

@@ -50,16 +50,16 @@ public class Bus : Vehicle, GARRETRAFriendSingleton<HintSequenceSystem>.Friend, 
 
 		//Back wheels
 		CarAntiRollBar antiRollBarInBendyBusRear = this.getBendyBusRear() != null ? this.getBendyBusRear().GetComponent<CarAntiRollBar>() : null;
-		// The order is fixed: entries 0–2 are the right side (rear, rear section, front) and 3–5
-		// are the left side. kneelingCo applies kneelingFactorRight to the first three entries and
-		// kneelingFactorLeft to the last three. Without a bendy rear section, entries 2 and 5 are
-		// null.
+		// The order is fixed: entries 0–2 are the right side (front, rear, rear section; the wheels
+		// are indexed by WheelIndex) and 3–5 are the left side. kneelingCo applies
+		// kneelingFactorRight to the first three entries and kneelingFactorLeft to the last three.
+		// Without a bendy rear section, entries 2 and 5 are null.
 		_allWheels = new WheelCollider[]{
-				this.getCarControl().wheels[1].wheelCollider, //rear right
-				this.getCarControl().wheels[3].wheelCollider, //rear left
+				this.getCarControl().wheels[1].wheelCollider, //front right
+				this.getCarControl().wheels[3].wheelCollider, //rear right
 				antiRollBarInBendyBusRear != null ? antiRollBarInBendyBusRear.WheelR : null, //right
-				this.getCarControl().wheels[0].wheelCollider, //front right
-				this.getCarControl().wheels[2].wheelCollider, //front left
+				this.getCarControl().wheels[0].wheelCollider, //front left
+				this.getCarControl().wheels[2].wheelCollider, //rear left
 				antiRollBarInBendyBusRear != null ? antiRollBarInBendyBusRear.WheelL : null}; //left
 		for (int i = 0; i < _allWheels.Length; ++i)
 		{

@@ -149,15 +149,17 @@ public class ChallengeSystem : GARRETRASingleInstance<ChallengeSystem>, GARRETRA
         type.getDescription = data => {
             GARRETRALocaKey locaKey = BUSLocaKeys.challenge_routeRating_;
             // Shows the goal on a 0 to 5 scale, so 0.6 is shown as 3.
-            return locaKey.localize((data.x * 5).ToString("#.#"), company.getBusRoute(UnityEngine.Mathf.RoundToInt(data.y)).name);
+            return locaKey.localize((data.x * 5).ToString("#.#"), company.getBusRoute(UnityEngine.Mathf.RoundToInt(data.y))?.name);
         };
         // The route ID goes through a float, and RoundToInt turns it back into an int.
         type.validate = data => company.getBusRoute(UnityEngine.Mathf.RoundToInt(data.y)) != null;
         type.evaluate = data => {
             Company.CompanyData.RouteInfo chosenRoute = company.getBusRoute(UnityEngine.Mathf.RoundToInt(data.y));
+            if (chosenRoute == null) return 0;
             float currentReputation = (float)chosenRoute.bestReputation / Company.maxExtrapolatedRouteReputation(chosenRoute.route);
 
-            // All or nothing: progress stays at 0 until the goal rating is reached.
+            // All or nothing: progress stays at 0 until the goal rating is reached; a missing route
+            // has no progress.
             return currentReputation >= data.x ? 1 : 0;
         };
 
@@ -192,10 +194,10 @@ public class ChallengeSystem : GARRETRASingleInstance<ChallengeSystem>, GARRETRA
             // = 1100 gives 18 × 60 = 1080.
             return chosenRoute != null ? new Vector2(60 * UnityEngine.Mathf.RoundToInt((chosenRoute.duration + UnityEngine.Random.Range(60f, 180f)) / 60f), chosenRoute.ID) : new Vector2(-1, -1);
         };
-        type.getDescription = data => BUSLocaKeys.challenge_routeLength_.localize(BUSHelper.getFormatedTime(data.x), company.getBusRoute(UnityEngine.Mathf.RoundToInt(data.y)).name);
+        type.getDescription = data => BUSLocaKeys.challenge_routeLength_.localize(BUSHelper.getFormatedTime(data.x), company.getBusRoute(UnityEngine.Mathf.RoundToInt(data.y))?.name);
         type.validate = data => company.getBusRoute(UnityEngine.Mathf.RoundToInt(data.y)) != null;
-        // The route must also be active; a long but inactive route does not count.
-        type.evaluate = data => company.getBusRoute(UnityEngine.Mathf.RoundToInt(data.y)).isActiveRoute() && company.getBusRoute(UnityEngine.Mathf.RoundToInt(data.y)).duration >= data.x ? 1 : 0;
+        // The route must also exist and be active; a long but inactive route does not count.
+        type.evaluate = data => company.getBusRoute(UnityEngine.Mathf.RoundToInt(data.y))?.isActiveRoute() == true && company.getBusRoute(UnityEngine.Mathf.RoundToInt(data.y)).duration >= data.x ? 1 : 0;
 
         _availableChallenges.Add(type);
 

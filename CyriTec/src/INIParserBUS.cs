@@ -101,8 +101,8 @@ public class INIParserBUS : INIParser
 	/// </returns>
 	public Color ReadValue(string SectionName, string Key, Color DefaultValue)
 	{
-		// With no value, the result is opaque white.
-		string strValue = this.ReadValue(SectionName, Key, "1,1,1,1");
+		// With no value, the empty string fails to parse and the caller's default is returned.
+		string strValue = this.ReadValue(SectionName, Key, "");
 
 		//filter short key value out if it has whitespaces to avoid confusion in the pattern
 		string noWhitespaces = Regex.Replace(strValue, @"\s+", "");

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -16,10 +17,29 @@ public class UIWeatherEffectActivator : GARRETRAMonoBehaviour, GARRETRAFriendSin
     /// </summary>
     private bool currentState;
 
+    /// <summary>
+    /// The awake activators. An inactive one gets no LateUpdate, so the weather system checks them all when the weather changes.
+    /// </summary>
+    private static readonly List<UIWeatherEffectActivator> _activators = new List<UIWeatherEffectActivator>();
+
     protected override void onAwake() {
         base.onAwake();
         // Records the starting active state, which the check in LateUpdate compares against.
         this.currentState = this.gameObject.activeSelf;
+        _activators.Add(this);
+    }
+
+    protected override void onDestroy() {
+        base.onDestroy();
+        _activators.Remove(this);
+    }
+
+    /// <summary>
+    /// Lets every awake activator, the inactive ones too, check the current weather.
+    /// </summary>
+    public static void applyWeather() {
+        foreach (UIWeatherEffectActivator activator in _activators)
+            activator.LateUpdate();
     }
 
     public void LateUpdate () {

@@ -70,7 +70,7 @@ public class VideoObject : GARRETRAMonoBehaviour{
 			movie.Play();
 			_audio.UnPause();
 			_isPaused = false;
-		} else {
+		} else if (movie.isPlaying) {
 			movie.Pause();
 			_audio.Pause();
 			_isPaused = true;

@@ -91,6 +91,7 @@ public class WeatherSystem : GARRETRAFriendSingleton<WeatherSystem>
         applyWeatherSettings(weatherData);
         if(_particleBehaviour)
             _particleBehaviour.setWeather(weatherData.weather);
+        UIWeatherEffectActivator.applyWeather();
     }
 
     public void setRandomWeather()

@@ -350,7 +350,7 @@ public class Shrubbery : MonoBehaviour
 		if(grassCollections != null) foreach(GrassCollection collection in grassCollections)
 		{
 			if(collection.texture == oldTexture) {
-				collection.texture = null;
+				collection.texture = newTexture;
 				collection.material.name = newTexture.name+"_material";
 				collection.material.mainTexture = newTexture;
 				collection.material.mainTextureOffset = off;
@@ -1197,8 +1197,9 @@ public class Shrubbery : MonoBehaviour
 			bool found = false;
 			for(int i = 0; i < detailCollections.Length; i++)
 			{
-				// Detail collections are grouped by the preview reference alone.
-				if(detailCollections[i].preview == preview) {
+				// Detail collections are grouped by the preview reference and the material and mesh
+				// of their first detail.
+				if(detailCollections[i].preview == preview && detailCollections[i].indices.Count > 0 && details[detailCollections[i].indices[0]].material == mat && details[detailCollections[i].indices[0]].mesh == mesh) {
 					detailCollections[i].indices.Add(details.Length-1);
 					found = true;
 					break;
@@ -1894,12 +1895,15 @@ public class Shrubbery : MonoBehaviour
 					// its free list. This relies on CleanGrassAvailability having packed every
 					// container first.
 					int insert = grasses[ni].count*4;
+					int tinsert = grasses[ni].count*6;
 					grasses[ni].count++;
 					for(int x = 0; x < 4; x++)
 					{
 						verts[gInd][insert+x] = verts[k][vi+x]; norms[gInd][insert+x] = norms[k][vi+x]; cols[gInd][insert+x] = cols[k][vi+x]; 
 						uvs[gInd][insert+x] = uvs[k][vi+x]; uv2s[gInd][insert+x] = uv2s[k][vi+x];
 					}
+					tris[gInd][tinsert]=insert; tris[gInd][tinsert+1]=insert+1; tris[gInd][tinsert+2]=insert+2;
+					tris[gInd][tinsert+3]=insert; tris[gInd][tinsert+4]=insert+2; tris[gInd][tinsert+5]=insert+3;
 					
 					grass.count--;
 					int vj = grass.count*4;
@@ -1924,8 +1928,6 @@ public class Shrubbery : MonoBehaviour
 			k++;
 		}
 		
-		// Fewer than 100 moves is reported as 0, which ends the shuffle loop in UpdateClusters.
-		if(count < 100) count = 0;
 		if(count > 0)
 		{
 			// Reassign all vertex data, then recalculate the bounds
@@ -1944,6 +1946,8 @@ public class Shrubbery : MonoBehaviour
 				k++;
 			}
 		}
+		// Fewer than 100 moves is reported as 0, which ends the shuffle loop in UpdateClusters.
+		if(count < 100) count = 0;
 		return count;
 	}
 	

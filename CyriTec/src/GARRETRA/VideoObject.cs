@@ -91,14 +91,15 @@ namespace GARRETRA
             if (pausable == false) return;
             if (movie == null) return;
 
-            // The movie and its audio source are paused or resumed together.
+            // The movie and its audio source are paused or resumed together; only a playing movie
+            // pauses.
             if (_isPaused)
             {
                 movie.Play();
                 _audio.UnPause();
                 _isPaused = false;
             }
-            else
+            else if (movie.isPlaying)
             {
                 movie.Pause();
                 _audio.Pause();
